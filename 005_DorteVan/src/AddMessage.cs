@@ -1,0 +1,4 @@
+/// <summary>
+/// Delegate used to append a message.
+/// </summary>
+internal delegate void AddMessage(string sNewMessage);

@@ -1,0 +1,16 @@
+using System;
+using System.Text;
+using System.Net.Sockets;
+
+namespace FenroDor.Engine
+{
+    public class StateObject
+    {
+        // Size of receive buffer.
+        public const int BufferSize = 1024;
+        // Receive buffer.
+        public byte[] Buffer = new byte[BufferSize];
+        // Received data string.
+        public StringBuilder Sb = new StringBuilder();
+    }
+}

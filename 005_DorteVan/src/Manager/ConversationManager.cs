@@ -1,0 +1,17 @@
+using DorteVan.Data;
+using DorteVan.SaveToFile;
+using SeldaTra;
+
+namespace DorteVan.Manager
+{
+    /// <summary>
+    /// Holds no state; the constructor does nothing.
+    /// </summary>
+    class ConversationManager
+    {
+        public ConversationManager()
+        {
+            
+        }
+    }
+}
