@@ -1,5 +1,4 @@
 using CefSharp;
-using FenroDorCommons;
 using DorteVan.Data;
 using SeldaTra;
 using System;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Threading;
 using System.Windows.Controls;
-using FenroDorCommons;
 using System.Net.Sockets;
 
 namespace DorteVan

@@ -99,7 +99,7 @@ namespace DorteVan
             soldaFenWrapper = SoldaFenWrapper.GetInstance(this,
                 this.mblnIsTimerRequest, this.mstrServerURL, urlString);
             soldaFenWrapper.mstrFormName = this.FormName;
-            soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, FenroDorCommons.TransactionType.ETransGetAdhocList);
+            soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, TransactionType.ETransGetAdhocList);
             return strCookie;
         }
         /// <summary>
@@ -138,7 +138,7 @@ namespace DorteVan
             soldaFenWrapper = SoldaFenWrapper.GetInstance(this,
                 this.mblnIsTimerRequest, this.mstrServerURL, strUrl);
             soldaFenWrapper.mstrFormName = this.FormName;
-            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, FenroDorCommons.TransactionType.ETransMuteConversation);
+            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, TransactionType.ETransMuteConversation);
             return resoponse;
         }
 
@@ -178,18 +178,18 @@ namespace DorteVan
                 this.mblnIsTimerRequest, this.mstrServerURL, strCookie);
             soldaFenWrapper.mstrFormName = this.FormName;
 
-            FenroDorCommons.TransactionType transactionType = FenroDorCommons.TransactionType.ETransGetFolderSyncListIfZero;
+            TransactionType transactionType = TransactionType.ETransGetFolderSyncListIfZero;
             if (screenName.Equals("SyncListRefresh"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransGetFolderSyncListRefresh;
+                transactionType = TransactionType.ETransGetFolderSyncListRefresh;
             }
             else if (screenName.Equals("setupwindow"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransGetFolderSyncListSetup;
+                transactionType = TransactionType.ETransGetFolderSyncListSetup;
             }
             else if (screenName.Equals("SelectiveSync"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransGetFolderSyncListSelectiveSync;
+                transactionType = TransactionType.ETransGetFolderSyncListSelectiveSync;
             }
 
             soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, transactionType);
@@ -204,14 +204,14 @@ namespace DorteVan
             soldaFenWrapper.mstrFormName = this.FormName;
             string strrequey = string.Format("{{\"ms_request\":{{\"sync_user\":{{\"name\":\"{0}\",\"unique_id\":\"{1}\"}}}}}}", SeldaTra.Constants.COMPUTER_NAME, syncUniqueId);
 
-            FenroDorCommons.TransactionType transactionType = FenroDorCommons.TransactionType.ETransReLinkSync;
+            TransactionType transactionType = TransactionType.ETransReLinkSync;
             if (screenName.Equals("SyncSummary"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransLinkSyncSummary;
+                transactionType = TransactionType.ETransLinkSyncSummary;
             }
             else if (screenName.Equals("SyncSetup"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransLinkSyncSetup;
+                transactionType = TransactionType.ETransLinkSyncSetup;
             }
 
             soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, transactionType);
@@ -231,10 +231,10 @@ namespace DorteVan
                 soldaFenWrapper.associateObject = windowObject;
             }
 
-            FenroDorCommons.TransactionType transactionType = FenroDorCommons.TransactionType.ETransUnLinkSync;
+            TransactionType transactionType = TransactionType.ETransUnLinkSync;
             if (screenName.Equals("ReLinkCase"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransUnLinkReSync;
+                transactionType = TransactionType.ETransUnLinkReSync;
             }
             string strrequey = string.Format("{{\"ms_request\":{{\"sync_user\":{{\"name\":\"{0}\",\"unique_id\":\"{1}\"}}}}}}", SeldaTra.Constants.COMPUTER_NAME, syncUniqueId);
 
@@ -254,7 +254,7 @@ namespace DorteVan
                 this.mblnIsTimerRequest, this.mstrServerURL, strCookie);
             soldaFenWrapper.mstrFormName = this.FormName;
             soldaFenWrapper.associateObject = windowObject;
-            soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, FenroDorCommons.TransactionType.ETransUpgradeToEnterprise);
+            soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, TransactionType.ETransUpgradeToEnterprise);
             return string.Empty;
         }
 
@@ -271,7 +271,7 @@ namespace DorteVan
             soldaFenWrapper = SoldaFenWrapper.GetInstance(this,
                 this.mblnIsTimerRequest, this.mstrServerURL, this.mstrServerURL + strCookie);
             soldaFenWrapper.mstrFormName = this.FormName;
-            soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, FenroDorCommons.TransactionType.ETransGetProfileInfo);
+            soldaFenWrapper.GetResponseUsingQueue(GET_METHOD, strPostData, this.serverError, TransactionType.ETransGetProfileInfo);
             return string.Empty;
         }
 
@@ -285,7 +285,7 @@ namespace DorteVan
                 this.mblnIsTimerRequest, this.mstrServerURL, strCookie);
             soldaFenWrapper.mstrFormName = this.FormName;
             soldaFenWrapper.updateUI = pflag;
-            soldaFenWrapper.GetResponseUsingQueue(PUT_METHOD, strPostData, this.serverError, FenroDorCommons.TransactionType.ETransSetUserState);
+            soldaFenWrapper.GetResponseUsingQueue(PUT_METHOD, strPostData, this.serverError, TransactionType.ETransSetUserState);
             return strResponse;
         }
         #endregion
@@ -372,7 +372,7 @@ namespace DorteVan
             soldaFenWrapper.associateObject = sendChatControl;
             soldaFenWrapper.associateObject1 = messageData;
 
-            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, FenroDorCommons.TransactionType.ETransDeleteMessage);
+            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, TransactionType.ETransDeleteMessage);
 
             return returnStatus;
 
@@ -445,10 +445,10 @@ namespace DorteVan
             requestWrapper.mstrFormName = FormName;
             requestWrapper.associateObject = UIObject;
 
-            FenroDorCommons.TransactionType transactionType = FenroDorCommons.TransactionType.ETransSendAckMessageReport;
+            TransactionType transactionType = TransactionType.ETransSendAckMessageReport;
             if (screenName.Equals("ReceiveControl"))
             {
-                transactionType = FenroDorCommons.TransactionType.ETransReceiveAckMessageReport;
+                transactionType = TransactionType.ETransReceiveAckMessageReport;
             }
             requestWrapper.GetResponseUsingQueue("GET", postData, serverError, transactionType);
             return string.Empty;
@@ -460,7 +460,7 @@ namespace DorteVan
             string postData = string.Empty;
             SoldaFenWrapper requestWrapper = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, urlString);
             requestWrapper.mstrFormName = FormName;
-            requestWrapper.GetResponseUsingQueue("GET", postData, serverError, FenroDorCommons.TransactionType.ETransGetProfileLevelsAndPointsData);
+            requestWrapper.GetResponseUsingQueue("GET", postData, serverError, TransactionType.ETransGetProfileLevelsAndPointsData);
             return string.Empty;
         }
         /// <summary>
@@ -609,7 +609,7 @@ namespace DorteVan
 
                 if (response.ToLower().Contains("error"))
                 {
-                    var respObject = FenroDorCommons.HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.RootObject>(response);
+                    var respObject = HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.RootObject>(response);
                     if (respObject != null && respObject.ms_errors != null && respObject.ms_errors.error != null)
                     {
                         response = "";
@@ -618,7 +618,7 @@ namespace DorteVan
                 }
                 else
                 {
-                    responseObject = FenroDorCommons.HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.SignUp.DomainAvailability.RootObject>(response);
+                    responseObject = HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.SignUp.DomainAvailability.RootObject>(response);
                 }
             }
             catch (Exception ex)
@@ -648,7 +648,7 @@ namespace DorteVan
 
                 if (response.ToLower().Contains("error"))
                 {
-                    var respObject = FenroDorCommons.HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.RootObject>(response);
+                    var respObject = HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.RootObject>(response);
                     if (respObject != null && respObject.ms_errors != null && respObject.ms_errors.error != null)
                     {
                         response = "";
@@ -657,7 +657,7 @@ namespace DorteVan
                 }
                 else
                 {
-                    responseObject = FenroDorCommons.HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.SignUp.CreateAccount.RootObject>(response);
+                    responseObject = HelperClasses.MangoHelper.Deserialize<FenroDorCommons.Model.SignUp.CreateAccount.RootObject>(response);
                 }
             }
             catch (Exception ex)
@@ -696,7 +696,7 @@ namespace DorteVan
                 this.mblnIsTimerRequest, this.mstrServerURL, strUrl);
             soldaFenWrapper.mstrFormName = this.FormName;
 
-            FenroDorCommons.TransactionType transactionType = FenroDorCommons.TransactionType.ETransUpdateFeedSettings;
+            TransactionType transactionType = TransactionType.ETransUpdateFeedSettings;
             soldaFenWrapper.updateUI = flag;
             string strrequey = "{\"ms_request\":{\"transaction_id\":\"\", \"push_on_desktop\":\"true\"}}";
             if (!flag)
@@ -720,7 +720,7 @@ namespace DorteVan
                 this.mblnIsTimerRequest, this.mstrServerURL, strUrl);
             soldaFenWrapper.mstrFormName = this.FormName;
             string strrequey = "{\"ms_request\":{\"web_sync\":{\"attachment_id\":\"" + attachmentID + "\",\"platform\":\"Windows\"}}}";
-            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, FenroDorCommons.TransactionType.ETransMarkFolderSynched);
+            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, TransactionType.ETransMarkFolderSynched);
             return string.Empty;
         }
 
@@ -731,7 +731,7 @@ namespace DorteVan
             string postData = string.Empty;
             SoldaFenWrapper requestWrapper = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, strUrl);
             requestWrapper.mstrFormName = FormName;
-            requestWrapper.GetResponseUsingQueue("GET", postData, serverError, FenroDorCommons.TransactionType.ETransGetPendingSyncFoldersList);
+            requestWrapper.GetResponseUsingQueue("GET", postData, serverError, TransactionType.ETransGetPendingSyncFoldersList);
             return string.Empty;
         }
         #endregion
@@ -744,7 +744,7 @@ namespace DorteVan
             string postData = string.Empty;
             SoldaFenWrapper requestWrapper = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, strUrl);
             requestWrapper.mstrFormName = FormName;
-            requestWrapper.GetResponseUsingQueue(GET_METHOD, postData, serverError, FenroDorCommons.TransactionType.ETransGetHashTagList);
+            requestWrapper.GetResponseUsingQueue(GET_METHOD, postData, serverError, TransactionType.ETransGetHashTagList);
             return string.Empty;
         }
 
@@ -781,7 +781,7 @@ namespace DorteVan
             soldaFenWrapper = SoldaFenWrapper.GetInstance(this,
                 this.mblnIsTimerRequest, this.mstrServerURL, strUrl);
             soldaFenWrapper.mstrFormName = this.FormName;
-            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, FenroDorCommons.TransactionType.ETransPostNewFeed);
+            soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, strrequey, this.serverError, TransactionType.ETransPostNewFeed);
             return strResponse;
         }
 
@@ -804,7 +804,7 @@ namespace DorteVan
                 soldaFenWrapper = SoldaFenWrapper.GetInstance(this,
                     this.mblnIsTimerRequest, this.mstrServerURL, strUrl);
                 soldaFenWrapper.mstrFormName = this.FormName;
-                soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, ParamteterAndValues, this.serverError, FenroDorCommons.TransactionType.ETransPostNewFeedInGroup);
+                soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, ParamteterAndValues, this.serverError, TransactionType.ETransPostNewFeedInGroup);
                 return strResponse;
             }
             else
@@ -833,7 +833,7 @@ namespace DorteVan
                 soldaFenWrapper = SoldaFenWrapper.GetInstance(this,
                     this.mblnIsTimerRequest, this.mstrServerURL, strUrl);
                 soldaFenWrapper.mstrFormName = this.FormName;
-                soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, ParamteterAndValues, this.serverError, FenroDorCommons.TransactionType.ETransPostNewFeedInGroup);
+                soldaFenWrapper.GetResponseUsingQueue(POST_METHOD, ParamteterAndValues, this.serverError, TransactionType.ETransPostNewFeedInGroup);
                 return strResponse;
             }
             else

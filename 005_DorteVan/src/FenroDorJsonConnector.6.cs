@@ -1,7 +1,3 @@
-using FenroDorCommons.Entities;
-using FenroDorCommons.Entities.Responses;
-using FenroDorCommons.Enums;
-using FenroDorCommons.Features;
 using FenroDorCommons.Interfaces;
 using DorteVan.Model;
 using DorteVan.Properties;

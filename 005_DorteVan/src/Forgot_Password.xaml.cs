@@ -1,5 +1,4 @@
 using CefSharp.Wpf;
-using FenroDorCommons;
 using FenroDorUi;
 using FenroDorUiMetro;
 using SeldaTra;

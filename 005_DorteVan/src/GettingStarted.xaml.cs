@@ -1,4 +1,3 @@
-using FenroDorCommons;
 using DorteVan.Properties;
 using SeldaTra;
 using System;

@@ -16,7 +16,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using SeldaTra;
-using FenroDorCommons;
 
 #endregion
 

@@ -1,6 +1,5 @@
 namespace DorteVan
 {
-    using FenroDorCommons;
     using SeldaTra;
     using System;
     using System.Collections.Generic;

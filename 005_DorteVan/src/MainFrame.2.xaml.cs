@@ -24,7 +24,6 @@ using System.Xml;
 using CefSharp.Wpf;
 using GalaSoft.MvvmLight.Messaging;
 using Hardcodet.Wpf.TaskbarNotification;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.Generic;
 using DorteVan.HelperClasses;

@@ -16,7 +16,6 @@ using Hardcodet.Wpf.TaskbarNotification;
 using System.Net.NetworkInformation;
 using System.Windows.Threading;
 using System.ComponentModel;
-using FenroDorCommons;
 using System.Windows.Media.Effects;
 using CefSharp.Wpf;
 using System.Data.SqlClient;
@@ -24,9 +23,6 @@ using System.IO.Compression;
 using System.Windows.Markup;
 using WinForms = System.Windows.Forms;
 using System.Data.Common;
-using FenroDorCommons.Model.Response;
-using FenroDorCommons.Repository;
-using FenroDorCommons.Dto;
 using System.Diagnostics.Contracts;
 using System.Xml.Serialization;
 

@@ -19,7 +19,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using CefSharp;
 using FenroDor.Engine;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
 using DorteVan.WPFWindow;

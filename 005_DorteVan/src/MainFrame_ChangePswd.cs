@@ -1,4 +1,3 @@
-using FenroDorCommons;
 using DorteVan;
 using SeldaTra;
 using System;

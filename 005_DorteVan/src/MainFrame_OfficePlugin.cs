@@ -9,7 +9,6 @@ namespace DorteVan
     using System.Security.AccessControl;
     using System.Windows.Forms;
     using Utility;
-    using FenroDorCommons;
     using SeldaTra;
     using System.Diagnostics;
     /// <summary>

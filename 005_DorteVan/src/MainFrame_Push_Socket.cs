@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using SeldaTra;
 using System.Windows.Interop;
 using System.Dynamic;
-using FenroDorCommons;
 using FenroDor.Office;
 using FenroDor.Contact;
 using System.Windows;

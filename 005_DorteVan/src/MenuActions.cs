@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.WPFWindow;
 using SeldaTra;

@@ -15,7 +15,6 @@ namespace DorteVan
     using System.Web;
     using CefSharp;
     using CefSharp.Wpf;
-    using FenroDorCommons;
     using SeldaTra;
     using System.Threading;
     using System.Data;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Diagnostics;
 using System.Windows.Navigation;
 using SeldaTra;
-using FenroDorCommons.WpfHelper;
 
 namespace DorteVan
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Hardcodet.Wpf.TaskbarNotification;
-using FenroDorCommons;
 using SeldaTra;
 
 namespace DorteVan

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml;
 using System.Xml.Serialization;
-using FenroDorCommons;
 using DorteVan.HelperClasses;
 using SeldaTra;
 using Microsoft.Office.Core;

@@ -10,7 +10,6 @@ using DorteVan.Data;
 using DorteVan.HelperClasses;
 using DorteVan.JSONParser;
 using SeldaTra;
-using FenroDorCommons.Entities;
 using DorteVan.Automation;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using FenroDorCommons;
 using System.ComponentModel;
 using static DorteVan.UC_FileuploadStatusbar;
 using Newtonsoft.Json;

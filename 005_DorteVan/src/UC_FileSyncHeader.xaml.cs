@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Data;
 using System.Web;
-using FenroDorCommons;
 using DorteVan.WPFWindow;
 using DrareTo;
 using SeldaTra;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using Hardcodet.Wpf.TaskbarNotification;
-using FenroDorCommons;
 using DorteVan.WPFWindow;
 using SeldaTra;
 using Image = System.Windows.Controls.Image;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using SeldaTra;
 using System.Windows.Markup;
-using FenroDorCommons;
 using DorteVan.Framework;
 using CefSharp;
 using System.Windows.Threading;

@@ -1,6 +1,5 @@
 using FileUtilities;
 using GalaSoft.MvvmLight.Command;
-using FenroDorCommons;
 using DorteVan.ConnectorHelpers;
 using DorteVan.HelperClasses;
 using DorteVan.UIWindows;

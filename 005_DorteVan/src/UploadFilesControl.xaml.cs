@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using FenroDorCommons;
 using SeldaTra;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Net;

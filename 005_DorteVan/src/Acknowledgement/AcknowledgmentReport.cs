@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.Properties;
 using DorteVan.Service;

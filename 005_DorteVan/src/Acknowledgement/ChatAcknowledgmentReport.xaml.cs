@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using System.Data;
 using System.Windows.Resources;
 using DorteVan.Service;
-using FenroDorCommons;
 using SeldaTra;
 
 namespace DorteVan.Acknowledgement

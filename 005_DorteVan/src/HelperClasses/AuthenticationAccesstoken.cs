@@ -5,7 +5,6 @@ using System.Windows;
 using System.Data;
 using System.Xml;
 using SeldaTra;
-using FenroDorCommons.HelperClasses;
 
 namespace DorteVan.HelperClasses
 {

@@ -1,4 +1,3 @@
-using FenroDorCommons;
 using SeldaTra;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using FenroDorCommons;
-using FenroDorCommons.WpfHelper;
 
 namespace DorteVan.WPFWindow
 {

@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Threading;
 using System.ComponentModel;
-using FenroDorCommons;
 using DorteVan.WPFControl.SP;
 using WPFFolderBrowser;
 using System.Windows.Interop;

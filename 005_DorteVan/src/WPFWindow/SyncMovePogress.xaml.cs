@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using FenroDorCommons;
 using Hardcodet.Wpf.TaskbarNotification;
 using SeldaTra;
 

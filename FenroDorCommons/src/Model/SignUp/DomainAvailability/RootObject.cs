@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace FenroDorCommons.Model.SignUp.DomainAvailability
+{
+    /// <summary>
+    /// Reply of /api/domain/available.json
+    /// </summary>
+    public class RootObject
+    {
+        public MsResponse ms_response { get; set; }
+    }
+
+    public class MsResponse
+    {
+        public string domain_name { get; set; }
+        public bool public_domain { get; set; }
+        public bool available { get; set; }
+        public bool valid { get; set; }
+        public IList<string> domain_urls { get; set; }
+        public string domain_suggestions { get; set; }
+    }
+}
