@@ -5,14 +5,14 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using FenroDorCommons.Interfaces;
 using FenroDorCommons.Model;
-using FenroDorCommons.Model.SignUp.AccountStatus;
 using FenroDorCommons.Model.SignUp.CreateAccount;
 using FenroDorCommons.Model.SignUp.DomainAvailability;
 using DrareTo.ViewModel;
 using DrareTo.Views;
 using SeldaTra;
 using MessageBox = System.Windows.MessageBox;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace DrareTo
 {

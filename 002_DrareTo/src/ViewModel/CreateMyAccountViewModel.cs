@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using FenroDorCommons.Model.SignUp.DomainAvailability;
 using SeldaTra;
-using Microsoft.Practices.Unity;
 
 #endregion
 

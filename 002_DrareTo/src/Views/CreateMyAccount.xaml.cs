@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace DrareTo.Views
+{
+    /// <summary>
+    /// Interaction logic for CreateMyAccount.xaml
+    /// </summary>
+    public partial class CreateMyAccount : Window
+    {
+        public CreateMyAccount()
+        {
+            InitializeComponent();
+        }
+    }
+}
