@@ -16,7 +16,11 @@ namespace FenroDorCommons.Model.SignUp.DomainAvailability
         public bool public_domain { get; set; }
         public bool available { get; set; }
         public bool valid { get; set; }
-        public IList<string> domain_urls { get; set; }
+        /// <summary>
+        /// A List, not an interface: the serializer would fill an interface with a fixed-size
+        /// array, which AssociatedDomainsViewModel.Cleanup can't clear.
+        /// </summary>
+        public List<string> domain_urls { get; set; }
         public string domain_suggestions { get; set; }
     }
 }
