@@ -121,12 +121,12 @@ namespace SeldaTra
         }
 
         /// <summary>
-        /// With pblnNew true it starts from an empty configuration instead of the stored one, so a
-        /// following Save replaces the file.
+        /// A temporary configuration (isTemp true) starts empty instead of reading the stored one;
+        /// a following Save replaces the file.
         /// </summary>
-        public AccountConfiguration(bool pblnNew)
+        public AccountConfiguration(bool isTemp)
         {
-            if (!pblnNew)
+            if (!isTemp)
             {
                 Serializer serializer = new Serializer();
                 mobjAccountConfig = serializer.ReadAccountConfig(Helper.GetAccountPublishingConfigFile());

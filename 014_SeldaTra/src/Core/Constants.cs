@@ -166,13 +166,18 @@ namespace SeldaTra
         public enum eChatType { HeaderType, OtherHeaderType, googleUser, OutlookUser }
         public enum ePresence { Online, Offline }
         public enum eSortingType { Fenrodor, Otherdomain, google, connectbutton, Offline }
-        public enum eNetworkContactsType { Google }
+        public enum eNetworkContactsType { OneToOne, GroupChat, Connect, Google, Outlook, SameDomainContactsGoogleConnect, SameDomainContactsLinkedinConnect }
         public enum ChatSortType { Name, Level, Presence }
         public enum ChatSortOrder { Ascending, Descending }
         public enum ControlStatus { NormalLogin }
         public enum LoginMethodType { UserPass = 1, Google = 2, SSO = 3 }
         public enum LoginState { Disconnected, Connected }
-        public enum LoginStatus { LOGGED_OUT, LOGGED_IN }
+        /// <summary>Values of loggedInState.</summary>
+        public static class LoginStatus
+        {
+            public const int LOGGED_OUT = 0;
+            public const int LOGGED_IN = 1;
+        }
         public enum DefaultChatScreenName { None = 0, ChatColleaguesListTab = 1 }
         #endregion
     }
