@@ -110,7 +110,7 @@ namespace SeldaTra
                     return;
                 }
                 StringBuilder line = new StringBuilder();
-                line.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")).Append(" [").Append(pobjLevel).Append("] [")
+                line.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")).Append(" [").Append(SeverityName(pobjLevel)).Append("] [")
                     .Append(Thread.CurrentThread.ManagedThreadId).Append("] ").Append(pstrPrefix).Append(pstrMessage);
                 if (pobjException != null)
                 {
@@ -130,6 +130,18 @@ namespace SeldaTra
             catch
             {
                 // Logging never stops the caller.
+            }
+        }
+
+        private static string SeverityName(LoggingLevel pobjLevel)
+        {
+            switch ((int)pobjLevel)
+            {
+                case 1: return "ERROR";
+                case 2: return "IMPORTANT";
+                case 3: return "INFO";
+                case 4: return "DEBUG";
+                default: return "TRACE";
             }
         }
 
