@@ -36,7 +36,9 @@ namespace FenroDor.Tests.SeldaTraTests
         [InlineData("free", "DeleteTeam", false)]
         [InlineData("basic", "ActivateUser", false)]
         [InlineData("trial", "ActivateUser", false)]
+        [InlineData("basic_premium", "DeleteTeam", false)]
         [InlineData("Premium", "DeleteTeam", true)]
+        [InlineData("Business Plus", "ActivateUser", true)]
         [InlineData("enterprise_annual", "ActivateUser", true)]
         [InlineData("enterprise", "SomethingUnknown", false)]
         public void CheckFeatureIsSupportedByDomainPlan_OnlyPaidPlansGetPaidFeatures(string plan, string feature, bool supported)

@@ -245,25 +245,42 @@ namespace SeldaTra
         }
 
         /// <summary>
-        /// Paid features and the plans that include them. A plan the server did not send, a free
-        /// plan or an unknown plan includes none.
+        /// Plan families, read from the plan name the server sent in the order the client reads
+        /// them: a name with "enterprise" is Enterprise, else one with "basic" is the free plan,
+        /// else one with "premium" or "business" is Premium. Any other name is unknown.
         /// </summary>
-        private static readonly Dictionary<string, string[]> mobjPlanFeatures = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
+        private enum DomainPlan { Unknown, Free, Premium, Enterprise }
+
+        private static DomainPlan GetDomainPlan(string pstrDomainPlan)
         {
-            { "DeleteTeam", new[] { "premium", "enterprise" } },
-            { "DeleteChat", new[] { "premium", "enterprise" } },
-            { "ActivateUser", new[] { "premium", "enterprise" } }
+            string plan = (pstrDomainPlan ?? string.Empty).Trim().ToLowerInvariant();
+            if (plan.Contains("enterprise")) return DomainPlan.Enterprise;
+            if (plan.Contains("basic")) return DomainPlan.Free;
+            if (plan.Contains("premium") || plan.Contains("business")) return DomainPlan.Premium;
+            return DomainPlan.Unknown;
+        }
+
+        /// <summary>
+        /// Paid features and the lowest plan that includes each.
+        /// </summary>
+        private static readonly Dictionary<string, DomainPlan> mobjPlanFeatures = new Dictionary<string, DomainPlan>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "DeleteTeam", DomainPlan.Premium },
+            { "ActivateUser", DomainPlan.Premium }
         };
 
+        /// <summary>
+        /// True when the domain's plan includes the feature. A free, unknown or missing plan, and
+        /// an unknown feature, get none.
+        /// </summary>
         public static bool CheckFeatureIsSupportedByDomainPlan(string pstrDomainPlan, string pstrFeature)
         {
-            string[] plans;
-            if (string.IsNullOrWhiteSpace(pstrDomainPlan) || string.IsNullOrEmpty(pstrFeature) || !mobjPlanFeatures.TryGetValue(pstrFeature, out plans))
+            DomainPlan lowest;
+            if (string.IsNullOrEmpty(pstrFeature) || !mobjPlanFeatures.TryGetValue(pstrFeature, out lowest))
             {
                 return false;
             }
-            string plan = pstrDomainPlan.Trim().ToLowerInvariant();
-            return plans.Any(p => plan.Contains(p));
+            return GetDomainPlan(pstrDomainPlan) >= lowest;
         }
 
         /// <summary>
@@ -271,7 +288,7 @@ namespace SeldaTra
         /// </summary>
         public static bool IsEnterpriseAccount(string pstrDomainPlan)
         {
-            return !string.IsNullOrWhiteSpace(pstrDomainPlan) && pstrDomainPlan.Trim().ToLowerInvariant().Contains("enterprise");
+            return GetDomainPlan(pstrDomainPlan) == DomainPlan.Enterprise;
         }
         #endregion
 
@@ -371,10 +388,14 @@ namespace SeldaTra
 
         /// <summary>
         /// "Active ..." text of a time the server sent (Unix seconds or milliseconds, or a date):
-        /// "just now", "5 min ago", "3 hr ago", "yesterday", or the date.
+        /// "just now" (also for no time), "5 min ago", "3 hr ago", "yesterday", or the date.
         /// </summary>
         public static string formatMessegeTime(string pstrTime)
         {
+            if (string.IsNullOrWhiteSpace(pstrTime))
+            {
+                return "just now";
+            }
             DateTime time;
             long number;
             if (long.TryParse(pstrTime, out number))
@@ -520,13 +541,21 @@ namespace SeldaTra
             return pstrURL;
         }
 
+        /// <summary>
+        /// The LinkedIn return address with the session cookie, escaped for a query string.
+        /// </summary>
         public static string GetLinedinRedirectURI(string pstrDomainName)
         {
-            return Uri.EscapeDataString(GetLinedinRedirectURI_WithoutCookie(pstrDomainName));
+            string uri = GetLinedinRedirectURI_WithoutCookie(pstrDomainName);
+            if (!string.IsNullOrEmpty(Constants.COOKIE))
+            {
+                uri = uri + "?" + Constants.COOKIE;
+            }
+            return Uri.EscapeDataString(uri);
         }
 
         /// <summary>
-        /// Address the LinkedIn sign-in returns to: the domain's own LinkedIn page.
+        /// Address the LinkedIn sign-in returns to: the domain's LinkedIn callback page.
         /// </summary>
         public static string GetLinedinRedirectURI_WithoutCookie(string pstrDomainName)
         {
