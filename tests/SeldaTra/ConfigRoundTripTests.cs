@@ -35,6 +35,19 @@ namespace FenroDor.Tests.SeldaTraTests
         }
 
         [Fact]
+        public void DocumentConfiguration_GivesTheLauncherTheSavedInstallPath()
+        {
+            Assert.Null(new DocumentConfiguration().GetDocumentDetails());
+
+            new DocUserConfig().InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
+            DocUserConfig.document.fenroDorApplicationPath = "/opt/fenrodor/DorteVan.exe";
+            DocUserConfig.SaveUserDocumentConfig();
+
+            Document document = new DocumentConfiguration().GetDocumentDetails();
+            Assert.Equal("/opt/fenrodor/DorteVan.exe", document.fenroDorApplicationPath);
+        }
+
+        [Fact]
         public void DocumentConfig_UnreadableFileIsReplacedByDefaults()
         {
             string file = Helper.GetDocumentPublishingConfigFile();
