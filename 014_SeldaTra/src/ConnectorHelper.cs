@@ -21,7 +21,7 @@ namespace SeldaTra
         public static bool previousMessageOpen = false;
         public static bool previousUpgradeMessageOpen = false;
 
-        public static void ShowMessage(string pstrMessage, string pstrWindowTitle, string pstrButtonCaption, string pstrImagePath, Window pobjParentWindow, string ContentTile = "", bool displayPreferanceDeleteMessageConfirmation = false, bool isTopMost = false)
+        public static void ShowMessage(string pstrMessage, string pstrWindowTitle, string pstrButtonCaption, string pstrImagePath, Window pobjParentWindow = null, string ContentTile = "", bool displayPreferanceDeleteMessageConfirmation = false, bool isTopMost = false)
         {
             try
             {
