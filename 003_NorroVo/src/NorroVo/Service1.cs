@@ -10,6 +10,7 @@ using System.Timers;
 using System.Linq;
 using DorteVan;
 using NorroVo.Engine;
+using FenroDor.Engine;
 using SeldaTra;
 
 namespace NorroVo
@@ -132,6 +133,11 @@ namespace NorroVo
                     this.proxyUserPassword = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[10]));
                     this.lastSuccessfullPort = Convert.ToInt32(tempArray[11]);
                 }
+                ProxyPreferences.IsNoProxySelected = this.isNoProxySelected;
+                ProxyPreferences.ProxyServerPort = this.proxyServerPort;
+                ProxyPreferences.ProxyServerUrl = this.proxyServerURL;
+                ProxyPreferences.ProxyUserName = this.proxyUserName;
+                ProxyPreferences.ProxyUserPassword = this.proxyUserPassword;
             }
             catch (Exception ex)
             {
@@ -409,7 +415,12 @@ namespace NorroVo
         /// <summary>
         /// Used for custom event logger
         /// </summary>
-        public void EventLogger(string pMessage = "", int requiredStackFrameNumber = 1)
+        public void EventLogger(string pMessage, EventLogEntryType entryType)
+        {
+            EventLogger(pMessage, 2, entryType);
+        }
+
+        public void EventLogger(string pMessage = "", int requiredStackFrameNumber = 1, EventLogEntryType entryType = EventLogEntryType.Information)
         {
 
             try
@@ -439,7 +450,7 @@ namespace NorroVo
                         socketEengineInfo = MySocketEngine.GetType().Name + " : " + MySocketEngine.ConnectionStatus + " : ";
                     }
                     string messageToBeLogged = socketEengineInfo + callingClassType + " : " + methodName + " : " + pMessage;
-                    eventLog1.WriteEntry(messageToBeLogged);
+                    eventLog1.WriteEntry(messageToBeLogged, entryType);
                 }
             }
             catch (Exception)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
+using FenroDor.Engine;
 namespace NorroVo.Engine
 {
     /// <summary>

@@ -14,4 +14,14 @@ namespace NorroVo.Engine
         public static string ProxyUserName { get; set; }
         public static string ProxyUserPassword { get; set; }
     }
+
+    /// <summary>
+    /// The proxy modes the client stores as text in isNoProxySelected.
+    /// </summary>
+    public enum ProxyPreferencesTypes
+    {
+        NoProxy,
+        InternetProxy,
+        ManualProxy
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using WebSocketSharp;
+using FenroDor.Engine;
 namespace NorroVo.Engine
 {
     /// <summary>
@@ -206,7 +207,7 @@ namespace NorroVo.Engine
             {
                 string result = "";
                 // Text frames are not decoded and reach subscribers as an empty message.
-                if (e.Type == Opcode.Binary)
+                if (e.IsBinary)
                 {
                     result = Encoding.UTF8.GetString(e.RawData);
                 }
