@@ -75,6 +75,7 @@ namespace DorteVan
                 {
                     sqlConnection.Close();
                     sqlConnection.Dispose();
+                    sqlConnection = null;
                 }
             }
             catch (Exception)

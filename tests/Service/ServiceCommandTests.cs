@@ -1,0 +1,78 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using NorroVo;
+using SeldaTra;
+using Xunit;
+
+namespace FenroDor.Tests.Service
+{
+    public class ServiceCommandTests
+    {
+        /// <summary>Starts and stops the service the way the service host does.</summary>
+        private class HostedService : Service1
+        {
+            public void Start() { OnStart(new string[0]); }
+            public new void Stop() { OnStop(); }
+        }
+
+        private static string RetryLogin(string pushURL, string sessionID)
+        {
+            string[] fields = { pushURL, sessionID, "42", "Ann Lee", "", "", "NoProxy", "", "", "", "", "1" };
+            return "RETRYLOGIN&" + string.Join("&", Array.ConvertAll(fields, Uri.EscapeDataString)) + "\0";
+        }
+
+        [Fact]
+        public void RelaysBetweenLocalClientsAndTheUpstreamPushServer()
+        {
+            var upstreamListener = new TcpListener(IPAddress.Loopback, 0);
+            upstreamListener.Start();
+            string pushURL = "127.0.0.1:" + ((IPEndPoint)upstreamListener.LocalEndpoint).Port;
+            var service = new HostedService();
+            service.Start();
+            try
+            {
+                using (var a = FrameSocket.Connect((int)Constants.ServicePort))
+                using (var b = FrameSocket.Connect((int)Constants.ServicePort))
+                {
+                    Assert.NotNull(a.NextStartingWith("CONNECTED"));
+                    Assert.NotNull(b.NextStartingWith("CONNECTED"));
+
+                    // Without a session the service cannot log in upstream.
+                    a.Send(RetryLogin(pushURL, ""));
+                    Assert.Equal("SOCKET_DISCONNECTED&1", b.NextStartingWith("SOCKET_DISCONNECTED"));
+
+                    a.Send(RetryLogin(pushURL, "session-1"));
+                    using (var upstream = FrameSocket.Accept(upstreamListener))
+                    {
+                        string subscribe = upstream.NextStartingWith("<iq type=\"set\"");
+                        Assert.Contains("<subscribe platform=\"13\" jid=\"session-1\" userName=\"Ann Lee\"", subscribe);
+                        Assert.NotNull(b.NextStartingWith("BERKLEY_SOCKET_CONNECTED"));
+                        upstream.Send("<iq from=\"-1\" type=\"result\" id=\"\" connect_uri=\"x\"/>\0");
+
+                        // Upstream pushes reach every local client.
+                        upstream.Send("<message from=\"7\">push</message>\0");
+                        Assert.Equal("<message from=\"7\">push</message>", a.NextStartingWith("<message"));
+                        Assert.Equal("<message from=\"7\">push</message>", b.NextStartingWith("<message"));
+
+                        // A client's stanza goes upstream; plain text goes to the other clients only.
+                        b.Send("<presence from=\"42\"/>\0");
+                        Assert.Equal("<presence from=\"42\"/>", upstream.NextStartingWith("<presence"));
+                        a.Send("ShowSettingsScreen\0");
+                        Assert.Equal("ShowSettingsScreen", b.NextStartingWith("ShowSettingsScreen"));
+                        Assert.Null(a.NextStartingWith("ShowSettingsScreen", 500));
+
+                        a.Send("CLOSECONNECTION\0");
+                        Assert.Equal("SOCKET_DISCONNECTED&2", b.NextStartingWith("SOCKET_DISCONNECTED"));
+                        Assert.True(upstream.WaitClosed());
+                    }
+                }
+            }
+            finally
+            {
+                service.Stop();
+                upstreamListener.Stop();
+            }
+        }
+    }
+}
