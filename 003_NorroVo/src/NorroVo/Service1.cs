@@ -549,7 +549,7 @@ namespace NorroVo
                 this.socketServer.SendMessageToAll("SOCKET_DISCONNECTED&3", -1);
                 if (this.heartBeatTimer.Enabled)
                     this.heartBeatTimer.Stop();
-                if (this.isLoggedOut && !reConnectTimer.Enabled)
+                if (!this.isLoggedOut && !reConnectTimer.Enabled)
                     this.reConnectTimer.Start();
 
                 if (socketConnectionTimeoutChecker != null)
