@@ -75,7 +75,7 @@ namespace SeldaTra
         public static string LAST_MESSAGE_RECEIVE_TIME = String.Empty;
         public static bool isInReauthenticationProcess = false;
         public static string OC_DEFAULT_DOMAINURL = String.Empty;
-        public static string SIGNUP_URL_Selected = String.Empty;
+        public static string SIGNUP_URL_Selected = "https://prod.signup.example"; // the sign-up wizard starts on production
         public static string COMPUTER_NAME = String.Empty;
         public static string COMPUTER_PROCESSOR_ID = String.Empty;
         public static string COMPUTER_HARD_DISK_ID = String.Empty;
