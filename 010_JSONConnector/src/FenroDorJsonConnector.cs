@@ -924,6 +924,7 @@ namespace JSONConnector
             {
                 Helper.WriteToLogFile("ReAuthenticate--- Ex_::" + ex.Message, LoggingLevel.Fatal);
             }
+            isInReauthenticationProcess = false;
 
             if (strCookies != string.Empty)
             {
