@@ -10,6 +10,7 @@ namespace DrareTo.Views
         public AssociatedDomains()
         {
             InitializeComponent();
+            WindowCloser.Attach(this);
         }
     }
 }

@@ -10,6 +10,7 @@ namespace DrareTo.Views
         public CreateMyAccount()
         {
             InitializeComponent();
+            WindowCloser.Attach(this);
         }
     }
 }

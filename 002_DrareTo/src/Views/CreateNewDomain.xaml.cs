@@ -10,6 +10,7 @@ namespace DrareTo.Views
         public CreateNewDomain()
         {
             InitializeComponent();
+            WindowCloser.Attach(this);
         }
     }
 }

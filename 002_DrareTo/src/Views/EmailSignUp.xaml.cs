@@ -10,6 +10,7 @@ namespace DrareTo.Views
         public EmailSignUp()
         {
             InitializeComponent();
+            WindowCloser.Attach(this);
         }
     }
 }

@@ -11,6 +11,7 @@ namespace DrareTo.Views
         public Login()
         {
             InitializeComponent();
+            WindowCloser.Attach(this);
         }
 
         /// <summary>

@@ -1,31 +1,31 @@
+using System;
+using System.ComponentModel;
 using System.Windows;
 
 namespace DrareTo.Views
 {
     /// <summary>
-    /// Closes the window when its view model's CloseTrigger (bound to this property) turns true
+    /// Closes a wizard window when its view model (an IUserWindow) sets CloseTrigger. The close
+    /// runs at once, also when the view model is set from a worker thread, so the window is gone
+    /// before SignupController queues the next one.
     /// </summary>
     public static class WindowCloser
     {
-        public static readonly DependencyProperty CloseTriggerProperty =
-            DependencyProperty.RegisterAttached("CloseTrigger", typeof(bool), typeof(WindowCloser),
-                new PropertyMetadata(false, OnCloseTriggerChanged));
-
-        public static bool GetCloseTrigger(DependencyObject target)
+        public static void Attach(Window window)
         {
-            return (bool)target.GetValue(CloseTriggerProperty);
-        }
-
-        public static void SetCloseTrigger(DependencyObject target, bool value)
-        {
-            target.SetValue(CloseTriggerProperty, value);
-        }
-
-        private static void OnCloseTriggerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var window = d as Window;
-            if (window != null && (bool)e.NewValue)
-                window.Close();
+            window.DataContextChanged += (sender, e) =>
+            {
+                var viewModel = e.NewValue as INotifyPropertyChanged;
+                if (!(viewModel is IUserWindow))
+                    return;
+                PropertyChangedEventHandler handler = (s, args) =>
+                {
+                    if (args.PropertyName == "CloseTrigger" && ((IUserWindow)s).CloseTrigger)
+                        window.Dispatcher.Invoke(new Action(window.Close));
+                };
+                viewModel.PropertyChanged += handler;
+                window.Closed += (s, args) => viewModel.PropertyChanged -= handler;
+            };
         }
     }
 }
