@@ -5,8 +5,6 @@ using Microsoft.Win32;
 using System.Xml.Serialization;
 using System.Security.Principal;
 using System.Diagnostics;
-using ServiceProcess;
-using Utility.Common;
 
 namespace FenroDor
 {
