@@ -41,7 +41,7 @@ namespace OfficeConnectUI
             set { this.mOfficeApplication = value; }
         }
 
-        public UC_SavePublish UC_SavePublishControl
+        public UC_SaveAs UC_SavePublishControl
         {
             get
             {

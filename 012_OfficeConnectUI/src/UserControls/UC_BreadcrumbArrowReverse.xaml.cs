@@ -20,7 +20,7 @@ namespace OfficeConnectUI.UserControls
         private int mintChileElementCount;
         private UC_OpenFile_MultiRepository mobjUCOpenFile;
         private UC_SidePanel mobjUCSidePanel;
-        private UC_SavePublish mobjUCSavePublish;
+        private UC_SaveAs mobjUCSavePublish;
         private UC_SaveAs mobjUCSaveAs;
         private OfficeApplication mOfficeApplication;
         private OpenFile mobjOpenFile;
@@ -37,7 +37,7 @@ namespace OfficeConnectUI.UserControls
             get { return mobjUCSidePanel; }
             set { mobjUCSidePanel = value; }
         }
-        public UC_SavePublish objUCSavePublish
+        public UC_SaveAs objUCSavePublish
         {
             get { return mobjUCSavePublish; }
             set { mobjUCSavePublish = value; }

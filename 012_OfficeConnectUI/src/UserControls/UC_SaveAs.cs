@@ -85,6 +85,11 @@ namespace OfficeConnectUI.UserControls
             }
         }
 
+        /// <summary>
+        /// Save and Publish dialog, when this control is hosted there instead of in Save As
+        /// </summary>
+        public SavePublishFile objSavePublishFile { get; set; }
+
         private OfficeConnectUI.MSOffice.OfficeApplication mOfficeApplication;
 
         public OfficeConnectUI.MSOffice.OfficeApplication objOfficeApplication

@@ -38,7 +38,7 @@ namespace OfficeConnectUI.UserControls
         OfficeConnectUI.MSOffice.OfficeApplication mobjOfficeApplication;
         UC_OpenFile_MultiRepository mobjUCOpenFile;
         UC_SaveAs mobjUCSaveAs;
-        UC_SavePublish mobjUCSavePublish;
+        UC_SaveAs mobjUCSavePublish;
         #endregion Variables
 
         #region Properties
@@ -61,7 +61,7 @@ namespace OfficeConnectUI.UserControls
             set { mobjUCSaveAs = value; }
         }
 
-        public UC_SavePublish objUCSavePublish
+        public UC_SaveAs objUCSavePublish
         {
             get { return mobjUCSavePublish; }
             set { mobjUCSavePublish = value; }

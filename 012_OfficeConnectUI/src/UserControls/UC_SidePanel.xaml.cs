@@ -27,7 +27,7 @@ namespace OfficeConnectUI.UserControls
         OpenFileHelper mobjOpenFileHelper;
 
         private UC_OpenFile_MultiRepository mobjUCOpenFile;              //objects of other UserControls to access the methids of those UserControls uniquely
-        private UC_SavePublish mobjUCSavePublish;
+        private UC_SaveAs mobjUCSavePublish;
         private UC_SaveAs mobjUCSaveAs;
         /// <summary>
         /// Object of the connected office application instance
@@ -50,7 +50,7 @@ namespace OfficeConnectUI.UserControls
         /// <summary>
         /// Property to hold the currently active usercontol
         /// </summary>
-        public UC_SavePublish objUCSavePublish
+        public UC_SaveAs objUCSavePublish
         {
             get { return mobjUCSavePublish; }
             set { mobjUCSavePublish = value; }
