@@ -16,7 +16,8 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public enum PpSaveAsFileType
     {
-        ppSaveAsDefault = 11
+        ppSaveAsDefault = 11,
+        ppSaveAsXPS = 33
     }
 
     public enum PpAlertLevel

@@ -49,6 +49,23 @@ namespace OfficeConnectUI.MSOffice
 
         #endregion
 
+        /// <summary>
+        /// Wraps the host's PowerPoint and listens to the presentation events the add-in acts on.
+        /// </summary>
+        public PowerPointApplication(Microsoft.Office.Interop.PowerPoint.Application pobjPowerPointApplication)
+        {
+            mobjApplicationType = ApplicationType.PowerPoint;
+            mobjPowerPointApplication = pobjPowerPointApplication;
+            mobjDocuments = new Dictionary<Microsoft.Office.Interop.PowerPoint.Presentation, PowerPointDocument>();
+            mobjPowerPointApplication.AfterNewPresentation += mobjPowerPointApplication_AfterNewPresentation;
+            mobjPowerPointApplication.PresentationOpen += mobjPowerPointApplication_PresentationOpen;
+            mobjPowerPointApplication.AfterPresentationOpen += mobjPowerPointApplication_AfterPresentationOpen;
+            mobjPowerPointApplication.PresentationSave += mobjPowerPointApplication_PresentationSave;
+            mobjPowerPointApplication.PresentationClose += mobjPowerPointApplication_PresentationClose;
+            mobjPowerPointApplication.WindowActivate += mobjPowerPointApplication_WindowActivate;
+            mobjPowerPointApplication.WindowDeactivate += mobjPowerPointApplication_WindowDeactivate;
+        }
+
         private void mobjPowerPointApplication_AfterPresentationOpen(Microsoft.Office.Interop.PowerPoint.Presentation Pres)
         {
             try
@@ -854,7 +871,7 @@ namespace OfficeConnectUI.MSOffice
                                          CurrentDocument.mobjProperties.CheckedOutUser.id.ToString() != CurrentDocument.mobjProperties.objSite.ID)
                                     {
                                         string message = string.Format("This file is currently locked by {0}. You will not be able to save it now.\n\nWe recommend you to Save it as Draft and Merge your changes later.", CurrentDocument.mobjProperties.CheckedOutUser.name);
-                                        ConnectorHelper.ShowMessage(message, "Unable to Save", "DraftCancel", "Question");
+                                        ConnectorHelper.ShowMessage(message, "Unable to Save", "DraftCancel", "Question", null);
                                         // A "YES" answer saves the presentation as a draft. The
                                         // two flags are raised around Save, so the nested
                                         // PresentationSave event skips both the upload and the
@@ -1013,7 +1030,7 @@ namespace OfficeConnectUI.MSOffice
                     }
                     else if (this.loDocument.mobjProperties != null && this.loDocument.mobjProperties.Isonline && mblnIsSaveLocalClicked == false)
                     {
-                        ConnectorHelper.ShowMessage(Helper.GetOfflineMessage(pobjPresentation.Name, pobjPresentation.Path), "Offline Mode", "OK", "Exclamation");
+                        ConnectorHelper.ShowMessage(Helper.GetOfflineMessage(pobjPresentation.Name, pobjPresentation.Path), "Offline Mode", "OK", "Exclamation", null);
                         SeldaTra.DraftsList lobjDraftList = new SeldaTra.DraftsList();
                         lobjDraftList.AddDraftsFile(this.loDocument.mobjProperties.ID, this.loDocument.mobjProperties.FileName, this.loDocument.mobjProperties.LocalFileURL,
                             this.loDocument.mobjProperties.ShortURL, this.loDocument.mobjProperties.MLink, this.loDocument.mobjProperties.FeedMLink,
@@ -1207,7 +1224,9 @@ namespace OfficeConnectUI.MSOffice
                                                                         , lobjRecentFile.Isonlinemode
                                                                         , lobjRecentFile.FileDestiPath
                                                                         , lobjRecentFile.IsNewVersionAvailable
-                                                                        , lobjRecentFile.IsSaveToDrafts);
+                                                                        , lobjRecentFile.IsSaveToDrafts
+                                                                        , string.Empty
+                                                                        , false);
 
                                     mblnIsFileFromRecentList = true;
                                     mblnIsServerDocument = true;

@@ -194,6 +194,83 @@ namespace OfficeConnectUI.MSOffice
         public override void Reload(int pintVersionNo)
         {
         }
+
+        /// <summary>
+        /// Merges a server version into the open presentation: in review the changes stay marked for
+        /// review, otherwise they are accepted. On success the presentation is at the new version.
+        /// </summary>
+        public override bool Merge(string pstrFileToMerge, bool pblnIsReview, int pintVersionNo)
+        {
+            Helper.WriteToLogFile("PowerPointDocument.cs -  Merge start", LoggingLevel.DEBUG);
+            mblnIsSaveRibbonClicked = true;
+            try
+            {
+                mobjDocument.Save();
+                if (!PPT.Merge(mobjDocument, pstrFileToMerge, pblnIsReview))
+                {
+                    return false;
+                }
+                if (!pblnIsReview)
+                {
+                    mobjDocument.Save();
+                }
+                mobjProperties.VersionNo = pintVersionNo.ToString();
+                SaveDocumentPropertiesForNewVersion(false);
+                return true;
+            }
+            catch (Exception e)
+            {
+                Helper.WriteToLogFile("PowerPointDocument.cs -  Merge() - " + e.Message + "::" + e.StackTrace, LoggingLevel.ERROR, null, true);
+                return false;
+            }
+            finally
+            {
+                mblnIsSaveRibbonClicked = false;
+                Helper.WriteToLogFile("PowerPointDocument.cs -  Merge end", LoggingLevel.DEBUG);
+            }
+        }
+
+        /// <summary>
+        /// Writes an XPS preview of the local presentation merged with pobjFileToOpen. A copy of the
+        /// local file is merged in the host (as a preview document, so the open handlers leave it
+        /// alone), exported and closed; the open presentation is not changed.
+        /// </summary>
+        public override bool Preview(object pobjFileToOpen, string pstrTempXPS)
+        {
+            Helper.WriteToLogFile("PowerPointDocument.cs -  Preview start", LoggingLevel.DEBUG);
+            string lstrPreviewCopy = mobjProperties.LocalFileURL.Insert(mobjProperties.LocalFileURL.LastIndexOf('.'), "_OnlyPreviewFile");
+            Presentation lobjPreview = null;
+            try
+            {
+                Helper.mblnIsPreviewDocument = true;
+                mblnIsSaveRibbonClicked = true;
+                mobjDocument.Save();
+                System.IO.File.Copy(mobjProperties.LocalFileURL, lstrPreviewCopy, true);
+                lobjPreview = mobjDocument.Application.Presentations.Open(lstrPreviewCopy, MsoTriState.msoFalse, MsoTriState.msoFalse, MsoTriState.msoFalse);
+                lobjPreview = PPT.PreviewMerge(lobjPreview, pobjFileToOpen.ToString());
+                lobjPreview.SaveAs(pstrTempXPS, PpSaveAsFileType.ppSaveAsXPS, MsoTriState.msoFalse);
+                lobjPreview.Saved = MsoTriState.msoTrue;
+                lobjPreview.Close();
+                lobjPreview = null;
+                System.IO.File.Delete(lstrPreviewCopy);
+                return true;
+            }
+            catch (Exception e)
+            {
+                Helper.WriteToLogFile("PowerPointDocument.cs -  Preview() - " + e.Message + "::" + e.StackTrace, LoggingLevel.ERROR, null, true);
+                if (lobjPreview != null)
+                {
+                    lobjPreview.Close();
+                }
+                return false;
+            }
+            finally
+            {
+                mblnIsSaveRibbonClicked = false;
+                Helper.mblnIsPreviewDocument = false;
+                Helper.WriteToLogFile("PowerPointDocument.cs -  Preview end", LoggingLevel.DEBUG);
+            }
+        }
         #endregion
 
 

@@ -40,6 +40,35 @@ namespace OfficeConnectUI.MSOffice
         
         #endregion
 
+        /// <summary>
+        /// Wraps the host's Word and listens to the application events the add-in acts on.
+        /// </summary>
+        public WordApplication(Microsoft.Office.Interop.Word.Application pobjWordApplication)
+        {
+            mobjApplicationType = ApplicationType.Word;
+            mobjWordApplication = pobjWordApplication;
+            mobjDocuments = new Dictionary<Microsoft.Office.Interop.Word.Document, WordDocument>();
+            currentDispatcher = Dispatcher.CurrentDispatcher;
+            ((MSWord.ApplicationEvents)mobjWordApplication).Quit += mobjAppEvents_Quit;
+            mobjWordApplication.NewDocument += mobjAppEvents_NewDocument;
+            mobjWordApplication.DocumentOpen += mobjWordApplication_DocumentOpen;
+            mobjWordApplication.DocumentBeforeClose += mobjWordApplication_DocumentBeforeClose;
+            mobjWordApplication.DocumentBeforeSave += mobjWordApplicationObject_DocumentBeforeSave;
+            mobjWordApplication.WindowActivate += mobjWordApplication_WindowActivate;
+            mobjWordApplication.WindowDeactivate += mobjWordApplication_WindowDeactivate;
+        }
+
+        /// <summary>
+        /// Registers the document Word had open when the add-in started.
+        /// </summary>
+        public override void AddFirstDocument()
+        {
+            if (mobjWordApplication.Documents.Count > 0)
+            {
+                AddDocument(mobjWordApplication.ActiveDocument, false, false, mobjWordApplication.ActiveDocument.Path, null);
+            }
+        }
+
         #region "Events"
 
         /// <summary>
@@ -609,9 +638,9 @@ namespace OfficeConnectUI.MSOffice
                                                                         SeldaTra.ConnectorHelper.ShowMessage(lstrMessage, "Unable to Save", "DraftCancel", "Question", null, "", false, false);
                                                                         // The local draft is saved only when the user
                                                                         // answers Yes and the host is the local application.
-                                                                        if (SeldaTra.ConnectorHelper.mstrResult.ToUpper() == "YES" && mobjApplicationType == ApplicationType.LocalApplication)
+                                                                        if (SeldaTra.ConnectorHelper.mstrResult.ToUpper() == "YES" && mobjApplicationType == ApplicationType.Word)
                                                                         {
-                                                                            OfficeApplication lobjApplication = this;
+                                                                            WordApplication lobjApplication = this;
                                                                             if (lobjApplication != null)
                                                                             {
                                                                                 Helper.WriteToLogFile("WordRibbon.cs-  btnSaveLocal_Click start", LoggingLevel.Info, null, false);
@@ -915,7 +944,7 @@ namespace OfficeConnectUI.MSOffice
                             {
                                 ThreadStart childRef = null;
                                 DocumentProperties lobjProperties = new DocumentProperties(objRecentFile.ID, objRecentFile.FileName, objRecentFile.LocalFileURL, objRecentFile.ShortURL, objRecentFile.MLink, objRecentFile.FeedMLink, objRecentFile.VersionNo,
-                                    objRecentFile.LastFolderID, selectedSite, objRecentFile.LastFolderPath, objRecentFile.LastModifiedBy, objRecentFile.LastModifiedOn, objRecentFile.Description, objRecentFile.UpdatedAt, objRecentFile.Isonlinemode, objRecentFile.FileDestiPath, objRecentFile.IsNewVersionAvailable, objRecentFile.IsSaveToDrafts);
+                                    objRecentFile.LastFolderID, selectedSite, objRecentFile.LastFolderPath, objRecentFile.LastModifiedBy, objRecentFile.LastModifiedOn, objRecentFile.Description, objRecentFile.UpdatedAt, objRecentFile.Isonlinemode, objRecentFile.FileDestiPath, objRecentFile.IsNewVersionAvailable, objRecentFile.IsSaveToDrafts, string.Empty, false);
                                 // These LastFolderPath markers name the open source. The marker is
                                 // replaced and the file reopened through Open, on a separate STA
                                 // thread that hands the work back to the UI dispatcher.

@@ -21,6 +21,22 @@ namespace OfficeConnectUI.MSOffice
         public Word.Document mobjDocument;
         private Object mobjMissing = Missing.Value;
 
+        public WordDocument(Word.Document pobjDocument, bool pblnIsServerDocument, bool pblnIsFileFromRecentList, string pstrFilePath, DocumentProperties pobjProperties, OfficeApplication pobjApplication)
+        {
+            isDocumentModified = false;
+            Helper.WriteToLogFile("WordDocument.cs -  WordDocument start", LoggingLevel.Info, null, false);
+            mobjApplication = pobjApplication;
+            mobjDocument = pobjDocument;
+            mblnIsServerDocument = pblnIsServerDocument;
+            mstrFilePath = pstrFilePath;
+            mobjProperties = pobjProperties;
+            CurrentDocumentName = pobjDocument.Name;
+            mblnIsFileFromRecentList = pblnIsFileFromRecentList;
+            ((Word.DocumentEvents)mobjDocument).Close += new Word.CloseEventHandler(mobjDocEvents_Close);
+            InitializeDocument();
+            Helper.WriteToLogFile("WordDocument.cs -  WordDocument end", LoggingLevel.Info, null, false);
+        }
+
         #region Dispose Methods
 
         /// <summary>
