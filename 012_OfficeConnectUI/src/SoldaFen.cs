@@ -12,7 +12,6 @@ using System.ComponentModel;
 using System.IO.Compression;
 using System.Collections.Generic;
 
-using MangoDesktopClient;
 using SeldaTra;
 using System.Runtime.InteropServices;
 

@@ -7,7 +7,6 @@ using System.ComponentModel;
 
 using SeldaTra;
 using System.Windows.Forms;
-using MangoDesktopClient;
 
 namespace OfficeConnectUI
 {

@@ -293,6 +293,13 @@ namespace Microsoft.Office.Interop.Word
             }
         }
 
+        public void SaveAs(object FileName)
+        {
+            object missing = System.Reflection.Missing.Value;
+            SaveAs(ref FileName, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
+                ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+        }
+
         /// <summary>Reads the document again from its file, dropping unsaved changes.</summary>
         public void Reload()
         {
@@ -315,9 +322,19 @@ namespace Microsoft.Office.Interop.Word
             application.Closed(this);
         }
 
+        /// <summary>Closes the document, saving it first when SaveChanges is true.</summary>
+        public void Close(object SaveChanges)
+        {
+            if (SaveChanges is bool && (bool)SaveChanges && Path != string.Empty)
+            {
+                Save();
+            }
+            Close();
+        }
+
         void _Document.Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
-            Close();
+            Close(SaveChanges);
         }
 
         internal void TakeContentFrom(string path)

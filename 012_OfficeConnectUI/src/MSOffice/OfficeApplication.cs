@@ -1,4 +1,3 @@
-using DriveUI;
 using SeldaTra;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools;

@@ -427,7 +427,7 @@ namespace OfficeConnectUI.MSOffice
         /// keeping the changes as revisions when pblnIsReview. With a dispatcher the work is run on that
         /// dispatcher's thread and this call waits for it.
         /// </summary>
-        public void DownloadAndMerge(bool pblnIsReview, bool pblnIsFromUploadConflict, Dispatcher pobjDispatcher)
+        public void DownloadAndMerge(bool pblnIsReview, bool pblnIsFromUploadConflict, Dispatcher pobjDispatcher = null)
         {
             Action lobjMerge = () =>
             {

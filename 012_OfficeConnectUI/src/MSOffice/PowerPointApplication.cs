@@ -229,7 +229,7 @@ namespace OfficeConnectUI.MSOffice
 
                             if (mblnIsServerDocument)
                             {
-                                AddToRecentList("POWERPOINT", lobjSite.URL, lobjSite.Name, fileLocalPath, ID, LocalFilename, true, string.Empty);
+                                AddToRecentList("POWERPOINT", lobjSite.URL, lobjSite.Name, fileLocalPath, ID, LocalFilename, true, string.Empty, false, false);
                             }
                             // Any existing file at the target path is deleted first, so SaveAs
                             // does not fail on an existing file. A failed delete is only logged,
