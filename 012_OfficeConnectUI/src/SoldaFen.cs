@@ -270,6 +270,7 @@ namespace OfficeConnectUI
                     {
                         lstrReturnValue = lobjResponse.StatusDescription;
                     }
+                    lobjResponse.Close();
                 }
             }
             catch (WebException lobjWebException)

@@ -1,0 +1,60 @@
+using System.Data.SQLite;
+using System.IO;
+using OfficeConnectUI;
+using Xunit;
+
+namespace FenroDor.Tests.Office
+{
+    public class DatabaseManagerTests
+    {
+        private static string CreateJournal(bool withMetadata)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".csync_journal.db");
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + path + ";Version=3"))
+            {
+                connection.Open();
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = withMetadata
+                        ? "CREATE TABLE metadata (path TEXT, md5 TEXT); INSERT INTO metadata VALUES ('Team/Plans/Deck.pptx', 'etag-1'), ('Team/Notes.docx', 'etag-2');"
+                        : "CREATE TABLE other (path TEXT);";
+                    command.ExecuteNonQuery();
+                }
+            }
+            return path;
+        }
+
+        [Fact]
+        public void GetETag_FindsTheFileByItsPathWithBackslashes()
+        {
+            string journal = CreateJournal(true);
+            try
+            {
+                Assert.Equal("etag-1", DatabaseManager.GetETag(journal, "Team\\Plans\\Deck.pptx"));
+                Assert.Equal("etag-2", DatabaseManager.GetETag(journal, "Team/Notes.docx"));
+                Assert.Equal(string.Empty, DatabaseManager.GetETag(journal, "Team/Missing.docx"));
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(journal);
+            }
+        }
+
+        [Fact]
+        public void GetETag_IsEmptyWithoutAJournalOrItsMetadataTable()
+        {
+            string journal = CreateJournal(false);
+            try
+            {
+                Assert.Equal(string.Empty, DatabaseManager.GetETag(journal, "Team/Notes.docx"));
+                Assert.Equal(string.Empty, DatabaseManager.GetETag(journal + ".missing", "Team/Notes.docx"));
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(journal);
+            }
+        }
+    }
+}
