@@ -9,18 +9,18 @@ using System.Runtime.CompilerServices;
 
 namespace Microsoft.Office.Core
 {
-    public interface IRibbonExtensibility
+    public partial interface IRibbonExtensibility
     {
         string GetCustomUI(string RibbonID);
     }
 
-    public interface IRibbonUI
+    public partial interface IRibbonUI
     {
         void Invalidate();
         void InvalidateControl(string ControlID);
     }
 
-    public interface IRibbonControl
+    public partial interface IRibbonControl
     {
         string Id { get; }
     }
@@ -41,7 +41,7 @@ namespace Microsoft.Office.Core
     /// The host's file dialog. The stand-in shows nothing: Show accepts the initial file name (in the
     /// current folder when it has no folder) as the user's choice.
     /// </summary>
-    public class FileDialog
+    public partial class FileDialog
     {
         public FileDialog(MsoFileDialogType type)
         {
@@ -64,7 +64,7 @@ namespace Microsoft.Office.Core
         }
     }
 
-    public class FileDialogSelectedItems
+    public partial class FileDialogSelectedItems
     {
         private readonly List<string> items = new List<string>();
 
@@ -86,7 +86,7 @@ namespace Microsoft.Office.Core
     /// Accessibility object of a window element. The host hands these out for its ribbon; the
     /// indexer reads the element's name.
     /// </summary>
-    public interface IAccessible
+    public partial interface IAccessible
     {
         int accChildCount { get; }
 

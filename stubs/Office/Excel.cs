@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlSaveAsAccessMode { xlShared = 2 }
     public enum XlFixedFormatType { xlTypeXPS = 1 }
 
-    public class Application
+    public partial class Application
     {
         private readonly RecentFiles recentFiles = new RecentFiles();
 
@@ -36,7 +36,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Workbooks
+    public partial class Workbooks
     {
         private readonly Application application;
         internal readonly List<Workbook> Items = new List<Workbook>();
@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Workbook
+    public partial class Workbook
     {
         private readonly Application application;
         private string fullName;
@@ -147,7 +147,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class Worksheet
+    public partial class Worksheet
     {
         public Worksheet()
         {
@@ -157,7 +157,7 @@ namespace Microsoft.Office.Interop.Excel
         public Range Cells { get; private set; }
     }
 
-    public class Range
+    public partial class Range
     {
         public Range(int row, int column)
         {
@@ -176,7 +176,7 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public class RecentFiles
+    public partial class RecentFiles
     {
         private readonly List<string> items = new List<string>();
 

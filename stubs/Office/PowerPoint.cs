@@ -26,7 +26,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         ppAlertsAll = 2
     }
 
-    public class Application
+    public partial class Application
     {
         private readonly Presentations presentations;
         private Presentation activePresentation;
@@ -124,7 +124,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
     }
 
-    public class Presentations : IEnumerable
+    public partial class Presentations : IEnumerable
     {
         private readonly Application application;
         private readonly List<Presentation> items = new List<Presentation>();
@@ -173,12 +173,12 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
     }
 
-    public interface _Presentation
+    public partial interface _Presentation
     {
         void SaveAs(string FileName, PpSaveAsFileType FileFormat, MsoTriState EmbedTrueTypeFonts);
     }
 
-    public class Presentation : _Presentation
+    public partial class Presentation : _Presentation
     {
         private static int untitledCount;
         private readonly Application application;
@@ -281,7 +281,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
     }
 
-    public class DocumentWindow
+    public partial class DocumentWindow
     {
     }
 }

@@ -8,7 +8,7 @@ using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Tools
 {
-    public abstract class AddInBase
+    public abstract partial class AddInBase
     {
         private readonly Dictionary<string, object> hostItems = new Dictionary<string, object>();
         private readonly CachedDataHost dataHost = new CachedDataHost();
@@ -62,7 +62,7 @@ namespace Microsoft.Office.Tools
     }
 
     /// <summary>The host side: loads an add-in into a (stand-in) Office application.</summary>
-    public static class AddInHost
+    public static partial class AddInHost
     {
         /// <summary>Starts the add-in and returns its ribbon object, if it has one.</summary>
         public static IRibbonExtensibility Load(AddInBase addIn, object application)
@@ -77,7 +77,7 @@ namespace Microsoft.Office.Tools
     }
 
     /// <summary>Keeps the names of the add-in members whose data is cached in the document.</summary>
-    public class CachedDataHost
+    public partial class CachedDataHost
     {
         private readonly HashSet<string> cached = new HashSet<string>();
 
@@ -89,7 +89,7 @@ namespace Microsoft.Office.Tools
         public bool NeedsFill(object hostItem, string memberName) { return false; }
     }
 
-    public class Factory
+    public partial class Factory
     {
         public CustomTaskPaneCollection CreateCustomTaskPaneCollection(IServiceProvider serviceProvider, object hostItem, string primaryCookie, string identifier, object containerComponent)
         {
@@ -102,14 +102,14 @@ namespace Microsoft.Office.Tools
         }
     }
 
-    public class CustomTaskPaneCollection : IDisposable
+    public partial class CustomTaskPaneCollection : IDisposable
     {
         public void BeginInit() { }
         public void EndInit() { }
         public void Dispose() { }
     }
 
-    public class CustomTaskPane
+    public partial class CustomTaskPane
     {
         public int Width { get; set; }
         public bool Visible { get; set; }
@@ -118,7 +118,7 @@ namespace Microsoft.Office.Tools
 
 namespace Microsoft.Office.Tools.Ribbon
 {
-    public class RibbonFactory
+    public partial class RibbonFactory
     {
     }
 }
@@ -126,7 +126,7 @@ namespace Microsoft.Office.Tools.Ribbon
 namespace Microsoft.VisualStudio.Tools.Applications.Runtime
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class StartupObjectAttribute : Attribute
+    public sealed partial class StartupObjectAttribute : Attribute
     {
         public StartupObjectAttribute(int number)
         {

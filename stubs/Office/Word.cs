@@ -23,24 +23,24 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSaveFormat { wdFormatXPS = 18 }
     public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
 
-    public interface _Application
+    public partial interface _Application
     {
         void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
     }
 
     /// <summary>The application event whose name clashes with the Quit method.</summary>
-    public interface ApplicationEvents
+    public partial interface ApplicationEvents
     {
         event QuitEventHandler Quit;
     }
 
     /// <summary>Holds the Application property, which the class of that name can't declare itself.</summary>
-    public abstract class ApplicationBase
+    public abstract partial class ApplicationBase
     {
         public Application Application { get { return (Application)this; } }
     }
 
-    public class Application : ApplicationBase, _Application, ApplicationEvents
+    public partial class Application : ApplicationBase, _Application, ApplicationEvents
     {
         private readonly Documents documents;
         private readonly Dialogs dialogs;
@@ -159,12 +159,12 @@ namespace Microsoft.Office.Interop.Word
     }
 
     /// <summary>The late-bound WordBasic object; the stand-in never autosaves.</summary>
-    public class WordBasicObject
+    public partial class WordBasicObject
     {
         public int IsAutosaveEvent { get { return 0; } }
     }
 
-    public class Documents : IEnumerable
+    public partial class Documents : IEnumerable
     {
         private readonly Application application;
         internal readonly List<Document> Items = new List<Document>();
@@ -209,18 +209,18 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
-    public interface _Document
+    public partial interface _Document
     {
         void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
     }
 
     /// <summary>The document event whose name clashes with the Close method.</summary>
-    public interface DocumentEvents
+    public partial interface DocumentEvents
     {
         event CloseEventHandler Close;
     }
 
-    public class Document : _Document, DocumentEvents
+    public partial class Document : _Document, DocumentEvents
     {
         private static int untitledCount;
         private readonly Application application;
@@ -361,7 +361,7 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
-    public class Window
+    public partial class Window
     {
         public Window()
         {
@@ -371,7 +371,7 @@ namespace Microsoft.Office.Interop.Word
         public bool Visible { get; set; }
     }
 
-    public class Dialogs
+    public partial class Dialogs
     {
         private readonly Application application;
 
@@ -387,7 +387,7 @@ namespace Microsoft.Office.Interop.Word
     /// A built-in dialog. The stand-in shows nothing: the Save As dialog saves the active document
     /// under its own name in the current folder, as if the user accepted the suggestion.
     /// </summary>
-    public class Dialog
+    public partial class Dialog
     {
         private readonly Application application;
         private readonly WdWordDialog type;
@@ -418,7 +418,7 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
-    public class RecentFiles
+    public partial class RecentFiles
     {
         private readonly List<string> items = new List<string>();
 
