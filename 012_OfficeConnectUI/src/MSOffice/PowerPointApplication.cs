@@ -871,7 +871,7 @@ namespace OfficeConnectUI.MSOffice
                                          CurrentDocument.mobjProperties.CheckedOutUser.id.ToString() != CurrentDocument.mobjProperties.objSite.ID)
                                     {
                                         string message = string.Format("This file is currently locked by {0}. You will not be able to save it now.\n\nWe recommend you to Save it as Draft and Merge your changes later.", CurrentDocument.mobjProperties.CheckedOutUser.name);
-                                        ConnectorHelper.ShowMessage(message, "Unable to Save", "DraftCancel", "Question", null);
+                                        ConnectorHelper.ShowMessage(message, "Unable to Save", "DraftCancel", "Question");
                                         // A "YES" answer saves the presentation as a draft. The
                                         // two flags are raised around Save, so the nested
                                         // PresentationSave event skips both the upload and the
@@ -1030,7 +1030,7 @@ namespace OfficeConnectUI.MSOffice
                     }
                     else if (this.loDocument.mobjProperties != null && this.loDocument.mobjProperties.Isonline && mblnIsSaveLocalClicked == false)
                     {
-                        ConnectorHelper.ShowMessage(Helper.GetOfflineMessage(pobjPresentation.Name, pobjPresentation.Path), "Offline Mode", "OK", "Exclamation", null);
+                        ConnectorHelper.ShowMessage(Helper.GetOfflineMessage(pobjPresentation.Name, pobjPresentation.Path), "Offline Mode", "OK", "Exclamation");
                         SeldaTra.DraftsList lobjDraftList = new SeldaTra.DraftsList();
                         lobjDraftList.AddDraftsFile(this.loDocument.mobjProperties.ID, this.loDocument.mobjProperties.FileName, this.loDocument.mobjProperties.LocalFileURL,
                             this.loDocument.mobjProperties.ShortURL, this.loDocument.mobjProperties.MLink, this.loDocument.mobjProperties.FeedMLink,
