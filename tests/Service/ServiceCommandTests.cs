@@ -1,18 +1,49 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using NorroVo;
 using SeldaTra;
 using Xunit;
 
 namespace FenroDor.Tests.Service
 {
+    /// <summary>
+    /// Run apart from the parallel tests: the service blocks a pool thread for 1.5 s after asking for
+    /// the upstream link and takes the link as failed if its connect callback has not run by then,
+    /// which a pool kept busy by other tests can delay that long.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class ServiceCollection
+    {
+        public const string Name = "NorroVo service";
+    }
+
+    [Collection(ServiceCollection.Name)]
     public class ServiceCommandTests
     {
         /// <summary>Starts and stops the service the way the service host does.</summary>
         private class HostedService : Service1
         {
-            public void Start() { OnStart(new string[0]); }
+            /// <summary>
+            /// The service port is one for the whole machine: while another process (another run of
+            /// these tests) listens on it, OnStart only logs the failed bind, and the clients would
+            /// reach that process's service. So this starts again until this service listens itself.
+            /// </summary>
+            public void Start()
+            {
+                FieldInfo socketServer = typeof(Service1).GetField("socketServer", BindingFlags.NonPublic | BindingFlags.Instance);
+                DateTime end = DateTime.Now.AddMinutes(2);
+                do
+                {
+                    OnStart(new string[0]);
+                    if (socketServer.GetValue(this) != null)
+                        return;
+                    Thread.Sleep(200);
+                } while (DateTime.Now < end);
+                throw new InvalidOperationException("port " + Constants.ServicePort + " stays taken by another process");
+            }
             public new void Stop() { OnStop(); }
         }
 
