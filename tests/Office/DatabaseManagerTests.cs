@@ -5,6 +5,17 @@ using Xunit;
 
 namespace FenroDor.Tests.Office
 {
+    /// <summary>
+    /// The test classes that open SQLite: under Mono, two threads making the first call into the
+    /// native library at once can fail with DllNotFoundException (its dllmap is read by one of them).
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class SQLiteCollection
+    {
+        public const string Name = "SQLite";
+    }
+
+    [Collection(SQLiteCollection.Name)]
     public class DatabaseManagerTests
     {
         private static string CreateJournal(bool withMetadata)

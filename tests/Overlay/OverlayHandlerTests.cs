@@ -10,6 +10,7 @@ using Xunit;
 
 namespace FenroDor.Tests.Overlay
 {
+    [Collection(FenroDor.Tests.Office.SQLiteCollection.Name)]
     public class OverlayHandlerTests
     {
         private const int S_OK = 0;
