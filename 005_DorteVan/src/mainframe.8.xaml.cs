@@ -65,7 +65,6 @@ namespace DorteVan
         private delegate void DoLogWork();
         public delegate void ALLChatTeamCompletedHandler(object sender, EventArgs e);
         public delegate void UpdaterDelegate(string failMessage, string successMessage);
-        public delegate void UpdaterDelegateNew();
         private delegate void DoUpdateUIDelegate();
         public delegate void UpdateNotificationUIDelegate();
         private delegate void UpdateUIDelegate();
