@@ -8,7 +8,6 @@ namespace DorteVan
 
         #region Login Response Event
 
-        public delegate void NotifyLoginResponseEvent(object sender);
         private event NotifyLoginResponseEvent _LoginResponseEvent
         {
             add
@@ -45,7 +44,6 @@ namespace DorteVan
 
         #region Google Login Response Event
 
-        public delegate void NotifyGoogleAuthLoginResponseEvent(object sender);
         private event NotifyGoogleAuthLoginResponseEvent _GoogleAuthLoginResponseEvent
         {
             add

@@ -11,22 +11,6 @@ namespace DorteVan
         /// a variable of one type cannot be passed where another is expected without wrapping it.
         /// Listeners get only the sender, with no payload.
         /// </summary>
-        public delegate void NotifyGetProfileDateResponseEvent(object sender);
-        public delegate void NotifyGetProfileDatePSResponseEvent(object sender);
-        public delegate void NotifyRenameConversationResponseEvent(object sender);
-        public delegate void NotifyRemoveMembersResponseEvent(object sender);
-        public delegate void NotifyAddMembersResponseEvent(object sender);
-        public delegate void NotifyGetMemberInviteSettingResponseEvent(object sender);
-        public delegate void NotifySetMemberSettingEvent(object sender);
-        public delegate void NotifyLeaveConversationResponseEvent(object sender);
-        public delegate void NotifyStartNewAdhocConversationResponseEvent(object sender);
-        public delegate void NotifySetMuteConvResponseEvent(object sender);
-        public delegate void NotifySetUnMuteConvResponseEvent(object sender);
-        public delegate void NotifyGetFolderSyncListIfZeroResponseEvent(object sender);
-        public delegate void NotifyGetFolderSyncListRefreshResponseEvent(object sender);
-        public delegate void NotifyGetFolderSyncListSetupResponseEvent(object sender);
-        public delegate void NotifyGetFolderSyncListSelectiveResponseEvent(object sender);
-        public delegate void NotifyCallLinkSyncApiResponseEvent(object sender);
 
         /// <summary>
         /// These private backing events hold the listener lists. The public events below reach them

@@ -9,7 +9,6 @@ namespace DorteVan
     {
         #region Declare event for TeamMemberList
 
-        public delegate void NotifyGetTeamMemberListResponseEvent(object sender);
 
         /// <summary>
         /// This private event is the only path to the handler list. The public event below adds its
@@ -58,7 +57,6 @@ namespace DorteVan
 
         #region Declare event for ConversationData
 
-        public delegate void NotifyGetConversationDataResponseEvent(object sender);
 
         private event NotifyGetConversationDataResponseEvent _GetConversationDataResponseEvent
         {
@@ -93,7 +91,6 @@ namespace DorteVan
 
         #region Declare event for ConversationMessages
 
-        public delegate void NotifyGetConversationMessagesResponseEvent(object sender);
 
         private event NotifyGetConversationMessagesResponseEvent _GetConversationMessagesResponseEvent
         {
@@ -128,7 +125,6 @@ namespace DorteVan
 
         #region Declare event for SendFenroDorInvitation
 
-        public delegate void NotifySendFenroDorInvitationResponseEvent(object sender);
 
         private event NotifySendFenroDorInvitationResponseEvent _SendFenroDorInvitationResponseEvent
         {
@@ -163,7 +159,6 @@ namespace DorteVan
 
         #region Declare event for ShareFile
 
-        public delegate void NotifyShareFileResponseEvent(object sender);
 
         private event NotifyShareFileResponseEvent _ShareFileResponseEvent
         {
@@ -198,7 +193,6 @@ namespace DorteVan
 
         #region Declare event for ShareFile1
 
-        public delegate void NotifyShareFile1ResponseEvent(object sender);
 
         private event NotifyShareFile1ResponseEvent _ShareFile1ResponseEvent
         {
@@ -231,7 +225,6 @@ namespace DorteVan
 
         #region Declare event for MakePublic
 
-        public delegate void NotifyMakePublicResponseEvent(object sender);
 
         private event NotifyMakePublicResponseEvent _MakePublicResponseEvent
         {
@@ -265,7 +258,6 @@ namespace DorteVan
 
         #region Declare event for Logout
 
-        public delegate void NotifyLogoutResponseEvent(object sender);
 
         private event NotifyLogoutResponseEvent _LogoutResponseEvent
         {
@@ -300,7 +292,6 @@ namespace DorteVan
 
         #region Get Portal Details
 
-        public delegate void NotifyGetDomainInformationResponseEvent(object sender);
 
         private event NotifyGetDomainInformationResponseEvent _GetDomainInformationResponseEvent
         {
@@ -334,7 +325,6 @@ namespace DorteVan
 
         #region Declare event for RichTextBoxsearch result - Mention
 
-        public delegate void NotifySearchColleaguesListRichTextBoxResponseEvent(object sender);
 
         private event NotifySearchColleaguesListRichTextBoxResponseEvent _SearchColleaguesListRichTextBoxResponseEvent
         {
@@ -369,7 +359,6 @@ namespace DorteVan
 
         #region Declare event for ReLogin in case of timeout from server
 
-        public delegate void NotifyReLoginResponseEvent(object sender);
 
         private event NotifyReLoginResponseEvent _ReLoginResponseEvent
         {
@@ -404,7 +393,6 @@ namespace DorteVan
 
         #region Declare event for forgot password
 
-        public delegate void NotifyForgotPasswordResponseEvent(object sender);
 
         private event NotifyForgotPasswordResponseEvent _forgotPasswordResponseEvent
         {
@@ -449,7 +437,6 @@ namespace DorteVan
 
         #region Declare event for DocumentInfo
 
-        public delegate void NotifyDocumentInfoResponseEvent(object sender);
 
         private event NotifyDocumentInfoResponseEvent _DocumentInfoResponseEvent
         {
@@ -483,7 +470,6 @@ namespace DorteVan
 
         #region Declare event for PushOnDesktopFeed
 
-        public delegate void NotifyPushOnDesktopFeedResponseEvent(object sender);
 
         private event NotifyPushOnDesktopFeedResponseEvent _PushOnDesktopFeedResponseEvent
         {
@@ -518,7 +504,6 @@ namespace DorteVan
 
         #region Declare event for Mark Folder Synched
 
-        public delegate void NotifyMarkFolderSynchedResponseEvent(object sender);
 
         private event NotifyMarkFolderSynchedResponseEvent _MarkFolderSynchedResponseEvent
         {
@@ -552,7 +537,6 @@ namespace DorteVan
 
         #region Declare event for Pending folders to be Synched or Finished Sync
 
-        public delegate void NotifyPendingSyncFoldersResponseEvent(object sender);
 
         private event NotifyPendingSyncFoldersResponseEvent _PendingSyncFoldersResponseEvent
         {
@@ -586,7 +570,6 @@ namespace DorteVan
 
         #region Declare event for HashTag
 
-        public delegate void NotifyHashTagResponseEvent(object sender);
 
         /// <summary>
         /// This event has no public wrapper or Raise method, so the once-only rule is not applied

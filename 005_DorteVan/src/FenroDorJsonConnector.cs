@@ -52,682 +52,75 @@ namespace DorteVan
         
 
         #region NotifyEvents
-        #region Login
-        private NotifyLoginResponseEvent mLoginResponseEvent;
-
-        public NotifyLoginResponseEvent LoginResponseEvent
-        {
-            get { return mLoginResponseEvent; }
-            set { mLoginResponseEvent = value; }
-        }
-
-        #endregion
-        #region Google Auth Login
-        private NotifyGoogleAuthLoginResponseEvent mLoginGoogleAuthResponseEvent;
-
-        public NotifyGoogleAuthLoginResponseEvent LoginGoogleAuthResponseEvent
-        {
-            get { return mLoginGoogleAuthResponseEvent; }
-            set { mLoginGoogleAuthResponseEvent = value; }
-        }
-
-        #endregion
-        #region GetNotificationFeeds
-        private NotifyNotificationFeedListResponseEvent mGetNotificationFeedsResponseEvent;
-
-        public NotifyNotificationFeedListResponseEvent GetNotificationFeedsResponseEvent
-        {
-            get { return mGetNotificationFeedsResponseEvent; }
-            set { mGetNotificationFeedsResponseEvent = value; }
-        }
-
-        private NotifyNotificationUnReadFeedListResponseEvent mGetNotificationUnReadFeedsResponseEvent;
-
-        #endregion
-        private NotifyClientUpgradeResponseEvent mClientUpgradeResponseEvent;
-
-        public NotifyClientUpgradeResponseEvent ClientUpgradeResponseEvent
-        {
-            get { return mClientUpgradeResponseEvent; }
-            set { mClientUpgradeResponseEvent = value; }
-        }
-
-        private NotifyFollowNotificationScreenResponseEvent mFollowsOnNotificationScreenResponseEvent;
-
-        public NotifyFollowNotificationScreenResponseEvent NotifyFollowsOnNotificationScreenResponseEvent
-        {
-            get { return mFollowsOnNotificationScreenResponseEvent; }
-            set { mFollowsOnNotificationScreenResponseEvent = value; }
-        }
-
-        private NotifyFollowChatScreenResponseEvent mFollowOnChatScreenResponseEvent;
-
-        public NotifyFollowChatScreenResponseEvent FollowOnChatScreenResponseEvent
-        {
-            get { return mFollowOnChatScreenResponseEvent; }
-            set { mFollowOnChatScreenResponseEvent = value; }
-        }
-
-        private NotifyFollowProfileScreenResponseEvent mFollowProfileScreenResponseEvent;
-
-        public NotifyFollowProfileScreenResponseEvent FollowProfileScreenResponseEvent
-        {
-            get { return mFollowProfileScreenResponseEvent; }
-            set { mFollowProfileScreenResponseEvent = value; }
-        }
-
-        private NotifyPostPrivateMessageResponseEvent mPostPrivateMessageResponseEvent;
-
-        public NotifyPostPrivateMessageResponseEvent NotifyPostPrivateMessageResponseEvent
-        {
-            get { return mPostPrivateMessageResponseEvent; }
-            set { mPostPrivateMessageResponseEvent = value; }
-        }
-
-        #region MarkFeedAsReadResponse
-        private NotifymarkFeedAsReadResponseEvent mMarkFeedAsReadResponseEvent;
-        public NotifymarkFeedAsReadResponseEvent NotifyMarkFeedAsReadResponseEvent
-        {
-            get { return mMarkFeedAsReadResponseEvent; }
-            set { mMarkFeedAsReadResponseEvent = value; }
-        }
-        
-        private NotifymarkFeedAsReadFromPopupResponseEvent mMarkFeedAsReadFromPopupResponseEvent;
-
-        public NotifymarkFeedAsReadFromPopupResponseEvent NotifyMarkFeedAsReadFromPopupResponseEvent
-        {
-            get { return mMarkFeedAsReadFromPopupResponseEvent; }
-            set { mMarkFeedAsReadFromPopupResponseEvent = value; }
-        }
-         #endregion
-        private NotifyMarkAllFeedsAsReadResponseEvent mMarkAllFeedsAsReadResponseEvent;
-
-        public NotifyMarkAllFeedsAsReadResponseEvent NotifyMarkAllFeedsAsReadResponseEvent
-        {
-            get { return mMarkAllFeedsAsReadResponseEvent; }
-            set { mMarkAllFeedsAsReadResponseEvent = value; }
-        }
-
-        private NotifyFollowerListResponseEvent mFollowerListResponseEvent;
-
-        public NotifyFollowerListResponseEvent FollowerListResponseEvent
-        {
-            get { return mFollowerListResponseEvent; }
-            set { mFollowerListResponseEvent = value; }
-        }
-
-        private NotifyTeamGroupListResponseEvent mTeamGroupListResponseEvent;
-
-        public NotifyTeamGroupListResponseEvent NotifyTeamGroupListResponseEvent
-        {
-            get { return mTeamGroupListResponseEvent; }
-            set { mTeamGroupListResponseEvent = value; }
-        }
-
-        private NotifyAdhocListResponseEvent mAdhocListResponseEvent;
-
-        public NotifyAdhocListResponseEvent NotifyAdhocListResponseEvent
-        {
-            get { return mAdhocListResponseEvent; }
-            set { mAdhocListResponseEvent = value; }
-        }
-
-        private NotifyWhtsNewChatResponseEvent mWhtsNewChatResponseEvent;
-
-        public NotifyWhtsNewChatResponseEvent NotifyWhtsNewChatResponseEvent
-        {
-            get { return mWhtsNewChatResponseEvent; }
-            set { mWhtsNewChatResponseEvent = value; }
-        }
-
-        private NotifySearchColleaguesListResponseEvent mSearchColleaguesListResponseEvent;
-
-        public NotifySearchColleaguesListResponseEvent NotifySearchColleaguesListResponseEvent
-        {
-            get { return mSearchColleaguesListResponseEvent; }
-            set { mSearchColleaguesListResponseEvent = value; }
-        }
-
-        private NotifySearchColleaguesListShareFileScreenResponseEvent mSearchColleaguesListShareFileScreenResponseEvent;
-
-        public NotifySearchColleaguesListShareFileScreenResponseEvent NotifySearchColleaguesListShareFileScreenResponseEvent
-        {
-            get { return mSearchColleaguesListShareFileScreenResponseEvent; }
-            set { mSearchColleaguesListShareFileScreenResponseEvent = value; }
-        }
-
-
-        private NotifySearchColleaguesListChatScreenResponseEvent mSearchColleaguesListChatScreenResponseEvent;
-
-        public NotifySearchColleaguesListChatScreenResponseEvent NotifySearchColleaguesListChatScreenResponseEvent
-        {
-            get { return mSearchColleaguesListChatScreenResponseEvent; }
-            set { mSearchColleaguesListChatScreenResponseEvent = value; }
-        }
-
-        private NotifySearchColleaguesListComposeWindowScreenResponseEvent mSearchColleaguesListComposeWindowScreenResponseEvent;
-
-        public NotifySearchColleaguesListComposeWindowScreenResponseEvent NotifySearchColleaguesListComposeWindowScreenResponseEvent
-        {
-            get { return mSearchColleaguesListComposeWindowScreenResponseEvent; }
-            set { mSearchColleaguesListComposeWindowScreenResponseEvent = value; }
-        }
-
-        private NotifySearchColleaguesListComposeTeamWindowScreenResponseEvent mSearchColleaguesListComposeTeamWindowScreenResponseEvent;
-
-        public NotifySearchColleaguesListComposeTeamWindowScreenResponseEvent NotifySearchColleaguesListComposeTeamWindowScreenResponseEvent
-        {
-            get { return mSearchColleaguesListComposeTeamWindowScreenResponseEvent; }
-            set { mSearchColleaguesListComposeTeamWindowScreenResponseEvent = value; }
-        }
-
-        private NotifyGetMLinkResponseEvent mGetMLinkResponseEvent;
-
-        public NotifyGetMLinkResponseEvent NotifyGetMLinkResponseEvent
-        {
-            get { return mGetMLinkResponseEvent; }
-            set { mGetMLinkResponseEvent = value; }
-        }
-
-        private NotifyGetDocumentInfoResponseEvent mGetDocumentInfoResponseEvent;
-
-        public NotifyGetDocumentInfoResponseEvent NotifyGetDocumentInfoResponseEvent
-        {
-            get { return mGetDocumentInfoResponseEvent; }
-            set { mGetDocumentInfoResponseEvent = value; }
-        }
-
-        private NotifySharePermissionResponseEvent mSharePermissionResponseEvent;
-
-        public NotifySharePermissionResponseEvent NotifySharePermissionResponseEvent
-        {
-            get { return mSharePermissionResponseEvent; }
-            set { mSharePermissionResponseEvent = value; }
-        }
-
-        private NotifySharePermissionRelativePathResponseEvent mSharePermissionRelativePathResponseEvent;
-
-        public NotifySharePermissionRelativePathResponseEvent NotifySharePermissionRelativePathResponseEvent
-        {
-            get { return mSharePermissionRelativePathResponseEvent; }
-            set { mSharePermissionRelativePathResponseEvent = value; }
-        }
-        
-
-        private NotifyRestoreDocumentVerResponseEvent mRestoreDocumentVerResponseEvent;
-
-        public NotifyRestoreDocumentVerResponseEvent NotifyRestoreDocumentVerResponseEvent
-        {
-            get { return mRestoreDocumentVerResponseEvent; }
-            set { mRestoreDocumentVerResponseEvent = value; }
-        }
-
-        private NotifyShareRoleResponseEvent mShareRoleResponseEvent;
-
-        public NotifyShareRoleResponseEvent NotifyShareRoleResponseEvent
-        {
-            get { return mShareRoleResponseEvent; }
-            set { mShareRoleResponseEvent = value; }
-        }
-
-
-        private NotifyGetTeamAllResponseEvent mGetTeamAllResponseEvent;
-
-        public NotifyGetTeamAllResponseEvent NotifyGetTeamAllResponseEvent
-        {
-            get { return mGetTeamAllResponseEvent; }
-            set { mGetTeamAllResponseEvent = value; }
-        }
-
-        private NotifyGetTeamGroupResponseEvent mGetTeamGroupResponseEvent;
-
-        public NotifyGetTeamGroupResponseEvent NotifyGetTeamGroupResponseEvent
-        {
-            get { return mGetTeamGroupResponseEvent; }
-            set { mGetTeamGroupResponseEvent = value; }
-        }
-
-        private NotifyGetUserInfoResponseEvent mGetUserInfoResponseEvent;
-
-        public NotifyGetUserInfoResponseEvent NotifyGetUserInfoResponseEvent
-        {
-            get { return mGetUserInfoResponseEvent; }
-            set { mGetUserInfoResponseEvent = value; }
-        }
-
-        private NotifyGetUserInfoCSResponseEvent mGetUserInfoCSResponseEvent;
-
-        public NotifyGetUserInfoCSResponseEvent NotifyGetUserInfoCSResponseEvent
-        {
-            get { return mGetUserInfoCSResponseEvent; }
-            set { mGetUserInfoCSResponseEvent = value; }
-        }
-
-        private NotifyChangePasswordResponseEvent mChangePasswordResponseEvent;
-
-        public NotifyChangePasswordResponseEvent NotifyChangePasswordResponseEvent
-        {
-            get { return mChangePasswordResponseEvent; }
-            set { mChangePasswordResponseEvent = value; }
-        }
-
-        private NotifyStartNewConversationResponseEvent mStartNewConversationResponseEvent;
-
-        public NotifyStartNewConversationResponseEvent NotifyStartNewConversationResponseEvent
-        {
-            get { return mStartNewConversationResponseEvent; }
-            set { mStartNewConversationResponseEvent = value; }
-        }
-
-        private NotifySetProfileResponseEvent mSetProfileResponseEvent;
-
-        public NotifySetProfileResponseEvent NotifySetProfileResponseEvent
-        {
-            get { return mSetProfileResponseEvent; }
-            set { mSetProfileResponseEvent = value; }
-        }
-
-        private NotifyGetProfileDateResponseEvent mGetProfileDateResponseEvent;
-
-        public NotifyGetProfileDateResponseEvent NotifyGetProfileDateResponseEvent
-        {
-            get { return mGetProfileDateResponseEvent; }
-            set { mGetProfileDateResponseEvent = value; }
-        }
-
-        private NotifyGetProfileDatePSResponseEvent mGetProfileDatePSResponseEvent;
-
-        public NotifyGetProfileDatePSResponseEvent NotifyGetProfileDatePSResponseEvent
-        {
-            get { return mGetProfileDatePSResponseEvent; }
-            set { mGetProfileDatePSResponseEvent = value; }
-        }
-
-        private NotifyRenameConversationResponseEvent mRenameConversationResponseEvent;
-
-        public NotifyRenameConversationResponseEvent NotifyRenameConversationResponseEvent
-        {
-            get { return mRenameConversationResponseEvent; }
-            set { mRenameConversationResponseEvent = value; }
-        }
-
-        private NotifyRemoveMembersResponseEvent mRemoveMembersResponseEvent;
-
-        public NotifyRemoveMembersResponseEvent NotifyRemoveMembersResponseEvent
-        {
-            get { return mRemoveMembersResponseEvent; }
-            set { mRemoveMembersResponseEvent = value; }
-        }
-
-        private NotifyAddMembersResponseEvent mAddMembersResponseEvent;
-
-        public NotifyAddMembersResponseEvent NotifyAddMembersResponseEvent
-        {
-            get { return mAddMembersResponseEvent; }
-            set { mAddMembersResponseEvent = value; }
-        }
-
-        private NotifyGetMemberInviteSettingResponseEvent mGetMemberInviteSettingResponseEvent;
-
-        public NotifyGetMemberInviteSettingResponseEvent NotifyGetMemberInviteSettingResponseEvent
-        {
-            get { return mGetMemberInviteSettingResponseEvent; }
-            set { mGetMemberInviteSettingResponseEvent = value; }
-        }
-
-        private NotifySetMemberSettingEvent mSetMemberSettingEvent;
-
-        public NotifySetMemberSettingEvent NotifySetMemberSettingEvent
-        {
-            get { return mSetMemberSettingEvent; }
-            set { mSetMemberSettingEvent = value; }
-        }
-
-        private NotifyLeaveConversationResponseEvent mLeaveConversationResponseEvent;
-
-        public NotifyLeaveConversationResponseEvent NotifyLeaveConversationResponseEvent
-        {
-            get { return mLeaveConversationResponseEvent; }
-            set { mLeaveConversationResponseEvent = value; }
-        }
-
-        private NotifyStartNewAdhocConversationResponseEvent mStartNewAdhocConversationResponseEvent;
-
-        public NotifyStartNewAdhocConversationResponseEvent NotifyStartNewAdhocConversationResponseEvent
-        {
-            get { return mStartNewAdhocConversationResponseEvent; }
-            set { mStartNewAdhocConversationResponseEvent = value; }
-        }
-
-        private NotifySetMuteConvResponseEvent mSetMuteConvResponseEvent;
-
-        public NotifySetMuteConvResponseEvent NotifySetMuteConvResponseEvent
-        {
-            get { return mSetMuteConvResponseEvent; }
-            set { mSetMuteConvResponseEvent = value; }
-        }
-
-        private NotifySetUnMuteConvResponseEvent mSetUnMuteConvResponseEvent;
-
-        public NotifySetUnMuteConvResponseEvent NotifySetUnMuteConvResponseEvent
-        {
-            get { return mSetUnMuteConvResponseEvent; }
-            set { mSetUnMuteConvResponseEvent = value; }
-        }
-
-        private NotifyGetFolderSyncListIfZeroResponseEvent mGetFolderSyncListIfZeroResponseEvent;
-
-        public NotifyGetFolderSyncListIfZeroResponseEvent NotifyGetFolderSyncListIfZeroResponseEvent
-        {
-            get { return mGetFolderSyncListIfZeroResponseEvent; }
-            set { mGetFolderSyncListIfZeroResponseEvent = value; }
-        }
-
-        private NotifyGetFolderSyncListRefreshResponseEvent mGetFolderSyncListRefreshResponseEvent;
-
-        public NotifyGetFolderSyncListRefreshResponseEvent NotifyGetFolderSyncListRefreshResponseEvent
-        {
-            get { return mGetFolderSyncListRefreshResponseEvent; }
-            set { mGetFolderSyncListRefreshResponseEvent = value; }
-        }
-
-        private NotifyGetFolderSyncListSetupResponseEvent mGetFolderSyncListSetupResponseEvent;
-
-        public NotifyGetFolderSyncListSetupResponseEvent NotifyGetFolderSyncListSetupResponseEvent
-        {
-            get { return mGetFolderSyncListSetupResponseEvent; }
-            set { mGetFolderSyncListSetupResponseEvent = value; }
-        }
-
-        private NotifyGetFolderSyncListSelectiveResponseEvent mGetFolderSyncListSelectiveResponseEvent;
-
-        public NotifyGetFolderSyncListSelectiveResponseEvent NotifyGetFolderSyncListSelectiveResponseEvent
-        {
-            get { return mGetFolderSyncListSelectiveResponseEvent; }
-            set { mGetFolderSyncListSelectiveResponseEvent = value; }
-        }
-
-        private NotifyCallLinkSyncApiResponseEvent mCallLinkSyncApiResponseEvent;
-
-        public NotifyCallLinkSyncApiResponseEvent NotifyCallLinkSyncApiResponseEvent
-        {
-            get { return mCallLinkSyncApiResponseEvent; }
-            set { mCallLinkSyncApiResponseEvent = value; }
-        }
-
-        private NotifyCallLinkSyncApiSyncSummaryResponseEvent mCallLinkSyncApiSyncSummaryResponseEvent;
-
-        public NotifyCallLinkSyncApiSyncSummaryResponseEvent NotifyCallLinkSyncApiSyncSummaryResponseEvent
-        {
-            get { return mCallLinkSyncApiSyncSummaryResponseEvent; }
-            set { mCallLinkSyncApiSyncSummaryResponseEvent = value; }
-        }
-
-        private NotifyCallLinkSyncApiSyncSetupResponseEvent mCallLinkSyncApiSyncSetupResponseEvent;
-
-        public NotifyCallLinkSyncApiSyncSetupResponseEvent NotifyCallLinkSyncApiSyncSetupResponseEvent
-        {
-            get { return mCallLinkSyncApiSyncSetupResponseEvent; }
-            set { mCallLinkSyncApiSyncSetupResponseEvent = value; }
-        }
-
-        private NotifyCallUnLinkSyncApiResponseEvent mCallUnLinkSyncApiResponseEvent;
-
-        public NotifyCallUnLinkSyncApiResponseEvent NotifyCallUnLinkSyncApiResponseEvent
-        {
-            get { return mCallUnLinkSyncApiResponseEvent; }
-            set { mCallUnLinkSyncApiResponseEvent = value; }
-        }
-
-        private NotifyCallUnLinkSyncApiReLinkResponseEvent mCallUnLinkSyncApiReLinkResponseEvent;
-
-        public NotifyCallUnLinkSyncApiReLinkResponseEvent NotifyCallUnLinkSyncApiReLinkResponseEvent
-        {
-            get { return mCallUnLinkSyncApiReLinkResponseEvent; }
-            set { mCallUnLinkSyncApiReLinkResponseEvent = value; }
-        }
-
-        private NotifycallUpgradeToEnterpriseAPIResponseEvent mCallUpgradeToEnterpriseAPIResponseEvent;
-
-        public NotifycallUpgradeToEnterpriseAPIResponseEvent NotifycallUpgradeToEnterpriseAPIResponseEvent
-        {
-            get { return mCallUpgradeToEnterpriseAPIResponseEvent; }
-            set { mCallUpgradeToEnterpriseAPIResponseEvent = value; }
-        }
-
-        private NotifyGetProfileInfoResponseEvent mGetProfileInfoResponseEvent;
-
-        public NotifyGetProfileInfoResponseEvent NotifyGetProfileInfoResponseEvent
-        {
-            get { return mGetProfileInfoResponseEvent; }
-            set { mGetProfileInfoResponseEvent = value; }
-        }
-
-        private NotifySetUserStateResponseEvent mSetUserStateResponseEvent;
-
-        public NotifySetUserStateResponseEvent NotifySetUserStateResponseEvent
-        {
-            get { return mSetUserStateResponseEvent; }
-            set { mSetUserStateResponseEvent = value; }
-        }
-
-        private NotifyDeleteChatMessageResponseEvent mDeleteChatMessageResponseEvent;
-
-        public NotifyDeleteChatMessageResponseEvent NotifyDeleteChatMessageResponseEvent
-        {
-            get { return mDeleteChatMessageResponseEvent; }
-            set { mDeleteChatMessageResponseEvent = value; }
-        }
-
-        private NotifyDeleteConversationResponseEvent mDeleteConversationResponseEvent;
-
-        public NotifyDeleteConversationResponseEvent NotifyDeleteConversationResponseEvent
-        {
-            get { return mDeleteConversationResponseEvent; }
-            set { mDeleteConversationResponseEvent = value; }
-        }
-
-        private NotifyGetAcknowledgedMessageForInitialsResponseEvent mGetAcknowledgedMessageForInitialsResponseEvent;
-
-        public NotifyGetAcknowledgedMessageForInitialsResponseEvent NotifyGetAcknowledgedMessageForInitialsResponseEvent
-        {
-            get { return mGetAcknowledgedMessageForInitialsResponseEvent; }
-            set { mGetAcknowledgedMessageForInitialsResponseEvent = value; }
-        }
-
-        private NotifyGetAcknowledgedMessageResponseEvent mGetAcknowledgedMessageResponseEvent;
-
-        public NotifyGetAcknowledgedMessageResponseEvent NotifyGetAcknowledgedMessageResponseEvent
-        {
-            get { return mGetAcknowledgedMessageResponseEvent; }
-            set { mGetAcknowledgedMessageResponseEvent = value; }
-        }
-
-        private NotifyGetSendAckReportResponseEvent mGetSendAckReportResponseEvent;
-
-        public NotifyGetSendAckReportResponseEvent NotifyGetSendAckReportResponseEvent
-        {
-            get { return mGetSendAckReportResponseEvent; }
-            set { mGetSendAckReportResponseEvent = value; }
-        }
-
-        private NotifyGetReceiveAckReportResponseEvent mGetReceiveAckReportResponseEvent;
-
-        public NotifyGetReceiveAckReportResponseEvent NotifyGetReceiveAckReportResponseEvent
-        {
-            get { return mGetReceiveAckReportResponseEvent; }
-            set { mGetReceiveAckReportResponseEvent = value; }
-        }
-
-        private NotifyGetProfileLevelsAndPointsDataResponseEvent mGetProfileLevelsAndPointsDataResponseEvent;
-
-        public NotifyGetProfileLevelsAndPointsDataResponseEvent NotifyGetProfileLevelsAndPointsDataResponseEvent
-        {
-            get { return mGetProfileLevelsAndPointsDataResponseEvent; }
-            set { mGetProfileLevelsAndPointsDataResponseEvent = value; }
-        }
-
-        private NotifygetMLinkResponseEvent mNotifygetMLinkResponseEvent;
-
-        public NotifygetMLinkResponseEvent NotifygetMLinkResponseEvent
-        {
-            get { return mNotifygetMLinkResponseEvent; }
-            set { mNotifygetMLinkResponseEvent = value; }
-        }
-
-        private NotifyGetTeamMemberListResponseEvent mGetTeamMemberListResponseEvent;
-
-        public NotifyGetTeamMemberListResponseEvent NotifyGetTeamMemberListResponseEvent
-        {
-            get { return mGetTeamMemberListResponseEvent; }
-            set { mGetTeamMemberListResponseEvent = value; }
-        }
-
-        private NotifyGetConversationDataResponseEvent mGetConversationDataResponseEvent;
-
-        public NotifyGetConversationDataResponseEvent NotifyGetConversationDataResponseEvent
-        {
-            get { return mGetConversationDataResponseEvent; }
-            set { mGetConversationDataResponseEvent = value; }
-        }
-
-        private NotifyGetConversationMessagesResponseEvent mGetConversationMessagesResponseEvent;
-
-        public NotifyGetConversationMessagesResponseEvent NotifyGetConversationMessagesResponseEvent
-        {
-            get { return mGetConversationMessagesResponseEvent; }
-            set { mGetConversationMessagesResponseEvent = value; }
-        }
-
-        private NotifySendFenroDorInvitationResponseEvent mSendFenroDorInvitationResponseEvent;
-
-        public NotifySendFenroDorInvitationResponseEvent NotifySendFenroDorInvitationResponseEvent
-        {
-            get { return mSendFenroDorInvitationResponseEvent; }
-            set { mSendFenroDorInvitationResponseEvent = value; }
-        }
-        private NotifyShareFileResponseEvent mShareFileResponseEvent;
-
-        public NotifyShareFileResponseEvent NotifyShareFileResponseEvent
-        {
-            get { return mShareFileResponseEvent; }
-            set { mShareFileResponseEvent = value; }
-        }
-
-        private NotifyShareFile1ResponseEvent mShareFile1ResponseEvent;
-
-        public NotifyShareFile1ResponseEvent NotifyShareFile1ResponseEvent
-        {
-            get { return mShareFile1ResponseEvent; }
-            set { mShareFile1ResponseEvent = value; }
-        }
-
-        //Make All Public
-        private NotifyMakePublicResponseEvent mMakePublicResponseEvent;
-
-        public NotifyMakePublicResponseEvent NotifyMakePublicResponseEvent
-        {
-            get { return mMakePublicResponseEvent; }
-            set { mMakePublicResponseEvent = value; }
-        }
-
-        //Logout API Integration
-        private NotifyLogoutResponseEvent mLogoutResponseEvent;
-
-        public NotifyLogoutResponseEvent NotifyLogoutResponseEvent
-        {
-            get { return mLogoutResponseEvent; }
-            set { mLogoutResponseEvent = value; }
-        }
-
-        private NotifyGetDomainInformationResponseEvent mGetDomainInformationResponseEvent;
-
-        public NotifyGetDomainInformationResponseEvent NotifyGetDomainInformationResponseEvent
-        {
-            get { return mGetDomainInformationResponseEvent; }
-            set { mGetDomainInformationResponseEvent = value; }
-        }
-
-        private NotifySearchColleaguesListRichTextBoxResponseEvent mSearchColleaguesListRichTextBoxResponseEvent;
-
-        public NotifySearchColleaguesListRichTextBoxResponseEvent NotifySearchColleaguesListRichTextBoxResponseEvent
-        {
-            get { return mSearchColleaguesListRichTextBoxResponseEvent; }
-            set { mSearchColleaguesListRichTextBoxResponseEvent = value; }
-        }
-
-        private NotifyReLoginResponseEvent mReLoginResponseEvent;
-
-        public NotifyReLoginResponseEvent ReLoginResponseEvent
-        {
-            get { return mReLoginResponseEvent; }
-            set { mReLoginResponseEvent = value; }
-        }
-
-        private NotifyForgotPasswordResponseEvent mForgotPasswordResponseEvent;
-
-        public NotifyForgotPasswordResponseEvent ForgotPasswordResponseEvent
-        {
-            get { return mForgotPasswordResponseEvent; }
-            set { mForgotPasswordResponseEvent = value; }
-        }
-
-        private NotifyDocumentInfoResponseEvent mDocumentInfoResponseEvent;
-
-        public NotifyDocumentInfoResponseEvent NotifyDocumentInfoResponseEvent
-        {
-            get { return mDocumentInfoResponseEvent; }
-            set { mDocumentInfoResponseEvent = value; }
-        }
-
-        private NotifyPushOnDesktopFeedResponseEvent mPushOnDesktopFeedResponseEvent;
-
-        public NotifyPushOnDesktopFeedResponseEvent NotifyPushOnDesktopFeedResponseEvent
-        {
-            get { return mPushOnDesktopFeedResponseEvent; }
-            set { mPushOnDesktopFeedResponseEvent = value; }
-        }
-
-        private NotifyMarkFolderSynchedResponseEvent mMarkFolderSynchedResponseEvent;
-
-        public NotifyMarkFolderSynchedResponseEvent NotifyMarkFolderSynchedResponseEvent
-        {
-            get { return mMarkFolderSynchedResponseEvent; }
-            set { mMarkFolderSynchedResponseEvent = value; }
-        }
-
-        private NotifyPendingSyncFoldersResponseEvent mPendingSyncFoldersResponseEvent;
-
-        public NotifyPendingSyncFoldersResponseEvent NotifyPendingSyncFoldersResponseEvent
-        {
-            get { return mPendingSyncFoldersResponseEvent; }
-            set { mPendingSyncFoldersResponseEvent = value; }
-        }
-
-        private NotifyHashTagResponseEvent mHashTagResponseEvent;
-
-        public NotifyHashTagResponseEvent NotifyHashTagResponseEvent
-        {
-            get { return mHashTagResponseEvent; }
-            set { mHashTagResponseEvent = value; }
-        }
-
-        private NotifySpecialFeedListResponseEvent mSpecialFeedListResponseEvent;
-
-        public NotifySpecialFeedListResponseEvent NotifySpecialFeedListResponseEvent
-        {
-            get { return mSpecialFeedListResponseEvent; }
-            set { mSpecialFeedListResponseEvent = value; }
-        }
-
-        private NotifyMarkEverythingAsReadResponseEvent mMarkEverythingAsReadResponseEvent;
-
-        public NotifyMarkEverythingAsReadResponseEvent NotifyMarkEverythingAsReadResponseEvent
-        {
-            get { return mMarkEverythingAsReadResponseEvent; }
-            set { mMarkEverythingAsReadResponseEvent = value; }
-        }
-
+        // Backing fields of the response events declared in the other pieces.
+        private NotifyLoginResponseEvent uv;
+        private NotifyGoogleAuthLoginResponseEvent uw;
+        private NotifyNotificationFeedListResponseEvent ux;
+        private NotifyNotificationUnReadFeedListResponseEvent uy;
+        private NotifyClientUpgradeResponseEvent uz;
+        private NotifyFollowNotificationScreenResponseEvent va;
+        private NotifyFollowChatScreenResponseEvent vb;
+        private NotifyFollowProfileScreenResponseEvent vc;
+        private NotifyPostPrivateMessageResponseEvent vd;
+        private NotifymarkFeedAsReadResponseEvent ve;
+        private NotifymarkFeedAsReadFromPopupResponseEvent vf;
+        private NotifyMarkAllFeedsAsReadResponseEvent vg;
+        private NotifyFollowerListResponseEvent vh;
+        private NotifyTeamGroupListResponseEvent vi;
+        private NotifyAdhocListResponseEvent vj;
+        private NotifyWhtsNewChatResponseEvent vk;
+        private NotifySearchColleaguesListResponseEvent vl;
+        private NotifySearchColleaguesListShareFileScreenResponseEvent vm;
+        private NotifySearchColleaguesListChatScreenResponseEvent vn;
+        private NotifySearchColleaguesListComposeWindowScreenResponseEvent vo;
+        private NotifySearchColleaguesListComposeTeamWindowScreenResponseEvent vp;
+        private NotifyGetMLinkResponseEvent vq;
+        private NotifyGetDocumentInfoResponseEvent vr;
+        private NotifySharePermissionResponseEvent vs;
+        private NotifySharePermissionRelativePathResponseEvent vt;
+        private NotifyRestoreDocumentVerResponseEvent vu;
+        private NotifyShareRoleResponseEvent vv;
+        private NotifyGetTeamAllResponseEvent vw;
+        private NotifyGetTeamGroupResponseEvent vx;
+        private NotifyGetUserInfoResponseEvent vy;
+        private NotifyGetUserInfoCSResponseEvent vz;
+        private NotifyChangePasswordResponseEvent wa;
+        private NotifyStartNewConversationResponseEvent wc;
+        private NotifySetProfileResponseEvent wd;
+        private NotifyCallLinkSyncApiSyncSummaryResponseEvent wu;
+        private NotifyCallLinkSyncApiSyncSetupResponseEvent wv;
+        private NotifyCallUnLinkSyncApiResponseEvent ww;
+        private NotifyCallUnLinkSyncApiReLinkResponseEvent wx;
+        private NotifycallUpgradeToEnterpriseAPIResponseEvent wy;
+        private NotifyGetProfileInfoResponseEvent wz;
+        private NotifySetUserStateResponseEvent xa;
+        private NotifyDeleteChatMessageResponseEvent xb;
+        private NotifyDeleteConversationResponseEvent xc;
+        private NotifyGetAcknowledgedMessageForInitialsResponseEvent xd;
+        private NotifyGetAcknowledgedMessageResponseEvent xe;
+        private NotifyGetSendAckReportResponseEvent xf;
+        private NotifyGetReceiveAckReportResponseEvent xg;
+        private NotifyGetProfileLevelsAndPointsDataResponseEvent xh;
+        private NotifygetMLinkResponseEvent xi;
+        private NotifyGetTeamMemberListResponseEvent xj;
+        private NotifyGetConversationDataResponseEvent xk;
+        private NotifyGetConversationMessagesResponseEvent xl;
+        private NotifySendFenroDorInvitationResponseEvent xm;
+        private NotifyShareFileResponseEvent xn;
+        private NotifyShareFile1ResponseEvent xo;
+        private NotifyMakePublicResponseEvent xp;
+        private NotifyLogoutResponseEvent xq;
+        private NotifyGetDomainInformationResponseEvent xr;
+        private NotifySearchColleaguesListRichTextBoxResponseEvent xs;
+        private NotifyReLoginResponseEvent xt;
+        private NotifyForgotPasswordResponseEvent xu;
+        private NotifyDocumentInfoResponseEvent xv;
+        private NotifyPushOnDesktopFeedResponseEvent xw;
+        private NotifyMarkFolderSynchedResponseEvent xx;
+        private NotifyPendingSyncFoldersResponseEvent xy;
+        private NotifyHashTagResponseEvent xz;
+        private NotifySpecialFeedListResponseEvent ya;
+        private NotifyMarkEverythingAsReadResponseEvent yb;
         #endregion
         #endregion
 
