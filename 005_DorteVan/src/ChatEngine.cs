@@ -74,11 +74,11 @@ namespace DorteVan
 
         #region private Fields
 
-        private static SocketEngine MySocketEngine
+        private static FenroDor.Engine.SocketEngine MySocketEngine
         {
             get
             {
-                return SocketEngine.GetInstance();
+                return FenroDor.Engine.SocketEngine.GetInstance();
             }
         }
 
@@ -111,7 +111,7 @@ namespace DorteVan
         /// ...", IndexOf("presence") is 1. The order matters: "ackMessage" is checked before
         /// "message", since "&lt;message" also contains "message" at position 1.
         /// </summary>
-        private static void SocketEngine_socketRecieveEvent(object sender, SocketNotificationEventArgs updateInformation)
+        private static void SocketEngine_socketRecieveEvent(object sender, FenroDor.Engine.SocketNotificationEventArgs updateInformation)
         {
             // The last character of every notification is dropped before decoding; an empty
             // notification makes Substring throw.

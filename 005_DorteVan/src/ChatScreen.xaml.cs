@@ -252,11 +252,11 @@ namespace DorteVan
         /// <summary>
         /// Each access returns the shared engine from GetInstance rather than a per-screen copy.
         /// </summary>
-        public static SocketEngine MySocketEngine
+        public static FenroDor.Engine.SocketEngine MySocketEngine
         {
             get
             {
-                return SocketEngine.GetInstance();
+                return FenroDor.Engine.SocketEngine.GetInstance();
             }
         }
 

@@ -348,7 +348,7 @@ namespace DorteVan
                         tabchatscreen.gridNetworkUnavailable.Visibility = System.Windows.Visibility.Collapsed;
                         // The send button is re-enabled only when the socket is actually
                         // connected, not just because the banner is gone.
-                        if (MySocketEngine != null && MySocketEngine.ConnectionStatus == SocketConnectionStatus.Connected)
+                        if (MySocketEngine != null && MySocketEngine.ConnectionStatus == FenroDor.Engine.SocketConnectionState.Connected)
                         {
                             setbtnSendMessageState(true);
                         }
@@ -847,8 +847,8 @@ namespace DorteVan
 
             // These are static events. Without unsubscribing, they would keep this instance alive
             // and keep calling it after disposal.
-            SeldaTra.SocketEngine.socketConnectedEvent -= SocketEngine_socketConnectedEvent;
-            SeldaTra.SocketEngine.socketRecieveEvent -= SocketEngine_socketRecieveEvent;
+            SocketEngine.socketConnectedEvent -= SocketEngine_socketConnectedEvent;
+            SocketEngine.socketRecieveEvent -= SocketEngine_socketRecieveEvent;
 
             Microsoft.Win32.SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
 

@@ -70,9 +70,9 @@ namespace DorteVan
         public string TwiloIdentity = String.Empty;
         public string TwiloToken = string.Empty;
 
-        public static SocketEngine MySocketEngine
+        public static FenroDor.Engine.SocketEngine MySocketEngine
         {
-            get { return SocketEngine.GetInstance(); }
+            get { return FenroDor.Engine.SocketEngine.GetInstance(); }
         }
 
         public bool firstTimeLaunch = true;

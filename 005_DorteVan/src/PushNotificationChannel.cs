@@ -37,7 +37,7 @@ namespace DorteVan
             set { mobjMainFrameControl = value; }
         } MainFrame mobjMainFrameControl;
 		private DoWorkDownLoadImage lobjWorker;
-		public static SocketEngine MySocketEngine { get { return SocketEngine.GetInstance(); } }
+		public static FenroDor.Engine.SocketEngine MySocketEngine { get { return FenroDor.Engine.SocketEngine.GetInstance(); } }
 
         private string pushURL { get; set; }
         private string socketURL { get; set; }
@@ -56,8 +56,8 @@ namespace DorteVan
         public static int retrycount = 0;
         private bool _webSocketTried = false;
         private bool lastSuccessSocketTried = false;
-        public SocketEngine WebSocketEngineObj = null;
-        public SocketEngine BerkleySocketEngineObj = null;
+        public FenroDor.Engine.SocketEngine WebSocketEngineObj = null;
+        public FenroDor.Engine.SocketEngine BerkleySocketEngineObj = null;
         public int countRestartService = 0;
        
         public System.Timers.Timer mobjTimer = null;
@@ -325,7 +325,7 @@ namespace DorteVan
                 Console.WriteLine("Connecting to CreateAndConnectToWebSocket---::" + SecondaryPushUrl);
                 if (WebSocketEngineObj == null)
                 {
-                    WebSocketEngineObj = SocketEngine.GetInstance(FenroDor.Engine.SupportedSocketTypes.WebSocket);
+                    WebSocketEngineObj = FenroDor.Engine.SocketEngine.GetInstance(FenroDor.Engine.SupportedSocketTypes.WebSocket);
                 }
                 // Handlers are removed before they are added, so repeated connects on the same
                 // engine never deliver an event twice.
@@ -602,7 +602,7 @@ namespace DorteVan
                 Helper.WriteToLogFile("Connecting to CreateAndConnectToBerkelySocket---::" + socketURL, LoggingLevel.Release);
                 if (BerkleySocketEngineObj == null)
                 {
-                    BerkleySocketEngineObj = SocketEngine.GetInstance(FenroDor.Engine.SupportedSocketTypes.BerkleySocket);
+                    BerkleySocketEngineObj = FenroDor.Engine.SocketEngine.GetInstance(FenroDor.Engine.SupportedSocketTypes.BerkleySocket);
                 }
 
                 BerkleySocketEngineObj.SocketConnectedEvent -= SocketEngine_SocketConnectedEvent;

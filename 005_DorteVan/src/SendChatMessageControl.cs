@@ -561,7 +561,7 @@ namespace DorteVan
                         // While disconnected, the retry icon is shown. Otherwise the close icon is
                         // shown and a failed attachment event is logged. This happens for every
                         // message sent through this path, not only attachments.
-                        if (ChatScreen.MySocketEngine.ConnectionStatus == ChatScreen.SocketConnection.Disconnected)
+                        if (ChatScreen.MySocketEngine.ConnectionStatus == FenroDor.Engine.SocketConnectionState.DisConnected)
                         {
                             pucChatMessageControl.imgRefreshSend.Visibility = Visibility.Visible;
                         }
@@ -590,7 +590,7 @@ namespace DorteVan
                     }
                     else
                     {
-                        if (ChatScreen.MySocketEngine.ConnectionStatus == ChatScreen.SocketConnection.Disconnected)
+                        if (ChatScreen.MySocketEngine.ConnectionStatus == FenroDor.Engine.SocketConnectionState.DisConnected)
                         {
                             pucChatMessageControl.imgRefreshSend.Visibility = Visibility.Visible;
                         }

@@ -223,7 +223,7 @@ namespace FenroDor.Engine
                 var data = "";
                 // Only binary frames are decoded; a text frame is still raised, but as an empty
                 // string.
-                if (e.Type == Opcode.Binary)
+                if (e.IsBinary)
                 {
                     data = Encoding.UTF8.GetString(e.RawData);
                 }
