@@ -19,7 +19,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using CefSharp;
 using FenroDor.Engine;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
 using DorteVan.WPFWindow;
@@ -70,9 +69,9 @@ namespace DorteVan
         public string TwiloIdentity = String.Empty;
         public string TwiloToken = string.Empty;
 
-        public static SocketEngine MySocketEngine
+        public static FenroDor.Engine.SocketEngine MySocketEngine
         {
-            get { return SocketEngine.GetInstance(); }
+            get { return FenroDor.Engine.SocketEngine.GetInstance(); }
         }
 
         public bool firstTimeLaunch = true;
