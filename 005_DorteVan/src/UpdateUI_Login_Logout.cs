@@ -555,7 +555,7 @@ namespace DorteVan
             mainFrame.setPauseResumeSyncMenuStatus(false);
             mainFrame.setForceSyncMenuStatus(false);
 
-            FenrodorSyncedDeleteFolderList.Clear();
+            FileUtilities.FenrodorSyncedDeleteFolderList.Clear();
 
             // The network flag is refreshed here so that the next login decides correctly whether
             // to start the network-unavailable timer.
