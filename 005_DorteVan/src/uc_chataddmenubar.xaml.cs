@@ -69,13 +69,13 @@ namespace DorteVan
 
                 if (pstrLinkID != null && pstrLinkID != string.Empty)
                 {
-                    invitecall = new InviteColleagues(MainFrameControl, pstrLinkID);
+                    invitecall = new WPFWindow.InviteColleagues(MainFrameControl, pstrLinkID);
                     invitecall.Closed += invitecall_Closed;
                      invitecall.Show();
                 }
                 else
                 {
-                    invitecall = new InviteColleagues(MainFrameControl, "Outlook");
+                    invitecall = new WPFWindow.InviteColleagues(MainFrameControl, "Outlook");
                     invitecall.Closed += invitecall_Closed;
                     invitecall.Show();
                     
