@@ -1,4 +1,3 @@
-using FenroDorModels;
 using SeldaTra;
 using System;
 using System.Data;

@@ -1,8 +1,5 @@
 using CefSharp.Wpf;
-using FenroDorUi;
-using FenroDorUiMetro;
 using SeldaTra;
-using SeldaTraQuickHelp;
 using System;
 using System.Data;
 using System.Linq;

@@ -17,7 +17,6 @@ using System.Windows.Documents;
 using SeldaTra;
 using DorteVan.Data;
 using DorteVan.WPFWindow;
-using ClipboardWatcher;
 using static SeldaTra.GoogleAnalyticsLogger;
 using System.Net.Sockets;
 using Polenter.Serialization;

@@ -12,7 +12,6 @@ using System.Threading;
 using System.ComponentModel;
 using DorteVan.HelperClasses;
 using DorteVan.Data;
-using DorteVan.Handler;
 using Microsoft.Win32;
 namespace DorteVan
 {

@@ -13,7 +13,6 @@ using SeldaTra;
 using System.Security.AccessControl;
 using System.Diagnostics;
 using System.Collections.Generic;
-using FileSync;
 using System.Threading;
 using System.Data;
 using Microsoft.Win32;

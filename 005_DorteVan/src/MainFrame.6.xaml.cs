@@ -26,7 +26,6 @@ using DorteVan.Data;
 using DrareTo;
 using Hardcodet.Wpf.TaskbarNotification;
 using DorteVan.WPFWindow;
-using DorteVan.GCMServer;
 
 #endregion
 

@@ -9,7 +9,6 @@ using SeldaTra;
 using System.Windows.Interop;
 using System.Diagnostics;
 using System.Windows.Shell;
-using DorteVan.Common;
 using System.Timers;
 using System.Threading;
 using Hardcodet.Wpf.TaskbarNotification;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Timers;
-using FenroDor.Chat;
 using System.Data;
 using System.Threading;
 using System.Windows.Controls;
@@ -9,12 +8,9 @@ using System.Windows.Forms;
 using SeldaTra;
 using System.Windows.Interop;
 using System.Dynamic;
-using FenroDor.Office;
-using FenroDor.Contact;
 using System.Windows;
 using System.Windows.Threading;
 using System.Web;
-using FenroDor.File;
 using FenroDor.Engine;
 using System.Runtime.Remoting;
 

@@ -12,8 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using SeldaTra;
-using DorteVan.AMIC_ClassFolder;
-using DorteVan.BetterGridTree.ThirdParty.Components;
 using Binding = System.Windows.Data.Binding;
 
 

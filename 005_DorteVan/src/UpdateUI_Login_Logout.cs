@@ -1,9 +1,5 @@
-using FileUtilities;
 using GalaSoft.MvvmLight.Command;
-using DorteVan.ConnectorHelpers;
 using DorteVan.HelperClasses;
-using DorteVan.UIWindows;
-using DrareTo.UIWindows;
 using SeldaTra;
 using Microsoft.Win32;
 using Newtonsoft.Json;
