@@ -2625,7 +2625,7 @@ namespace DorteVan
                                 if (pMessageObj.from != SeldaTra.Constants.LOGGED_IN_USER_ID)
                                 {
                                    
-                                    sendData = PulseRequestEncoder.CreateACKRequest(pMessageObj.from, pMessageObj.id, pMessageObj.to, pMessageObj.guid, SeldaTra.Constants.SESSION_ID, pMessageObj.msgID, string.Empty, false);
+                                    sendData = PulseRequestEncoder.CreateACKRequest(pMessageObj.from, pMessageObj.id, pMessageObj.to, pMessageObj.guid, pMessageObj.msgID, SeldaTra.Constants.SESSION_ID, string.Empty, false);
 
                                 }
                             }
