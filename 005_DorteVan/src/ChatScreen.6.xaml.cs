@@ -560,6 +560,22 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// Typed text also searches the server for colleagues not in the list.
+        /// </summary>
+        private void ColleagueSearch_Populating(object sender, PopulatingEventArgs e)
+        {
+            if (mobjBackgroundWorker == null)
+            {
+                mobjBackgroundWorker = new BackgroundWorker();
+                mobjBackgroundWorker.DoWork += mobjBackgroundWorker_DoWork;
+            }
+            if (!mobjBackgroundWorker.IsBusy && e.Parameter != null && e.Parameter.Trim().Length >= 2)
+            {
+                mobjBackgroundWorker.RunWorkerAsync(e.Parameter.Trim());
+            }
+        }
+
         private void mobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             string searchText = e.Argument as string;
