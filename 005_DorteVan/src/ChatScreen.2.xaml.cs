@@ -1,5 +1,3 @@
-using CefSharp;
-using FenroDorForBox.BoxRepository;
 using DorteVan.Data;
 using SeldaTra;
 using System;

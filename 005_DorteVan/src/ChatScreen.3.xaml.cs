@@ -22,7 +22,6 @@ namespace DorteVan
     using System.Windows.Input.StylusPlugIns;
     using System.Data;
     using Newtonsoft.Json;
-    using DorteVan.Common;
 
     /// <summary>
     /// Interaction logic for ChatScreen.xaml

@@ -1,4 +1,3 @@
-using CefSharp;
 using DorteVan.Data;
 using SeldaTra;
 using System;

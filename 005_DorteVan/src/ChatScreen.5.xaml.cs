@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

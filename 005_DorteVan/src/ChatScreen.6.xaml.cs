@@ -108,7 +108,7 @@ namespace DorteVan
             }
         }
 
-        public void setReceiveChatMessageControl(MessageData pmessage, UC_ChatReceiveMessageControl pucChatMessageControl, bool pblnisSent, bool isTypedMessage)
+        public void setReceiveChatMessageControl(MessageData pmessage, UC_ChatReceiveMessageControl pucChatMessageControl, bool pblnisSent, bool isTypedMessage = false)
         {
             if (receiveChatMessageControl != null)
             {

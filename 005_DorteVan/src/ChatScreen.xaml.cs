@@ -1,7 +1,5 @@
 #region Using Directives
 
-using libHyperRealtime;
-using libHyperRealtimeRev;
 using FenroDor.Engine;
 using DorteVan.Data;
 using DorteVan.WPFWindow.ChatScreen_SubHelper;

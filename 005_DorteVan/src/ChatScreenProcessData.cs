@@ -200,11 +200,11 @@ namespace DorteVan
                                 // and never for a "#NEW#" user id.
                                 if (chatScreen.conversation.userID != "#NEW#")
                                 {
-                                    TabItem crtTabItem = chatScreen.Parent as TabItem;
-                                    if (crtTabItem != null)
+                                    TabItem crtNewTabItem = chatScreen.Parent as TabItem;
+                                    if (crtNewTabItem != null)
                                     {
 
-                                        TabScreenHeader crtThumpnailHeader = crtTabItem.Header as TabScreenHeader;
+                                        TabScreenHeader crtThumpnailHeader = crtNewTabItem.Header as TabScreenHeader;
 
                                         chatScreen.setPlaceHolderGrid(crtThumpnailHeader, chatScreen.conversation);
 

@@ -1,4 +1,3 @@
-using CefSharp;
 using FenroDorCommons.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

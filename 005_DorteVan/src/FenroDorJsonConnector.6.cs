@@ -1,14 +1,9 @@
 using FenroDorCommons.Interfaces;
-using DorteVan.Model;
 using DorteVan.Properties;
-using DorteVan.ViewModel.Widgets;
 using Newtonsoft.Json;
-using PCLApiClient.Clients;
-using PCLApiClient.Request;
 using System;
 using System.Net.NetworkInformation;
 using System.Web;
-using Utility;
 
 namespace DorteVan
 {

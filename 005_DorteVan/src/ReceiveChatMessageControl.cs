@@ -1,5 +1,4 @@
 using DorteVan.Data;
-using DorteVan.NorroVos;
 using SeldaTra;
 using System;
 using System.IO;

@@ -1,11 +1,9 @@
-using DorteVan.Common.Window_RoomWindow;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using SeldaTra;
 using System.Windows.Threading;
 using System.Windows.Media;
-using DorteVan.Common;
 namespace DorteVan
 {
     /// <summary>

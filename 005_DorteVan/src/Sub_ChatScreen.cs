@@ -615,7 +615,7 @@ namespace DorteVan
                     msgID = ((UC_ChatSendMessageControl)item).MsgId;
                 else if (item is UC_ChatReceiveMessageControl && ((UC_ChatReceiveMessageControl)item).chkDelete.IsChecked == true)
                     msgID = ((UC_ChatReceiveMessageControl)item).MsgId;
-                else if (item is UC_ChatSystemMessageControl && ((UC_ChatSystemMessageControl)item).chkDelete.IsChecked == true)
+                else if (item is UC_ChatSystemMessageControl && ((UC_ChatSystemMessageControl)item).chkboxDelete.IsChecked == true)
                     msgID = ((UC_ChatSystemMessageControl)item).MsgId;
                 if (!string.IsNullOrEmpty(msgID))
                 {
@@ -705,7 +705,11 @@ namespace DorteVan
                 CheckBox box = null;
                 if (item is UC_ChatSendMessageControl) box = ((UC_ChatSendMessageControl)item).chkDelete;
                 else if (item is UC_ChatReceiveMessageControl) box = ((UC_ChatReceiveMessageControl)item).chkDelete;
-                else if (item is UC_ChatSystemMessageControl) box = ((UC_ChatSystemMessageControl)item).chkDelete;
+                else if (item is UC_ChatSystemMessageControl)
+                {
+                    ((UC_ChatSystemMessageControl)item).chkboxDelete.IsChecked = false;
+                    ((UC_ChatSystemMessageControl)item).chkDelete.Visibility = Visibility.Collapsed;
+                }
                 if (box != null)
                 {
                     box.IsChecked = false;

@@ -28,6 +28,17 @@ namespace DorteVan
             Visibility = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// Scrolling to the top loads the older messages, as a click does, while the row shows.
+        /// </summary>
+        public void StartFetching()
+        {
+            if (chatScreen != null && Visibility == Visibility.Visible)
+            {
+                chatScreen.ViewChatHistory_Button_Click(gridPreviousMessages, null);
+            }
+        }
+
         private void gridPreviousMessages_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (chatScreen != null)

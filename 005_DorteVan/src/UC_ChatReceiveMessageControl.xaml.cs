@@ -10,14 +10,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using FenroDorFiles;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.MangoChatService;
 using SeldaTra;
 using System.Windows.Controls.Primitives;
 
-using DorteVan.FenroDorApiService;
 
 namespace DorteVan
 {

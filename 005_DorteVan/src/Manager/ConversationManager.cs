@@ -1,5 +1,4 @@
 using DorteVan.Data;
-using DorteVan.SaveToFile;
 using SeldaTra;
 
 namespace DorteVan.Manager
