@@ -24,7 +24,6 @@ using System.Xml;
 using CefSharp.Wpf;
 using GalaSoft.MvvmLight.Messaging;
 using Hardcodet.Wpf.TaskbarNotification;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.Generic;
 using DorteVan.HelperClasses;
@@ -348,7 +347,7 @@ namespace DorteVan
                         tabchatscreen.gridNetworkUnavailable.Visibility = System.Windows.Visibility.Collapsed;
                         // The send button is re-enabled only when the socket is actually
                         // connected, not just because the banner is gone.
-                        if (MySocketEngine != null && MySocketEngine.ConnectionStatus == SocketConnectionStatus.Connected)
+                        if (MySocketEngine != null && MySocketEngine.ConnectionStatus == FenroDor.Engine.SocketConnectionState.Connected)
                         {
                             setbtnSendMessageState(true);
                         }
@@ -847,8 +846,8 @@ namespace DorteVan
 
             // These are static events. Without unsubscribing, they would keep this instance alive
             // and keep calling it after disposal.
-            SeldaTra.SocketEngine.socketConnectedEvent -= SocketEngine_socketConnectedEvent;
-            SeldaTra.SocketEngine.socketRecieveEvent -= SocketEngine_socketRecieveEvent;
+            SocketEngine.socketConnectedEvent -= SocketEngine_socketConnectedEvent;
+            SocketEngine.socketRecieveEvent -= SocketEngine_socketRecieveEvent;
 
             Microsoft.Win32.SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
 

@@ -19,7 +19,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using CefSharp;
 using FenroDor.Engine;
-using FenroDorCommons;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
 using DorteVan.WPFWindow;
@@ -70,9 +69,9 @@ namespace DorteVan
         public string TwiloIdentity = String.Empty;
         public string TwiloToken = string.Empty;
 
-        public static SocketEngine MySocketEngine
+        public static FenroDor.Engine.SocketEngine MySocketEngine
         {
-            get { return SocketEngine.GetInstance(); }
+            get { return FenroDor.Engine.SocketEngine.GetInstance(); }
         }
 
         public bool firstTimeLaunch = true;
@@ -185,80 +184,6 @@ namespace DorteVan
         private bool processSync = true;
 
         #endregion Fields
-
-        #region Controls
-
-        internal MainFrame Mainframe;
-        internal System.Windows.Controls.Grid LayoutRoot;
-        internal System.Windows.Controls.Grid gridHeader;
-        internal System.Windows.Controls.Image imgMsHeader;
-        internal System.Windows.Controls.Grid gridHeaderTabs;
-        internal UC_HeaderTabs headertabUserControl;
-        internal System.Windows.Controls.Grid gridLoginControl;
-        internal UC_LoginScreen loginUserControl;
-        internal System.Windows.Controls.Grid gridNotification;
-        internal UC_NotificationHeader notificationheaderControl;
-        internal UC_NotificationFeedsList NotificationControl;
-        internal System.Windows.Controls.Grid gridFetchWaitingAnimation;
-        internal System.Windows.Controls.Label lblWaitProgressBar;
-        internal System.Windows.Controls.Grid emptyNotificationPanel;
-        internal System.Windows.Controls.TextBlock txtNotificationMessage;
-        internal System.Windows.Controls.Grid gridFileSync;
-        internal UC_FileSyncHeader FileSyncHeader;
-        internal UC_FileSyncStatusActivity FileSyncStatusActivity;
-        internal UC_FileSyncSummary fileSyncControl;
-        internal UC_FileSyncFooter fileSyncFooterControl;
-        internal System.Windows.Controls.Grid GridInboxTab;
-        internal System.Windows.Controls.Grid GridInboxControl;
-        internal UC_Inbox InboxControl;
-        internal System.Windows.Controls.Grid gridChatTab;
-        internal UC_ChatAddMenuBar chatAddMenuBar;
-        internal UC_ChatMenuBar chatMenuBar;
-        internal UC_InviteColleaguesListItem inviteColleaguesListControl;
-        internal UC_ChatColleaguesList chatColleaguesListControl;
-        internal System.Windows.Controls.Grid gridChatFetchWaitingAnimation;
-        internal System.Windows.Controls.Label lblChatWaitProgressBar;
-        internal System.Windows.Controls.Grid emptyColleaguesPanel;
-        internal System.Windows.Controls.TextBlock txtColleaguesMessage;
-        internal System.Windows.Controls.Grid gridLogOutAnimation;
-        internal System.Windows.Controls.Label lblProgress;
-        internal System.Windows.Controls.Grid gridNetworkUnavailable;
-        internal System.Windows.Controls.Border retryingGrid;
-        internal System.Windows.Controls.TextBlock txtCantConnect;
-        internal System.Windows.Controls.TextBlock txtRetryTimer;
-        internal System.Windows.Documents.Hyperlink hlinkRetry;
-        internal System.Windows.Controls.Grid gridMessage;
-        internal System.Windows.Controls.Border MessagePanel;
-        internal System.Windows.Controls.TextBlock txtMessage;
-        internal System.Windows.Controls.Grid gridUpgradeMessage;
-        internal System.Windows.Controls.Border MessagePanelUpgrade;
-        internal System.Windows.Controls.TextBlock txtMessageUpgrade;
-        internal System.Windows.Controls.Grid gridInviteCollMessage;
-        internal System.Windows.Controls.Border MessagePanelinvite;
-        internal System.Windows.Controls.TextBlock txtMessageinvite;
-        internal System.Windows.Controls.Grid gridImportContatsMessage;
-        internal System.Windows.Controls.Border MessagePanelImportContats;
-        internal System.Windows.Controls.TextBlock txtMessageImportContats;
-        internal System.Windows.Controls.Grid gridComposeMessage;
-        internal System.Windows.Controls.Border MessagecomposePanel;
-        internal System.Windows.Controls.TextBlock txtcomposeMessage;
-        internal System.Windows.Controls.Grid gridStatusBar;
-        internal UC_FileStatusBar fileStatusBar;
-        internal System.Windows.Controls.Grid griduploadStatusBar;
-        internal UC_FileStatusBar uploadfileStatusBar;
-        internal System.Windows.Controls.Grid griddownloadStatusBar;
-        internal UC_FileStatusBar downloadfileStatusBar;
-        internal System.Windows.Controls.Grid gridDeleteStatusBar;
-        internal UC_DeleteProgressBar deletefileStatusBar;
-        internal System.Windows.Controls.Grid gridUploadNewVersionStatusBar;
-        internal UC_FileStatusBar uploadNewVersionfileStatusBar;
-        internal System.Windows.Controls.Grid gridPleaseWait;
-        internal System.Windows.Controls.Label lblFetching;
-        internal System.Windows.Controls.Grid gridFooter;
-        internal UC_FooterControl footerUserControl;
-        internal System.Windows.Controls.Grid gridDim;
-
-        #endregion Controls
 
         #region Sub-classes
         public MainFrameSync mainFrameSync = null;
