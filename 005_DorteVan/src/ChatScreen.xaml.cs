@@ -1,7 +1,5 @@
 #region Using Directives
 
-using libHyperRealtime;
-using libHyperRealtimeRev;
 using FenroDor.Engine;
 using DorteVan.Data;
 using DorteVan.WPFWindow.ChatScreen_SubHelper;
@@ -252,11 +250,11 @@ namespace DorteVan
         /// <summary>
         /// Each access returns the shared engine from GetInstance rather than a per-screen copy.
         /// </summary>
-        public static SocketEngine MySocketEngine
+        public static FenroDor.Engine.SocketEngine MySocketEngine
         {
             get
             {
-                return SocketEngine.GetInstance();
+                return FenroDor.Engine.SocketEngine.GetInstance();
             }
         }
 

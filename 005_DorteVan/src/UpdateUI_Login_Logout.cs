@@ -1,9 +1,5 @@
-using FileUtilities;
 using GalaSoft.MvvmLight.Command;
-using DorteVan.ConnectorHelpers;
 using DorteVan.HelperClasses;
-using DorteVan.UIWindows;
-using DrareTo.UIWindows;
 using SeldaTra;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -554,7 +550,7 @@ namespace DorteVan
             mainFrame.setPauseResumeSyncMenuStatus(false);
             mainFrame.setForceSyncMenuStatus(false);
 
-            FenrodorSyncedDeleteFolderList.Clear();
+            FileUtilities.FenrodorSyncedDeleteFolderList.Clear();
 
             // The network flag is refreshed here so that the next login decides correctly whether
             // to start the network-unavailable timer.
