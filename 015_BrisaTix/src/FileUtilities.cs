@@ -12,6 +12,7 @@ using System.Reflection;
 using System.ComponentModel;
 using JSONConnector;
 using SeldaTra;
+using DorteVan;
 
 namespace BrisaTix
 {

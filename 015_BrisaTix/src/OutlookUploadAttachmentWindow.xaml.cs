@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Shapes;
 using SeldaTra;
+using DorteVan;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using SeldaTra;
+using DorteVan;
 
 namespace BrisaTix
 {
