@@ -12,7 +12,7 @@ using System.Reflection;
 using System.ComponentModel;
 using JSONConnector;
 using SeldaTra;
-using DorteVan;
+using ShellExecuteInfo = DorteVan.ShellExecuteInfo;
 
 namespace BrisaTix
 {

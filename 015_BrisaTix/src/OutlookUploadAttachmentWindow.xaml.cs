@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Shapes;
 using SeldaTra;
-using DorteVan;
+using UC_UploadOutlookAttachmenControl = DorteVan.UC_UploadOutlookAttachmenControl;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;

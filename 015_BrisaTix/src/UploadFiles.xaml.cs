@@ -9,7 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using SeldaTra;
-using DorteVan;
+using UC_FileuploadStatusbar = DorteVan.UC_FileuploadStatusbar;
 
 namespace BrisaTix
 {
