@@ -76,3 +76,43 @@ namespace DorteVan.MangoControls
         MobileOnlineHeading = ContactPresenceType.Other
     }
 }
+
+namespace DorteVan.Radical
+{
+    /// <summary>
+    /// The contact groups of the Outlook invitation screen, on the same chatPresenceType values as the
+    /// colleague list's address-book rows.
+    /// </summary>
+    public enum eHeaderpresenceType
+    {
+        AvailableContact = ContactPresenceType.SameGroup,
+        OfflineContact = ContactPresenceType.AllInvite,
+        InvitedContact = ContactPresenceType.Invite,
+        InviteOtherGroup = ContactPresenceType.Other
+    }
+}
+
+namespace DorteVan.FenroDorAPI
+{
+    /// <summary>
+    /// The chatType of a colleague row: a colleague one can chat with, a follower, a team.
+    /// </summary>
+    public enum ConversationType
+    {
+        FollowerUser = 0,
+        Chat = 1,
+        GroupChat = 2
+    }
+
+    /// <summary>
+    /// The chatPresenceType of a colleague row, from the presence text the server gives.
+    /// </summary>
+    public enum PresenceType
+    {
+        Online = 1,
+        Busy = 2,
+        Idle = 3,
+        OnlineOnMobile = 4,
+        Offline = 5
+    }
+}

@@ -8,7 +8,6 @@ namespace DorteVan
     using Microsoft.Win32;
     using System.Security.AccessControl;
     using System.Windows.Forms;
-    using Utility;
     using SeldaTra;
     using System.Diagnostics;
     /// <summary>

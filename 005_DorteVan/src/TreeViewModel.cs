@@ -345,7 +345,7 @@ namespace DorteVan
                 {
                     if (this.IsChecked == true && this.isSyncLimitExceeded)
                     {
-                        DrareTo.InvalidSessionHandler.RaiseSyncLimitExceededEvent();
+                        InvalidSessionHandler.RaiseSyncLimitExceededEvent();
                         this.IsChecked = false;
                         return;
                     }

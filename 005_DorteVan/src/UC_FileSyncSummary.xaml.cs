@@ -162,7 +162,7 @@ namespace DorteVan
                         {
                             if (MainFrameControl.ISSyncDiskSpaceLimitCheck)
                             {
-                                long lvalueFenroDorSync = MainFrameControl.GetFenroDorFileLocalDriveSyncSpace();
+                                double lvalueFenroDorSync = MainFrameControl.GetFenroDorFileLocalDriveSyncSpace();
                                 if (lvalueFenroDorSync <= MainFrameControl.SyncDiskSpaceLimit)
                                 {
                                     Constants.FENRODORSYNC_PAUSED_STATUS = "Insufficent Disk Space (less than 5GB space left) Kindly make space and use 'Resume Sync' to restart syncing.";

@@ -12,6 +12,7 @@ using System.Windows.Media.Animation;
 using DorteVan.HelperClasses;
 using DorteVan.WPFWindow;
 using Hardcodet.Wpf.TaskbarNotification;
+using SeldaTra;
 
 namespace DorteVan
 {

@@ -68,7 +68,7 @@ namespace DorteVan
         {
             try
             {
-                if (MainFrameControl == null || MainFrameControl.CurrentSite == null || Constants.loggedInState != StaticLoggedInState.LoggedInValue)
+                if (MainFrameControl == null || MainFrameControl.CurrentSite == null || Constants.loggedInState != Constants.LoginStatus.LOGGED_IN)
                 {
                     return;
                 }

@@ -6,12 +6,10 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using SeldaTra;
 using System.Windows.Markup;
-using DorteVan.Framework;
 using CefSharp;
 using System.Windows.Threading;
 using System.Media;
 using System.Web;
-using Utility;
 using DrareTo;
 
 namespace DorteVan

@@ -1,4 +1,4 @@
-using FileUtilities;
+using static DorteVan.FileUtilities;
 using GalaSoft.MvvmLight.Command;
 using DorteVan.ConnectorHelpers;
 using DorteVan.HelperClasses;
@@ -554,7 +554,7 @@ namespace DorteVan
             mainFrame.setPauseResumeSyncMenuStatus(false);
             mainFrame.setForceSyncMenuStatus(false);
 
-            FileUtilities.FenrodorSyncedDeleteFolderList.Clear();
+            FenrodorSyncedDeleteFolderList.Clear();
 
             // The network flag is refreshed here so that the next login decides correctly whether
             // to start the network-unavailable timer.

@@ -1,4 +1,3 @@
-using DorteVan.Configuration;
 using System.Windows;
 
 namespace DorteVan

@@ -5,10 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using SeldaTra;
 using System.Threading;
-using DorteVan.My.Resources;
-using DorteVan.Microsoft.Win32;
 using System.Data;
-using DorteVan.Resources.UserControlFolder;
 
 namespace DorteVan.InviteColleagues
 {

@@ -10,21 +10,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using FenroDorBL;
-using DorteVan.UserControls;
 using System.Windows.Threading;
 using System.ComponentModel;
-using DorteVan.WpfMarkdown;
 using Hardcodet.Wpf.TaskbarNotification;
 using DorteVan.Views;
-using FenroDorBL.Models.News;
-using System.Windows.Controls.Input;
 using System.Data.Common;
-using FenroDorPresentationView.ViewModels.NewsViewModels;
-using FenroDorPresentationView.ViewModels;
-using FenroDorBL.Interface;
 using System.Net.NetworkInformation;
-using DorteVan.Usercontrols;
 
 namespace DorteVan.WPFWindow
 {

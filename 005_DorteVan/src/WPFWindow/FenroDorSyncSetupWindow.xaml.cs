@@ -247,7 +247,7 @@ namespace DorteVan.WPFWindow
         {
             try
             {
-                List<Model.TreeViewModel> treeview = Model.TreeViewModel.SetTree(ldsListData);
+                List<TreeViewModel> treeview = TreeViewModel.SetTree(ldsListData);
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     treeView.ItemsSource = treeview;                 
@@ -351,7 +351,7 @@ namespace DorteVan.WPFWindow
         {
             try
             {  
-                DataTable selectedList = Model.TreeViewModel.GetTree();
+                DataTable selectedList = TreeViewModel.GetTree();
                 if (selectedList != null && selectedList.Rows != null)
                 {
                     // Foldercounter tracks the number of rows currently ticked in the tree.
@@ -374,7 +374,7 @@ namespace DorteVan.WPFWindow
             try
             {
                
-                DataTable selectedList = Model.TreeViewModel.GetTree();
+                DataTable selectedList = TreeViewModel.GetTree();
                 if (selectedList != null && selectedList.Rows != null)
                 {
                     Foldercounter = selectedList.Rows.Count;
@@ -416,7 +416,7 @@ namespace DorteVan.WPFWindow
                 Boolean boolResult = true;
                 tempFenrodorSyncFolderList = new Dictionary<String, String>();
                 tempFenrodorSyncFolderList1 = new Dictionary<String, String>();
-                selectedList = Model.TreeViewModel.GetTree();
+                selectedList = TreeViewModel.GetTree();
                 showModificationPopupOnChange = false;
                 showConfirmationPopupOnChange = false;
                 bool isRootFolderSelected = false;

@@ -1,6 +1,5 @@
 using Hardcodet.Wpf.TaskbarNotification;
 using DorteVan.HelperClasses;
-using DorteVan.Models;
 using SeldaTra;
 using System;
 using System.Collections.Generic;

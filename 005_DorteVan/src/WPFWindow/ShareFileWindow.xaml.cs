@@ -1,4 +1,3 @@
-using DorteVan.WPFControl;
 using SeldaTra;
 using System;
 using System.Collections.Generic;
@@ -11,13 +10,10 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Threading;
 using System.ComponentModel;
-using DorteVan.WPFControl.SP;
-using WPFFolderBrowser;
 using System.Windows.Interop;
 using Newtonsoft.Json;
 using System.Diagnostics;
 using Microsoft.Win32;
-using ServiceAPIConnector;
 
 namespace DorteVan.WPFWindow
 {
