@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DorteVan;
+using SeldaTra;
+using Xunit;
+
+namespace FenroDor.Tests.DorteVanFiles
+{
+    /// <summary>
+    /// The static DorteVan.SocketEngine, the client's link to the local service, against a listener on
+    /// this machine standing for the service.
+    /// </summary>
+    [Collection("DorteVan statics")]
+    public class SocketEngineTests : IDisposable
+    {
+        private readonly TcpListener service;
+        private readonly BlockingCollection<string> connected = new BlockingCollection<string>();
+        private readonly BlockingCollection<string> received = new BlockingCollection<string>();
+
+        public SocketEngineTests()
+        {
+            // The service listens on its port on this machine, where PUSH_NOTIFICATION_URL points.
+            service = new TcpListener(IPAddress.Loopback, Constants.ServicePort);
+            service.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            service.Start();
+            SocketEngine.socketConnectedEvent += OnConnected;
+            SocketEngine.socketRecieveEvent += OnReceived;
+        }
+
+        public void Dispose()
+        {
+            SocketEngine.socketConnectedEvent -= OnConnected;
+            SocketEngine.socketRecieveEvent -= OnReceived;
+            SocketEngine.Disconnect();
+            SocketEngine.inConnectingState = false;
+            SocketEngine.connectCountToService = 0;
+            Constants.FenroDorSync_Socket_Connected = false;
+            lock (Constants.FenroDorSync_Events)
+            {
+                Constants.FenroDorSync_Events.Clear();
+            }
+            service.Stop();
+        }
+
+        private void OnConnected(object sender, SocketNotificationEventArgs e)
+        {
+            connected.Add(e.notificationMessage);
+        }
+
+        private void OnReceived(object sender, SocketNotificationEventArgs e)
+        {
+            received.Add(e.notificationMessage);
+        }
+
+        private TcpClient ConnectToService()
+        {
+            SocketEngine.Connect(Constants.PUSH_NOTIFICATION_URL);
+            Task<TcpClient> accept = service.AcceptTcpClientAsync();
+            Assert.True(accept.Wait(5000), "the engine did not connect to the service");
+            string state;
+            Assert.True(connected.TryTake(out state, 5000));
+            Assert.Equal("True", state);
+            return accept.Result;
+        }
+
+        private static string ReadPacket(NetworkStream stream)
+        {
+            stream.ReadTimeout = 5000;
+            List<byte> bytes = new List<byte>();
+            int b;
+            while ((b = stream.ReadByte()) > 0)
+            {
+                bytes.Add((byte)b);
+            }
+            return Encoding.UTF8.GetString(bytes.ToArray());
+        }
+
+        [Fact]
+        public void SendsNulTerminatedCommandsAndRaisesEachPacketTheServiceSends()
+        {
+            using (TcpClient serviceSide = ConnectToService())
+            {
+                NetworkStream stream = serviceSide.GetStream();
+                Constants.FenroDorSync_Socket_Connected = true;
+
+                Assert.True(SocketEngine.Send("mfwtosync=ping"));
+                Assert.Equal("mfwtosync=ping", ReadPacket(stream));
+
+                byte[] packets = Encoding.UTF8.GetBytes("CONNECTED\0fenrodorsync={\"fenrodorsync\":\"EndSync\"}\0");
+                stream.Write(packets, 0, packets.Length);
+                string first, second;
+                Assert.True(received.TryTake(out first, 5000));
+                Assert.True(received.TryTake(out second, 5000));
+                Assert.Equal("CONNECTED\0", first);
+                Assert.Equal("fenrodorsync={\"fenrodorsync\":\"EndSync\"}\0", second);
+            }
+        }
+
+        [Fact]
+        public void SyncCommandsWaitInTheQueueWhileTheSyncSideIsDown_OtherPacketsStillGo()
+        {
+            using (TcpClient serviceSide = ConnectToService())
+            {
+                Constants.FenroDorSync_Socket_Connected = false;
+
+                Assert.False(SocketEngine.Send("mfwtosync=pause"));
+                Assert.False(SocketEngine.Send("mfwtosync=resume"));
+                Assert.Equal(new[] { "mfwtosync=pause", "mfwtosync=resume" }, Constants.FenroDorSync_Events.ToArray());
+
+                Assert.True(SocketEngine.Send("MFW is Alive"));
+                Assert.Equal("MFW is Alive", ReadPacket(serviceSide.GetStream()));
+            }
+        }
+
+        [Fact]
+        public void WithTheServiceGoneASendFailsAndReconnectsOnce()
+        {
+            TcpClient serviceSide = ConnectToService();
+            SocketEngine.Disconnect();
+            serviceSide.Close();
+
+            Assert.False(SocketEngine.Send("MFW is Alive"));
+            Assert.False(SocketEngine.Send("MFW is Alive"));
+            Assert.Equal(2, SocketEngine.connectCountToService);
+
+            Task<TcpClient> accept = service.AcceptTcpClientAsync();
+            Assert.True(accept.Wait(5000), "the failed send did not reconnect");
+            accept.Result.Close();
+        }
+    }
+}
