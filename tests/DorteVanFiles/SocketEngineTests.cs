@@ -16,7 +16,8 @@ namespace FenroDor.Tests.DorteVanFiles
     /// The static DorteVan.SocketEngine, the client's link to the local service, against a listener on
     /// this machine standing for the service.
     /// </summary>
-    [Collection("DorteVan statics")]
+    // The local service's own tests listen on the same port.
+    [Collection("Local service port")]
     public class SocketEngineTests : IDisposable
     {
         private readonly TcpListener service;

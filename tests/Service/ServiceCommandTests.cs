@@ -7,6 +7,7 @@ using Xunit;
 
 namespace FenroDor.Tests.Service
 {
+    [Collection("Local service port")]
     public class ServiceCommandTests
     {
         /// <summary>Starts and stops the service the way the service host does.</summary>
