@@ -5,7 +5,6 @@ using System.Text;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using SeldaTra;
-using DrareTo;
 using System.Windows;
 using DorteVan.Data;
 

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Data;
 using System.Web;
 using DorteVan.WPFWindow;
-using DrareTo;
 using SeldaTra;
 using Constants = SeldaTra.Constants;
 

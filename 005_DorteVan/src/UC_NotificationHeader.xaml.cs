@@ -10,7 +10,6 @@ using CefSharp;
 using System.Windows.Threading;
 using System.Media;
 using System.Web;
-using DrareTo;
 
 namespace DorteVan
 {

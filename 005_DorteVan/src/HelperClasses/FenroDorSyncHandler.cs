@@ -1,6 +1,5 @@
 #region NameSpaces Used
 
-using DrareTo;
 using SeldaTra;
 using System;
 using System.Collections;
