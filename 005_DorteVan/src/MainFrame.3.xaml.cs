@@ -417,9 +417,9 @@ namespace DorteVan
                         if (!ISSearchCall)
                         {
                             //Notify the completed handler after all the Teams have been retrieved.
-                            if (ahj != null)
+                            if (ALLTeamCompleted != null)
                             {
-                                ahj(this, null);
+                                ALLTeamCompleted(this, null);
                             }
                             //Add the Teams to the header menus.
                             addTeamToHeaderMenu();

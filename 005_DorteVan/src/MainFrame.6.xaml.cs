@@ -40,6 +40,8 @@ namespace DorteVan
     {
         #region INotifyPropertyChanged Members
 
+        private PropertyChangedEventHandler ahk;
+
         /// <summary>
         /// Handlers are held in the field ahk, through which OnPropertyChanged raises.
         /// </summary>

@@ -115,11 +115,11 @@ namespace DorteVan
                 {
                     if (row.Count() == mainFrame.fileSyncControl.mdtSyncDirectoryListing.Rows.Count)
                     {
-                        mainFrame.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.FenroDor_tray_Error; //change the try icon to Error status
+                        mainFrame.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.FenroDor_tray_Error; //change the try icon to Error status
                     }
                     else
                     {
-                        mainFrame.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.FenroDor_tray_Problem; //change the tray Icon
+                        mainFrame.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.FenroDor_tray_Problem; //change the tray Icon
                     }
                 }
 
@@ -172,7 +172,7 @@ namespace DorteVan
                     if (mainFrame.Mainframe.SyncTaskBarIconHandle != null && mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync != null)
                     {
                         mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.ToolTipText = "Connecting...";
-                        mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.FenroDor_SYNC_tray;
+                        mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.FenroDor_SYNC_tray;
                     }
 
                     mainFrame.FileSyncStatusActivity.lblSyncStatus.Text = "Connecting...";
@@ -189,7 +189,7 @@ namespace DorteVan
                     if (mainFrame.Mainframe.SyncTaskBarIconHandle != null && mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync != null)
                     {
                         mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.ToolTipText = Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS;
-                        mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.sync4;
+                        mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.sync4;
                     }
 
                 }
@@ -208,7 +208,7 @@ namespace DorteVan
                 mainFrame.SyncdispatcherTimer.Stop();
                 if (mainFrame.Mainframe.SyncTaskBarIconHandle != null && mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync != null)
                 {
-                    mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.FenroDor_tray_Paused;
+                    mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.FenroDor_tray_Paused;
                 }
                 Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = "Sync Paused";
                 if (mainFrame.ISSyncDiskSpaceLimitCheck && (mainFrame.GetFenroDorFileLocalDriveSyncSpace() <= mainFrame.SyncDiskSpaceLimit))
@@ -239,7 +239,7 @@ namespace DorteVan
             mainFrame.SyncdispatcherTimer.Stop();
             if (mainFrame.Mainframe.SyncTaskBarIconHandle != null && mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync != null)
             {
-                mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.FenroDor_SYNC_tray;
+                mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.FenroDor_SYNC_tray;
                 mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.ToolTipText = "FenroDor for Windows";
             }
         }
@@ -251,7 +251,7 @@ namespace DorteVan
                 Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = "Up to date";
                 if (mainFrame.Mainframe.SyncTaskBarIconHandle != null && mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync != null)
                 {
-                    mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.sync6_done;
+                    mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.sync6_done;
                 }
 
                 mainFrame.FileSyncStatusActivity.lblSyncStatus.Text = "Up to date";
@@ -274,7 +274,7 @@ namespace DorteVan
             {
                 if (mainFrame.Mainframe.SyncTaskBarIconHandle != null && mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync != null)
                 {
-                    mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Resources.sync4;
+                    mainFrame.Mainframe.SyncTaskBarIconHandle.MyNotifyIconSync.Icon = Properties.Resources.sync4;
                 }
 
                 if (MainFrame.currentSyncingFolder_Name.Length > 0)
@@ -690,7 +690,7 @@ namespace DorteVan
             {
                 if (mainFrame != null)
                 {
-                    mainFrame.mainApplicationWindowObject.MyNotifyIcon.Icon = Resources.FenroDor_Offline;
+                    mainFrame.mainApplicationWindowObject.MyNotifyIcon.Icon = Properties.Resources.FenroDor_Offline;
                     Uri offlineIconUri = new Uri("pack://application:,,,/Resources/Common/FenroDor_Offline.ico", UriKind.RelativeOrAbsolute);
                     mainFrame.mainApplicationWindowObject.Icon = BitmapFrame.Create(offlineIconUri);
                     // Presence is refreshed only in logged-in state 1. A failure there is
@@ -718,7 +718,7 @@ namespace DorteVan
             {
                 if (mainFrame != null)
                 {
-                    mainFrame.mainApplicationWindowObject.MyNotifyIcon.Icon = Resources.FenroDor;
+                    mainFrame.mainApplicationWindowObject.MyNotifyIcon.Icon = Properties.Resources.FenroDor;
                     Uri offlineIconUri = new Uri("pack://application:,,,/Resources/Common/FenroDor.ico", UriKind.RelativeOrAbsolute);
                     mainFrame.mainApplicationWindowObject.Icon = BitmapFrame.Create(offlineIconUri);
                     mainFrame.RefreshCurrentTabChatScreen();

@@ -34,15 +34,15 @@ namespace DorteVan
             {
                 // Nothing is done unless the user is logged in. This makes the NotLoggedIn branch
                 // below unreachable, and the first ternary always picks its first text.
-                if (mainFrame != null && Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+                if (mainFrame != null && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                 {
                     mainFrame.isSocketAvailable = true;
                     if (!MainFrame.isFenroDorSyncConfigured)
                     {
-                        Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = (Constants.loggedInState == StaticLoggedInState.LoggedInValue) ?
+                        Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = (Constants.loggedInState == Constants.LoginStatus.LOGGED_IN) ?
                             "Configure Sync to start syncing" : "Not Syncing. Please login to start syncing.";
                     }
-                    else if (Constants.loggedInState == StaticLoggedInState.NotLoggedInValue)
+                    else if (Constants.loggedInState == Constants.LoginStatus.LOGGED_OUT)
                     {
                         Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = "Not Syncing. Please login to start syncing.";
                     }
@@ -274,7 +274,7 @@ namespace DorteVan
         {
             try
             {
-                if (mainFrame != null && mainFrame.pushChannel != null && Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+                if (mainFrame != null && mainFrame.pushChannel != null && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                 {
                     Helper.WriteToLogFile("-------Calling setGridNetworkUnavailableVisibilityBasedOnRetryTimer from ShowNetworkUnavailableGrid", LoggingLevel.Level_1);
                     mainFrame.setGridNetworkUnavailableVisibilityBasedOnRetryTimer();
@@ -322,7 +322,7 @@ namespace DorteVan
 
                     #region Start Sync
 
-                    if (MainFrame.isFenroDorSyncConfigured && !Helper.IsFenroDorSyncRunning() && Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+                    if (MainFrame.isFenroDorSyncConfigured && !Helper.IsFenroDorSyncRunning() && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                     {
                         mainFrame.Dispatcher.BeginInvoke((Action)delegate
                         {
@@ -333,7 +333,7 @@ namespace DorteVan
                       
                     }
                     //added for notifiy the service for session cookie 
-                    else if (MainFrame.isFenroDorSyncConfigured && Helper.IsFenroDorSyncRunning() && Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+                    else if (MainFrame.isFenroDorSyncConfigured && Helper.IsFenroDorSyncRunning() && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                     {
                         // The first pass with an empty previousCookie only records the session ID.
                         // A reset is sent only when the ID changes after that, in the form
@@ -425,7 +425,7 @@ namespace DorteVan
                                 Helper.WriteToLogFile("showChatRetryTimeAnimationTimer.Stop()----7", LoggingLevel.Level_1);
                                 mainFrame.showChatRetryTimeAnimationTimer.Stop();
 
-                                if (Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+                                if (Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                                 {
                                     Helper.WriteToLogFile("Calling  Hyperlink_Click() from showChatRetryTimeAnimationTimer_Tick", LoggingLevel.Level_3);
                                     // Incremented before the reconnect, so the third attempt takes
@@ -583,7 +583,7 @@ namespace DorteVan
                     {
                         // On a good connect the session is revalidated only when the user is
                         // logged in and a push channel exists.
-                        if (mainFrame.pushChannel != null && Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+                        if (mainFrame.pushChannel != null && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                         {
                             Helper.WriteToLogFile("SocketEngine_socketConnectedEvent calling InvalidSessionHandler_invalidSessionEvent----2", LoggingLevel.Level_1);
                             mainFrame.pushChannel.InvalidSessionHandler_invalidSessionEvent(null);
@@ -783,7 +783,7 @@ namespace DorteVan
             // a reconnect sets it back to true first, the offline UI is skipped.
             SocketEngine.isConnected = false; 
 
-            if (Constants.loggedInState == StaticLoggedInState.LoggedInValue)
+            if (Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
             {
                 mainFrame.Dispatcher.BeginInvoke((Action)delegate
                 {

@@ -236,14 +236,14 @@ namespace DorteVan
             try
             {
                 //init smiley 
-                this.smileyMapping = new List<string>(File.ReadAllLines(Assembly.GetExecutingAssembly().Location + "/../Resources/emoji_symbols_map.txt"));
+                smileyMapping = new List<string>(File.ReadAllLines(Assembly.GetExecutingAssembly().Location + "/../Resources/emoji_symbols_map.txt"));
 
                 
                 Constants.EMOJITABLE = new DataTable();
                 Constants.EMOJITABLE = AddColumnsToDT("blackimage", Constants.EMOJITABLE, "");
                 Constants.EMOJITABLE = AddColumnsToDT("emojiname", Constants.EMOJITABLE, "");
 				Constants.EMOJITABLE = AddColumnsToDT("colorimage", Constants.EMOJITABLE, "");
-                foreach (string sym in this.smileyMapping)
+                foreach (string sym in smileyMapping)
                 {
                     // For "b.png=smile=c.png" this gives black "b.png", name "smile" and colour
                     // "c.png". A line with fewer than three parts throws, which ends the loop and
@@ -588,7 +588,7 @@ namespace DorteVan
 
                 // setting others
 
-                string LoggedInUser = DocUserConfig.document.LoggedInUser;
+                int LoggedInUser = DocUserConfig.document.LoggedInUser;
                 bool RemenberLoginData = DocUserConfig.document.RemenberLoginData;
 
                 hyperRealTimeChat = DocUserConfig.document.hyperRealTimeChat;

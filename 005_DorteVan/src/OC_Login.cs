@@ -1073,7 +1073,7 @@ namespace DorteVan
                 else
                 {
                     Fill_DataCheckMultiDomain();
-                    if (Constants.loggedInState != (int)MangoConstants.LOGGEDINSTATE.LOGGEDIN)
+                    if (Constants.loggedInState != Constants.LoginStatus.LOGGED_IN)
                     {
                         GetDomains();
                     }
@@ -1458,7 +1458,7 @@ namespace DorteVan
         {
             oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                if (Constants.loggedInState == (int)MangoConstants.LOGGEDINSTATE.LOGGEDIN)
+                if (Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                 {
                     UnBlockUI();
 

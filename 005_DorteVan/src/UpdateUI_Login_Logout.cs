@@ -1,3 +1,4 @@
+using static DorteVan.FileUtilities;
 using GalaSoft.MvvmLight.Command;
 using DorteVan.HelperClasses;
 using SeldaTra;

@@ -22,6 +22,7 @@ namespace CefSharp
 
     public class BrowserSettings
     {
+        public bool ApplicationCacheDisabled { get; set; }
         public bool HistoryDisabled { get; set; }
         public bool PageCacheDisabled { get; set; }
         public bool WebSecurityDisabled { get; set; }

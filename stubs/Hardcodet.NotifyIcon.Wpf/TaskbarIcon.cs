@@ -1,14 +1,12 @@
 // Stand-in for Hardcodet.NotifyIcon.Wpf (not served). The tray icon itself is the served H.NotifyIcon.Wpf
 // TaskbarIcon, which does the work (icon, tooltip, context menu, tray mouse events, custom balloons and
 // their routed events); this class only adds the members DorteVan calls under their Hardcodet names.
+// H.NotifyIcon.Wpf itself claims the XAML namespace http://www.hardcodet.net/taskbar, so the XAML files
+// reach this class by its CLR namespace.
 using System;
 using System.Windows;
-using System.Windows.Markup;
 using System.Windows.Threading;
 using H.NotifyIcon.Core;
-
-[assembly: XmlnsDefinition("http://www.hardcodet.net/taskbar", "Hardcodet.Wpf.TaskbarNotification")]
-[assembly: XmlnsPrefix("http://www.hardcodet.net/taskbar", "tb")]
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
@@ -23,6 +21,19 @@ namespace Hardcodet.Wpf.TaskbarNotification
     public class TaskbarIcon : H.NotifyIcon.TaskbarIcon
     {
         private DispatcherTimer restartedCloseTimer;
+
+        /// <summary>
+        /// The icon shows as soon as the control is made, also when it is in no window (as the
+        /// sync icon's control is).
+        /// </summary>
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            if (!IsCreated)
+            {
+                ForceCreate(false);
+            }
+        }
 
         /// <summary>Shows a standard balloon tip with a title and a text.</summary>
         public void ShowBalloonTip(string title, string message, BalloonIcon symbol)
