@@ -26,7 +26,6 @@ using DorteVan.Data;
 using DrareTo;
 using Hardcodet.Wpf.TaskbarNotification;
 using DorteVan.WPFWindow;
-using DorteVan.GCMServer;
 
 #endregion
 
@@ -40,6 +39,8 @@ namespace DorteVan
     public partial class MainFrame : System.Windows.Controls.UserControl, INotifyPropertyChanged, IDisposable
     {
         #region INotifyPropertyChanged Members
+
+        private PropertyChangedEventHandler ahk;
 
         /// <summary>
         /// Handlers are held in the field ahk, through which OnPropertyChanged raises.
