@@ -18,7 +18,7 @@ namespace DorteVan
     public partial class AdhocHuddleWindow : Window, IDisposable
     {
         public MainFrame mainFrameControl;
-        public ResourceBundle resBundle = ResourceBundle.GetInstance();
+        public SeldaTra.ResourceBundle resBundle = SeldaTra.ResourceBundle.GetInstance();
         private delegate void DoWorkDelegate();
         private delegate void DoWorkTwoArgDelegate(string pstrhuddleName, string pstrUSERIDs, string conversationID, string pConversationScreenName);
         private delegate void DoWorkTwoArgUpdateDelegate(Boolean psuccess, string pstrUSERIDs, ConversationData conversation);

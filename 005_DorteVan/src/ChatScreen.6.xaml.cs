@@ -362,6 +362,26 @@ namespace DorteVan
 
         #region Acknowledgements
 
+        /// <summary>
+        /// The acknowledgement request window for the next message.
+        /// </summary>
+        private void gridChatAcknowledgement_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            Acknowledgement.ChatAcknowledgement window = new Acknowledgement.ChatAcknowledgement(this);
+            window.Owner = Window.GetWindow(this);
+            window.ShowDialog();
+        }
+
+        /// <summary>
+        /// The header shows whether the next message asks for an acknowledgement.
+        /// </summary>
+        public void SetActType()
+        {
+            bool required = !string.IsNullOrEmpty(IsAcknowledgementRequired) && IsAcknowledgementRequired.ToUpper() == "TRUE";
+            ImgAcknowledgementRequired.Visibility = required ? Visibility.Visible : Visibility.Collapsed;
+            gridChatAcknowledgement.ToolTip = required ? (AcknowledgementType == "D" ? "Acknowledgement by initials requested" : "Acknowledgement by tap requested") : "Request acknowledgement";
+        }
+
         public bool IsAckRequired(MessageData message)
         {
             return message != null && message.is_ack_required != null && message.is_ack_required.ToUpper() == "TRUE";

@@ -356,18 +356,21 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// The presence dot of a member: online, busy, idle, else offline.
+        /// The presence dot of a member, by the presence ids the acknowledgement report also reads
+        /// (3 online, 4 busy, 6 idle, 7 mobile, else offline).
         /// </summary>
         public void SetPresenceImageToControl(Image image, string presenceOptionID, string presenceString)
         {
             string state = (presenceString ?? string.Empty).ToLower();
             string file;
-            if (presenceOptionID == "1" || state == "online" || state == "online on mobile")
+            if (presenceOptionID == "3" || state == "online")
                 file = "chat_online.png";
-            else if (presenceOptionID == "2" || state == "busy")
+            else if (presenceOptionID == "4" || state == "busy")
                 file = "chat_busy.png";
-            else if (presenceOptionID == "3" || state == "idle")
+            else if (presenceOptionID == "6" || state == "idle")
                 file = "chat_idle.png";
+            else if (presenceOptionID == "7" || state == "online on mobile")
+                file = "chat_mobile.png";
             else
                 file = "chat_offline.png";
             image.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/UserControl/" + file));

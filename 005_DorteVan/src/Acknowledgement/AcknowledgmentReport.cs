@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using DorteVan.Data;
 using DorteVan.Properties;
-using DorteVan.Service;
 using SeldaTra;
 
 namespace DorteVan.Acknowledgement
@@ -44,19 +43,19 @@ namespace DorteVan.Acknowledgement
             // team wording; all-acked uses its own text instead of "n of n".
             if (TotalAcknowlegedCount > 1 || conversation.type == "groupchat")
             {
-                text = AcknowlegedCount.Equals(TotalAcknowlegedCount) ? Resources.AckStatusReportForAllAcked : string.Format(Resources.AckStatusReportForTeam, AcknowlegedCount, TotalAcknowlegedCount);
+                text = AcknowlegedCount.Equals(TotalAcknowlegedCount) ? Properties.Resources.AckStatusReportForAllAcked : string.Format(Properties.Resources.AckStatusReportForTeam, AcknowlegedCount, TotalAcknowlegedCount);
             }
             else if (AcknowlegedCount == 1 && conversation.type == "chat")
             {
                 if (chatMessageControl is UC_ChatReceiveMessageControl)
                 {
-                    text = string.Format(Resources.AckStatusReportForSelf);
+                    text = string.Format(Properties.Resources.AckStatusReportForSelf);
                 }
                 else if (chatMessageControl is UC_ChatSendMessageControl)
                 {
                     // Uses only the first word of the other user's name, e.g. "Ann Lee" gives
                     // "Ann".
-                    text = string.Format(Resources.AckStatusReport, conversation.userName.Split(' ').FirstOrDefault());
+                    text = string.Format(Properties.Resources.AckStatusReport, conversation.userName.Split(' ').FirstOrDefault());
                 }
             }
 
@@ -65,7 +64,7 @@ namespace DorteVan.Acknowledgement
 
         public void GetAcknowledgementReport(string lstrMessagesJson, ChatAcknowledgmentReport chatAcknowledgmentReport)
         {
-            DataSet ds = SeldaTra.FenroDorJsonConnector.GetDataSetFromJSON(lstrMessagesJson, "ms_response");
+            DataSet ds = FenroDorJsonConnector.GetDataSetFromJSON(lstrMessagesJson, "ms_response");
             if (ds != null)
             {
                 AcknowledgedUsers = ds.Tables["acknowledge_users"];

@@ -15,7 +15,7 @@ namespace DorteVan.Acknowledgement
 
         public ChatScreen CurrentChatScreen { get; set; }
 
-        public ResourceBundle ResBundle = ResourceBundle.GetInstance();
+        public SeldaTra.ResourceBundle ResBundle = SeldaTra.ResourceBundle.GetInstance();
 
         /// <summary>
         /// Expects a non-null chat screen; InitUI tolerates null, but btnOk_Click dereferences it

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Data;
 using System.Windows.Resources;
-using DorteVan.Service;
 using SeldaTra;
 
 namespace DorteVan.Acknowledgement
