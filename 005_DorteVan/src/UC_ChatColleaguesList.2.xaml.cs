@@ -15,8 +15,6 @@ using Point = System.Windows.Point;
 using System.Windows.Threading;
 using System.Windows.Documents;
 using System.Web;
-using CefSharp;
-using CefSharp.Wpf;
 using System.Collections.Generic;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Net.NetworkInformation;

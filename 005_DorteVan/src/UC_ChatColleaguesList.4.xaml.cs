@@ -1,11 +1,6 @@
-using CefSharp;
 using GalaSoft.MvvmLight.Messaging;
 using DorteVan.Data;
-using DorteVan.Notifications;
-using DorteVan.Popups;
-using DrareTo.Utilities;
 using SeldaTra;
-using Polenter.Serialization;
 using System;
 using System.Data;
 using System.Linq;

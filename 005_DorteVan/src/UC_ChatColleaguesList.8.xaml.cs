@@ -8,15 +8,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.JSONParser;
 using SeldaTra;
-using DorteVan.Automation;
+using static SeldaTra.Constants;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Timers;
-using Utility.Logger;
 using System.Windows.Media.Effects;
 
 namespace DorteVan
@@ -430,7 +428,6 @@ namespace DorteVan
 
         #endregion Network Change
 
-        delegate void UpdaterDelegate();
         /// <summary>
         /// Marks every one-to-one contact offline, first in the master list and then in the
         /// filtered list. Each section is guarded by its own flag and lock, so a call made while

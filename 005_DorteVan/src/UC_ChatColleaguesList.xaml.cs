@@ -32,8 +32,11 @@ namespace DorteVan
 
         private System.Timers.Timer _errorDisplayTimer;
         private DataView dv_master;
-        public event CustomChatTeamCompletedHandler CustomChatTeamCompleted;
-        public event OutlookContactsCompletedHandler OutlookContactsCompleted;
+        public event CustomChatTeamCompletedHandler CustomChatTeamCompleted { add { aij += value; } remove { aij -= value; } }
+        public event OutlookContactsCompletedHandler OutlookContactsCompleted { add { aik += value; } remove { aik -= value; } }
+        private CustomChatTeamCompletedHandler aij;
+        private OutlookContactsCompletedHandler aik;
+        private ColleaguesListFetched ail;
         public bool autoFetchContact_Google = true;
         public bool autoFetchContact_Linkedin = true;
         public bool autoFetchContact_Outlook = false;
@@ -83,17 +86,12 @@ namespace DorteVan
         private bool openPopup;
         private DataTable teamTable;
         private DataTable peopleTable;
-        public ResourceBundle resBundle = ResourceBundle.GetInstance();
+        public SeldaTra.ResourceBundle resBundle = SeldaTra.ResourceBundle.GetInstance();
 
         #endregion Variable declaration
 
         #region delegates
 
-        public delegate void CustomChatTeamCompletedHandler(string message);
-
-        public delegate void OutlookContactsCompletedHandler(string message);
-
-        public delegate void UpdaterDelegateDatacontext(bool refersh);
 
         #endregion delegates
         #region Thread Variables
@@ -107,7 +105,6 @@ namespace DorteVan
 
         #region Delegates Declaration
 
-        private delegate void ColleaguesListFetched(object sender, string message);
 
         #endregion
 

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Threading;
 using System.Windows.Media.Animation;
 using Newtonsoft.Json;
-using FenroDorJsonConnect;
 using SeldaTra;
 using System.Windows.Automation;
 
