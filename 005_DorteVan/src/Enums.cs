@@ -54,6 +54,15 @@ namespace DorteVan
     }
 
     /// <summary>
+    /// Constants.loggedInState as the colleague list's picture refresh tests it.
+    /// </summary>
+    public enum eUserState
+    {
+        eUserState_Loggedout = Constants.LoginStatus.LOGGED_OUT,
+        eUserState_Loggedin = Constants.LoginStatus.LOGGED_IN
+    }
+
+    /// <summary>
     /// A file or folder queued for download, the counterpart of UploadFilesorFolderList.
     /// </summary>
     public class DownloadFilesorFolderList

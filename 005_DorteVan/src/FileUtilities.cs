@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.IO;
 using System.Net;
 using Polenter.Serialization;
 using SeldaTra;
@@ -95,6 +96,32 @@ namespace DorteVan
             catch (Exception objException)
             {
                 Helper.WriteToLogFile("FileUtilities.UploadFiles " + objException.Message, LoggingLevel.Error, null, true);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Downloads the file at the address to the local path (chat media, pictures). A cancelled or failed
+        /// download is reported and gives false.
+        /// </summary>
+        public bool DownloadFile(string lstrSourceFile, string lstrFullDestinationFilePath, ref BackgroundWorker pobjBackgroundWorker, bool pisRefreshlist = false)
+        {
+            int versionNo;
+            try
+            {
+                FenroDorJsonConnector objFenroDorJsonConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
+                string result = objFenroDorJsonConnector.DownloadFile(lstrSourceFile, lstrFullDestinationFilePath, out versionNo, ref pobjBackgroundWorker);
+                if (result.ToUpper() == "REQUESTCANCELED" || result.ToUpper() == "ERROR" || result.Contains("404"))
+                {
+                    string lstrFileName = Path.GetFileName(lstrFullDestinationFilePath);
+                    ConnectorHelper.ShowMessage("An unknown error has occurred. The file '" + lstrFileName + "' could not be downloaded. Please try again", "Connection Failed", "OK", "Error", MainFrameControl.mainApplicationWindowObject);
+                    return false;
+                }
+                return true;
+            }
+            catch (Exception objException)
+            {
+                Helper.WriteToLogFile("FileUtilities.DownloadFile " + objException.Message, LoggingLevel.Error, null, true);
                 throw;
             }
         }
