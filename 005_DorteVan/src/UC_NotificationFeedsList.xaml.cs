@@ -55,6 +55,32 @@ namespace DorteVan
         {
             InitializeComponent();
             lstNotificationFeeds.ItemsSource = notificationControlCollection;
+            IsVisibleChanged += UC_NotificationFeedsList_IsVisibleChanged;
+        }
+
+        /// <summary>
+        /// The Updates tab shown while signed in with nothing listed yet asks for the feeds.
+        /// </summary>
+        private void UC_NotificationFeedsList_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (IsVisible && notificationControlCollection.Count == 0 && !isFeedRequestRunning)
+            {
+                ShowMangoNotificationFeedTab(string.Empty, 0, lastFeed_updated_at);
+            }
+        }
+
+        /// <summary>
+        /// MainFrame's empty-updates panel shows while nothing is listed; the push channel asks for the
+        /// feeds again on its heartbeat while it shows.
+        /// </summary>
+        private void ShowEmptyPanel()
+        {
+            if (MainFrameControl != null)
+            {
+                bool isEmpty = notificationControlCollection.Count == 0;
+                MainFrameControl.emptyNotificationPanel.Visibility = isEmpty ? Visibility.Visible : Visibility.Collapsed;
+                MainFrameControl.txtNotificationMessage.Text = isEmpty ? "No updates to show." : string.Empty;
+            }
         }
 
         #region Fetch feeds
@@ -75,6 +101,10 @@ namespace DorteVan
                 NotificationRequestRetryTimer = pintRetryCount;
                 isFeedRequestRunning = true;
                 feedsProgressBar.Visibility = Visibility.Visible;
+                if (notificationControlCollection.Count == 0)
+                {
+                    MainFrameControl.gridFetchWaitingAnimation.Visibility = Visibility.Visible;
+                }
                 FenroDorJsonConnector connector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
                 connector.NotificationFeedListResponseEvent += OnNotificationFeedListResponse;
                 switch (selectedFilter)
@@ -129,6 +159,7 @@ namespace DorteVan
             {
                 isFeedRequestRunning = false;
                 feedsProgressBar.Visibility = Visibility.Collapsed;
+                MainFrameControl.gridFetchWaitingAnimation.Visibility = Visibility.Collapsed;
                 MainFrameControl.notificationheaderControl.imgRefresh.IsEnabled = true;
                 bool isFirstPage = offset == string.Empty || offset == "0";
 
@@ -145,6 +176,7 @@ namespace DorteVan
                     {
                         ShowMangoNotificationFeedTab(offset, NotificationRequestRetryTimer + 1, lastFeed_updated_at);
                     }
+                    ShowEmptyPanel();
                     return;
                 }
 
@@ -189,7 +221,7 @@ namespace DorteVan
                     MainFrameControl.headertabUserControl.UnreadFeedsCountBorder.Visibility = (unreadCount == "0" || unreadCount == string.Empty) ? Visibility.Hidden : Visibility.Visible;
                 }
 
-                txtNoFeeds.Visibility = notificationControlCollection.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                ShowEmptyPanel();
                 setMarkAllAsReadMenu();
                 LoadFeedImages(imageParamList);
             }
@@ -231,7 +263,7 @@ namespace DorteVan
                         uc.imgCloseEvent.Visibility = Visibility.Visible;
                         notificationControlCollection.Insert(position++, uc);
                     }
-                    txtNoFeeds.Visibility = notificationControlCollection.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                    ShowEmptyPanel();
                     LoadFeedImages(imageParamList);
                 }
                 catch (Exception ex)
@@ -347,7 +379,7 @@ namespace DorteVan
             uc.MouseEnter += notificationControl_MouseEnter;
             notificationControlCollection.Insert(GetSPDCount(notificationControlCollection), uc);
             MyFeedsCount++;
-            txtNoFeeds.Visibility = Visibility.Collapsed;
+            ShowEmptyPanel();
             setMarkAllAsReadMenu();
         }
 
@@ -609,7 +641,7 @@ namespace DorteVan
         public void setItemSource()
         {
             lstNotificationFeeds.ItemsSource = notificationControlCollection;
-            txtNoFeeds.Visibility = notificationControlCollection.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+            ShowEmptyPanel();
         }
 
         #endregion
@@ -729,7 +761,6 @@ namespace DorteVan
             MyFeedsCount = 0;
             lintFinalRowCount = 0;
             lastFeed_updated_at = string.Empty;
-            txtNoFeeds.Visibility = Visibility.Collapsed;
         }
     }
 }
