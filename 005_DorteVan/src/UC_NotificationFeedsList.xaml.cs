@@ -180,6 +180,12 @@ namespace DorteVan
                     return;
                 }
 
+                // The mentions in the listed feeds ("@[Human][user](id)") come as a table of their own,
+                // which MainFrame merges into the mention tags the feed texts are shown with.
+                if (feedsDataSet.Tables.Contains("mention_tags"))
+                {
+                    MainFrameControl.MentionTagsFromNotifications = feedsDataSet.Tables["mention_tags"].Copy();
+                }
                 List<NotificationFeedData> feeds = NotificationFeedData.FromResponse(feedsDataSet, "feeds");
                 if (isFirstPage)
                 {
