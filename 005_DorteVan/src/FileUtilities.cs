@@ -21,6 +21,7 @@ namespace DorteVan
         public static Dictionary<string, string> FenrodorUniqueChatID = new Dictionary<string, string>();
         public static Dictionary<string, ArrayList> FenrodorSyncedFolderList = new Dictionary<string, ArrayList>();
         public static Dictionary<string, ArrayList> FenrodorSyncedDeleteFolderList = new Dictionary<string, ArrayList>();
+        public static List<string> FenrodorDirtyConversationList = new List<string>();
 
         public FileUtilities(MainFrame pobjMainfrme)
         {

@@ -488,32 +488,29 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// Sync can start: signed in, sync allowed for the user and the domain, not a guest, and
-        /// enough room on the disk; otherwise the reason is shown over the given window.
+        /// Sync can start: signed in, a network user (not a guest), sync enabled for the user, and
+        /// enough room on the disk; otherwise the reason is shown over the given window
+        /// (showUpgradeToEnterpriserVersionMessage options 2 and 3).
         /// </summary>
         public bool CheckAllSyncCondition(Window windowObject)
         {
-            string message = null;
             if (Constants.loggedInState != 1 || mainFrame.CurrentSite == null)
             {
-                message = "Please sign in to sync.";
-            }
-            else if (mainFrame.CurrentSite.userType == "G")
-            {
-                message = "Guest users can't sync files.";
-            }
-            else if (!mainFrame.CurrentSite.domainenable_sync || !mainFrame.CurrentSite.userenable_sync)
-            {
-                message = "Sync is not enabled for your account. Please contact your administrator.";
-            }
-            else if (mainFrame.ISSyncDiskSpaceLimitCheck && GetFenroDorFileLocalDriveSyncSpace() < mainFrame.SyncDiskSpaceLimit)
-            {
-                ShowLowSyncSpaceDialogue();
                 return false;
             }
-            if (message != null)
+            if (mainFrame.CurrentSite.userType == "G")
             {
-                ConnectorHelper.ShowMessage(message, Constants.STR_APPLICATION_TITLE, Constants.STR_BUTTON_OK, Constants.STR_ERROR, windowObject);
+                mainFrame.showUpgradeToEnterpriserVersionMessage(windowObject, 2);
+                return false;
+            }
+            if (string.Equals(mainFrame.CurrentSite.userenable_sync, "false", StringComparison.OrdinalIgnoreCase))
+            {
+                mainFrame.showUpgradeToEnterpriserVersionMessage(windowObject, 3);
+                return false;
+            }
+            if (mainFrame.ISSyncDiskSpaceLimitCheck && GetFenroDorFileLocalDriveSyncSpace() < mainFrame.SyncDiskSpaceLimit)
+            {
+                ShowLowSyncSpaceDialogue();
                 return false;
             }
             return true;

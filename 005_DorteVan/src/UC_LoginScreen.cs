@@ -1,6 +1,9 @@
 using CefSharp.Wpf;
+using FenroDorCommons.Interfaces;
 using FenroDorCommons.Model;
 using DrareTo;
+using GalaSoft.MvvmLight.Messaging;
+using Unity;
 using SeldaTra;
 using Microsoft.Win32;
 using System;
@@ -37,6 +40,10 @@ namespace DorteVan
 
             InitializeComponent();
             refreshResourceBundleUI();
+            // The sign-up wizard hands its result back here: sign in with it, or come back to
+            // this window.
+            Messenger.Default.Register<LoginDataModel>(this, CallLogin);
+            Messenger.Default.Register<SignupController>(this, SignupModuleExit);
             if (DocUserConfig.document.RemenberLoginData)
             {
                 chkboxRemember.IsChecked = true;
@@ -714,16 +721,16 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// Sign up: the sign-up wizard, talking to the server through this program's connector.
+        /// </summary>
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                string lstrURL = "http://www.fenrodor.example/pricing";
-                ProcessStartInfo psi = new ProcessStartInfo()
-                {
-                    FileName = lstrURL
-                };
-                Process.Start(psi);
+                IUnityContainer container = new UnityContainer();
+                container.RegisterType<IMangoDataService, FenroDorJsonConnector>();
+                new SignupController(container).ShowInitialSignupWindow();
             }
             catch (Exception ex)
             {
