@@ -116,8 +116,8 @@ namespace DorteVan
             OutlookContactsCompletedHandler outlookContactsHandler = UC_ChatColleaguesList_OutlookContactsCompleted;
             // Adds this instance's own completion handler only if it is not already in the
             // invocation list, so it is never subscribed twice.
-            if (OutlookContactsCompleted == null ||
-                !OutlookContactsCompleted.GetInvocationList().Contains(outlookContactsHandler))
+            if (aik == null ||
+                !aik.GetInvocationList().Contains(outlookContactsHandler))
             {
                 OutlookContactsCompleted += outlookContactsHandler;
             }
