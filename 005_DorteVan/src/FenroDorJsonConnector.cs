@@ -483,6 +483,13 @@ namespace DorteVan
 
                     }
 
+                    // The queued request that met the expired session goes back on the queue with
+                    // the new cookie. It is marked as a retry, so a second 401 does not relogin again.
+                    if (associateObject != null && associateObject.requestData != null)
+                    {
+                        ResendAfterReLogin(associateObject);
+                    }
+
 
             }
             else if (Constants.isInReauthenticationProcess)
@@ -506,6 +513,16 @@ namespace DorteVan
         }
 
 
+
+        internal static void ResendAfterReLogin(SoldaFen request)
+        {
+            SoldaFenWrapper wrapper = SoldaFenWrapper.GetInstance(request.mobjConnector, false, request.mobjConnector.mstrServerURL, request.RequestURL);
+            lock (wrapper.backgroundQueue)
+            {
+                wrapper.backgroundQueue.Enqueue(request);
+            }
+            wrapper.RunBackgroundWorker();
+        }
 
         private void startPushChannelAfterReAuthenticate()
         {

@@ -985,7 +985,7 @@ namespace DorteVan
 
                 // The connector fills most of the values. Its raw XML response is then parsed
                 // again for settings it does not return.
-                strResponse = Connector.getDomainInformation(pstrServerURL + "/api/configuration.xml", out isADDomain, out employeeInvFlag, out domainPreferences, out domain_id, out domain_email_name, out domain_plan, out sso_router_url, out domain_app_type, out setting_delete_chat, out setting_delete_team, out enable_messages, out enable_poll, out enable_question, out enable_status_update, out deleted_at, out profile_label_singular, out profile_label_plural, out huddles, out storage_location, out logged_into_box);
+                strResponse = Connector.getDomainInformation(pstrServerURL + "/api/configuration.xml", out isADDomain, out employeeInvFlag, out domainPreferences, out domain_id, out domain_email_name, out domain_plan, out sso_router_url, out domain_app_type, out setting_delete_chat, out setting_delete_team, out enable_messages, out enable_poll, out enable_question, out enable_status_update, out profile_label_singular, out profile_label_plural, out huddles, out storage_location, out logged_into_box);
                 XmlTextReader rdr1 = new XmlTextReader(new StringReader(strResponse));
                 // DTDs are ignored and no external resolver is used, so parsing the server XML
                 // does not fetch external entities.

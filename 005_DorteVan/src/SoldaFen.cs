@@ -669,7 +669,7 @@ namespace DorteVan
                 //Creating the text that goes shown the top of our post
                 long length = 0;
                 //generate a boundary
-                string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("domainAvailabilityResponse");
+                string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
 
 
                 byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");

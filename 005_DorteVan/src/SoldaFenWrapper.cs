@@ -327,10 +327,10 @@ using System.Net;
                         {
                             isRetry = true;
                             Helper.WriteToLogFile("Calling ReAuthenticate()----1", LoggingLevel.Debugging);
-                            // The cookie returned by re-authentication replaces the global one
-                            // used by later requests. This call itself still returns an empty
+                            // Re-authentication only queues the relogin; the new cookie is set
+                            // when its reply arrives. This call itself still returns an empty
                             // response.
-                            Constants.COOKIE = mobjConnector.ReAuthenticate(lmegRequest, true);
+                            mobjConnector.ReAuthenticate(lmegRequest, true);
                         }
                 }
                 else if (lobjWebException.Response != null && ((HttpWebResponse)lobjWebException.Response).StatusCode == HttpStatusCode.Forbidden)
@@ -785,7 +785,6 @@ using System.Net;
                         {
                             request.requestData.isRetry = true;
                             Helper.WriteToLogFile("Calling ReAuthenticate()----2", LoggingLevel.Debugging);
-                            // Unlike the synchronous path, the returned cookie is not stored here.
                             mobjConnector.ReAuthenticate(request, true);
                         }
                 }
