@@ -103,45 +103,13 @@ namespace DorteVan
             chatScreen.setPresenceImage(statusText, presence.userName ?? conversation.userName, true, presence.activeAt, presence.status);
         }
 
-        /// <summary>
-        /// Live text: "a" inserts the changeset at "from", "d" removes from "to" up to "from",
-        /// "r" replaces "delete" characters at "from" by the changeset.
-        /// </summary>
-        internal static string ApplyChangeSet(string text, MessageData message)
-        {
-            text = text ?? string.Empty;
-            string changeSet = message.hyper_changeSet ?? string.Empty;
-            switch (message.hyper_action)
-            {
-                case "a":
-                    {
-                        int at = Math.Max(0, Math.Min(message.hyper_from_offset, text.Length));
-                        return text.Insert(at, changeSet);
-                    }
-                case "d":
-                    {
-                        int start = Math.Max(0, Math.Min(message.hyper_to_offset, text.Length));
-                        int end = Math.Max(start, Math.Min(message.hyper_from_offset, text.Length));
-                        return text.Remove(start, end - start);
-                    }
-                case "r":
-                    {
-                        int at = Math.Max(0, Math.Min(message.hyper_from_offset, text.Length));
-                        int count = Math.Max(0, Math.Min(message.hyper_delete_offset, text.Length - at));
-                        return text.Remove(at, count).Insert(at, changeSet);
-                    }
-                default:
-                    return text;
-            }
-        }
-
         private void ApplyChangeSet(MessageData message)
         {
             if (message.hyper_revision == 0)
             {
                 livePreview = string.Empty;
             }
-            livePreview = ApplyChangeSet(livePreview, message);
+            livePreview = PulseMessageDecoder.ApplyChangeSet(livePreview, message);
             if (livePreview.Length == 0)
             {
                 HideTypingIndicator();

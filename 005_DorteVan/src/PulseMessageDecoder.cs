@@ -16,6 +16,38 @@ namespace DorteVan
     public static class PulseMessageDecoder
     {
         /// <summary>
+        /// Live text: "a" inserts the changeset at "from", "d" removes from "to" up to "from",
+        /// "r" replaces "delete" characters at "from" by the changeset.
+        /// </summary>
+        public static string ApplyChangeSet(string text, MessageData message)
+        {
+            text = text ?? string.Empty;
+            string changeSet = message.hyper_changeSet ?? string.Empty;
+            switch (message.hyper_action)
+            {
+                case "a":
+                    {
+                        int at = Math.Max(0, Math.Min(message.hyper_from_offset, text.Length));
+                        return text.Insert(at, changeSet);
+                    }
+                case "d":
+                    {
+                        int start = Math.Max(0, Math.Min(message.hyper_to_offset, text.Length));
+                        int end = Math.Max(start, Math.Min(message.hyper_from_offset, text.Length));
+                        return text.Remove(start, end - start);
+                    }
+                case "r":
+                    {
+                        int at = Math.Max(0, Math.Min(message.hyper_from_offset, text.Length));
+                        int count = Math.Max(0, Math.Min(message.hyper_delete_offset, text.Length - at));
+                        return text.Remove(at, count).Insert(at, changeSet);
+                    }
+                default:
+                    return text;
+            }
+        }
+
+        /// <summary>
         /// Reads root attributes and the JSON inside each "data" element; any failure is logged and
         /// the partly filled record is still returned, never null.
         /// </summary>
