@@ -551,7 +551,7 @@ namespace DorteVan
             mainFrame.setPauseResumeSyncMenuStatus(false);
             mainFrame.setForceSyncMenuStatus(false);
 
-            FileUtilities.FenrodorSyncedDeleteFolderList.Clear();
+            FenrodorSyncedDeleteFolderList.Clear();
 
             // The network flag is refreshed here so that the next login decides correctly whether
             // to start the network-unavailable timer.
