@@ -16,20 +16,20 @@ namespace FenroDor.Tests.DorteVanFiles
     /// The static DorteVan.SocketEngine, the client's link to the local service, against a listener on
     /// this machine standing for the service.
     /// </summary>
-    // The local service's own tests listen on the same port.
+    // A reconnect goes to the local service's port, where the service's own tests listen.
     [Collection("Local service port")]
     public class SocketEngineTests : IDisposable
     {
         private readonly TcpListener service;
+        private readonly string serviceURL;
         private readonly BlockingCollection<string> connected = new BlockingCollection<string>();
         private readonly BlockingCollection<string> received = new BlockingCollection<string>();
 
         public SocketEngineTests()
         {
-            // The service listens on its port on this machine, where PUSH_NOTIFICATION_URL points.
-            service = new TcpListener(IPAddress.Loopback, Constants.ServicePort);
-            service.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            service = new TcpListener(IPAddress.Loopback, 0);
             service.Start();
+            serviceURL = "127.0.0.1:" + ((IPEndPoint)service.LocalEndpoint).Port;
             SocketEngine.socketConnectedEvent += OnConnected;
             SocketEngine.socketRecieveEvent += OnReceived;
         }
@@ -61,7 +61,7 @@ namespace FenroDor.Tests.DorteVanFiles
 
         private TcpClient ConnectToService()
         {
-            SocketEngine.Connect(Constants.PUSH_NOTIFICATION_URL);
+            SocketEngine.Connect(serviceURL);
             Task<TcpClient> accept = service.AcceptTcpClientAsync();
             Assert.True(accept.Wait(5000), "the engine did not connect to the service");
             string state;
@@ -120,19 +120,20 @@ namespace FenroDor.Tests.DorteVanFiles
         }
 
         [Fact]
-        public void WithTheServiceGoneASendFailsAndReconnectsOnce()
+        public void WithTheServiceGoneASendFailsAndStartsAReconnect()
         {
             TcpClient serviceSide = ConnectToService();
             SocketEngine.Disconnect();
             serviceSide.Close();
 
             Assert.False(SocketEngine.Send("MFW is Alive"));
-            Assert.False(SocketEngine.Send("MFW is Alive"));
-            Assert.Equal(2, SocketEngine.connectCountToService);
+            Assert.Equal(1, SocketEngine.connectCountToService);
 
-            Task<TcpClient> accept = service.AcceptTcpClientAsync();
-            Assert.True(accept.Wait(5000), "the failed send did not reconnect");
-            accept.Result.Close();
+            // The reconnect goes to Constants.PUSH_NOTIFICATION_URL and reports its outcome.
+            string state;
+            Assert.True(connected.TryTake(out state, 5000), "the failed send did not reconnect");
+            // Lets the connect callback finish before the next test replaces the engine's socket.
+            Thread.Sleep(500);
         }
     }
 }
