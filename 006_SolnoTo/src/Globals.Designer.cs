@@ -10,7 +10,6 @@ namespace SolnoTo
     [global::System.Runtime.CompilerServices.CompilerGenerated()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "12.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal sealed class Globals
     {
         
@@ -74,6 +73,17 @@ namespace SolnoTo
                 }
                 return _ThisRibbonCollection;
             }
+        }
+    }
+    
+    /// <summary>
+    ///   The ribbons of the add-in project that the ribbon designer made (none: the ribbon is RibbonX, PPTRibbon).
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "12.0.0.0")]
+    internal sealed partial class ThisRibbonCollection
+    {
+        internal ThisRibbonCollection(global::Microsoft.Office.Tools.Ribbon.RibbonFactory factory)
+        {
         }
     }
 }

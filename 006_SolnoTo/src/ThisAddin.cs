@@ -321,6 +321,41 @@ namespace SolnoTo
         }
 
         /// <summary>
+        /// Creates the PowerPoint application object for the host, reads back the site dictionary,
+        /// hooks the presentation events and starts the hand-over of the start-up document
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            try
+            {
+                SetDownloadUploadBufferSize();
+                mobjOfficeApplication = new OfficeConnectUI.MSOffice.PowerPointApplication(this.Application);
+                // The ribbon may have loaded before start-up; it is handed on here.
+                mobjOfficeApplication.CurrentRibbon = mobjCurrentRibbon;
+
+                string lStrSiteDictionaryConfigFile = Helper.GetPowerPointSitesDictionaryConfigFile(false);
+                if (File.Exists(lStrSiteDictionaryConfigFile))
+                {
+                    Connector.mSiteDictionary = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>)new Polenter.Serialization.SharpSerializer(true).Deserialize(lStrSiteDictionaryConfigFile);
+                }
+
+                this.Application.NewPresentation += ThisAddIn_NewPresentation;
+                this.Application.PresentationOpen += Application_PresentationOpen;
+                this.Application.AfterPresentationOpen += Application_AfterPresentationOpen;
+                this.Application.WindowActivate += Application_WindowActivate;
+                this.Application.PresentationBeforeClose += ThisAddIn_PresentationBeforeClose;
+
+                InitializeDocument();
+            }
+            catch (Exception lOExp)
+            {
+                Helper.WriteToLogFile("PPTThisAddin-  ThisAddIn_Startup " + lOExp.Message + ": :" + lOExp.StackTrace, LoggingLevel.ERROR, null, true);
+            }
+        }
+
+        /// <summary>
         /// Save the site dictionary when the add-in shuts down
         /// </summary>
         /// <param name="sender"></param>
