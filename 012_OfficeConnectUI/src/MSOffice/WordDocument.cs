@@ -21,6 +21,8 @@ namespace OfficeConnectUI.MSOffice
         public Word.Document mobjDocument;
         private Object mobjMissing = Missing.Value;
 
+        public WordDocument() { }
+
         public WordDocument(Word.Document pobjDocument, bool pblnIsServerDocument, bool pblnIsFileFromRecentList, string pstrFilePath, DocumentProperties pobjProperties, OfficeApplication pobjApplication)
         {
             isDocumentModified = false;
