@@ -348,6 +348,18 @@ namespace SolnoTo
                 this.Application.PresentationBeforeClose += ThisAddIn_PresentationBeforeClose;
 
                 InitializeDocument();
+
+                // The client's path, which the desktop client keeps in the user configuration.
+                if (DocUserConfig.document == null)
+                {
+                    DocUserConfig lobjDocUserConfig = new DocUserConfig();
+                    lobjDocUserConfig.InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
+                }
+                Constants.STR_FENRODOR_APPLICATION_PATH = DocUserConfig.document.fenroDorApplicationPath;
+
+                // The online or offline mode last chosen on the ribbon applies again.
+                OfficeConnectUI.MSOffice.OfficeApplication.mblnIsOnlineMode = lobjSettingsConfig.MOCSettings.PowerPointOnlineOffLine;
+                SoldaFenWrapper.mblnIsOnlineMode = OfficeConnectUI.MSOffice.OfficeApplication.mblnIsOnlineMode;
             }
             catch (Exception lOExp)
             {

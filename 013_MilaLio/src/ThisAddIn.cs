@@ -198,6 +198,18 @@ namespace MilaLio
                 this.Application.NewDocument += ThisAddIn_NewDocument;
 
                 InitializeDocument();
+
+                // The client's path, which the desktop client keeps in the user configuration.
+                if (DocUserConfig.document == null)
+                {
+                    DocUserConfig lobjDocUserConfig = new DocUserConfig();
+                    lobjDocUserConfig.InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
+                }
+                Constants.STR_FENRODOR_APPLICATION_PATH = DocUserConfig.document.fenroDorApplicationPath;
+
+                // The online or offline mode last chosen on the ribbon applies again.
+                OfficeConnectUI.MSOffice.OfficeApplication.mblnIsOnlineMode = lobjSettingsConfig.MOCSettings.WordOnlineOffLine;
+                SoldaFenWrapper.mblnIsOnlineMode = OfficeConnectUI.MSOffice.OfficeApplication.mblnIsOnlineMode;
             }
             catch (Exception lOExp)
             {
