@@ -189,10 +189,19 @@ namespace MilaLio
                 // The ribbon may have loaded before start-up; it is handed on here.
                 mobjOfficeApplication.CurrentRibbon = mobjCurrentRibbon;
 
-                string lStrSiteDictionaryConfigFile = Helper.GetWordSitesDictionaryConfigFile(false);
-                if (File.Exists(lStrSiteDictionaryConfigFile))
+                // The site dictionary saved at the last shutdown; an unreadable one is reset.
+                try
                 {
-                    Connector.mSiteDictionary = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>)new Polenter.Serialization.SharpSerializer(true).Deserialize(lStrSiteDictionaryConfigFile);
+                    string lStrSiteDictionaryConfigFile = Helper.GetWordSitesDictionaryConfigFile(false);
+                    if (File.Exists(lStrSiteDictionaryConfigFile))
+                    {
+                        Connector.mSiteDictionary = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>)new Polenter.Serialization.SharpSerializer(true).Deserialize(lStrSiteDictionaryConfigFile);
+                    }
+                }
+                catch (Exception lOExp)
+                {
+                    Helper.GetWordSitesDictionaryConfigFile(true);
+                    Helper.WriteToLogFile("WordThisAddin-  ThisAddIn_Startup " + lOExp.Message + ": :" + lOExp.StackTrace, LoggingLevel.ERROR, null, true);
                 }
 
                 this.Application.NewDocument += ThisAddIn_NewDocument;
