@@ -295,10 +295,5 @@ namespace DorteVan
         {
             return listToClone.Select(item => (T)item.Clone()).ToList();
         }
-
-        public static string FormatWith(this string s, params object[] args)
-        {
-            return string.Format(s, args);
-        }
     }
 }
