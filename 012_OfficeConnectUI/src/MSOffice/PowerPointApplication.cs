@@ -49,6 +49,23 @@ namespace OfficeConnectUI.MSOffice
 
         #endregion
 
+        /// <summary>
+        /// Wraps the host's PowerPoint and listens to the presentation events the add-in acts on.
+        /// </summary>
+        public PowerPointApplication(Microsoft.Office.Interop.PowerPoint.Application pobjPowerPointApplication)
+        {
+            mobjApplicationType = ApplicationType.PowerPoint;
+            mobjPowerPointApplication = pobjPowerPointApplication;
+            mobjDocuments = new Dictionary<Microsoft.Office.Interop.PowerPoint.Presentation, PowerPointDocument>();
+            mobjPowerPointApplication.AfterNewPresentation += mobjPowerPointApplication_AfterNewPresentation;
+            mobjPowerPointApplication.PresentationOpen += mobjPowerPointApplication_PresentationOpen;
+            mobjPowerPointApplication.AfterPresentationOpen += mobjPowerPointApplication_AfterPresentationOpen;
+            mobjPowerPointApplication.PresentationSave += mobjPowerPointApplication_PresentationSave;
+            mobjPowerPointApplication.PresentationClose += mobjPowerPointApplication_PresentationClose;
+            mobjPowerPointApplication.WindowActivate += mobjPowerPointApplication_WindowActivate;
+            mobjPowerPointApplication.WindowDeactivate += mobjPowerPointApplication_WindowDeactivate;
+        }
+
         private void mobjPowerPointApplication_AfterPresentationOpen(Microsoft.Office.Interop.PowerPoint.Presentation Pres)
         {
             try
@@ -212,7 +229,7 @@ namespace OfficeConnectUI.MSOffice
 
                             if (mblnIsServerDocument)
                             {
-                                AddToRecentList("POWERPOINT", lobjSite.URL, lobjSite.Name, fileLocalPath, ID, LocalFilename, true, string.Empty);
+                                AddToRecentList("POWERPOINT", lobjSite.URL, lobjSite.Name, fileLocalPath, ID, LocalFilename, true, string.Empty, false, false);
                             }
                             // Any existing file at the target path is deleted first, so SaveAs
                             // does not fail on an existing file. A failed delete is only logged,
@@ -1207,7 +1224,9 @@ namespace OfficeConnectUI.MSOffice
                                                                         , lobjRecentFile.Isonlinemode
                                                                         , lobjRecentFile.FileDestiPath
                                                                         , lobjRecentFile.IsNewVersionAvailable
-                                                                        , lobjRecentFile.IsSaveToDrafts);
+                                                                        , lobjRecentFile.IsSaveToDrafts
+                                                                        , string.Empty
+                                                                        , false);
 
                                     mblnIsFileFromRecentList = true;
                                     mblnIsServerDocument = true;
