@@ -10,7 +10,8 @@ namespace FenroDor.Tests.DorteVanFeeds
     /// /api/users.json), through the connector's request queue to a server on this machine that does not
     /// answer; the answer event carries the request that was sent.
     /// </summary>
-    [Collection("DorteVan statics")]
+    // Constants.loggedInState, the queue's gate, is also set by the chat connector tests.
+    [Collection("DorteVan chat")]
     public class InvitationRequestTests
     {
         [Fact]

@@ -12,7 +12,8 @@ namespace FenroDor.Tests.DorteVanFiles
     /// <summary>
     /// The client's sync-ignore database (MangoSync.db under the app data folder) on a real SQLite file.
     /// </summary>
-    [Collection("DorteVan statics")]
+    // Constants.FENRODOR_APPDATA_PATH is shared with the SeldaTra tests of the data folder.
+    [Collection("SeldaTra data folder")]
     public class DatabaseManagerTests : IDisposable
     {
         private readonly string appDataPath;
