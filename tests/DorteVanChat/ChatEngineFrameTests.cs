@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using DorteVan;
-using FenroDor.Engine;
 using Xunit;
 
 namespace FenroDor.Tests.DorteVanChat
@@ -30,7 +29,7 @@ namespace FenroDor.Tests.DorteVanChat
         {
             pushServer = new TcpListener(IPAddress.Loopback, 0);
             pushServer.Start();
-            engine = FenroDor.Engine.SocketEngine.GetInstance(SupportedSocketTypes.BerkleySocket);
+            engine = TcpPushEngine();
             ChatEngine.MessageRecieveEvent += OnMessage;
             ChatEngine.PresenceRecieveEvent += OnPresence;
             ChatEngine.AckRecieveEvent += OnAck;
@@ -50,6 +49,19 @@ namespace FenroDor.Tests.DorteVanChat
             pushServer.Stop();
         }
 
+        /// <summary>
+        /// The engine the push channel takes for a "host:port" push URL. The service (003) holds
+        /// enums of the same full names, so the transport type is named through the client's own
+        /// assembly.
+        /// </summary>
+        private static FenroDor.Engine.SocketEngine TcpPushEngine()
+        {
+            Type socketTypes = typeof(FenroDor.Engine.SocketEngine).Assembly.GetType("FenroDor.Engine.SupportedSocketTypes");
+            return (FenroDor.Engine.SocketEngine)typeof(FenroDor.Engine.SocketEngine)
+                .GetMethod("GetInstance", new[] { socketTypes })
+                .Invoke(null, new[] { Enum.Parse(socketTypes, "BerkleySocket") });
+        }
+
         private void OnMessage(object sender, MessageNotificationEventArgs e) { messages.Add(e); }
         private void OnPresence(object sender, PresenceNotificationEventArgs e) { presences.Add(e); }
         private void OnAck(object sender, AckNotificationEventArgs e) { acks.Add(e); }
@@ -58,7 +70,7 @@ namespace FenroDor.Tests.DorteVanChat
         {
             engine.Connect("127.0.0.1:" + ((IPEndPoint)pushServer.LocalEndpoint).Port);
             client = pushServer.AcceptSocket();
-            Assert.True(SpinWait.SpinUntil(() => engine.ConnectionStatus == SocketConnectionState.Connected, Wait));
+            Assert.True(SpinWait.SpinUntil(() => engine.ConnectionStatus.ToString() == "Connected", Wait));
             ChatEngine.StartEngine();
         }
 

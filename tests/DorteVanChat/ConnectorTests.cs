@@ -23,10 +23,12 @@ namespace FenroDor.Tests.DorteVanChat
         private readonly ManualResetEventSlim firstEntered = new ManualResetEventSlim();
         private readonly ManualResetEventSlim releaseFirst = new ManualResetEventSlim();
         private readonly int oldLoggedInState;
+        private readonly bool oldNetworkState;
 
         public ConnectorTests()
         {
             connector = new FenroDorJsonConnector("https://localhost");
+            oldNetworkState = SoldaFenWrapper.mblnIsNetWorkConnected;
             SoldaFenWrapper.mblnIsNetWorkConnected = false;
             oldLoggedInState = Constants.loggedInState;
             Constants.loggedInState = 1;
@@ -46,6 +48,7 @@ namespace FenroDor.Tests.DorteVanChat
             connector.FollowerListResponseEvent -= OnFollowers;
             connector.LogoutResponseEvent -= OnLogout;
             Constants.loggedInState = oldLoggedInState;
+            SoldaFenWrapper.mblnIsNetWorkConnected = oldNetworkState;
         }
 
         // The first reply holds the queue's worker until the test has queued the rest.
