@@ -487,10 +487,20 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// A system line (rename, members added or left, mute...): its text and the day it
+        /// happened, which "copy chat" reads.
+        /// </summary>
         public void SetSystemMessageControl(MessageData message, UC_ChatSystemMessageControl ucSystemMessageControl)
         {
             ucSystemMessageControl.MsgId = message.msgID;
             ucSystemMessageControl.DataContext = message;
+            ucSystemMessageControl.txtblkSystemMessage.Text = Helper.GetSpecialCharactersFromString(message.body);
+            long msgTime;
+            if (long.TryParse(message.msgID, out msgTime))
+            {
+                ucSystemMessageControl.tblkActualDate.Text = Helper.GetDateTime(msgTime / 1000).ToString("MMM d");
+            }
             if (chatScreen.EnabledeleteMessage)
             {
                 ucSystemMessageControl.CheckForDelete();
