@@ -20,6 +20,8 @@ namespace DorteVan
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        private object progressWorker;
+
         public delegate void UpdateNotificationUIDelegate();
 
         /// <summary>
@@ -279,12 +281,23 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// Progress of the file being uploaded; raised on the upload's thread.
+        /// </summary>
         public void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            if (sub_ChatScreen != null)
+            int percentage = e.ProgressPercentage;
+            Dispatcher.BeginInvoke(new Action(() =>
             {
-                sub_ChatScreen.UploadProgressChanged(e.ProgressPercentage, ref prevPercentage);
-            }
+                // The last chunk and the end of a file both report 100; each upload has its own
+                // worker, so a repeat is told by worker and value.
+                if (sub_ChatScreen != null && (sender != progressWorker || percentage != prevPercentage))
+                {
+                    progressWorker = sender;
+                    prevPercentage = percentage;
+                    sub_ChatScreen.UploadProgressChanged(percentage);
+                }
+            }));
         }
 
         private void gridChatAttachment_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

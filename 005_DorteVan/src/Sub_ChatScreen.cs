@@ -468,22 +468,47 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// The overall progress of the chat uploads.
+        /// The progress of the chat uploads: the bar holds 100 per file queued (UploadChatFile
+        /// adds them), so it shows the files done plus the part of the current one, with the time
+        /// left at the rate so far. When a file is through, the next queued one starts; after the
+        /// last one the bar resets to idle (Maximum 0) and the messages held back meanwhile go out.
         /// </summary>
-        public void UploadProgressChanged(int percentage, ref int previousPercentage)
+        public void UploadProgressChanged(int percentage)
         {
-            if (percentage == previousPercentage)
+            double maximum = chatScreen.totalFilesProgressBar.Maximum;
+            if (maximum <= 0)
             {
                 return;
             }
-            previousPercentage = percentage;
+            int filesLeft = chatScreen.uploadQueue.Count + 1;
+            double value = maximum - filesLeft * 100 + percentage;
+            chatScreen.IsuploadisinProcess = true;
             chatScreen.ProgressBarGrid.Visibility = Visibility.Visible;
-            chatScreen.totalFilesProgressBar.Maximum = 100;
-            chatScreen.totalFilesProgressBar.Value = percentage;
-            chatScreen.UploadTimeBlock.Text = percentage + "%";
-            if (percentage >= 100)
+            chatScreen.totalFilesProgressBar.Value = value;
+            double seconds = (DateTime.Now - chatScreen.fileDownloadStartTime).TotalSeconds;
+            if (value > 0 && seconds > 0)
             {
-                chatScreen.ProgressBarGrid.Visibility = Visibility.Collapsed;
+                TimeSpan left = TimeSpan.FromSeconds(seconds * (maximum - value) / value);
+                chatScreen.UploadTimeBlock.Text = string.Format("{0:mm\\:ss} left", left);
+            }
+            if (percentage < 100)
+            {
+                return;
+            }
+            if (chatScreen.uploadQueue.Count > 0)
+            {
+                chatScreen.currentqinfo = chatScreen.uploadQueue.Dequeue();
+                chatScreen.uploadChatFile_Media.UploadFile(chatScreen.currentqinfo, string.Empty);
+            }
+            else
+            {
+                chatScreen.currentqinfo = null;
+                chatScreen.ProgressBarGrid.Visibility = Visibility.Hidden;
+                chatScreen.totalFilesProgressBar.Value = 0;
+                chatScreen.totalFilesProgressBar.Maximum = 0;
+                chatScreen.UploadTimeBlock.Text = string.Empty;
+                chatScreen.IsuploadisinProcess = false;
+                SendYetToBeSentMessages();
             }
         }
 
