@@ -594,10 +594,15 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// Typed text also searches the server for colleagues not in the list.
+        /// The colleague list gives the suggestions (loaded the first time something is typed);
+        /// typed text also searches the server for colleagues not in the list.
         /// </summary>
         private void ColleagueSearch_Populating(object sender, PopulatingEventArgs e)
         {
+            if (teamMembers.Count == 0)
+            {
+                SetTeamMemberCombo(null);
+            }
             if (mobjBackgroundWorker == null)
             {
                 mobjBackgroundWorker = new BackgroundWorker();
