@@ -39,6 +39,16 @@ namespace DorteVan
         /// </summary>
         public void AddChatScreen(ChatScreen chatScreen, bool IsFocused)
         {
+            // A conversation started from the new-chat tab takes that tab's place.
+            if (MainFrameControl.removeAddTab)
+            {
+                MainFrameControl.removeAddTab = false;
+                TabItem draft = FindTab(NewChatKey);
+                if (draft != null && draft.Content != chatScreen)
+                {
+                    ChatTabControl.Items.Remove(draft);
+                }
+            }
             string key = GetKey(chatScreen.conversation);
             TabItem tab = FindTab(key);
             if (tab == null)
