@@ -54,6 +54,15 @@ namespace DorteVan
     }
 
     /// <summary>
+    /// Constants.loggedInState as the colleague list's picture refresh tests it.
+    /// </summary>
+    public enum eUserState
+    {
+        eUserState_Loggedout = Constants.LoginStatus.LOGGED_OUT,
+        eUserState_Loggedin = Constants.LoginStatus.LOGGED_IN
+    }
+
+    /// <summary>
     /// A file or folder queued for download, the counterpart of UploadFilesorFolderList.
     /// </summary>
     public class DownloadFilesorFolderList
@@ -74,5 +83,45 @@ namespace DorteVan.MangoControls
         OutlookOfflineHeading = ContactPresenceType.Other,
         MobileOnlineContact = ContactPresenceType.Invite,
         MobileOnlineHeading = ContactPresenceType.Other
+    }
+}
+
+namespace DorteVan.Radical
+{
+    /// <summary>
+    /// The contact groups of the Outlook invitation screen, on the same chatPresenceType values as the
+    /// colleague list's address-book rows.
+    /// </summary>
+    public enum eHeaderpresenceType
+    {
+        AvailableContact = ContactPresenceType.SameGroup,
+        OfflineContact = ContactPresenceType.AllInvite,
+        InvitedContact = ContactPresenceType.Invite,
+        InviteOtherGroup = ContactPresenceType.Other
+    }
+}
+
+namespace DorteVan.FenroDorAPI
+{
+    /// <summary>
+    /// The chatType of a colleague row: a colleague one can chat with, a follower, a team.
+    /// </summary>
+    public enum ConversationType
+    {
+        FollowerUser = 0,
+        Chat = 1,
+        GroupChat = 2
+    }
+
+    /// <summary>
+    /// The chatPresenceType of a colleague row, from the presence text the server gives.
+    /// </summary>
+    public enum PresenceType
+    {
+        Online = 1,
+        Busy = 2,
+        Idle = 3,
+        OnlineOnMobile = 4,
+        Offline = 5
     }
 }

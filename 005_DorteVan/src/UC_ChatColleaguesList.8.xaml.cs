@@ -8,15 +8,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DorteVan.Data;
 using DorteVan.HelperClasses;
-using DorteVan.JSONParser;
 using SeldaTra;
-using DorteVan.Automation;
+using static SeldaTra.Constants;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Timers;
-using Utility.Logger;
 using System.Windows.Media.Effects;
 
 namespace DorteVan
@@ -62,7 +60,7 @@ namespace DorteVan
                             {
                                 // Logging out stops the loop early. Rows not yet processed keep
                                 // their old photo.
-                                if (Constants.loggedInState == (int)eUserState.eUserState_Loggedout) //if user logged out break from here
+                                if (Constants.loggedInState == Constants.LoginStatus.LOGGED_OUT) //if user logged out break from here
                                 {
                                     break;
                                 }
@@ -143,7 +141,7 @@ namespace DorteVan
                         }//for - each row service response
 
                         //call only once when refresh
-                        if (Application.Current != null && Constants.loggedInState == (int)eUserState.eUserState_Loggedin)
+                        if (Application.Current != null && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
                         {
                             // The image dictionary is saved once after the loop, at idle priority,
                             // and only while still logged in. Saving once avoids a disk write for
@@ -430,7 +428,6 @@ namespace DorteVan
 
         #endregion Network Change
 
-        delegate void UpdaterDelegate();
         /// <summary>
         /// Marks every one-to-one contact offline, first in the master list and then in the
         /// filtered list. Each section is guarded by its own flag and lock, so a call made while

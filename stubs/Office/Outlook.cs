@@ -1,17 +1,29 @@
 // Stand-in for Microsoft Outlook's object model (namespace Microsoft.Office.Interop.Outlook). Outlook is a
-// host program that can't be had here. This plain stand-in keeps mail items in memory: a mail has a
-// subject, a body and attachments read from files; an attachment saves its bytes to a file; a mail saves
-// itself to a plain text file (not the real .msg format). The application hands out the explorer (with the
-// selected items) and the inspector (with the open item) that the add-in's ribbon reads. Only the members
-// the add-in calls are here, and the ones the host side needs to fill them.
-using System;
+// host program that can't be had here. A program that starts Outlook itself (new Application(), the desktop
+// client 005) finds a machine without Outlook: it fails as COM does when Outlook is not installed, and the
+// callers take their own "Outlook not available" paths. An add-in (015) is handed the application of the
+// running Outlook (Application.Running(), the host side): its explorer with the selected items and its
+// inspector with the item opened for reading. Mail items are kept in memory; an attachment saves a copy of
+// its file, a mail saves itself as plain text (not the real .msg format). Only the members the parts call,
+// and the ones the host side needs to fill them.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Microsoft.Office.Interop.Outlook
 {
+    public enum OlItemType
+    {
+        olMailItem = 0
+    }
+
+    public enum OlDefaultFolders
+    {
+        olFolderContacts = 10
+    }
+
     public enum OlSaveAsType
     {
         olTXT = 0,
@@ -22,6 +34,32 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly Explorer explorer = new Explorer();
         private Inspector inspector;
+
+        public Application()
+        {
+            // REGDB_E_CLASSNOTREG, what creating the Outlook COM class gives where Outlook is not installed.
+            throw new COMException("Microsoft Outlook is not installed on this machine.", unchecked((int)0x80040154));
+        }
+
+        private Application(bool running)
+        {
+        }
+
+        /// <summary>Host side: the application object of the running Outlook, which it hands to its add-ins.</summary>
+        public static Application Running()
+        {
+            return new Application(true);
+        }
+
+        public object CreateItem(OlItemType ItemType)
+        {
+            return new MailItem();
+        }
+
+        public NameSpace GetNamespace(string Type)
+        {
+            return new NameSpace();
+        }
 
         public Explorer ActiveExplorer()
         {
@@ -42,36 +80,79 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
-    public class Explorer
+    public class NameSpace
     {
-        private readonly Selection selection = new Selection();
-
-        public Selection Selection { get { return selection; } }
+        public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType)
+        {
+            return new MAPIFolder();
+        }
     }
 
-    /// <summary>The items selected in the explorer; indexed from 1, as in Outlook.</summary>
-    public class Selection : IEnumerable
+    public class MAPIFolder
     {
-        private readonly List<object> items = new List<object>();
+        private readonly Items items = new Items();
 
-        public int Count { get { return items.Count; } }
-
-        public object this[int index] { get { return items[index - 1]; } }
-
-        /// <summary>Host side: the user selects an item.</summary>
-        public void Add(object item)
+        public Items Items
         {
-            items.Add(item);
+            get { return items; }
+        }
+    }
+
+    /// <summary>A folder's items; the indexer is 1-based, as Outlook's is.</summary>
+    public class Items : IEnumerable
+    {
+        private readonly List<object> list = new List<object>();
+
+        public int Count
+        {
+            get { return list.Count; }
         }
 
-        public void Clear()
+        public object this[object Index]
         {
-            items.Clear();
+            get { return list[(int)Index - 1]; }
         }
 
         public IEnumerator GetEnumerator()
         {
-            return items.GetEnumerator();
+            return list.GetEnumerator();
+        }
+    }
+
+    public class Explorer
+    {
+        private readonly Selection selection = new Selection();
+
+        public Selection Selection
+        {
+            get { return selection; }
+        }
+    }
+
+    /// <summary>The items selected in the explorer; the indexer is 1-based, as Outlook's is.</summary>
+    public class Selection : IEnumerable
+    {
+        private readonly List<object> list = new List<object>();
+
+        public int Count
+        {
+            get { return list.Count; }
+        }
+
+        public object this[object Index]
+        {
+            get { return list[(int)Index - 1]; }
+        }
+
+        /// <summary>Host side: the user selects an item.</summary>
+        public void Add(object item)
+        {
+            list.Add(item);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return list.GetEnumerator();
         }
     }
 
@@ -89,12 +170,21 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly Attachments attachments = new Attachments();
 
+        public string To { get; set; }
         public string Subject { get; set; }
         public string Body { get; set; }
-        public Attachments Attachments { get { return attachments; } }
 
-        /// <summary>Writes the mail (subject, body, attachment names) to a plain text file, whatever the type.</summary>
-        public void SaveAs(string Path, object Type)
+        public Attachments Attachments
+        {
+            get { return attachments; }
+        }
+
+        public void Display(object Modal = null)
+        {
+        }
+
+        /// <summary>Writes the mail (subject, attachment names, body) to a plain text file, whatever the type.</summary>
+        public void SaveAs(string Path, object Type = null)
         {
             StringBuilder text = new StringBuilder();
             text.AppendLine("Subject: " + Subject);
@@ -108,47 +198,66 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
-    /// <summary>The attachments of a mail; indexed from 1, as in Outlook.</summary>
-    public class Attachments : IEnumerable
+    public class ContactItem
     {
-        private readonly List<Attachment> items = new List<Attachment>();
+        private readonly Attachments attachments = new Attachments();
 
-        public int Count { get { return items.Count; } }
+        public string EntryID { get; set; }
+        public string FullName { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string Email1Address { get; set; }
+        public bool HasPicture { get; set; }
 
-        public Attachment this[int index] { get { return items[index - 1]; } }
-
-        /// <summary>Attaches a copy of the file's content under the file's name.</summary>
-        public Attachment Add(string Source)
+        public Attachments Attachments
         {
-            Attachment attachment = new Attachment(Path.GetFileName(Source), File.ReadAllBytes(Source), items.Count + 1);
-            items.Add(attachment);
-            return attachment;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return items.GetEnumerator();
+            get { return attachments; }
         }
     }
 
     public class Attachment
     {
-        private readonly byte[] content;
+        public string DisplayName { get; set; }
+        public string PathName { get; set; }
+        public string FileName { get; set; }
 
-        internal Attachment(string fileName, byte[] content, int index)
+        /// <summary>Position in the item's attachments, from 1.</summary>
+        public int Index { get; set; }
+
+        public int Size
         {
-            FileName = fileName;
-            this.content = content;
-            Index = index;
+            get { return (int)new FileInfo(PathName).Length; }
         }
-
-        public string FileName { get; private set; }
-        public int Index { get; private set; }
-        public int Size { get { return content.Length; } }
 
         public void SaveAsFile(string Path)
         {
-            File.WriteAllBytes(Path, content);
+            File.Copy(PathName, Path, true);
+        }
+    }
+
+    public class Attachments : IEnumerable
+    {
+        private readonly List<Attachment> list = new List<Attachment>();
+
+        public int Count
+        {
+            get { return list.Count; }
+        }
+
+        public Attachment Add(object Source, object Type = null, object Position = null, object DisplayName = null)
+        {
+            Attachment attachment = new Attachment();
+            attachment.PathName = Source as string;
+            attachment.FileName = System.IO.Path.GetFileName(attachment.PathName);
+            attachment.DisplayName = DisplayName as string ?? attachment.FileName;
+            attachment.Index = list.Count + 1;
+            list.Add(attachment);
+            return attachment;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return list.GetEnumerator();
         }
     }
 }
