@@ -15,7 +15,7 @@ namespace FenroDor.Tests.SeldaTraTests
         [InlineData("3.1", "3.1.0.1", true)]
         [InlineData("3.1.0.0", "3.1", false)]
         [InlineData("3.1.0", "", false)]
-        [InlineData("", "3.1.0", false)]
+        [InlineData("", "3.1.0", true)]
         [InlineData("3.1.0", "3.x", false)]
         public void GetCompareVerionNumber_TrueOnlyWhenTheSecondIsNewer(string current, string other, bool newer)
         {

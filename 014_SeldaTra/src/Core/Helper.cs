@@ -184,12 +184,12 @@ namespace SeldaTra
         #region Versions and plans
         /// <summary>
         /// True when pstrOtherVersion is newer than pstrCurrentVersion. The parts are compared as
-        /// numbers ("2.10" is newer than "2.9"); missing parts count as 0; a version that cannot be
-        /// read is never newer.
+        /// numbers ("2.10" is newer than "2.9"); missing parts count as 0, and so does an empty
+        /// current version (nothing downloaded yet); an other version that cannot be read is never newer.
         /// </summary>
         public static bool GetCompareVerionNumber(string pstrCurrentVersion, string pstrOtherVersion)
         {
-            long[] current = ParseVersion(pstrCurrentVersion);
+            long[] current = string.IsNullOrWhiteSpace(pstrCurrentVersion) ? new long[0] : ParseVersion(pstrCurrentVersion);
             long[] other = ParseVersion(pstrOtherVersion);
             if (current == null || other == null)
             {
