@@ -280,7 +280,7 @@ namespace OfficeConnectUI.MSOffice
                     CurrentRibbon.InvalidateControl("btnSaveLocal");
                     CurrentRibbon.InvalidateControl("glrCollaborators");
                     CurrentRibbon.Invalidate();
-                    if (document.mobjProperties != null && document.mobjProperties.repositoryID != RepositoryType.FenroDor)
+                    if (document.mobjProperties != null && document.mobjProperties.repositoryID != RepositoryType.None)
                     {
                         deleteFilePath = document.mobjProperties.LocalFileURL;
                     }
@@ -1432,9 +1432,9 @@ namespace OfficeConnectUI.MSOffice
                     lobjRecentFile.Add(ref loObject, ref loFalse);
                     bool lblnIsServerDocument = false;
                    
-                    // Here a repositoryID of FenroDor marks a workspace document. Any other repository
+                    // Here a repositoryID of None marks a workspace document. Any other repository
                     // also clears the shared server flag set a few lines earlier.
-                    if (pobjProperties.repositoryID == RepositoryType.FenroDor) { lblnIsServerDocument = true; }
+                    if (pobjProperties.repositoryID == RepositoryType.None) { lblnIsServerDocument = true; }
                     else { lblnIsServerDocument = false; mblnIsServerDocument = false;  }
 
                     WordDocument loWordDocument = AddDocument(document, lblnIsServerDocument, mblnIsFileFromRecentList, pstrFileURL, pobjProperties);

@@ -6,12 +6,13 @@ namespace SeldaTra
 {
     /// <summary>
     /// Document stores the Office add-ins work with. Some names stand twice in different case
-    /// because callers use both; each pair is one store and has one value.
+    /// because callers use both; each pair is one store and has one value. None is the
+    /// FenroDor workspace itself, as the search and Word's save name it.
     /// </summary>
     public enum RepositoryType
     {
         None = 0,
-        FENRODOR = 1, FenroDor = FENRODOR,
+        FENRODOR = None, FenroDor = FENRODOR,
         SHAREPOINT = 2, SharePoint = SHAREPOINT,
         DROPBOX = 3, Dropbox = DROPBOX,
         GOOGLEDOCS = 4, GoogleDrive = GOOGLEDOCS,
