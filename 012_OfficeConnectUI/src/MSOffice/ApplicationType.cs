@@ -8,7 +8,6 @@ namespace OfficeConnectUI.MSOffice
     {
         Word,
         PowerPoint,
-        Excel,
-        LocalApplication
+        Excel
     }
 }
