@@ -20,21 +20,14 @@ namespace SeldaTra
         OutlookAccount = 2
     }
 
-    /// <summary>What a search in the client looks for.</summary>
+    /// <summary>What a search in the client looks for (named by an alias; no member is used).</summary>
     public enum SearchType
     {
-        Colleagues,
-        Teams,
-        Files,
-        Messages
     }
 
-    /// <summary>Kinds of comment messages shown in the Office add-ins.</summary>
+    /// <summary>Kinds of comment messages shown in the Office add-ins (named by an alias; no member is used).</summary>
     public enum CommentMessages
     {
-        Added,
-        Edited,
-        Deleted
     }
 
     /// <summary>
