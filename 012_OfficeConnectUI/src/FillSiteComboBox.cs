@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Controls;
 using OfficeConnectUI.UserControls;
 using SeldaTra;
@@ -16,7 +15,7 @@ namespace OfficeConnectUI
         {
             pobjComboBox.Items.Clear();
             FenroDorSites lobjSites = new FenroDorSites();
-            List<SiteOffice> lobjSiteList = lobjSites.FillSiteCombo().OrderBy(site => site.Rank).ToList();
+            List<SiteOffice> lobjSiteList = lobjSites.FillSiteCombo();
             foreach (SiteOffice lobjSite in lobjSiteList)
             {
                 AddNewContentItem lobjContentItem = new AddNewContentItem();

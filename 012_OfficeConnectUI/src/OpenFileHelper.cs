@@ -167,7 +167,7 @@ namespace OfficeConnectUI
         {
             pobjAccountList.Items.Clear();
             FenroDorSites lobjSites = new FenroDorSites();
-            foreach (SiteOffice lobjSite in lobjSites.FillSiteCombo().OrderBy(site => site.Rank))
+            foreach (SiteOffice lobjSite in lobjSites.FillSiteCombo())
             {
                 StackPanel lobjPanel = new StackPanel { Orientation = Orientation.Horizontal, ToolTip = lobjSite.URL };
                 lobjPanel.Children.Add(new Image { Width = 16, Height = 16 });
