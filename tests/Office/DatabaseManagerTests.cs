@@ -16,8 +16,12 @@ namespace FenroDor.Tests.Office
                 using (SQLiteCommand command = connection.CreateCommand())
                 {
                     command.CommandText = withMetadata
-                        ? "CREATE TABLE metadata (path TEXT, md5 TEXT); INSERT INTO metadata VALUES ('Team/Plans/Deck.pptx', 'etag-1'), ('Team/Notes.docx', 'etag-2');"
+                        ? "CREATE TABLE metadata (path TEXT, md5 TEXT); INSERT INTO metadata VALUES (@path1, @md51), (@path2, @md52);"
                         : "CREATE TABLE other (path TEXT);";
+                    command.Parameters.AddWithValue("@path1", "Team/Plans/Deck.pptx");
+                    command.Parameters.AddWithValue("@md51", "etag-1");
+                    command.Parameters.AddWithValue("@path2", "Team/Notes.docx");
+                    command.Parameters.AddWithValue("@md52", "etag-2");
                     command.ExecuteNonQuery();
                 }
             }
