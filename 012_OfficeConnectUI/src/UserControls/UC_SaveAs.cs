@@ -484,8 +484,6 @@ namespace OfficeConnectUI.UserControls
                     mdtListViewItems = mobjOpenFileHelper.GetListViewData(string.Empty, lstrEventName, false);
 
                 }
-                // If GetListViewData throws, this never runs, so the wait cursor and the disabled
-                // refresh button set in Loaded are never reset.
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new SaveAsDialogUIDelegate(SaveAsDialogUI));
 
             }
