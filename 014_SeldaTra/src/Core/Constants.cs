@@ -14,11 +14,11 @@ namespace SeldaTra
     {
         #region Folders and files
         /// <summary>
-        /// Root of the program's data: the user's roaming AppData, the client's per-user default,
-        /// which the client replaces with ProgramData on a server. Programs that never set it (the
-        /// download progress window) read it as it is; Helper also falls back to AppData when empty.
+        /// Root of the program's data. Empty until the client sets it at start-up (ProgramData on a
+        /// server, the user's roaming AppData otherwise); Helper falls back to the user's roaming
+        /// AppData while it is empty, as the client does.
         /// </summary>
-        public static string FENRODOR_APPDATA_PATH = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        public static string FENRODOR_APPDATA_PATH = String.Empty;
 
         /// <summary>
         /// Sync settings folder; the client's per-user default (LocalAppData\FenroDorSync), which it
