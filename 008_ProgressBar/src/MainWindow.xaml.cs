@@ -45,7 +45,7 @@ namespace ProgressBar
             webClient.DownloadDataCompleted += webClient_DownloadDataCompleted;
             webClient.DownloadProgressChanged += webClient_DownloadProgressChanged;
 
-            string filespath = Constants.FENRODOR_APPDATA_PATH + @"\FenroDor for Windows" + @"\FenroDorFileDownload.bin";
+            string filespath = Helper.GetFenroDorDataPath() + @"\FenroDorFileDownload.bin";
             try
             {
                 if (File.Exists(filespath))
@@ -66,7 +66,7 @@ namespace ProgressBar
 
         void SerializeFileDownloadInfo(List<FileDownloadInfo> filesInfo)
         {
-            string filespath = Constants.FENRODOR_APPDATA_PATH + @"\FenroDor for Windows" + @"\FenroDorFileDownload.bin";
+            string filespath = Helper.GetFenroDorDataPath() + @"\FenroDorFileDownload.bin";
             try
             {
 
