@@ -387,7 +387,8 @@ namespace DorteVan
 
         /// <summary>
         /// A message typed in this screen, in the form PulseRequestEncoder sends and the message
-        /// controls show. Its msgID is the time in milliseconds.
+        /// controls show: "to" is the conversation, "id" the message's own id that the server's
+        /// acknowledgement names, msgID the time in milliseconds until the server gives its own.
         /// </summary>
         public MessageData CreateChatMessage(bool isTypedMessage)
         {
@@ -396,7 +397,7 @@ namespace DorteVan
             message.from = chatScreen.MainFrameControl.CurrentSite.UserPrimaryID;
             message.userName = chatScreen.MainFrameControl.CurrentSite.UserName;
             message.to = conversation.id;
-            message.id = conversation.id;
+            message.id = Guid.NewGuid().ToString("N");
             message.otherUserId = conversation.userID;
             message.type = conversation.type == ChatMode.huddle ? ChatMode.groupchat : (conversation.type == ChatMode.outlookchat ? ChatMode.chat : conversation.type);
             message.msgID = Convert.ToString((long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
@@ -462,7 +463,6 @@ namespace DorteVan
             foreach (MessageData message in pending)
             {
                 message.to = chatScreen.conversation.id;
-                message.id = chatScreen.conversation.id;
                 ChatEngine.SendChatMessage(PulseRequestEncoder.CreateMessageRequest(message));
             }
         }

@@ -243,7 +243,6 @@ namespace DorteVan
                 }
                 MessageData message = new MessageData();
                 message.to = chatScreen.conversation.id;
-                message.id = chatScreen.conversation.id;
                 message.from = userID;
                 message.userName = toUserName;
                 message.subType = "UTP";
@@ -271,9 +270,10 @@ namespace DorteVan
                 {
                     continue;
                 }
-                MessageData message = chatScreen.conversation.messageList.FirstOrDefault(m => m.msgID == messageID);
-                UC_ChatSendMessageControl control;
-                if (message == null || !chatScreen.sentMessages.TryGetValue(message.id, out control))
+                UC_ChatSendMessageControl control = chatScreen.ChatListBox.Items.OfType<UC_ChatSendMessageControl>()
+                    .FirstOrDefault(c => c.MsgId == messageID || (c.Sentmessage != null && c.Sentmessage.msgID == messageID));
+                MessageData message = control == null ? null : (control.Sentmessage ?? chatScreen.conversation.messageList.FirstOrDefault(m => m.msgID == messageID));
+                if (message == null)
                 {
                     continue;
                 }

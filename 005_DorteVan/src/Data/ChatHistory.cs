@@ -82,7 +82,7 @@ namespace DorteVan.Data
                 MessageData message = new MessageData();
                 message.msgID = item.created_at;
                 message.to = conversation.id;
-                message.id = conversation.id;
+                message.id = item.created_at;
                 message.type = conversation.type;
                 message.from = item.user_id ?? string.Empty;
                 message.userName = item.user_name ?? string.Empty;
