@@ -180,11 +180,26 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// Sends a stanza on the push transport. A chat message with a body that went out is
+        /// also handed to MessageSentEvent (the inbox shows it as the conversation's last
+        /// message).
+        /// </summary>
         public static void SendChatMessage(string sendMessageText)
         {
             if (MySocketEngine != null)
             {
-                MySocketEngine.Send(sendMessageText);
+                bool sent = MySocketEngine.Send(sendMessageText);
+                if (sent && _messageSendEvent != null && (sendMessageText.StartsWith("<message") || sendMessageText.StartsWith("<offline_message")))
+                {
+                    MessageData messageData = PulseMessageDecoder.DecodeMessage(sendMessageText);
+                    if (messageData.body != string.Empty)
+                    {
+                        MessageNotificationEventArgs argument = new MessageNotificationEventArgs();
+                        argument.message = messageData;
+                        _messageSendEvent(null, argument);
+                    }
+                }
             }
         }
         #endregion

@@ -120,16 +120,40 @@ namespace FenroDor.Tests.DorteVanChat
         }
 
         [Fact]
-        public void A_sent_chat_message_reaches_the_push_server_framed()
+        public void A_sent_chat_message_reaches_the_push_server_framed_and_is_reported_sent()
         {
-            Connect();
+            BlockingCollection<MessageNotificationEventArgs> sent = new BlockingCollection<MessageNotificationEventArgs>();
+            ChatEngine.NotifyMessageSendEvent onSent = (sender, e) => sent.Add(e);
+            ChatEngine.MessageSentEvent += onSent;
+            try
+            {
+                Connect();
+                string stanza = "<message to=\"conv-7\" from=\"u-1\" type=\"chat\" id=\"m-1\"><mstag userName=\"Ann\" msgID=\"9\" jid=\"s\" platform=\"13\"/><body>hello</body></message>";
 
-            ChatEngine.SendChatMessage("<message to=\"conv-7\"/>");
+                ChatEngine.SendChatMessage("<message from=\"u-1\" to=\"conv-7\" type=\"chat\"><mstag jid=\"s\" userName=\"Ann\"/><composing xmlns=\"http://jabber.org/protocol/chatstates\"/></message>");
+                ChatEngine.SendChatMessage(stanza);
 
-            byte[] buffer = new byte[256];
-            client.ReceiveTimeout = (int)Wait.TotalMilliseconds;
-            int read = client.Receive(buffer);
-            Assert.Equal("<message to=\"conv-7\"/>\0", Encoding.UTF8.GetString(buffer, 0, read));
+                byte[] buffer = new byte[2048];
+                client.ReceiveTimeout = (int)Wait.TotalMilliseconds;
+                StringBuilder received = new StringBuilder();
+                while (!received.ToString().EndsWith("</message>\0") || received.ToString().Split('\0').Length < 3)
+                {
+                    int read = client.Receive(buffer);
+                    received.Append(Encoding.UTF8.GetString(buffer, 0, read));
+                }
+                MessageNotificationEventArgs report;
+                Assert.True(sent.TryTake(out report, Wait));
+
+                Assert.EndsWith(stanza + "\0", received.ToString());
+                // The typing notice went out too but is no sent message.
+                Assert.Equal("hello", report.message.body);
+                Assert.Equal("conv-7", report.message.to);
+                Assert.False(sent.TryTake(out report, TimeSpan.FromMilliseconds(300)));
+            }
+            finally
+            {
+                ChatEngine.MessageSentEvent -= onSent;
+            }
         }
     }
 }
