@@ -201,15 +201,16 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// "Composing" goes out once when typing starts; the inactive timer ends it.
+        /// </summary>
         public void SendComposeMessage()
         {
-            if (sub_ChatScreen != null)
+            if (!isTyping && sub_ChatScreen != null)
             {
                 sub_ChatScreen.SendChatState(PulseRequestEncoder.CreateComposeMessageRequest);
             }
             isTyping = true;
-            inactiveTypingTimer.Stop();
-            inactiveTypingTimer.Start();
         }
 
         public void SendInactiveMessage()
