@@ -174,7 +174,7 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// A click on a colleague or team row opens its chat.
+        /// A click on a colleague, team or Outlook contact row opens its chat.
         /// </summary>
         private void colleagueListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -192,13 +192,19 @@ namespace DorteVan
             {
                 return;
             }
-            if (row["NetworkContactsType"].ToString() == "2")
+            // Only the program's own colleagues and teams (network type 0) and Outlook contacts
+            // open a chat; header rows and the Google/LinkedIn contacts have their own buttons.
+            if (row["chatPresenceString"].ToString() == "Outlook")
             {
                 ConversationData contact = new ConversationData(colleagueID);
                 contact.userID = colleagueID;
                 contact.userName = row["chatScreenname"].ToString();
                 contact.type = ChatMode.outlookchat;
                 InitiliazeChatScreen(contact);
+            }
+            else if (row["NetworkContactsType"].ToString() != "0")
+            {
+                return;
             }
             else if (conversationType == ChatMode.groupchat)
             {
