@@ -61,11 +61,16 @@ namespace DorteVan
                 tab.Content = chatScreen;
                 ChatTabControl.Items.Add(tab);
                 chatScreen.setPlaceHolderGrid(header, chatScreen.conversation);
-                if (chatScreen.ChatImageSource != null)
-                {
-                    header.imgThumbnail.Source = chatScreen.ChatImageSource;
-                }
                 chatScreen.ChatScreenProcess();
+                // ChatScreenProcess loads the conversation's picture on the dispatcher; the tab
+                // shows it once it is there.
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                {
+                    if (chatScreen.ChatImageSource != null && chatScreen.ChatImageSource.UriSource != null)
+                    {
+                        header.imgThumbnail.Source = chatScreen.ChatImageSource;
+                    }
+                }));
             }
             if (IsFocused || ChatTabControl.SelectedItem == null)
             {
