@@ -61,11 +61,16 @@ namespace DorteVan
                 tab.Content = chatScreen;
                 ChatTabControl.Items.Add(tab);
                 chatScreen.setPlaceHolderGrid(header, chatScreen.conversation);
-                if (chatScreen.ChatImageSource != null)
-                {
-                    header.imgThumbnail.Source = chatScreen.ChatImageSource;
-                }
                 chatScreen.ChatScreenProcess();
+                // ChatScreenProcess loads the conversation's picture on the dispatcher; the tab
+                // shows it once it is there.
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
+                {
+                    if (chatScreen.ChatImageSource != null && chatScreen.ChatImageSource.UriSource != null)
+                    {
+                        header.imgThumbnail.Source = chatScreen.ChatImageSource;
+                    }
+                }));
             }
             if (IsFocused || ChatTabControl.SelectedItem == null)
             {
@@ -243,7 +248,6 @@ namespace DorteVan
                 }
                 MessageData message = new MessageData();
                 message.to = chatScreen.conversation.id;
-                message.id = chatScreen.conversation.id;
                 message.from = userID;
                 message.userName = toUserName;
                 message.subType = "UTP";
@@ -271,9 +275,10 @@ namespace DorteVan
                 {
                     continue;
                 }
-                MessageData message = chatScreen.conversation.messageList.FirstOrDefault(m => m.msgID == messageID);
-                UC_ChatSendMessageControl control;
-                if (message == null || !chatScreen.sentMessages.TryGetValue(message.id, out control))
+                UC_ChatSendMessageControl control = chatScreen.ChatListBox.Items.OfType<UC_ChatSendMessageControl>()
+                    .FirstOrDefault(c => c.MsgId == messageID || (c.Sentmessage != null && c.Sentmessage.msgID == messageID));
+                MessageData message = control == null ? null : (control.Sentmessage ?? chatScreen.conversation.messageList.FirstOrDefault(m => m.msgID == messageID));
+                if (message == null)
                 {
                     continue;
                 }
