@@ -60,7 +60,7 @@ namespace DorteVan
                             {
                                 // Logging out stops the loop early. Rows not yet processed keep
                                 // their old photo.
-                                if (Constants.loggedInState == Constants.LoginStatus.LOGGED_OUT) //if user logged out break from here
+                                if (Constants.loggedInState == (int)eUserState.eUserState_Loggedout) //if user logged out break from here
                                 {
                                     break;
                                 }
@@ -141,7 +141,7 @@ namespace DorteVan
                         }//for - each row service response
 
                         //call only once when refresh
-                        if (Application.Current != null && Constants.loggedInState == Constants.LoginStatus.LOGGED_IN)
+                        if (Application.Current != null && Constants.loggedInState == (int)eUserState.eUserState_Loggedin)
                         {
                             // The image dictionary is saved once after the loop, at idle priority,
                             // and only while still logged in. Saving once avoids a disk write for
