@@ -790,18 +790,12 @@ namespace DorteVan
             imgaddColleagueTick.ToolTip = TeamChatTooltipPopupIsOpen ? "Create Team" : "Add Members";
         }
 
-        private void imgClose_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        /// <summary>
+        /// A chip's close image (AddTeamControl subscribes it, Dispose takes it off).
+        /// </summary>
+        internal void imgClose_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            FrameworkElement close = sender as FrameworkElement;
-            for (DependencyObject parent = close; parent != null; parent = VisualTreeHelper.GetParent(parent))
-            {
-                ComposeTeamControl teamControl = parent as ComposeTeamControl;
-                if (teamControl != null)
-                {
-                    RemoveTeamControl(teamControl);
-                    break;
-                }
-            }
+            imgClose_MouseLeftButtonDown(sender, e);
         }
 
         #endregion

@@ -60,7 +60,7 @@ namespace DorteVan
                 ucTeamControl.HorizontalAlignment = HorizontalAlignment.Left;
                 ucTeamControl.VerticalAlignment = VerticalAlignment.Center;
                 ucTeamControl.DataContext = teamSelectedItem;
-                ucTeamControl.imgCloseGrid.MouseLeftButtonUp += new MouseButtonEventHandler(chatScreen.imgClose_MouseLeftButtonDown);
+                ucTeamControl.imgCloseGrid.MouseLeftButtonUp += new MouseButtonEventHandler(chatScreen.imgClose_MouseLeftButtonUp);
 
                 chatScreen.colleagueListBox.Items.Insert(chatScreen.colleagueListBox.Items.Count - 1, ucTeamControl);
                 chatScreen.teamMembers.Remove(chatScreen.teamMembers.FirstOrDefault(member => member.ID == teamSelectedItem.ID));
