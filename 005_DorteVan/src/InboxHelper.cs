@@ -123,6 +123,7 @@ namespace DorteVan
                     return;
                 }
                 uC_Inbox.GridError.Visibility = Visibility.Collapsed;
+                _isSendRequest = false;
                 ObservableCollection<UC_InboxControl> collection = CurrentCollection(unreadOnly);
                 if (replace)
                 {
