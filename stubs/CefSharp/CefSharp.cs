@@ -7,11 +7,6 @@ namespace CefSharp
 {
     public enum LogSeverity
     {
-        Verbose,
-        Info,
-        Warning,
-        Error,
-        ErrorReport,
         Disable
     }
 
@@ -31,17 +26,13 @@ namespace CefSharp
     /// <summary>Process-wide start and stop of the (absent) engine.</summary>
     public static class CEF
     {
-        public static bool IsInitialized { get; private set; }
-
         public static bool Initialize(Settings settings)
         {
-            IsInitialized = true;
             return true;
         }
 
         public static void Shutdown()
         {
-            IsInitialized = false;
         }
     }
 
