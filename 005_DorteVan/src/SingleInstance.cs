@@ -39,11 +39,6 @@ namespace DorteVan
         private static IpcServerChannel channel;
         private static IList<string> commandLineArgs;
 
-        public static IList<string> CommandLineArgs
-        {
-            get { return commandLineArgs; }
-        }
-
         public static bool InitializeAsFirstInstance(string uniqueName)
         {
             commandLineArgs = GetCommandLineArgs();

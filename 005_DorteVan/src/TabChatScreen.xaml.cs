@@ -329,15 +329,6 @@ namespace DorteVan
             }
         }
 
-        public void SetMuteState(string conversationID, bool mute)
-        {
-            ChatScreen chatScreen = FindScreen(conversationID);
-            if (chatScreen != null)
-            {
-                chatScreen.conversation.mute = mute;
-            }
-        }
-
         #endregion
 
         #region Window
