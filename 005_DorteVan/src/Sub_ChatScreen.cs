@@ -23,7 +23,6 @@ namespace DorteVan
     public class Sub_ChatScreen
     {
         private ChatScreen chatScreen;
-        private bool isInDeleteMode;
 
         public Sub_ChatScreen(ChatScreen chatScreen)
         {
@@ -605,7 +604,6 @@ namespace DorteVan
         /// </summary>
         public void MnuDeleteMessage()
         {
-            isInDeleteMode = true;
             chatScreen.EnabledeleteMessage = true;
             chatScreen.stkDeleteMessages.Visibility = Visibility.Visible;
             foreach (object item in chatScreen.ChatListBox.Items)
@@ -732,7 +730,6 @@ namespace DorteVan
 
         public void EndDeleteMode()
         {
-            isInDeleteMode = false;
             chatScreen.EnabledeleteMessage = false;
             chatScreen.DeleteSelectAll = false;
             chatScreen.chkSelectAll.IsChecked = false;
