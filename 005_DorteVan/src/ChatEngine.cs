@@ -74,11 +74,11 @@ namespace DorteVan
 
         #region private Fields
 
-        private static SocketEngine MySocketEngine
+        private static FenroDor.Engine.SocketEngine MySocketEngine
         {
             get
             {
-                return SocketEngine.GetInstance();
+                return FenroDor.Engine.SocketEngine.GetInstance();
             }
         }
 
@@ -111,7 +111,7 @@ namespace DorteVan
         /// ...", IndexOf("presence") is 1. The order matters: "ackMessage" is checked before
         /// "message", since "&lt;message" also contains "message" at position 1.
         /// </summary>
-        private static void SocketEngine_socketRecieveEvent(object sender, SocketNotificationEventArgs updateInformation)
+        private static void SocketEngine_socketRecieveEvent(object sender, FenroDor.Engine.SocketNotificationEventArgs updateInformation)
         {
             // The last character of every notification is dropped before decoding; an empty
             // notification makes Substring throw.
@@ -180,11 +180,26 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// Sends a stanza on the push transport. A chat message with a body that went out is
+        /// also handed to MessageSentEvent (the inbox shows it as the conversation's last
+        /// message).
+        /// </summary>
         public static void SendChatMessage(string sendMessageText)
         {
             if (MySocketEngine != null)
             {
-                MySocketEngine.Send(sendMessageText);
+                bool sent = MySocketEngine.Send(sendMessageText);
+                if (sent && _messageSendEvent != null && (sendMessageText.StartsWith("<message") || sendMessageText.StartsWith("<offline_message")))
+                {
+                    MessageData messageData = PulseMessageDecoder.DecodeMessage(sendMessageText);
+                    if (messageData.body != string.Empty)
+                    {
+                        MessageNotificationEventArgs argument = new MessageNotificationEventArgs();
+                        argument.message = messageData;
+                        _messageSendEvent(null, argument);
+                    }
+                }
             }
         }
         #endregion

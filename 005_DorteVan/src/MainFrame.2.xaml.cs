@@ -25,11 +25,8 @@ using CefSharp.Wpf;
 using GalaSoft.MvvmLight.Messaging;
 using Hardcodet.Wpf.TaskbarNotification;
 using DorteVan.Data;
-using DorteVan.Generic;
 using DorteVan.HelperClasses;
-using FenroDorPushConnector;
 using DrareTo;
-using DrareTo.UserControls;
 using SeldaTra;
 using Microsoft.Win32;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -347,7 +344,7 @@ namespace DorteVan
                         tabchatscreen.gridNetworkUnavailable.Visibility = System.Windows.Visibility.Collapsed;
                         // The send button is re-enabled only when the socket is actually
                         // connected, not just because the banner is gone.
-                        if (MySocketEngine != null && MySocketEngine.ConnectionStatus == SocketConnectionStatus.Connected)
+                        if (MySocketEngine != null && MySocketEngine.ConnectionStatus == FenroDor.Engine.SocketConnectionState.Connected)
                         {
                             setbtnSendMessageState(true);
                         }
@@ -846,8 +843,8 @@ namespace DorteVan
 
             // These are static events. Without unsubscribing, they would keep this instance alive
             // and keep calling it after disposal.
-            SeldaTra.SocketEngine.socketConnectedEvent -= SocketEngine_socketConnectedEvent;
-            SeldaTra.SocketEngine.socketRecieveEvent -= SocketEngine_socketRecieveEvent;
+            SocketEngine.socketConnectedEvent -= SocketEngine_socketConnectedEvent;
+            SocketEngine.socketRecieveEvent -= SocketEngine_socketRecieveEvent;
 
             Microsoft.Win32.SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
 
@@ -985,7 +982,7 @@ namespace DorteVan
 
                 // The connector fills most of the values. Its raw XML response is then parsed
                 // again for settings it does not return.
-                strResponse = Connector.getDomainInformation(pstrServerURL + "/api/configuration.xml", out isADDomain, out employeeInvFlag, out domainPreferences, out domain_id, out domain_email_name, out domain_plan, out sso_router_url, out domain_app_type, out setting_delete_chat, out setting_delete_team, out enable_messages, out enable_poll, out enable_question, out enable_status_update, out deleted_at, out profile_label_singular, out profile_label_plural, out huddles, out storage_location, out logged_into_box);
+                strResponse = Connector.getDomainInformation(pstrServerURL + "/api/configuration.xml", out isADDomain, out employeeInvFlag, out domainPreferences, out domain_id, out domain_email_name, out domain_plan, out sso_router_url, out domain_app_type, out setting_delete_chat, out setting_delete_team, out enable_messages, out enable_poll, out enable_question, out enable_status_update, out profile_label_singular, out profile_label_plural, out huddles, out storage_location, out logged_into_box);
                 XmlTextReader rdr1 = new XmlTextReader(new StringReader(strResponse));
                 // DTDs are ignored and no external resolver is used, so parsing the server XML
                 // does not fetch external entities.

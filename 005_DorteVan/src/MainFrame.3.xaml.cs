@@ -17,7 +17,6 @@ using System.Windows.Documents;
 using SeldaTra;
 using DorteVan.Data;
 using DorteVan.WPFWindow;
-using ClipboardWatcher;
 using static SeldaTra.GoogleAnalyticsLogger;
 using System.Net.Sockets;
 using Polenter.Serialization;
@@ -418,9 +417,9 @@ namespace DorteVan
                         if (!ISSearchCall)
                         {
                             //Notify the completed handler after all the Teams have been retrieved.
-                            if (ahj != null)
+                            if (ALLTeamCompleted != null)
                             {
-                                ahj(this, null);
+                                ALLTeamCompleted(this, null);
                             }
                             //Add the Teams to the header menus.
                             addTeamToHeaderMenu();

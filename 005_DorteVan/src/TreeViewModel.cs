@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using DrareTo;
 using SeldaTra;
 
 namespace DorteVan
@@ -345,7 +344,7 @@ namespace DorteVan
                 {
                     if (this.IsChecked == true && this.isSyncLimitExceeded)
                     {
-                        DrareTo.InvalidSessionHandler.RaiseSyncLimitExceededEvent();
+                        InvalidSessionHandler.RaiseSyncLimitExceededEvent();
                         this.IsChecked = false;
                         return;
                     }

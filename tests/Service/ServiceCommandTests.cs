@@ -10,17 +10,18 @@ using Xunit;
 namespace FenroDor.Tests.Service
 {
     /// <summary>
-    /// Run apart from the parallel tests: the service blocks a pool thread for 1.5 s after asking for
+    /// The tests that use the local service port (DorteVanFiles' SocketEngine tests reconnect to it),
+    /// run apart from the parallel tests: the service blocks a pool thread for 1.5 s after asking for
     /// the upstream link and takes the link as failed if its connect callback has not run by then,
     /// which a pool kept busy by other tests can delay that long.
     /// </summary>
     [CollectionDefinition(Name, DisableParallelization = true)]
-    public class ServiceCollection
+    public class ServicePortCollection
     {
-        public const string Name = "NorroVo service";
+        public const string Name = "Local service port";
     }
 
-    [Collection(ServiceCollection.Name)]
+    [Collection(ServicePortCollection.Name)]
     public class ServiceCommandTests
     {
         /// <summary>Starts and stops the service the way the service host does.</summary>
