@@ -9,7 +9,7 @@ namespace FenroDor.Tests.DorteVanStart
     /// for ETransLogin, then FenroDorJsonConnector.LoginResponseEvent, which UC_LoginScreen.OnLoggedIn
     /// handles).
     /// </summary>
-    [Collection("DorteVan statics")]
+    [Collection(FenroDor.Tests.DorteVanChat.ChatCollection.Name)]
     public class LoginResponseTests
     {
         private const string Server = "https://login.test";

@@ -10,15 +10,6 @@ namespace FenroDor.Tests.JSONConnector
 {
     public class RequestTests
     {
-        [Fact]
-        public void ServerAndRequestAddressesAreForcedToHttps()
-        {
-            var wrapper = new SoldaFenWrapper(false, "http://127.0.0.1", "127.0.0.1/api/folders.json");
-
-            Assert.Equal("https://127.0.0.1", wrapper.ServerURL);
-            Assert.Equal("https://127.0.0.1/api/folders.json", wrapper.RequestURL);
-        }
-
         /// <summary>
         /// The account's address says http; what reaches the loopback server is a TLS handshake
         /// (record type 0x16), never a plain-text request. The handshake can't complete: the

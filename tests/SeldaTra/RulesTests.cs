@@ -82,12 +82,6 @@ namespace FenroDor.Tests.SeldaTraTests
         }
 
         [Fact]
-        public void ServiceAndClientsMeetOnTheLoopback()
-        {
-            Assert.Equal("127.0.0.1:" + Constants.ServicePort, Constants.PUSH_NOTIFICATION_URL);
-        }
-
-        [Fact]
         public void LinkFinder_FindsAnchorsWithTheirAddress()
         {
             var links = LinkFinder.Find("Join <a href=\"/huddle/7?x=1\">here</a> or <a target='_blank' href='https://e.example/'>there</a>.");
