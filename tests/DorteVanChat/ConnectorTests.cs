@@ -31,7 +31,7 @@ namespace FenroDor.Tests.DorteVanChat
             oldNetworkState = SoldaFenWrapper.mblnIsNetWorkConnected;
             SoldaFenWrapper.mblnIsNetWorkConnected = false;
             oldLoggedInState = Constants.loggedInState;
-            Constants.loggedInState = 1;
+            Constants.loggedInState = (int)Constants.ControlStatus.NormalLogin;
             connector.MarkEverythingAsReadResponseEvent += OnMarkEverythingAsRead;
             connector.HashTagResponseEvent += OnHashTags;
             connector.SpecialFeedListResponseEvent += OnSpecialFeeds;

@@ -18,7 +18,7 @@ namespace FenroDor.Tests.DorteVanFeeds
         public void TheInvitationCarriesTheNoteAndTheAddressesAndItsAnswerComesBack()
         {
             int loggedInState = Constants.loggedInState;
-            Constants.loggedInState = Constants.LoginStatus.LOGGED_IN;
+            Constants.loggedInState = (int)Constants.ControlStatus.NormalLogin;
             try
             {
                 BlockingCollection<SoldaFen> answers = new BlockingCollection<SoldaFen>();

@@ -169,7 +169,7 @@ namespace SeldaTra
         public enum eNetworkContactsType { OneToOne, GroupChat, Connect, Google, Outlook, SameDomainContactsGoogleConnect, SameDomainContactsLinkedinConnect }
         public enum ChatSortType { Name, Level, Presence }
         public enum ChatSortOrder { Ascending, Descending }
-        public enum ControlStatus { NormalLogin }
+        public enum ControlStatus { NormalLogin = 1 }
         public enum LoginMethodType { UserPass = 1, Google = 2, SSO = 3 }
         public enum LoginState { Disconnected, Connected }
         /// <summary>Values of loggedInState.</summary>
