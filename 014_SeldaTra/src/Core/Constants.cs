@@ -170,7 +170,7 @@ namespace SeldaTra
         public enum ChatSortType { Name, Level, Presence }
         public enum ChatSortOrder { Ascending, Descending }
         public enum ControlStatus { NormalLogin = 1 }
-        public enum LoginMethodType { UserPass = 1, Google = 2, SSO = 3 }
+        public enum LoginMethodType { UserPass = 0, Google = 1, SSO = 2 }
         public enum LoginState { Disconnected, Connected }
         /// <summary>Values of loggedInState.</summary>
         public static class LoginStatus
