@@ -208,7 +208,7 @@ namespace DorteVan
         {
             try
             {
-                DirectoryInfo logFolder = new DirectoryInfo(Constants.STR_DEFAULT_DOWNLOAD_LOCATION + LOG_FOLDER);
+                DirectoryInfo logFolder = new DirectoryInfo(Helper.GetFenroDorDataPath() + LOG_FOLDER);
                 if (logFolder.Exists)
                 {
                     foreach (FileInfo file in logFolder.GetFiles())
