@@ -135,8 +135,8 @@ namespace SeldaTra
         public const string ISDIRECTORY = "isDirectory";
         public const string SYNCFOLDERSTATUS = "syncFolderStatus";
         public const string CLOUD_FOLDER_ID = "CLOUD";
-        public const string SYNCSUMMARY = "SYNCSUMMARY";
-        public const string SYNCSETUP = "SYNCSETUP";
+        public const string SYNCSUMMARY = "SyncSummary";
+        public const string SYNCSETUP = "SyncSetup";
         public const string SUCCESS = "SUCCESS";
         public const string NotificationIcon_ToolTip_Status = "Syncing {0}";
         public const string NotificationIcon_ToolTip_Progress = "{0} {1} files, {2} left";
