@@ -93,8 +93,8 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// Adds a synced folder to the sync client: its local folder under the sync root and its
-        /// configuration file, named by the folder id.
+        /// Adds a synced folder to the sync client: its local folder under the sync root, its
+        /// configuration file, named by the folder id, and its entry in the folder list.
         /// </summary>
         public void CreateSyncFolderFile(string folderName, string folderID)
         {
@@ -106,6 +106,10 @@ namespace DorteVan
                 using (StreamWriter sw = File.CreateText(Path.Combine(FoldersConfigPath, folderID)))
                 {
                     CreateFolderConfigFile(sw, localFolder, folderName, folderID, mainFrame.disbaleFolderList != null && mainFrame.disbaleFolderList.Contains(folderID));
+                }
+                if (!FileUtilities.FenrodorSyncedFolderList.ContainsKey(folderName))
+                {
+                    FileUtilities.FenrodorSyncedFolderList.Add(folderName, new ArrayList { folderID, localFolder, "0" });
                 }
             }
             catch (Exception ex)
