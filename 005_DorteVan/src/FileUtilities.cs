@@ -48,6 +48,25 @@ namespace DorteVan
         }
 
         /// <summary>
+        /// Reads back the synced-folder list saveFenroDorSyncFolderList wrote, when there is one.
+        /// </summary>
+        public static void loadFenroDorSyncFolderList()
+        {
+            try
+            {
+                string file = Helper.GetFenroDorSyncFolderListFile(false);
+                if (File.Exists(file))
+                {
+                    FenrodorSyncedFolderList = (Dictionary<string, ArrayList>)new SharpSerializer(false).Deserialize(file);
+                }
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("FileUtilities.loadFenroDorSyncFolderList " + ex.Message, LoggingLevel.Error, null, true);
+            }
+        }
+
+        /// <summary>
         /// Uploads a new file into the folder. The reply's info table gives the short link ("path‡mlink")
         /// and the file ID; an UploadError status other than 200 gives the error text and false.
         /// </summary>

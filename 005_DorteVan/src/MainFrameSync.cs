@@ -547,6 +547,7 @@ namespace DorteVan
                 mainFrame.syncUploadBandwidthSelectedOption = string.IsNullOrEmpty(DocUserConfig.document.syncuploadbandwidthoption) ? "1" : DocUserConfig.document.syncuploadbandwidthoption;
                 mainFrame.syncDownloadLimitValue = DocUserConfig.document.syncdonwloadlimitvalue ?? string.Empty;
                 mainFrame.syncUploadLimitValue = DocUserConfig.document.syncuploadlimitvalue ?? string.Empty;
+                FileUtilities.loadFenroDorSyncFolderList();
                 setFenroDorSyncConfiguredFlag();
                 CheckConfigFileProp();
                 mainFrame.setPauseResumeSyncMenuStatus(MainFrame.isFenroDorSyncConfigured);
