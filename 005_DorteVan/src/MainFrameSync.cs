@@ -841,7 +841,7 @@ namespace DorteVan
                     mainFrame.SyncTaskBarIconHandle.MyNotifyIconSync.Dispose();
                     mainFrame.SyncTaskBarIconHandle = null;
                 }
-                mainFrame.SyncTrayIconVisibility = isSyncConfigured;
+                DocUserConfig.document.SyncTrayIconVisibility = isSyncConfigured;
             }));
         }
 
