@@ -561,7 +561,7 @@ namespace DorteVan
 
         /// <summary>
         /// Starts the sync client when sync is set up, signed in and not paused. A running client
-        /// gets the settings again.
+        /// gets the settings again and a "resume", which has it sync now (Force Sync).
         /// </summary>
         public void StartSync()
         {
@@ -574,6 +574,7 @@ namespace DorteVan
                 if (Helper.IsFenroDorSyncRunning())
                 {
                     mainFrame.SetFenroDorSetting();
+                    SocketEngine.Send("mfwtosync=resume");
                     return;
                 }
                 Constants.FENRODOR_STARTSYNC_TIME = DateTime.Now;
