@@ -465,7 +465,8 @@ namespace DorteVan
                     {
                         string path = row["path"].ToString();
                         string errorCode = row["errorCode"].ToString();
-                        if (errorCode != string.Empty && errorCode != "0"
+                        // A rename row carries the old name in errorCode.
+                        if (errorCode != string.Empty && errorCode != "0" && row["activity"].ToString() != FenroDorSyncHandler.Kind.EndRename.ToString()
                             && path.StartsWith(folderPath, StringComparison.OrdinalIgnoreCase) && !errorPaths.Contains(path))
                         {
                             errorPaths.Add(path);
