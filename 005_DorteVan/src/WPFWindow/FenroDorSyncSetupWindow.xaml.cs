@@ -815,6 +815,7 @@ namespace DorteVan.WPFWindow
                         if (syncFolderId != string.Empty)
                         {
                             MainFrameControl.RemoveFromConfigFolder(syncFolderId);
+                            MainFrameControl.RemoveFolders_IDs += (MainFrameControl.RemoveFolders_IDs == string.Empty ? "mfwtosync=removefolders/" : ",") + syncFolderId;
                         }
                         Boolean isChildFolderSelected = false;
                             // The database record is keyed as local path + '‡' + remote key.
@@ -861,6 +862,10 @@ namespace DorteVan.WPFWindow
                             // its marker file under the config "folders" directory is gone.
                             if (!FileUtilities.FenrodorSyncedFolderList.ContainsKey("/" + strItemPath) || (!File.Exists(folderName)))
                             {
+                                if (!FileUtilities.FenrodorSyncedFolderList.ContainsKey("/" + strItemPath))
+                                {
+                                    MainFrameControl.AddFolders_IDs += (MainFrameControl.AddFolders_IDs == string.Empty ? "mfwtosync=addfolders/" : ",") + strItemId;
+                                }
                                 AddFolder(Helper.GetSpecialCharactersFromString(dr["path"].ToString()), strItemId);
                             }
                         }
