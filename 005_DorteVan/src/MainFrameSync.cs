@@ -93,8 +93,8 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// Adds a synced folder to the sync client: its local folder under the sync root and its
-        /// configuration file, named by the folder id.
+        /// Adds a synced folder to the sync client: its local folder under the sync root, its
+        /// configuration file, named by the folder id, and its entry in the folder list.
         /// </summary>
         public void CreateSyncFolderFile(string folderName, string folderID)
         {
@@ -106,6 +106,10 @@ namespace DorteVan
                 using (StreamWriter sw = File.CreateText(Path.Combine(FoldersConfigPath, folderID)))
                 {
                     CreateFolderConfigFile(sw, localFolder, folderName, folderID, mainFrame.disbaleFolderList != null && mainFrame.disbaleFolderList.Contains(folderID));
+                }
+                if (!FileUtilities.FenrodorSyncedFolderList.ContainsKey(folderName))
+                {
+                    FileUtilities.FenrodorSyncedFolderList.Add(folderName, new ArrayList { folderID, localFolder, "0" });
                 }
             }
             catch (Exception ex)
@@ -461,7 +465,8 @@ namespace DorteVan
                     {
                         string path = row["path"].ToString();
                         string errorCode = row["errorCode"].ToString();
-                        if (errorCode != string.Empty && errorCode != "0"
+                        // A rename row carries the old name in errorCode.
+                        if (errorCode != string.Empty && errorCode != "0" && row["activity"].ToString() != FenroDorSyncHandler.Kind.EndRename.ToString()
                             && path.StartsWith(folderPath, StringComparison.OrdinalIgnoreCase) && !errorPaths.Contains(path))
                         {
                             errorPaths.Add(path);
@@ -543,6 +548,7 @@ namespace DorteVan
                 mainFrame.syncUploadBandwidthSelectedOption = string.IsNullOrEmpty(DocUserConfig.document.syncuploadbandwidthoption) ? "1" : DocUserConfig.document.syncuploadbandwidthoption;
                 mainFrame.syncDownloadLimitValue = DocUserConfig.document.syncdonwloadlimitvalue ?? string.Empty;
                 mainFrame.syncUploadLimitValue = DocUserConfig.document.syncuploadlimitvalue ?? string.Empty;
+                FileUtilities.loadFenroDorSyncFolderList();
                 setFenroDorSyncConfiguredFlag();
                 CheckConfigFileProp();
                 mainFrame.setPauseResumeSyncMenuStatus(MainFrame.isFenroDorSyncConfigured);
@@ -556,7 +562,7 @@ namespace DorteVan
 
         /// <summary>
         /// Starts the sync client when sync is set up, signed in and not paused. A running client
-        /// gets the settings again.
+        /// gets the settings again and a "resume", which has it sync now (Force Sync).
         /// </summary>
         public void StartSync()
         {
@@ -569,6 +575,7 @@ namespace DorteVan
                 if (Helper.IsFenroDorSyncRunning())
                 {
                     mainFrame.SetFenroDorSetting();
+                    SocketEngine.Send("mfwtosync=resume");
                     return;
                 }
                 Constants.FENRODOR_STARTSYNC_TIME = DateTime.Now;
@@ -836,7 +843,7 @@ namespace DorteVan
                     mainFrame.SyncTaskBarIconHandle.MyNotifyIconSync.Dispose();
                     mainFrame.SyncTaskBarIconHandle = null;
                 }
-                mainFrame.SyncTrayIconVisibility = isSyncConfigured;
+                DocUserConfig.document.SyncTrayIconVisibility = isSyncConfigured;
             }));
         }
 
