@@ -441,7 +441,9 @@ namespace DorteVan
                 MessageData message = CreateChatMessage(false);
                 message.body = body;
                 message.attachmentName = System.IO.Path.GetFileName(file);
-                message.contentType = "file";
+                message.subType = "UFO";
+                message.contentType = Helper.GetContentType(file).StartsWith("image") ? "Sendimage" : "Sendpsd";
+                message.preview_small = file;
                 UC_ChatSendMessageControl sendControl = chatScreen.updateChatMessage.UpdateChatMessageInList(message, true) as UC_ChatSendMessageControl;
                 FileUploadInfo info = new FileUploadInfo(file, chatScreen.conversation.id, chatScreen.MainFrameControl.CurrentSite.UserPrimaryID, chatScreen.MainFrameControl.CurrentSite.UserName, sendControl, message.is_ack_required, message.ack_type);
                 if (chatScreen.uploadChatFile_Media != null)
