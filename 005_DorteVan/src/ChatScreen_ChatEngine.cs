@@ -99,8 +99,7 @@ namespace DorteVan
             {
                 return;
             }
-            string statusText = string.IsNullOrEmpty(presence.show) ? presence.status : presence.show;
-            chatScreen.setPresenceImage(statusText, presence.userName ?? conversation.userName, true, presence.activeAt, presence.status);
+            chatScreen.setPresenceImage(presence.status, presence.userName ?? conversation.userName, true, presence.activeAt, presence.show);
         }
 
         private void ApplyChangeSet(MessageData message)
