@@ -572,26 +572,37 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// The message controls give a link its message as DataContext: it opens the first link
+        /// of the message's body, its HTML entities decoded.
+        /// </summary>
         public void HyperLink_Click(object sender, RoutedEventArgs e)
         {
             Hyperlink link = sender as Hyperlink;
-            if (link != null && link.NavigateUri != null)
+            List<LinkItem> items = LinkFinder.Find(link != null && link.DataContext is MessageData ? ((MessageData)link.DataContext).body : null);
+            if (items.Count > 0)
             {
-                Process.Start(new ProcessStartInfo(link.NavigateUri.AbsoluteUri));
+                Process.Start(new ProcessStartInfo(System.Net.WebUtility.HtmlDecode(items[0].Href)));
                 e.Handled = true;
             }
         }
 
         /// <summary>
-        /// A huddle link: joining goes through the browser with the join flag.
+        /// A huddle link: its site address as the join buttons make it, through the browser with
+        /// the join flag.
         /// </summary>
         public void HyperLinkHuddle_Click(object sender, RoutedEventArgs e)
         {
             Hyperlink link = sender as Hyperlink;
-            if (link != null && link.NavigateUri != null)
+            List<LinkItem> items = LinkFinder.Find(link != null && link.DataContext is MessageData ? ((MessageData)link.DataContext).body : null);
+            if (items.Count > 0)
             {
-                string url = link.NavigateUri.AbsoluteUri;
-                url += (url.Contains("?") ? "&" : "?") + "join=true";
+                string url = chatScreen.MainFrameControl.CurrentSite.URL + items[0].Href;
+                if (!url.StartsWith("http"))
+                {
+                    url = "https://" + url;
+                }
+                url += (url.Contains("?") ? "&" : "?") + "send_join_url=Y";
                 Process.Start(new ProcessStartInfo(url));
                 e.Handled = true;
             }
