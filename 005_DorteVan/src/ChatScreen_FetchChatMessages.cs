@@ -114,6 +114,7 @@ namespace DorteVan
                 chatScreen.uniqueChatId = conversation.id;
                 chatScreen.UnSubscribeForChatEvents();
                 chatScreen.SubscribeForChatEvents();
+                chatScreen.SendYetToBeSentMessages();
             }));
             FetchChatMessages(string.Empty, null, true, false);
         }
