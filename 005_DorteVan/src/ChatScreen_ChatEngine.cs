@@ -74,7 +74,7 @@ namespace DorteVan
                     }
                     chatScreen.currentMessage = message;
                     conversation.AddMessage(message);
-                    chatScreen.UpdateChatMessage(message, message.from == myID);
+                    chatScreen.UpdateChatMessage(message, false);
                     chatScreen.ScrollIntoBottom();
 
                     if (message.from != myID && string.IsNullOrEmpty(message.subType) && chatScreen.MainFrameControl.pushChannel != null)
