@@ -141,6 +141,7 @@ namespace DorteVan
                 // An older page that brings nothing new ends the paging.
                 _isAllData = !replace && conversations.Count == 0;
                 uC_Inbox.InboxList.ItemsSource = collection;
+                uC_Inbox.mainFrame.SetInboxHeaderUnreadMessagesCount(collection.Sum(c => c.conversation.UnreadCount).ToString());
                 uC_Inbox.Lblnotification.Text = collection.Count == 0 ? (unreadOnly ? "No unread conversations." : "No conversations yet.") : string.Empty;
             }
             catch (Exception ex)

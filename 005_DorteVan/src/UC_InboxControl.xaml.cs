@@ -82,6 +82,7 @@ namespace DorteVan
             if (!isOwnMessage)
             {
                 SetUnreadCount(conversation.UnreadCount + 1);
+                mainFrame.SetInboxHeaderIncreaseCount();
             }
             // The conversation with the newest message goes to the top of its list.
             System.Collections.ObjectModel.ObservableCollection<UC_InboxControl> items = mainFrame != null && mainFrame.InboxControl != null ? mainFrame.InboxControl.InboxList.ItemsSource as System.Collections.ObjectModel.ObservableCollection<UC_InboxControl> : null;
