@@ -212,6 +212,7 @@ namespace DorteVan
                 chatToDisplay.type = "chat";
             }
             uC_Inbox.mainFrame.DisplayChatScreen(chatToDisplay);
+            uC_Inbox.mainFrame.pushChannel.SendReadableChat(null, uc.id.ToString(), chatToDisplay.userID, chatToDisplay.type);
             uc.SetUnreadCount(0);
         }
 
