@@ -74,7 +74,7 @@ namespace DorteVan
                     }
                     chatScreen.currentMessage = message;
                     conversation.AddMessage(message);
-                    chatScreen.UpdateChatMessage(message, message.from == myID);
+                    chatScreen.UpdateChatMessage(message, false);
                     chatScreen.ScrollIntoBottom();
 
                     if (message.from != myID && string.IsNullOrEmpty(message.subType) && chatScreen.MainFrameControl.pushChannel != null)
@@ -99,8 +99,7 @@ namespace DorteVan
             {
                 return;
             }
-            string statusText = string.IsNullOrEmpty(presence.show) ? presence.status : presence.show;
-            chatScreen.setPresenceImage(statusText, presence.userName ?? conversation.userName, true, presence.activeAt, presence.status);
+            chatScreen.setPresenceImage(presence.status, presence.userName ?? conversation.userName, true, presence.activeAt, presence.show);
         }
 
         private void ApplyChangeSet(MessageData message)

@@ -441,7 +441,9 @@ namespace DorteVan
                 MessageData message = CreateChatMessage(false);
                 message.body = body;
                 message.attachmentName = System.IO.Path.GetFileName(file);
-                message.contentType = "file";
+                message.subType = "UFO";
+                message.contentType = Helper.GetContentType(file).StartsWith("image") ? "Sendimage" : "Sendpsd";
+                message.preview_small = file;
                 UC_ChatSendMessageControl sendControl = chatScreen.updateChatMessage.UpdateChatMessageInList(message, true) as UC_ChatSendMessageControl;
                 FileUploadInfo info = new FileUploadInfo(file, chatScreen.conversation.id, chatScreen.MainFrameControl.CurrentSite.UserPrimaryID, chatScreen.MainFrameControl.CurrentSite.UserName, sendControl, message.is_ack_required, message.ack_type);
                 if (chatScreen.uploadChatFile_Media != null)
@@ -570,26 +572,37 @@ namespace DorteVan
             }
         }
 
+        /// <summary>
+        /// The message controls give a link its message as DataContext: it opens the first link
+        /// of the message's body, its HTML entities decoded.
+        /// </summary>
         public void HyperLink_Click(object sender, RoutedEventArgs e)
         {
             Hyperlink link = sender as Hyperlink;
-            if (link != null && link.NavigateUri != null)
+            List<LinkItem> items = LinkFinder.Find(link != null && link.DataContext is MessageData ? ((MessageData)link.DataContext).body : null);
+            if (items.Count > 0)
             {
-                Process.Start(new ProcessStartInfo(link.NavigateUri.AbsoluteUri));
+                Process.Start(new ProcessStartInfo(System.Net.WebUtility.HtmlDecode(items[0].Href)));
                 e.Handled = true;
             }
         }
 
         /// <summary>
-        /// A huddle link: joining goes through the browser with the join flag.
+        /// A huddle link: its site address as the join buttons make it, through the browser with
+        /// the join flag.
         /// </summary>
         public void HyperLinkHuddle_Click(object sender, RoutedEventArgs e)
         {
             Hyperlink link = sender as Hyperlink;
-            if (link != null && link.NavigateUri != null)
+            List<LinkItem> items = LinkFinder.Find(link != null && link.DataContext is MessageData ? ((MessageData)link.DataContext).body : null);
+            if (items.Count > 0)
             {
-                string url = link.NavigateUri.AbsoluteUri;
-                url += (url.Contains("?") ? "&" : "?") + "join=true";
+                string url = chatScreen.MainFrameControl.CurrentSite.URL + items[0].Href;
+                if (!url.StartsWith("http"))
+                {
+                    url = "https://" + url;
+                }
+                url += (url.Contains("?") ? "&" : "?") + "send_join_url=Y";
                 Process.Start(new ProcessStartInfo(url));
                 e.Handled = true;
             }
