@@ -723,6 +723,7 @@ namespace DorteVan
                     }
                 }
             }, top, left, width, height);
+            FeedWebBrowser.Show();
         }
 
         /// <summary>
