@@ -20,7 +20,7 @@ namespace DorteVan
     /// </summary>
     public partial class UC_NotificationFeedsList : UserControl, IDisposable
     {
-        public const string SPECIAL_FEED_CATEGORY = "special_event";
+        public const string SPECIAL_FEED_CATEGORY = "SPD";
 
         /// <summary>
         /// The browser window a clicked feed opens in; one for the program.
