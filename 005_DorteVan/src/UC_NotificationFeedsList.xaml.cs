@@ -395,7 +395,7 @@ namespace DorteVan
         public int GetSPDCount(ObservableCollection<UcNotificationFeedControl> feeds)
         {
             int count = 0;
-            while (count < feeds.Count - 1 && feeds[count].StrFeedCategory == SPECIAL_FEED_CATEGORY)
+            while (count < feeds.Count && feeds[count].StrFeedCategory == SPECIAL_FEED_CATEGORY)
             {
                 count++;
             }
