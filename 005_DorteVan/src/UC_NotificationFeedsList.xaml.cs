@@ -20,7 +20,7 @@ namespace DorteVan
     /// </summary>
     public partial class UC_NotificationFeedsList : UserControl, IDisposable
     {
-        public const string SPECIAL_FEED_CATEGORY = "special_event";
+        public const string SPECIAL_FEED_CATEGORY = "SPD";
 
         /// <summary>
         /// The browser window a clicked feed opens in; one for the program.
@@ -395,7 +395,7 @@ namespace DorteVan
         public int GetSPDCount(ObservableCollection<UcNotificationFeedControl> feeds)
         {
             int count = 0;
-            while (count < feeds.Count - 1 && feeds[count].StrFeedCategory == SPECIAL_FEED_CATEGORY)
+            while (count < feeds.Count && feeds[count].StrFeedCategory == SPECIAL_FEED_CATEGORY)
             {
                 count++;
             }
@@ -723,6 +723,7 @@ namespace DorteVan
                     }
                 }
             }, top, left, width, height);
+            FeedWebBrowser.Show();
         }
 
         /// <summary>
