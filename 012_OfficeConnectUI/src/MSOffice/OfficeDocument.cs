@@ -723,7 +723,8 @@ namespace OfficeConnectUI.MSOffice
             DataSet ldsCoAuthors = pobjConnector.CoAuthorList(mobjProperties.objSite.URL, mobjProperties.ID, mobjProperties.objSite.Cookies);
             if (ldsCoAuthors != null && ldsCoAuthors.Tables.Contains("users"))
             {
-                ldtCoAuthor = ldsCoAuthors.Tables["users"];
+                ldtCoAuthor = CoAuthorTable.ForRibbon(ldsCoAuthors.Tables["users"]);
+                CoAuthorTable.FillUser(mobjProperties.CheckedOutUser, ldtCoAuthor);
             }
         }
         #endregion
@@ -833,7 +834,8 @@ namespace OfficeConnectUI.MSOffice
             }
             if (ldsStatus.Tables.Contains("users"))
             {
-                ldtCoAuthor = ldsStatus.Tables["users"];
+                ldtCoAuthor = CoAuthorTable.ForRibbon(ldsStatus.Tables["users"]);
+                CoAuthorTable.FillUser(mobjProperties.CheckedOutUser, ldtCoAuthor);
                 InvalidateRibbon("glrCollaborators");
             }
             foreach (DataTable ldtTable in ldsStatus.Tables)
@@ -1122,7 +1124,10 @@ namespace OfficeConnectUI.MSOffice
             });
         }
 
-        /// <summary>Reads who has the document locked from a file row (is_checkedout, checkout_user_id).</summary>
+        /// <summary>
+        /// Reads who has the document locked from a file row (is_checkedout, checkout_user_id); the
+        /// holder's name and e-mail come from the co-author table.
+        /// </summary>
         private void SetLockState(DataTable pdtFile)
         {
             if (!pdtFile.Columns.Contains("is_checkedout"))
@@ -1138,6 +1143,7 @@ namespace OfficeConnectUI.MSOffice
             if (mobjProperties.CheckedOutUser == null || mobjProperties.CheckedOutUser.id != llngUserID)
             {
                 mobjProperties.CheckedOutUser = new User { id = llngUserID };
+                CoAuthorTable.FillUser(mobjProperties.CheckedOutUser, ldtCoAuthor);
             }
             mobjProperties.isChecked = lblnIsChecked;
         }
