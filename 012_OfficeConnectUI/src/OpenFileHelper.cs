@@ -133,7 +133,8 @@ namespace OfficeConnectUI
 
         /// <summary>
         /// Acts on the row selected in the list: a folder (or the "Back" row) is browsed into; a file
-        /// is downloaded beside the site's other files and opened in the host as a server document.
+        /// is downloaded beside the site's other files and opened in the host as a server document,
+        /// and the Open window closes.
         /// </summary>
         public void OpenFile(UC_SidePanel pobjSidePanel, Dispatcher pobjDispatcher)
         {
@@ -154,6 +155,10 @@ namespace OfficeConnectUI
                 else
                 {
                     OpenDocument(lobjRow);
+                    if (mobjOpenFile != null)
+                    {
+                        mobjOpenFile.CloseWindow();
+                    }
                 }
             }
             catch (Exception ex)
