@@ -723,8 +723,8 @@ namespace OfficeConnectUI.MSOffice
             DataSet ldsCoAuthors = pobjConnector.CoAuthorList(mobjProperties.objSite.URL, mobjProperties.ID, mobjProperties.objSite.Cookies);
             if (ldsCoAuthors != null && ldsCoAuthors.Tables.Contains("users"))
             {
-                ldtCoAuthor = CoAuthorTable.ForRibbon(ldsCoAuthors.Tables["users"]);
-                CoAuthorTable.FillUser(mobjProperties.CheckedOutUser, ldtCoAuthor);
+                ldtCoAuthor = ForRibbon(ldsCoAuthors.Tables["users"]);
+                FillCheckedOutUser();
             }
         }
         #endregion
@@ -834,8 +834,8 @@ namespace OfficeConnectUI.MSOffice
             }
             if (ldsStatus.Tables.Contains("users"))
             {
-                ldtCoAuthor = CoAuthorTable.ForRibbon(ldsStatus.Tables["users"]);
-                CoAuthorTable.FillUser(mobjProperties.CheckedOutUser, ldtCoAuthor);
+                ldtCoAuthor = ForRibbon(ldsStatus.Tables["users"]);
+                FillCheckedOutUser();
                 InvalidateRibbon("glrCollaborators");
             }
             foreach (DataTable ldtTable in ldsStatus.Tables)
@@ -1143,9 +1143,40 @@ namespace OfficeConnectUI.MSOffice
             if (mobjProperties.CheckedOutUser == null || mobjProperties.CheckedOutUser.id != llngUserID)
             {
                 mobjProperties.CheckedOutUser = new User { id = llngUserID };
-                CoAuthorTable.FillUser(mobjProperties.CheckedOutUser, ldtCoAuthor);
+                FillCheckedOutUser();
             }
             mobjProperties.isChecked = lblnIsChecked;
+        }
+
+        /// <summary>The server's co-author table ("users": id, name, email) as the ribbons read it: user_id and coauthor_name.</summary>
+        private static DataTable ForRibbon(DataTable pdtUsers)
+        {
+            if (pdtUsers.Columns.Contains("id") && !pdtUsers.Columns.Contains("user_id"))
+            {
+                pdtUsers.Columns["id"].ColumnName = "user_id";
+            }
+            if (pdtUsers.Columns.Contains("name") && !pdtUsers.Columns.Contains("coauthor_name"))
+            {
+                pdtUsers.Columns["name"].ColumnName = "coauthor_name";
+            }
+            return pdtUsers;
+        }
+
+        /// <summary>Fills the lock holder's name and e-mail from their row of the co-author table.</summary>
+        private void FillCheckedOutUser()
+        {
+            if (mobjProperties.CheckedOutUser == null || ldtCoAuthor == null || !ldtCoAuthor.Columns.Contains("user_id"))
+            {
+                return;
+            }
+            foreach (DataRow lobjRow in ldtCoAuthor.Rows)
+            {
+                if (Convert.ToString(lobjRow["user_id"]) == mobjProperties.CheckedOutUser.id.ToString())
+                {
+                    mobjProperties.CheckedOutUser.name = ColumnValue(lobjRow, "coauthor_name");
+                    mobjProperties.CheckedOutUser.email = ColumnValue(lobjRow, "email");
+                }
+            }
         }
 
         private static void SetFromColumn(DataTable pdtTable, string pstrColumn, Action<string> pobjSetter)
