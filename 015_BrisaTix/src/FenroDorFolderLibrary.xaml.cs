@@ -750,9 +750,11 @@ namespace BrisaTix
                 "3. The proxy settings are configured correctly in Preferences (if you use a proxy to connect to the Internet) \n" +
                 "4. Server may be temporarily down. Please re-try in a few minutes.";
 
-                SeldaTra.ConnectorHelper.ShowMessage(errorMessage, "FenroDor for Windows", "OK", "Error", this, string.Empty, false, false);
-                // Closing from here runs on the loader thread, not the dispatcher.
-                this.Close();
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    SeldaTra.ConnectorHelper.ShowMessage(errorMessage, "FenroDor for Windows", "OK", "Error", this, string.Empty, false, false);
+                    this.Close();
+                }));
             }
 
             return childArray;

@@ -1173,8 +1173,8 @@ namespace OfficeConnectUI.MSOffice
             {
                 if (Convert.ToString(lobjRow["user_id"]) == mobjProperties.CheckedOutUser.id.ToString())
                 {
-                    mobjProperties.CheckedOutUser.name = ColumnValue(lobjRow, "coauthor_name");
-                    mobjProperties.CheckedOutUser.email = ColumnValue(lobjRow, "email");
+                    if (ldtCoAuthor.Columns.Contains("coauthor_name")) mobjProperties.CheckedOutUser.name = ColumnValue(lobjRow, "coauthor_name");
+                    if (ldtCoAuthor.Columns.Contains("email")) mobjProperties.CheckedOutUser.email = ColumnValue(lobjRow, "email");
                 }
             }
         }
