@@ -695,7 +695,7 @@ namespace DorteVan
             soldaFenWrapper.mstrFormName = this.FormName;
 
             TransactionType transactionType = TransactionType.ETransUpdateFeedSettings;
-            soldaFenWrapper.updateUI = flag;
+            soldaFenWrapper.updateUI = !flag;
             string strrequey = "{\"ms_request\":{\"transaction_id\":\"\", \"push_on_desktop\":\"true\"}}";
             if (!flag)
             {

@@ -476,7 +476,7 @@ namespace DorteVan
             fenrodorsyncHandler = new DorteVan.HelperClasses.FenroDorSyncHandler(this);
              
             selectedTab = -1;
-            // This starts in the logged-out state (0) until a login changes it.
+            // This starts in the logged-out state (0) until a login or a resumed session changes it.
             Constants.loggedInState = 0;
             selectedChatScreen = (int)Application_Constants.DefaultChatScreenName.ChatColleaguesListTab;
             // This only creates the dispatcher timers and hooks their handlers; none of them is

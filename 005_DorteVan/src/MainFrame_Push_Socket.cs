@@ -1156,7 +1156,7 @@ namespace DorteVan
                                 DocUserConfig.document.push_on_desktop = isChangedValue;
 
                                 string preferenceText = "On";
-                                if (mainFrame.NotificationControl.bln_push_on_desktop == false)
+                                if (mainFrame.NotificationControl.bln_push_on_desktop == true)
                                 {
                                     preferenceText = "Off";
                                 }
@@ -1180,7 +1180,7 @@ namespace DorteVan
                                 DocUserConfig.document.push_on_desktop = !isChangedValue;
 
                                 string preferenceText = "On";
-                                if (mainFrame.NotificationControl.bln_push_on_desktop == false)
+                                if (mainFrame.NotificationControl.bln_push_on_desktop == true)
                                 {
                                     preferenceText = "Off";
                                 }

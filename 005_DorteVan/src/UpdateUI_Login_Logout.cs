@@ -81,6 +81,7 @@ namespace DorteVan
                         // built.
                         if (!string.IsNullOrEmpty(mainFrame.CurrentSite.secondaryPushUrl))
                         {
+                            Constants.loggedInState = DocUserConfig.document.LoggedInState;
                             mainFrame.headertabUserControl.has_default_photo = mainFrame.CurrentSite.has_default_photo;
                             mainFrame.InitializeSocketConnection(mainFrame.CurrentSite.pushURL, mainFrame.CurrentSite.UserPrimaryID, mainFrame.CurrentSite.UserName, mainFrame.CurrentSite.UserPhoto, Constants.SESSION_ID, mainFrame.CurrentSite.secondaryPushUrl);
                             mainFrame.setNotificationFilterOption(mainFrame.NotificationControl.selectedFilter, false);

@@ -396,6 +396,7 @@ namespace DorteVan.WPFWindow
             }
 
             cmbTeamorfollower.ItemsSource = _teamFollowers;
+            cmbTeamorfollower.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -3431,8 +3432,8 @@ namespace DorteVan.WPFWindow
 
                     btnShareMessage.Content = "Share";
                     TeamOrFollowerMember cmbTeamorfollowerActivity = cmbTeamorfollower.SelectedItem as TeamOrFollowerMember;
-                    // The audience combo must have a selection, or the cast result is null and the
-                    // ID lookup throws.
+                    // The audience combo has a selection here: SetTeamCombo selects its first entry
+                    // before the activity combo is filled.
                     if (cmbTeamorfollowerActivity.ID == "1")
                     {
                         ChatTextBox.Text = "What are you working on? Use @ to mention colleagues.";
@@ -3598,6 +3599,7 @@ namespace DorteVan.WPFWindow
             }
 
             cmbActivity.ItemsSource = _cmbActivity;
+            cmbActivity.SelectedIndex = 0;
         }
 
         private void ChatCreatePollTextBox_GotFocus(object sender, RoutedEventArgs e)
@@ -3671,8 +3673,8 @@ namespace DorteVan.WPFWindow
             stkpnlAllowVote.Visibility = Visibility.Collapsed;
             stkPanelCustomOption.Visibility = Visibility.Collapsed;
 
-            // Checked first from the constructor, while an activity may already be selected. A
-            // null selection throws.
+            // Checked first from the constructor, once SetActivityCombo has selected the first
+            // activity.
             TeamOrFollowerMember selectedActivity = cmbActivity.SelectedItem as TeamOrFollowerMember;
             if (selectedActivity.ID == "4")
             {
