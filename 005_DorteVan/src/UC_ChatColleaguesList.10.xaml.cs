@@ -65,10 +65,12 @@ namespace DorteVan
 
         /// <summary>
         /// Picture or place holder for row i of the server's table: with no photo of its own the
-        /// row shows the initials on the colour of its id's digit sum.
+        /// row shows the initials on the colour of its id's digit sum. The type ("chat" or
+        /// "groupchat") also gives the row's chatType, which the people and team lists select by.
         /// </summary>
         public void setImageOrProfilePlaceHolderRow(DataTable sourceTable, DataRow row, int i, string name, string type)
         {
+            row["chatType"] = type == "chat" ? (int)Constants.eNetworkContactsType.OneToOne : (int)Constants.eNetworkContactsType.GroupChat;
             bool hasDefaultPhoto = true;
             if (sourceTable.Columns.Contains("has_default_photo"))
             {

@@ -261,12 +261,6 @@ namespace DorteVan
                         }
                     }
                     
-                    // This is queued with BeginInvoke, so it can run after the Invoke above has
-                    // rebound the view.
-                    this.Dispatcher.BeginInvoke(new UpdaterDelegate(delegate
-                        {
-                            colleagueListView_Search.DataContext = null;
-                        }));
                     #endregion
 
 

@@ -769,7 +769,7 @@ namespace DorteVan
         {
             try
             {
-                if (ExpanderPeople.Visibility == Visibility.Collapsed)
+                if (ExpanderPeople.Visibility != Visibility.Visible)
                 {
                     ExpanderPeople.Visibility = Visibility.Visible;
                     EnablePeopleTabAnimation();

@@ -163,12 +163,12 @@ namespace SeldaTra
         #endregion
 
         #region Enumerations
-        public enum eChatType { HeaderType, OtherHeaderType, googleUser, OutlookUser }
+        public enum eChatType { HeaderType, OtherHeaderType, googleUser = 18, OutlookUser = 3 }
         public enum ePresence { Online, Offline }
-        public enum eSortingType { Fenrodor, Otherdomain, google, connectbutton, Offline }
+        public enum eSortingType { Fenrodor = 8, Otherdomain = 9, google = 10, connectbutton = 15, Offline = 7 }
         public enum eNetworkContactsType { OneToOne, GroupChat, Connect, Google, Outlook, SameDomainContactsGoogleConnect, SameDomainContactsLinkedinConnect }
-        public enum ChatSortType { Name, Level, Presence }
-        public enum ChatSortOrder { Ascending, Descending }
+        public enum ChatSortType { Name = 0, Level = 2, Presence = 1 }
+        public enum ChatSortOrder { Ascending = 1, Descending = 2 }
         public enum ControlStatus { NormalLogin = 1 }
         public enum LoginMethodType { UserPass = 0, Google = 1, SSO = 2 }
         public enum LoginState { Disconnected, Connected }
