@@ -294,7 +294,7 @@ namespace DorteVan
                             {
                                 // The first ten characters of the URL are dropped and the rest is
                                 // passed to the editor as one quoted argument.
-                                Helper.StartProcess("word.exe", QuoteArgument(url.Substring(10)), true, false);
+                                Helper.StartProcess("winword.exe", QuoteArgument(url.Substring(10)), true, false);
                             }
                             else if (lstrFileExt.ToUpper().Trim() == "PPT" ||
                                 lstrFileExt.ToUpper().Trim() == "PPTX" ||
@@ -309,7 +309,7 @@ namespace DorteVan
                                 lstrFileExt.ToUpper().Trim() == "PPAM" ||
                                 lstrFileExt.ToUpper().Trim() == "PPA")
                             {
-                                Helper.StartProcess("ppt.exe", QuoteArgument(url.Substring(10)), true, false);
+                                Helper.StartProcess("powerpnt.exe", QuoteArgument(url.Substring(10)), true, false);
                             }
                             else if (lstrFileExt.ToUpper().Trim() == "XLS" ||
                                 lstrFileExt.ToUpper().Trim() == "XLSX" ||

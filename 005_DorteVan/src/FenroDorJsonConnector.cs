@@ -876,8 +876,8 @@ namespace DorteVan
 
         /// <summary>
         /// This overload posts to the secure-share endpoint given by the caller. pstrUserIds and
-        /// TeamorGroupIds go in verbatim, so they must already be JSON values such as arrays.
-        /// roleId is quoted here, unlike in the other overload.
+        /// TeamorGroupIds go in verbatim, as the quoted lists ShareFileWindow gives ("\"12,34\"");
+        /// an empty list goes out as "". roleId is quoted here, unlike in the other overload.
         /// </summary>
         public string sendShareFile(string pstrRequestURL, string pstrUserIds, string roleId, string TeamorGroupIds, string pstrMessage)
         {
@@ -891,7 +891,7 @@ namespace DorteVan
                 pstrMessage = pstrMessage.Replace("\"", "&#34;");
                 pstrMessage = pstrMessage.Replace("\r\n", "\n");
                 //secureshare post
-                pstrRequestData = "{\"ms_request\":{\"user_ids\":" + pstrUserIds + ",\"role_id\":" + ToJsonString(roleId) + ",\"conv_ids\":" + TeamorGroupIds + ",\"message\":" + ToJsonString(pstrMessage) + "}}";
+                pstrRequestData = "{\"ms_request\":{\"user_ids\":" + (pstrUserIds == string.Empty ? "\"\"" : pstrUserIds) + ",\"role_id\":" + ToJsonString(roleId) + ",\"conv_ids\":" + (TeamorGroupIds == string.Empty ? "\"\"" : TeamorGroupIds) + ",\"message\":" + ToJsonString(pstrMessage) + "}}";
                                    
                 SoldaFenWrapper lobjRequestWrapper = SoldaFenWrapper.GetInstance(this, this.mblnIsTimerRequest, this.mstrServerURL, pstrRequestURL);
                 lobjRequestWrapper.mstrFormName = FormName;//FrmQueue or FrmNonQueue

@@ -96,8 +96,8 @@ namespace DorteVan
                         relativePath = relativePath.Replace('\\', '/');
                     }
                     relativePath = Uri.EscapeDataString(relativePath);
-                    // In this branch the server receives a "path=" query form. The other branch
-                    // sends a plain relative path.
+                    // The server receives a "path=" query form, as Helper.GetRelativePath gives it
+                    // in the other branch.
                     relativePath = "path=" + relativePath;
                     // The delegate's BeginInvoke runs the server call on a thread-pool thread, so
                     // the UI thread is not blocked. Errors are caught inside GetMLinkFromServer,

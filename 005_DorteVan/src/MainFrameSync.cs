@@ -683,11 +683,14 @@ namespace DorteVan
             {
                 mainFrame.mainApplicationWindowObject.pause = false;
             }
-            mainFrame.FileSyncHeader.mnuSyncSummary_Pause_Resume.Header = " Pause Sync";
-            mainFrame.FileSyncHeader.SelectiveSyncGrid.IsEnabled = true;
-            mainFrame.setForceSyncMenuStatus(true);
-            mainFrame.setPauseResumeSyncMenuStatus(true);
-            mainFrame.setSyncSummaryMenuStatus(true);
+            mainFrame.Dispatcher.Invoke(new Action(() =>
+            {
+                mainFrame.FileSyncHeader.mnuSyncSummary_Pause_Resume.Header = " Pause Sync";
+                mainFrame.FileSyncHeader.SelectiveSyncGrid.IsEnabled = true;
+                mainFrame.setForceSyncMenuStatus(true);
+                mainFrame.setPauseResumeSyncMenuStatus(true);
+                mainFrame.setSyncSummaryMenuStatus(true);
+            }));
         }
 
         /// <summary>

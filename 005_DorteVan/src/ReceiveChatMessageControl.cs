@@ -268,6 +268,7 @@ namespace DorteVan
                     FlowDocument _flowDocument = new FlowDocument();
                     _flowDocument.Blocks.Add(_clickableChatSection);
                     pucChatMessageControl.txtReceiveBlock.Document = _flowDocument;
+                    pucChatMessageControl.txtReceiveBlock.IsDocumentEnabled = true;
                     // The page is sized to the measured plain-text equivalent built in
                     // _stringBuilder, plus 35, so the FlowDocument does not stretch to the full
                     // chat width.

@@ -492,6 +492,7 @@ namespace DorteVan
                     pFlowDocument.Blocks.Add(pPara);
 
                     pucChatMessageControl.txtSendBlock.Document = pFlowDocument;
+                    pucChatMessageControl.txtSendBlock.IsDocumentEnabled = true;
 
                     // The page width is fitted to the measured text plus 20 and capped at 60% of
                     // the screen plus 20. A screen that is not laid out yet reports width 0, so

@@ -23,6 +23,7 @@ namespace DorteVan
     public class Sub_ChatScreen
     {
         private ChatScreen chatScreen;
+        private long lastMsgID;
 
         public Sub_ChatScreen(ChatScreen chatScreen)
         {
@@ -387,7 +388,8 @@ namespace DorteVan
         /// <summary>
         /// A message typed in this screen, in the form PulseRequestEncoder sends and the message
         /// controls show: "to" is the conversation, "id" the message's own id that the server's
-        /// acknowledgement names, msgID the time in milliseconds until the server gives its own.
+        /// acknowledgement names, msgID the time in milliseconds until the server gives its own
+        /// (one past this screen's last msgID when the time is not later, so each one differs).
         /// </summary>
         public MessageData CreateChatMessage(bool isTypedMessage)
         {
@@ -399,7 +401,8 @@ namespace DorteVan
             message.id = Guid.NewGuid().ToString("N");
             message.otherUserId = conversation.userID;
             message.type = conversation.type == ChatMode.huddle ? ChatMode.groupchat : (conversation.type == ChatMode.outlookchat ? ChatMode.chat : conversation.type);
-            message.msgID = Convert.ToString((long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
+            lastMsgID = Math.Max(lastMsgID + 1, (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
+            message.msgID = Convert.ToString(lastMsgID);
             message.jid = Constants.SESSION_ID;
             message.platform = "13";
             message.body = isTypedMessage ? chatScreen.ChatTextBox.Text.Trim() : string.Empty;

@@ -65,10 +65,14 @@ namespace DorteVan
 
         /// <summary>
         /// A message sent or received in this conversation becomes its last message; one from somebody
-        /// else counts as unread.
+        /// else counts as unread. A typing notice (composing, paused, inactive) changes nothing.
         /// </summary>
         public void UpdateInboxControler(MessageData message, bool isGroup)
         {
+            if (message.isCompose || message.isPaused || message.isInactive)
+            {
+                return;
+            }
             Last_message_id = message.id;
             conversation.LastMessageId = message.id;
             conversation.LastMessage = Helper.GetSpecialCharactersFromString(message.body);

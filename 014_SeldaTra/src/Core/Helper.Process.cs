@@ -13,7 +13,7 @@ namespace SeldaTra
     public static partial class Helper
     {
         public const string SERVICE_NAME = "FenroDor";
-        private const string URL_SCHEME = "fenrodor";
+        private const string URL_SCHEME = "fenrodors";
         private const string UPGRADE_TASK_NAME = "FenroDor Upgrade";
         private const string RUN_KEY = @"Software\Microsoft\Windows\CurrentVersion\Run";
 
@@ -210,7 +210,7 @@ namespace SeldaTra
         }
 
         /// <summary>
-        /// Registers the client as the handler of fenrodor: links (documents opened from the web).
+        /// Registers the client as the handler of fenrodors: links (documents opened from the web).
         /// </summary>
         public static void CheckAllRegisteryHandlers(string pstrClientVersion)
         {

@@ -529,16 +529,12 @@ namespace SeldaTra
         }
 
         /// <summary>
-        /// Path and query of a URL ("/a/b?c" of "https://host/a/b?c"); a relative text as given.
+        /// The get_mlink query of a local sync path, or of several joined by "|": "path=" and the
+        /// paths relative to the sync folder with '/' separators, escaped.
         /// </summary>
-        public static string GetRelativePath(string pstrURL)
+        public static string GetRelativePath(string pstrPath)
         {
-            Uri uri;
-            if (Uri.TryCreate(pstrURL, UriKind.Absolute, out uri))
-            {
-                return uri.PathAndQuery;
-            }
-            return pstrURL;
+            return "path=" + Uri.EscapeDataString(pstrPath.Replace(Constants.FENRODORSYNCFOLDERPATH, "").Replace('\\', '/'));
         }
 
         /// <summary>
