@@ -306,7 +306,7 @@ namespace BrisaTix
             {
                 try
                 {
-                    SeldaTra.ConnectorHelper.ShowMessage(errorMessage, "Connection Failed", "OK", "Error", this.MainFrameControl);
+                    this.MainFrameControl.Dispatcher.Invoke(new Action(() => SeldaTra.ConnectorHelper.ShowMessage(errorMessage, "Connection Failed", "OK", "Error", this.MainFrameControl)));
                 }
                 catch {}
             }
