@@ -163,14 +163,23 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// Links this computer and then opens the folder choice; the server's answer comes back
-        /// through OnCallLinkSyncApiSyncSetupResponse.
+        /// On a set-up sync opens the folder choice at once, as the sync tab does; otherwise links
+        /// this computer first, and the server's answer comes back through
+        /// OnCallLinkSyncApiSyncSetupResponse.
         /// </summary>
         private void btnChooseFolders_Click(object sender, RoutedEventArgs e)
         {
             if (MainFrameControl != null && MainFrameControl.checkAllSyncCondition(this))
             {
-                MainFrameControl.fileSyncControl.CallLinkAPI(Constants.SYNCSETUP);
+                if (MainFrame.isFenroDorSyncConfigured)
+                {
+                    MainFrame.syncedDirList = null;
+                    new WPFWindow.FenroDorSyncSetupWindow(MainFrameControl) { Owner = this }.ShowDialog();
+                }
+                else
+                {
+                    MainFrameControl.fileSyncControl.CallLinkAPI(Constants.SYNCSETUP);
+                }
             }
         }
 

@@ -569,7 +569,7 @@ namespace DorteVan
             SyncSummarySaveTimer.Start();
             Helper.StartFenroDorSync(CurrentSite.URL, CurrentSite.SessionID, DocUserConfig.document.LogLevel);
             restarting = false;
-            FileSyncHeader.SelectiveSyncGrid.IsEnabled = true;
+            FileSyncHeader.SelectiveSyncGrid.Dispatcher.BeginInvoke(new Action(() => FileSyncHeader.SelectiveSyncGrid.IsEnabled = true));
             // The request data is released last, after strResponse is no longer needed.
             req.nullifySoldaFenDataObject(req);
         }

@@ -100,13 +100,19 @@ namespace DorteVan
             new FenroDorSyncSetupWindow(MainFrameControl) { Owner = MainFrameControl.mainApplicationWindowObject }.ShowDialog();
         }
         /// <summary>
-        /// Adds one checkable menu item per synced folder, then restores the saved filter checks.
-        /// It does nothing unless sync is configured.
+        /// Removes the folder items added before, adds one checkable menu item per synced folder,
+        /// then restores the saved filter checks. It adds nothing unless sync is configured.
         /// </summary>
         public void SetSyncMenuDetail()
         {
             try
             {
+                List<MenuItem> itemsToRemove = mnuSyncfilterMenuname.Items.OfType<MenuItem>().Cast<MenuItem>().Where(item => item.Name.StartsWith("SyncFolders")).ToList();
+                foreach (MenuItem i in itemsToRemove)
+                {
+                    mnuSyncfilterMenuname.Items.Remove(i);
+                  
+                }
                 if (MainFrame.isFenroDorSyncConfigured)
                 {
                     if (FileUtilities.FenrodorSyncedFolderList.Count > 0)
@@ -123,8 +129,8 @@ namespace DorteVan
                             string ID = pstrItemSource[0].ToString();
 
                             path = System.IO.Path.GetFileName(path);
-                            // The "SyncFolders" name prefix is how ResetSyncMenu finds these items
-                            // to remove. The header shows only the last path segment.
+                            // The "SyncFolders" name prefix is how the start of this method finds
+                            // these items to remove. The header shows only the last path segment.
                             MenuItem moreMenuItem = this.GetMenuItem(path, "SyncFolders" + ID, "SimpleMenuItem", newPath);
                             moreMenuItem.Padding = new Thickness(10, 0, 0, 0);
                             if (moreMenuItem != null)
@@ -156,12 +162,6 @@ namespace DorteVan
 
             try
             {
-                List<MenuItem> itemsToRemove = mnuSyncfilterMenuname.Items.OfType<MenuItem>().Cast<MenuItem>().Where(item => item.Name.StartsWith("SyncFolders")).ToList();
-                foreach (MenuItem i in itemsToRemove)
-                {
-                    mnuSyncfilterMenuname.Items.Remove(i);
-                  
-                }
                 CancelSyncSearch();
                 SetSyncMenuDetail();
                 // The summary is reloaded on a separate STA thread to keep the UI thread free.

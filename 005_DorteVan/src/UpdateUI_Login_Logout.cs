@@ -1074,7 +1074,9 @@ namespace DorteVan
                         mainFrame.StopFenroDorSync("pause");
                         Constants.FENRODORSYNC_CURRENT_SYNCING_STATUS = "Sync Paused";
                         mainFrame.SetNotificationIcon("Sync Paused");
+                        mainFrame.FileSyncStatusActivity.ignoreSyncStatus = true;
                         mainFrame.FileSyncStatusActivity.ChkPauseButton.IsChecked = true;
+                        mainFrame.FileSyncStatusActivity.ignoreSyncStatus = false;
                         mainFrame.FileSyncStatusActivity.ChkPauseButton.Visibility = Visibility.Visible;
                         mainFrame.FileSyncHeader.mnuSyncSummary_Pause_Resume.Header = " Resume Sync";
                         mainFrame.FileSyncHeader.SelectiveSyncGrid.IsEnabled = false;

@@ -276,7 +276,7 @@ namespace DrareTo.ViewModel
                         if (response.public_domain)
                             IsDomainNotAvailable = false;
                     }
-
+                    SetDomainSuggestions(signUpResponse.ms_response.domain_suggestions);
                 }
 
                 CreateNewDomainCommand = new RelayCommand<string>(ExecuteCreateNewDomainCommand, CanExecuteCreateNewDomainCommand);
