@@ -214,6 +214,7 @@ namespace DorteVan
             uC_Inbox.mainFrame.DisplayChatScreen(chatToDisplay);
             uC_Inbox.mainFrame.pushChannel.SendReadableChat(null, uc.id.ToString(), chatToDisplay.userID, chatToDisplay.type);
             uc.SetUnreadCount(0);
+            uC_Inbox.mainFrame.SetInboxHeaderUnreadMessagesCount(CurrentCollection(uC_Inbox.mnuUnreadChat.IsChecked).Sum(c => c.conversation.UnreadCount).ToString());
         }
 
         /// <summary>
@@ -228,6 +229,7 @@ namespace DorteVan
             {
                 uc.SetUnreadCount(hasCount ? uc.conversation.UnreadCount - readCount : 0);
             }
+            uC_Inbox.mainFrame.SetInboxHeaderUnreadMessagesCount(CurrentCollection(uC_Inbox.mnuUnreadChat.IsChecked).Sum(c => c.conversation.UnreadCount).ToString());
         }
 
         public void SetPresence(DataRow ldrDataRow)

@@ -215,7 +215,7 @@ namespace DorteVan
         }
 
         /// <summary>
-        /// BeginInvoke makes this callable from any thread. Null or empty hides the badge with
+        /// BeginInvoke makes this callable from any thread. Null, empty or "0" hides the badge with
         /// Hidden, so its layout space is kept.
         /// </summary>
         internal void SetInboxHeaderUnreadMessagesCount(string unreadMessagesCount)
@@ -223,7 +223,7 @@ namespace DorteVan
             Dispatcher.BeginInvoke(new Action(delegate
                                               {
                                                   headertabUserControl.UnreadMessagesCount.Text = unreadMessagesCount;
-                                                  if (!string.IsNullOrEmpty(unreadMessagesCount))
+                                                  if (!string.IsNullOrEmpty(unreadMessagesCount) && unreadMessagesCount != "0")
                                                   {
                                                       headertabUserControl.UnreadMessagesCountBorder.Visibility =
                                                           Visibility.Visible;

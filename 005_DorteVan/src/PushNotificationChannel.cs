@@ -991,6 +991,8 @@ namespace DorteVan
                                                     humanTag = humanTag.Replace(")", "");
 
                                                     var humanTags = humanTag.Split('|').ToList();
+                                                    if (MainFrameControl.MentionTags == null)
+                                                        MainFrameControl.MentionTags = MainFrameControl.CreateMentionTagsTable();
                                                     DataRow dr = MainFrameControl.MentionTags.NewRow();
                                                     dr["Id"] = humanTags[2];
                                                     dr["UserMention"] = humanTags[1];

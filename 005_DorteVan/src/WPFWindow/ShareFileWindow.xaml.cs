@@ -217,6 +217,7 @@ namespace DorteVan.WPFWindow
                         // SetAutocompletebox.
                         cmbeditororviewer.ItemsSource = null;
                         cmbeditororviewer.ItemsSource = roleslist;
+                        ResetRoleCombo();
 
                     }
                 }
@@ -1459,14 +1460,12 @@ namespace DorteVan.WPFWindow
             {
                 // Without a ShareLink, the link is looked up by FileId.
                 Clipboard.SetDataObject(ShareLink);
+                SetAlertMessage("Link copied to clipboard.");
             }
             else
             {
                 getLinkForSyncFolder(FileId);
             }
-            // The alert shows right away. In the lookup case the clipboard is written later, when
-            // the queued UI work runs, and only if mlink is non-empty.
-            SetAlertMessage("Link copied to clipboard.");
         }
 
         public void SetAlertMessage(string message)
@@ -1512,10 +1511,18 @@ namespace DorteVan.WPFWindow
         public void getLinkForSyncFolder(string id)
         {
             FenroDorJsonConnector lobjConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
+            // getDocumentInfoList only queues the request; its answer comes by
+            // GetDocumentInfoResponseEvent.
+            lobjConnector.GetDocumentInfoResponseEvent += OnLinkForSyncFolderResponse;
+            lobjConnector.getDocumentInfoList(id, null);
+        }
 
-            // getDocumentInfoList returns the response text directly, so the calling thread waits
-            // for it.
-            string lstrFilesJSON = lobjConnector.getDocumentInfoList(id, null);
+        public void OnLinkForSyncFolderResponse(object sender)
+        {
+            SoldaFen requestData = (SoldaFen)sender;
+            FenroDorJsonConnector lobjConnector = requestData.mobjConnector;
+            lobjConnector.GetDocumentInfoResponseEvent -= OnLinkForSyncFolderResponse;
+            string lstrFilesJSON = requestData.requestData.strResponse;
             this.Dispatcher.BeginInvoke(
                 new System.Action(() =>
                 {
@@ -1533,6 +1540,7 @@ namespace DorteVan.WPFWindow
                                 if (link != string.Empty)
                                 {
                                     Clipboard.SetDataObject(link);
+                                    SetAlertMessage("Link copied to clipboard.");
                                 }
                             }
                         }
@@ -1555,8 +1563,8 @@ namespace DorteVan.WPFWindow
                 {
                     if (colleaguesId != string.Empty || teamId!=string.Empty)
                     {
-                        // The role combo starts with no selection, so Share does nothing until a
-                        // role is picked. After a successful share, ResetRoleCombo preselects one.
+                        // ResetRoleCombo preselects a role when the roles arrive and again after a
+                        // successful share.
                         if (roleselecteditem != null)
                         {
                             this.ShareGrid.Visibility = System.Windows.Visibility.Collapsed;
