@@ -431,10 +431,12 @@ namespace DorteVan
             if (IsDisplayDomainURL == true)
             {
                 loginUserControl.GrdDomainURL.Visibility = Visibility.Visible;
+                loginUserControl.txtDomainURL.Visibility = Visibility.Visible;
             }
             else
             {
                 loginUserControl.GrdDomainURL.Visibility = Visibility.Collapsed;
+                loginUserControl.txtDomainURL.Visibility = Visibility.Collapsed;
             }
         }
         

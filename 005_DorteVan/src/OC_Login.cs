@@ -523,8 +523,8 @@ namespace DorteVan
                     try
                     {
                         AccountConfiguration lobjAccountConfiguration = new AccountConfiguration(false);
-                        AccountDocument lobjDocument = lobjAccountConfiguration.GetDocumentDetails();
                         lobjAccountConfiguration.Add("FenroDor", purl, pusername, ppassword, string.Empty, string.Empty, 0, true, blnisAdDomain, blnDomainPreferences, pblnemployeeInvitationFlag, pblnemployeeModeratorFlag, lstrCookies, true, strUserImgSourceFile, strUserName, strUserID, strSessionID, strpush_url, emailid, strUserType, pdomain_email_name, pdomain_plan, pdomainenable_sync, has_default_photo, puserenable_sync, secondaryPushUrl, 0, ISPremiumAccount, allDomains, pdomain_setting_delete_chat, pdomain_setting_delete_team, pdomain_enable_message, pdomain_enable_poll, pdomain_enable_question, penable_status_update, pprofile_label_singular, pprofile_label_plural, pmsg_settings, huddle_enabled, pstorage_location, puser_logged_into_box);
+                        AccountDocument lobjDocument = lobjAccountConfiguration.GetDocumentDetails();
 
                         if (lobjDocument != null)
                         {

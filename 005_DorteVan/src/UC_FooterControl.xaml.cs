@@ -1210,6 +1210,13 @@ namespace DorteVan
         public void UpdateEmailLogUI(string strDomainURL, string strLoginID)
         {
             MainFrameControl.gridMessage.Visibility = System.Windows.Visibility.Hidden;
+            if (preferenceWindow != null)
+            {
+                preferenceWindow.emailPlzWait.Visibility = System.Windows.Visibility.Collapsed;
+                preferenceWindow.emailProgressBar.Visibility = System.Windows.Visibility.Collapsed;
+                preferenceWindow.btnEmailLog.IsEnabled = true;
+                preferenceWindow.btnClearLog.IsEnabled = true;
+            }
             if (MainFrame.errorInAttachingLogFile == -1)
             {
                 string strLogFolder = Helper.GetBelveTecApplicationDataPath() + "\\LOGS\\";

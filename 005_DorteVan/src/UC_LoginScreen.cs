@@ -477,10 +477,7 @@ namespace DorteVan
                                                                 blnemployeeInvitationFlag, pblnemployeeModeratorFlag, lstrCookies,
                                                                 true, strUserImgSourceFile, strUserName, strUserID, strSessionID,
                                                                 strpush_url, emailid, strUserType, pdomain_email_name, pdomain_plan, pdomainenable_sync, has_default_photo, puserenable_sync, secondaryPushUrl, 0, ISPremiumAccount, whitelisted_domains, pdomain_setting_delete_chat, pdomain_setting_delete_team, pdomain_enable_messages, pdomain_enable_poll, pdomain_enable_question, penable_status_update, pprofile_label_singular, pprofile_label_plural, pmsg_settings, phuddle_enabled, pstorage_location, puser_logged_into_box);
-                                                        if (pDocument == null)
-                                                        {
-                                                            pDocument = AddAccountDoc.GetDocumentDetails();
-                                                        }
+                                                        pDocument = AddAccountDoc.GetDocumentDetails();
 
                                                         MainFrameControl.CurrentSite = MainFrameControl.GetSite(pDocument);
                                                     }

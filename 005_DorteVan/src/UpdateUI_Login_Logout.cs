@@ -68,6 +68,7 @@ namespace DorteVan
                         mainFrame.mainApplicationWindowObject.mnuSignOut.Header = "Sign In";
                         mainFrame.footerUserControl.mnuSignout.Header = " Sign In";
                         mainFrame.gridLoginControl.Visibility = Visibility.Visible;
+                        mainFrame.setOfflineLogo();
 
                         // While logged out, the cookie and session ID are kept empty so that no
                         // request reuses the previous session.

@@ -27,7 +27,7 @@ namespace FenroDor.Tests.DorteVanStart
             Assert.Equal("Mango taltanex for windows", bundle.GetString("CommonResourceBundle", "str_dortevan"));
             Assert.Equal("Mango Taltanex", bundle.GetString("CommonResourceBundle", "appTitle"));
             // Colours go to Helper.returnBrushColor.
-            Assert.Equal("#fff", bundle.GetString("CommonResourceBundle", "DefaultMSForegroundColor"));
+            Assert.Equal("#0499CD", bundle.GetString("CommonResourceBundle", "DefaultMSForegroundColor"));
             Assert.StartsWith("#", bundle.GetString("CommonResourceBundle", "DefaultOfficeChatSendControl"));
         }
 

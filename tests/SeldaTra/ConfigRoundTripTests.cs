@@ -35,6 +35,22 @@ namespace FenroDor.Tests.SeldaTraTests
         }
 
         [Fact]
+        public void ResetProxySetting_AtSignOutKeepsTheSavedManualProxy()
+        {
+            string file = Helper.GetDocumentPublishingConfigFile();
+            new DocUserConfig().InitializeDocUserConfig(file);
+            DocUserConfig.document.isNoProxySelected = "ManualProxy";
+            DocUserConfig.document.proxyServerURL = "proxy.local";
+            DocUserConfig.SaveUserDocumentConfig();
+
+            Helper.resetProxySetting();
+
+            new DocUserConfig().InitializeDocUserConfig(file);
+            Assert.Equal("ManualProxy", DocUserConfig.document.isNoProxySelected);
+            Assert.Equal("proxy.local", DocUserConfig.document.proxyServerURL);
+        }
+
+        [Fact]
         public void DocumentConfiguration_GivesTheLauncherTheSavedInstallPath()
         {
             Assert.Null(new DocumentConfiguration().GetDocumentDetails());

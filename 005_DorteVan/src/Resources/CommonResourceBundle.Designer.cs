@@ -57,7 +57,7 @@ namespace DorteVan.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to #fff.
+        ///   Looks up a localized string similar to #0499CD.
         /// </summary>
         internal static string DefaultMSForegroundColor {
             get {

@@ -452,22 +452,11 @@ namespace SeldaTra
         }
 
         /// <summary>
-        /// Back to the system proxy, forgetting the manual proxy and its credentials.
+        /// Called at sign-out. Each request builds its proxy from the saved settings
+        /// (CreateProxyFromSettings), so nothing is held to reset; the saved proxy stays for the next sign-in.
         /// </summary>
         public static void resetProxySetting()
         {
-            if (DocUserConfig.document == null)
-            {
-                return;
-            }
-            DocUserConfig.document.isNoProxySelected = "InternetProxy";
-            DocUserConfig.document.proxyType = "HTTP";
-            DocUserConfig.document.proxyServerURL = string.Empty;
-            DocUserConfig.document.proxyServerPort = string.Empty;
-            DocUserConfig.document.isProxyRequiresPassword = false;
-            DocUserConfig.document.proxyUserName = string.Empty;
-            DocUserConfig.document.proxyUserPassword = string.Empty;
-            DocUserConfig.SaveUserDocumentConfig();
         }
 
         /// <summary>
