@@ -372,8 +372,6 @@ namespace DorteVan
 
                                 /*Set the groupimage placeholder for the SMS Chat*/
                                 chatColleaguesListControl.setImageOrProfilePlaceHolderRow(dtTeamsList, newRowEAM, i, strVal, "groupchat");
-                                // The compose window takes its teams from this table by chatType GroupChat (2).
-                                newRowEAM["chatType"] = (int)FenroDorAPI.ConversationType.GroupChat;
 
                                 // The list shows a default group image until the thumbnail thread
                                 // replaces it from the image URL.

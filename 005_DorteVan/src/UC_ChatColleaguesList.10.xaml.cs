@@ -173,6 +173,10 @@ namespace DorteVan
             int otherDomainContactCount;
             createColleagueItemFromOutlookContacts(OutlookItems, chatOutlookColleagueMasterList, parentMasterList, out sameDomainContactCount, out otherDomainContactCount);
             MergeOutlookcontacts(parentMasterList);
+            if (sameDomainContactCount > 0)
+                Addoutlooksamegroupheader(chatOutlookColleagueMasterList, GetSameGroupDomainNameHeader());
+            if (otherDomainContactCount > 0)
+                AddoutlookOthergroupheader(chatOutlookColleagueMasterList);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace DorteVan
         {
             try
             {
-                ExpanderPeople.Visibility = Visibility.Hidden;
+                ExpanderPeople.Visibility = Visibility.Collapsed;
                 imgTeam.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/Common/DownArrow.png", UriKind.Absolute));
                 imgPeople.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/Common/RightArrow.png", UriKind.Absolute));
 

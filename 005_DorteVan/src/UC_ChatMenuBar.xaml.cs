@@ -95,13 +95,12 @@ namespace DorteVan
 
 
         /// <summary>
-        /// When Name is not checked, the type saved here is 1 (presence), even if Level is the
-        /// active sort.
+        /// The sort type saved here is the current one (chatSortType), so the next start keeps it.
         /// </summary>
         private void mnuOffline_Click(object sender, RoutedEventArgs e)//for request 287346
         {
             /* Get current value of the option  0-Name,2-Level,1-Presence */
-            int SortType = (mnuName.IsChecked) ? 0 : 1;
+            int SortType = MainFrameControl.chatSortType;
             // The setting is saved first. Then the list control's offline flag is set, and the
             // current row filter is applied again so the new flag takes effect.
             saveMenuSettings(false, false, mnuOffline.IsChecked, false, SortType, MainFrameControl.chatSortOrder, false,false, false);

@@ -799,6 +799,7 @@ namespace DorteVan
             try
             {
                 searchProcessStarted = true;
+                MainFrameControl.isInSearchMode = true;
 
                 MainFrameControl.chatAddMenuBar.gridChatSearch.Visibility = System.Windows.Visibility.Visible;
                 MainFrameControl.chatAddMenuBar.gridChatHeader.Visibility = System.Windows.Visibility.Hidden;

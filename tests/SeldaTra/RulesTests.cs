@@ -90,6 +90,16 @@ namespace FenroDor.Tests.SeldaTraTests
             Assert.Equal("<a href=\"/huddle/7?x=1\">here</a>", links[0].Value);
             Assert.Equal("https://e.example/", links[1].Href);
         }
+
+        [Fact]
+        public void ChatRowTypes_AreTheNumbersTheListsSelectBy()
+        {
+            // A person is chatType 1, a team 2, an Outlook contact 3, a Google contact googleUser.
+            Assert.Equal(1, (int)Constants.eNetworkContactsType.OneToOne);
+            Assert.Equal(2, (int)Constants.eNetworkContactsType.GroupChat);
+            Assert.Equal((int)Constants.eChatType.OutlookUser, (int)Constants.eNetworkContactsType.Outlook);
+            Assert.Equal((int)Constants.eChatType.googleUser, (int)AccountType.GoogleAccount);
+        }
     }
 
     [Collection(DataFolderCollection.Name)]

@@ -166,7 +166,7 @@ namespace SeldaTra
         public enum eChatType { HeaderType, OtherHeaderType, googleUser = 18, OutlookUser = 3 }
         public enum ePresence { Online, Offline }
         public enum eSortingType { Fenrodor = 8, Otherdomain = 9, google = 10, connectbutton = 15, Offline = 7 }
-        public enum eNetworkContactsType { OneToOne, GroupChat, Connect, Google, Outlook, SameDomainContactsGoogleConnect, SameDomainContactsLinkedinConnect }
+        public enum eNetworkContactsType { OneToOne = 1, GroupChat = 2, Connect = 2, Google = 3, Outlook = 3, SameDomainContactsGoogleConnect = 5, SameDomainContactsLinkedinConnect = 6 }
         public enum ChatSortType { Name = 0, Level = 2, Presence = 1 }
         public enum ChatSortOrder { Ascending = 1, Descending = 2 }
         public enum ControlStatus { NormalLogin = 1 }

@@ -16,7 +16,7 @@ namespace SeldaTra
     public enum AccountType
     {
         FenroDorAccount = 0,
-        GoogleAccount = 1,
+        GoogleAccount = 18,
         OutlookAccount = 2
     }
 
