@@ -270,8 +270,7 @@ namespace DrareTo.ViewModel
                         ErrorText = "Email-id is not valid";
                         return;
                     }
-                    // An empty list leaves DomainsAlreadyAssociated null, which Cleanup then
-                    // dereferences.
+                    // An empty list leaves DomainsAlreadyAssociated null.
                     if (response.domain_urls != null && response.domain_urls.Count>0)
                     {
                         DomainsAlreadyAssociated = response.domain_urls;
@@ -409,9 +408,9 @@ namespace DrareTo.ViewModel
             DomainName = "";
             MainDomain = "";
             ErrorText = "";
-            // Throws when the list is null or fixed-size, so Cleanup must only run after a
-            // non-empty domain list was set.
-            DomainsAlreadyAssociated.Clear();
+            // Throws when the list is fixed-size; a null list is skipped.
+            if (DomainsAlreadyAssociated != null)
+                DomainsAlreadyAssociated.Clear();
             DomainsAlreadyAssociated = null;
             base.Cleanup();
         }
