@@ -173,13 +173,15 @@ namespace DrareTo.ViewModel
         private void ExecuteCreateMyAccountCommand()
         {
             // The sign-up call runs on a worker thread so the window stays responsive; IsViewBusy
-            // is raised from that thread, and the view disables both commands through their
-            // CanExecute checks.
+            // is raised on the calling thread before it starts, and the view disables both commands
+            // through their CanExecute checks.
+            if (IsViewBusy)
+                return;
+            IsViewBusy = true;
             Task.Run(() =>
             {
                 try
                 {
-                    IsViewBusy = true;
                     _signupController.SignupAndShowLoginViewModel(this);
                 }
                 catch (Exception objException)
