@@ -249,6 +249,8 @@ namespace DrareTo.ViewModel
             try
             {
                 _signupController = signupController;
+                CreateNewDomainCommand = new RelayCommand<string>(ExecuteCreateNewDomainCommand, CanExecuteCreateNewDomainCommand);
+                ChangeDomainNameCommand = new RelayCommand<string>(ExecuteChangeDomainNameCommand, CanExecuteChangeDomainNameCommand);
                 DomainUrl = _signupController.SignupDomainUrl;
                 LastSubmittedDomainUrl = DomainUrl;
                 SignupEmailId = _signupController.SignupEmailId;
@@ -265,7 +267,7 @@ namespace DrareTo.ViewModel
 
                     var signUpResponse = responseObject as RootObject;
                     // ms_response is dereferenced without a null check; a null value throws, and
-                    // the catch below leaves the commands unassigned.
+                    // the catch below leaves the title unset.
                     IsDomainNotAvailable = !signUpResponse.ms_response.available;
 
                     // The exact-type test excludes subclasses of MsResponse; only a plain
@@ -279,8 +281,6 @@ namespace DrareTo.ViewModel
                     SetDomainSuggestions(signUpResponse.ms_response.domain_suggestions);
                 }
 
-                CreateNewDomainCommand = new RelayCommand<string>(ExecuteCreateNewDomainCommand, CanExecuteCreateNewDomainCommand);
-                ChangeDomainNameCommand = new RelayCommand<string>(ExecuteChangeDomainNameCommand, CanExecuteChangeDomainNameCommand);
                 WindowTitle = string.Format("Signup for {0}", "FenroDor for Windows");
 
                 GoogleAnalyticsLogger.LogScreen(GetType().Name);
@@ -405,7 +405,7 @@ namespace DrareTo.ViewModel
             // A null input leaves any earlier suggestions and the availability flag unchanged.
             if (domainSuggestions != null)
             {
-                DomainSuggestions = new List<string>();
+                var newSuggestions = new List<string>();
                 // Split keeps empty entries, so "" or "a,,b" produce suggestions that are only the
                 // suffix; this means IsDomainSuggestionsAvailable is true even for an empty
                 // string.
@@ -416,8 +416,9 @@ namespace DrareTo.ViewModel
                     // example, "team" with "acme.example.com" gives "team-acme.example.com".
                     // DomainNamePreFix relies on this exact form to match a suggestion back to its
                     // prefix.
-                    DomainSuggestions.Add(string.Format("{0}{1}", domainSuggestion, "-" + DomainUrl));
+                    newSuggestions.Add(string.Format("{0}{1}", domainSuggestion, "-" + DomainUrl));
                 }
+                DomainSuggestions = newSuggestions;
                 IsDomainSuggestionsAvailable = DomainSuggestions.Any();
             }
         }
