@@ -15,6 +15,7 @@ namespace NorroVo.Engine
         public const int BufferSize = 1024;
         public byte[] Buffer = new byte[BufferSize];
         public StringBuilder Sb = new StringBuilder();
+        public Decoder Decoder = Encoding.UTF8.GetDecoder();
     }
     /// <summary>
     /// Base for both transports. The static _socketEngine is whichever engine GetInstance(type)
@@ -205,9 +206,10 @@ namespace NorroVo.Engine
                     {
                         lock (_sendlock)
                         {
-                            if (SocketClient == null && !string.IsNullOrEmpty(pushUrl))
+                            if (SocketClient == null)
                             {
-                                SocketEngine.PushUrl = pushUrl;
+                                if (!string.IsNullOrEmpty(pushUrl))
+                                    SocketEngine.PushUrl = pushUrl;
                                 // IPv4 only.
                                 SocketClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                                 SocketClient.Blocking = false;
@@ -242,9 +244,9 @@ namespace NorroVo.Engine
                         SocketClient.Shutdown(SocketShutdown.Both);
                         SocketClient.Close();
                     }
-                    this._connectionStatus = SocketConnectionState.DisConnected;
                     SocketClient = null;
                 }
+                this._connectionStatus = SocketConnectionState.DisConnected;
 
             }
             catch (Exception exception)
@@ -389,7 +391,9 @@ namespace NorroVo.Engine
                 // any text still buffered is delivered once.
                 if (bytesRead > 0)
                 {
-                    state.Sb.Append(Encoding.UTF8.GetString(state.Buffer, 0, bytesRead));
+                    var chars = new char[state.Decoder.GetCharCount(state.Buffer, 0, bytesRead)];
+                    state.Decoder.GetChars(state.Buffer, 0, bytesRead, chars, 0);
+                    state.Sb.Append(chars);
                     // Dispatch only once a terminator has arrived; until then reads keep
                     // accumulating.
                     if (state.Sb.Length > 1 && state.Sb.ToString().Contains('\0'))
