@@ -43,7 +43,8 @@ namespace NorroVo.Engine
             {
                 if (!string.IsNullOrEmpty(pushUrl))
                     SocketEngine.PushUrl = pushUrl;
-                SocketEngine.PushUrl = WebSocketPrefix + SocketEngine.PushUrl;
+                if (SocketEngine.PushUrl == null || !SocketEngine.PushUrl.StartsWith(WebSocketPrefix, StringComparison.Ordinal))
+                    SocketEngine.PushUrl = WebSocketPrefix + SocketEngine.PushUrl;
 
                 var proxyUrl = String.Format("http://{0}:{1}", ProxyPreferences.ProxyServerUrl,ProxyPreferences.ProxyServerPort);
                 if (string.IsNullOrEmpty(PushUrl))
