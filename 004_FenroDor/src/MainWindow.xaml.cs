@@ -101,7 +101,7 @@ namespace FenroDor
 
                 // Each key is written only if it already exists, so a missing add-in key is
                 // skipped without error. Opening a LocalMachine key with full control needs
-                // administrator rights; otherwise this throws and the catch shows errorMessage.
+                // administrator rights; otherwise this throws and the caller shows errorMessage.
                 RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(registryPath, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
                 if (registryKey != null)
                 {
@@ -154,8 +154,7 @@ namespace FenroDor
             catch (Exception ex1)
             {
                 Helper.WriteToLogFile("SetRegistryOfficePlugin fromFenrodor " + ex1.Message + "::" + ex1.StackTrace, LoggingLevel.Error, null, true);
-                ConnectorHelper.ShowMessage(errorMessage, "FenroDor for Windows", "OK", "Error", null, "", false, false);
-                this.Close();
+                throw;
             }
         }
 
