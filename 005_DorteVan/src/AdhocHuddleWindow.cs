@@ -69,7 +69,19 @@ namespace DorteVan
                 // Delegate BeginInvoke runs the request on a thread-pool thread. The start button
                 // is hidden and Cancel disabled first so that a second request cannot start while
                 // this one is pending.
-                _delegate.BeginInvoke(strhuddleName, strUserIDs, conversationID, conversatinScreenName, null, null);
+                _delegate.BeginInvoke(strhuddleName, strUserIDs, conversationID, conversatinScreenName, ar =>
+                {
+                    try
+                    {
+                        _delegate.EndInvoke(ar);
+                    }
+                    catch (Exception huddleEx)
+                    {
+                        SeldaTra.Helper.WriteToLogFile("handleStartHuddleConversation Ex::" + huddleEx.Message, SeldaTra.LoggingLevel.OPERATIONS, null, true);
+                        this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                            new AdhocHuddleWindow.DoWorkTwoArgUpdateDelegate(UpdateUI), false, string.Empty, null);
+                    }
+                }, null);
             }
             #endregion validating the number of huddle members
             else if (strhuddleName != string.Empty)
@@ -148,6 +160,12 @@ namespace DorteVan
                 this.Dispatcher.BeginInvoke(System.Windows
                    .Threading.DispatcherPriority.Normal,
                    new AdhocHuddleWindow.DoWorkTwoArgUpdateDelegate(UpdateUI), psuccess, strErrorMessage, conversation);
+            }
+            else
+            {
+                this.Dispatcher.BeginInvoke(System.Windows
+                   .Threading.DispatcherPriority.Normal,
+                   new AdhocHuddleWindow.DoWorkTwoArgUpdateDelegate(UpdateUI), false, string.Empty, null);
             }
         }
 
