@@ -79,9 +79,8 @@ namespace DorteVan
                     string win32ProductType;
                     // On a machine whose installation type is "Server", data goes to the shared
                     // ProgramData folder instead of the per-user folders; a missing
-                    // InstallationType value throws here and is caught by the outer handler, which
-                    // stops startup.
-                    win32ProductType = regKey.GetValue("InstallationType").ToString();
+                    // InstallationType value is treated as a non-server machine.
+                    win32ProductType = Convert.ToString(regKey.GetValue("InstallationType"));
                     if (win32ProductType == "Server")
                     {
                         Constants.FENRODOR_APPDATA_PATH = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
