@@ -120,9 +120,9 @@ namespace DorteVan
                         MainFrameControl.TwiloToken = dt.Rows[0]["twilio_token"].ToString();
                         MainFrameControl.TwiloIdentity = dt.Rows[0]["twilio_identity"].ToString();
                         string convType = string.Empty;
-                        // Any conversation type other than "groupchat", "huddle" included, is
-                        // announced as a private call.
-                        if (conversation.type == "groupchat")
+                        // Group chats and huddles are announced as group calls; any other
+                        // conversation type is announced as a private call.
+                        if (conversation.type == "groupchat" || conversation.type == "huddle")
                         {
                             convType = "groupchat";
                         }
