@@ -274,7 +274,14 @@ namespace DorteVan
                 }
                 else
                 {
-                    chatScreen.ChatImageSource = SeldaTra.Helper.GetBitmapImage(datarows[0].ItemArray[1].ToString(), UriKind.RelativeOrAbsolute);
+                    try
+                    {
+                        chatScreen.ChatImageSource = SeldaTra.Helper.GetBitmapImage(datarows[0].ItemArray[1].ToString(), UriKind.RelativeOrAbsolute);
+                    }
+                    catch (Exception ex)
+                    {
+                        SeldaTra.Helper.WriteToLogFile("ChatScreenProcessData.cs SetchascreenData" + ex.Message, SeldaTra.LoggingLevel.Exception, null, true);
+                    }
                 }
                 chatScreen.txtuserorgroupname = datarows[0].ItemArray[2].ToString();
 
