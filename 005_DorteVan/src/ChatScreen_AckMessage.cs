@@ -663,7 +663,7 @@ namespace DorteVan
 				{
 					UC_ChatReceiveMessageControl ucChatReceiveMessage = sender as UC_ChatReceiveMessageControl;
 					// The Acked flag is set before the request, so repeated taps send only one
-					// request even if the fetch fails.
+					// request; a fetch that throws clears it again.
 					if (ucChatReceiveMessage.Acked == false)
 					{
 						ucChatReceiveMessage.Acked = true;
@@ -925,6 +925,11 @@ namespace DorteVan
 			catch (Exception ex)
 			{
 				Helper.WriteToLogFile("ChatScreen_AckMessage.cs GetAcknowledgedData ::" + ex.Message + " :: " + ex.StackTrace, LoggingLevel.Error);
+				chatScreen.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+				{
+					ucReceiveControl.UCRecieveCircularProgressBar.Visibility = Visibility.Collapsed;
+					ucReceiveControl.Acked = false;
+				}));
 			}
 		}
 
