@@ -125,6 +125,7 @@ namespace DorteVan
                     if (webView.IsInitialized)
                     {
                         Helper.WriteToLogFile("webView.Load 3 -" + mlink, LoggingLevel.LoggingLevel_3);
+                        isNavigated = true;
                         webView.Load(mlink);
                     }
                 }
