@@ -32,7 +32,7 @@ namespace DorteVan
 			if (LayoutRoot.Children.Count == 1)
 			{
                 CefSharp.BrowserSettings browserSettings = new CefSharp.BrowserSettings();
-                browserSettings.WebSecurityDisabled = true;
+                browserSettings.WebSecurityDisabled = false;
                 browserSettings.PageCacheDisabled = false;
                 browserSettings.HistoryDisabled = true;
 
