@@ -33,17 +33,15 @@ namespace DorteVan
             gridConnectivityYes.Visibility = Visibility.Collapsed;
             gridConnectivityNo.Visibility = Visibility.Collapsed;
             progressBar.progressColor.Stroke = new SolidColorBrush(SeldaTra.Helper.returnBrushColor("#FF15ADE2"));
-            // The background thread only waits, so the throbber can render for two seconds; the
-            // actual connect runs back on the UI thread via the dispatcher, which keeps the grid
-            // and button updates legal there.
+            // The background thread waits so the throbber can render for two seconds, then runs
+            // the actual connect; the grid and button updates go back to the UI thread via the
+            // dispatcher, which keeps them legal there.
             Thread thread = new Thread(() =>
             {
                 Thread.Sleep(2000);
-                this.Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    StartConnecting();
-                }));
+                StartConnecting();
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
         }
@@ -83,6 +81,8 @@ namespace DorteVan
 
                 // One reachable server is enough to report success; failure needs both attempts to
                 // fail.
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
                 if (returnFlag || returnFlag1)
                 {
                     /// Success
@@ -102,6 +102,7 @@ namespace DorteVan
                     btnCheckNow.Visibility = Visibility.Visible;
                     btnDone.Visibility = Visibility.Collapsed;
                 }
+                }));
             }
             catch (Exception ex)
             {
