@@ -54,7 +54,10 @@ namespace FenroDor.Engine
                 }
 
                
-                PushUrl = WebSocketPrefix + PushUrl;
+                if (PushUrl == null || !PushUrl.StartsWith(WebSocketPrefix))
+                {
+                    PushUrl = WebSocketPrefix + PushUrl;
+                }
 
                 var proxyUrl = $"http://{DocUserConfig.document.proxyServerURL}:{DocUserConfig.document.proxyServerPort}";
                 // Never true after the prefix is added, so an empty URL is not caught here.
@@ -119,8 +122,7 @@ namespace FenroDor.Engine
         }
 
         /// <summary>
-        /// Detaches the handlers and drops the singleton without closing the web socket, so a live
-        /// connection stays open but no longer reports to this engine.
+        /// Detaches the handlers, closes the web socket and drops the singleton.
         /// </summary>
         public override void DisposeSocketEngine()
         {
@@ -132,6 +134,7 @@ namespace FenroDor.Engine
                     Helper.WriteToLogFile("DisConnect() setting Disconnect Status --5", LoggingLevel.Debug);
                     _connectionStatus = SocketConnectionState.DisConnected;
                     UnSubscribeWebSocketClientEvents();
+                    WebSocketClient?.CloseAsync();
                     _webSocketEngine = null;
                 }
             }
