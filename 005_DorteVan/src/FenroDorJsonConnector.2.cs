@@ -610,7 +610,7 @@ namespace DorteVan
                                     // The percentage is 100 times the bytes counted, divided by
                                     // the total, using long arithmetic. For example, 512 of 2048
                                     // bytes reports 25.
-                                    lobjBackgroundWorker.ReportProgress(Convert.ToInt32((100 * lint_Readstatus) / llngFileSize), OUTArray);
+                                    lobjBackgroundWorker.ReportProgress(Convert.ToInt32((100L * lint_Readstatus) / llngFileSize), OUTArray);
 
                                 }
                             }
