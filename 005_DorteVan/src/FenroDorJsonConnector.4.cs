@@ -532,7 +532,7 @@ namespace DorteVan
             {
                 return "";
             }
-            string postdata = "{\"ms_request\":{\"user\":{\"personal_note\":\"" + msg + "\",\"email\":{\"ids\":[" + emails + "]}}}}";
+            string postdata = "{\"ms_request\":{\"user\":{\"personal_note\":" + ToJsonString(msg) + ",\"email\":{\"ids\":[" + emails + "]}}}}";
             string urlString = this.mstrServerURL + "/api/users.json";
             SoldaFenWrapper soldaFenWrapper = SoldaFenWrapper.GetInstance(this, mblnIsTimerRequest, mstrServerURL, urlString);
             soldaFenWrapper.mstrFormName = this.FormName;
