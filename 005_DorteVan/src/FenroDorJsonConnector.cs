@@ -327,6 +327,7 @@ namespace DorteVan
                 loginRequestRetryCounter = 4;
                 Constants.COOKIE = string.Empty;
                 Constants.SESSION_ID = string.Empty;
+                Constants.isInReauthenticationProcess = false;
                 return responseAuthenticationhandler;
             }
             try
