@@ -275,12 +275,13 @@ namespace DorteVan
                 gridFooter.Visibility = Visibility.Hidden;
 
                 // The one-second pause on a background thread lets the "Checking Connectivity"
-                // screen render first. BeginInvoke then runs StartConnecting on the UI thread,
-                // where WPF controls may be changed.
+                // screen render first. StartConnecting then runs on the same background thread,
+                // and its result is marshalled back to the UI thread, where WPF controls may be
+                // changed.
                 Thread t1 = new Thread(() =>
                 {
                     Thread.Sleep(1000);
-                    this.Dispatcher.BeginInvoke(new Action(() => StartConnecting()));
+                    StartConnecting();
                 });
                 t1.SetApartmentState(ApartmentState.STA);
                 t1.Start();
@@ -324,16 +325,19 @@ namespace DorteVan
                 {
                     flag1 = false;
                 }
-                if (flag||flag1)
+                this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    MODE = WindowsMode.ConnectivityPass;
-                    ChangeWindow();
-                }
-                else
-                {
-                    MODE = WindowsMode.ConnectivityFail;
-                    ChangeWindow();
-                }  
+                    if (flag||flag1)
+                    {
+                        MODE = WindowsMode.ConnectivityPass;
+                        ChangeWindow();
+                    }
+                    else
+                    {
+                        MODE = WindowsMode.ConnectivityFail;
+                        ChangeWindow();
+                    }
+                }));
 
             }
             catch (Exception ex)
@@ -415,6 +419,7 @@ namespace DorteVan
                 }
                 else
                 {
+                    btnLetsStart.Visibility = Visibility.Visible;
                     ConnectorHelper.ShowMessage("Please enter name.", "FenroDor for Windows", "OK", "INFO", this);
                 }
             }
@@ -505,8 +510,13 @@ namespace DorteVan
                 connection = new FenroDorJsonConnector(Constants.CURRENT_URL);
                 // The current password comes from the login window's box. The new password is the
                 // trimmed confirm field, the same value later handed to SetNewPassword.
-                string currentPassword = oC_Login.txtboxPassword.Password;
-                string result = connection.changePassword(currentPassword, txtboxConfirmPassword.Password.Trim());
+                string currentPassword = null, newPassword = null;
+                this.Dispatcher.Invoke(() =>
+                {
+                    currentPassword = oC_Login.txtboxPassword.Password;
+                    newPassword = txtboxConfirmPassword.Password.Trim();
+                });
+                string result = connection.changePassword(currentPassword, newPassword);
                 // An "error" table shows its first row's message and re-enables the window. A
                 // "success" table moves on to SetName. If the result is null or has neither table,
                 // nothing is shown and the window stays disabled.
@@ -538,6 +548,7 @@ namespace DorteVan
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("GettingStarted StartChangePassword" + ex.Message);
+                this.Dispatcher.BeginInvoke(new Action(() => UnlockUI()));
             }
         }
         /// <summary>
