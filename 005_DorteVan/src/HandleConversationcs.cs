@@ -40,6 +40,7 @@ namespace DorteVan
         /// </summary>
         public void HandleStartNewConversation(MessageData pMessageObj, string pstrAttachmentID, string pstrUSERIDs, string pstrMailIDs, string pconversationID,string pConversationScreenName)
         {
+            bool pleaseWaitShown = false;
             try
             {
 
@@ -117,6 +118,7 @@ namespace DorteVan
                                 Helper.WriteToLogFile("Chat screen handleStartNewConversation 2" + ex.Message, LoggingLevel.ERROR, null, true);
                             }
                         }));
+                        pleaseWaitShown = true;
 
                         // Double quotes become the HTML entity and CRLF becomes a literal
                         // backslash-n before sending. For example a body of ab"c followed by a
@@ -327,6 +329,21 @@ namespace DorteVan
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("HandleConversationcs.cs HandleStartNewConversation" + ex.Message, LoggingLevel.ERROR, null, true);
+                if (pleaseWaitShown)
+                {
+                    try
+                    {
+                        this.chatScreen.Dispatcher.Invoke(new Action(() =>
+                        {
+                            chatScreen.showPleaseWaitAnimationTimer.Stop();
+                            chatScreen.gridPleaseWait.Visibility = Visibility.Collapsed;
+                        }));
+                    }
+                    catch (Exception hideEx)
+                    {
+                        Helper.WriteToLogFile("HandleConversationcs.cs HandleStartNewConversation hide" + hideEx.Message, LoggingLevel.ERROR, null, true);
+                    }
+                }
             }
 
         }
