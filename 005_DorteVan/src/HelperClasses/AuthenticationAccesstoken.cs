@@ -468,13 +468,14 @@ namespace DorteVan.HelperClasses
             }
             finally
             {
-                // GetResponse is called again here, so a failed request is retried inside finally
-                // and can throw again, replacing the logged exception. If the first GetResponse
-                // threw, stream is still null and the Close two lines down throws a
-                // NullReferenceException.
-                webRequest.GetResponse().GetResponseStream().Close();
-                stream.Close();
-                stream = null;
+                // The closes run only when a response was obtained. GetResponse then returns that
+                // same response, so a failed request is not sent again here.
+                if (stream != null)
+                {
+                    webRequest.GetResponse().GetResponseStream().Close();
+                    stream.Close();
+                    stream = null;
+                }
             }
             return responseValue;
         }
