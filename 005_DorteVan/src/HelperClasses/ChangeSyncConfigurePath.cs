@@ -36,6 +36,8 @@ namespace DorteVan.HelperClasses
 
         public void StartChangeSyncConfigurePath()
         {
+            bool isFolderMoved = false;
+            string tmpPath = NewconfigurePath;
             try
             {
                 // Sync must be stopped before files move; if it cannot be stopped the move is
@@ -48,7 +50,7 @@ namespace DorteVan.HelperClasses
                 });
                 if (isSyncStoped)
                 {
-                    string tmpPath = NewconfigurePath;
+                    tmpPath = NewconfigurePath;
                     // The user's chosen folder gets a fixed subfolder appended; the bare choice is
                     // kept in tmpPath for USERFOLDERPATH.
                     this.NewconfigurePath = NewconfigurePath + @"\FenroDorSync\";
@@ -60,6 +62,7 @@ namespace DorteVan.HelperClasses
 
                     if (FileCopyOrMove())
                     {
+                        isFolderMoved = true;
                         File.Move(fenroDorConfigPath_TempRename, fenroDorConfigPath);
                         char[] charsToTrim = { '\\' };
                         // Paths are rewritten once without and once with the trailing backslash,
@@ -171,6 +174,15 @@ namespace DorteVan.HelperClasses
             {
                 ShowMoveFailedMessage();
                 Helper.WriteToLogFile("StartChangeSyncConfigurePath " + ex.Message, LoggingLevel.Error);
+                if (isFolderMoved)
+                {
+                    // The data already lives at the new location, so the globals follow it.
+                    Constants.FENRODORSYNCFOLDERPATH = NewconfigurePath;
+                    Constants.USERFOLDERPATH = tmpPath;
+                    DocUserConfig.document.syncDonwloadFolder = Constants.USERFOLDERPATH;
+                    DocUserConfig.SaveUserDocumentConfig();
+                }
+
                 this.ResetIfMoveFailed();
             }
         }
