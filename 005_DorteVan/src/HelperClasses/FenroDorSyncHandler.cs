@@ -189,7 +189,7 @@ namespace DorteVan.HelperClasses
                 // Once the last removal seen was a RemoteRemove (Remote is true), EndDelete rows
                 // are left out of the end-of-sync notification.
                 if (activity == "EndDelete" && Remote) return dr;
-                if (dataTable.Columns.Contains(activity)) dr = dataTable.Select("activity='" + activity + "'");
+                if (dataTable.Columns.Contains("activity")) dr = dataTable.Select("activity='" + activity + "'");
                 return dr;
             }
             catch (Exception ex)
@@ -601,6 +601,7 @@ namespace DorteVan.HelperClasses
                                     break;
                                 }
                                 Constants.FENRODORSYNC_ACTIVITY.Rows.Remove(dRows[i]);
+                                existingErrorValue = string.Empty;
                             }
                         }
 
