@@ -30,6 +30,7 @@ namespace DorteVan.HelperClasses
         RichTextBox txtReceiveBlock;
         bool Send = false;
         public List<EmojiAnalysis> listCountEmoji;
+        int emojiTotal;
         /// <summary>
         /// Emoticon images are drawn as squares of this size. The parameterless constructor uses
         /// 16, and every other constructor uses 18.
@@ -182,11 +183,11 @@ namespace DorteVan.HelperClasses
                 txtReceiveBlock.Document = new FlowDocument(para);
                 // Only the first non-null control, checked in this order, receives the count.
                 if (uC_ChatReceiveMessageControl != null)
-                    uC_ChatReceiveMessageControl.emojiCount = listCountEmoji.Count();
+                    uC_ChatReceiveMessageControl.emojiCount = emojiTotal;
                 else if (uC_ChatSendMessageControl != null)
-                    uC_ChatSendMessageControl.emojiCount = listCountEmoji.Count();
+                    uC_ChatSendMessageControl.emojiCount = emojiTotal;
                 else if (uC_MessageNotificationBalloon != null)
-                    uC_MessageNotificationBalloon.emojiCount = listCountEmoji.Count();
+                    uC_MessageNotificationBalloon.emojiCount = emojiTotal;
 
             }
             catch (Exception e)
@@ -204,6 +205,7 @@ namespace DorteVan.HelperClasses
         {
             try
             {
+                emojiTotal = 0;
                 for (int i = 0; i < tokens.Length; i++)
                 {
                     listCountEmoji = new List<EmojiAnalysis>();
@@ -221,6 +223,7 @@ namespace DorteVan.HelperClasses
                         {
                             if (item.emoji)
                             {
+                                emojiTotal++;
                                 if (item.colorEmoji != null)
                                 {
                                     Image imgnew = new Image();
@@ -507,9 +510,9 @@ namespace DorteVan.HelperClasses
             try
             {
 
-                // searchString is used as a regular expression pattern. If it fails to parse, an
-                // empty sequence is returned.
-                Regex r = new Regex(searchString);
+                // searchString is matched literally. If matching fails, an empty sequence is
+                // returned.
+                Regex r = new Regex(Regex.Escape(searchString));
                 var matches = r.Matches(source);
                 return matches.Cast<Match>().Select(m => m.Index);
             }
