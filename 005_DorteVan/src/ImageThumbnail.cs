@@ -456,7 +456,7 @@ namespace DorteVan
 
                                                 else
                                                 {
-                                                    var senderuserControl = this.chatmessagecontrol as UC_ChatSendMessageControl;
+                                                    var senderuserControl = this.chatmessagecontrol as DorteVan.UC_ChatReceiveMessageControl;
 
                                                     if (senderuserControl != null && Nocache == false)
                                                         senderuserControl.DownloadedDone();
@@ -576,9 +576,9 @@ namespace DorteVan
                             return lstrFullDestinationFilePath;
                     }
                 }
-                else if (lstrFullSourceFilePath != string.Empty)
+                if (lstrFullSourceFilePath != string.Empty)
                 {
-                    lstrFullSourceFilePath += "&" + Constants.COOKIE;
+                    lstrFullSourceFilePath += (lstrFullSourceFilePath.Contains("?") ? "&" : "?") + Constants.COOKIE;
                     webClient.Proxy = Helper.CreateProxyFromSettings();
                     buffer = webClient.DownloadData(lstrFullSourceFilePath);
                 }
@@ -587,8 +587,8 @@ namespace DorteVan
                 {
                     MemoryStream stream = new MemoryStream(buffer);
                     System.Drawing.Image bitmap = System.Drawing.Image.FromStream(stream);
-                    bitmap.Save(Helper.GetFenroDorDataPath() + "\\FileImage\\" + photoId + ".png");
-                    lstrFullDestinationFilePath = Helper.GetFenroDorDataPath() + "\\FileImage\\" + photoId + ".png";
+                    bitmap.Save(Helper.GetFenroDorDataPath() + "\\FileImage\\" + photoId + "_" + version + ".png");
+                    lstrFullDestinationFilePath = Helper.GetFenroDorDataPath() + "\\FileImage\\" + photoId + "_" + version + ".png";
                     return lstrFullDestinationFilePath;
                 }
             }
