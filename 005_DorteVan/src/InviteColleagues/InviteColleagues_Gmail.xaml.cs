@@ -675,8 +675,8 @@ namespace DorteVan.InviteColleagues
         }
 
         /// <summary>
-        /// The UI is blocked before sending, and UnBlockUI runs only in the response handler. If
-        /// the send itself throws, the handler is never reached and the window stays disabled.
+        /// The UI is blocked before sending, and UnBlockUI runs in the response handler, or in
+        /// CallInvitecollService when the send itself throws.
         /// </summary>
         private void btnSendEmail_Click(object sender, RoutedEventArgs e)
         {
@@ -724,6 +724,7 @@ namespace DorteVan.InviteColleagues
             {
                 lstrInviteUserJSON = "#error";
                 Helper.WriteToLogFile("CallInvitecollService Ex_" + ex.Message.ToString(), LoggingLevel.ERROR, null, true);
+                this.Dispatcher.BeginInvoke(new Action(UnBlockUI));
             }
         }
         /// <summary>
@@ -812,9 +813,9 @@ namespace DorteVan.InviteColleagues
             try
             {
                 DataTable dt = (DataTable)colleagueGoogleListView_All.DataContext;
-                // If the other-contacts list has no data context, the exception skips the company
-                // list as well and returns what was gathered so far.
-                DataRow[] drcon = dt.Select();
+                // If the other-contacts list has no data context, it is skipped and the company
+                // list is still read.
+                DataRow[] drcon = dt != null ? dt.Select() : new DataRow[0];
                 foreach (DataRow dr in drcon)
                 {
                     if (dr["chatWebURL"].ToString().ToUpper().Equals("TRUE"))
