@@ -79,7 +79,7 @@ namespace DorteVan.InviteColleagues
         /// </summary>
         private bool IsOutlookContactFetch()
         {
-            Outlookcontacts = GetContacts(Outlookquery, inviteColleagues_Email.MainControl.chatColleaguesListControl.chatOutlookColleagueMasterList);
+            Outlookcontacts = GetContacts(Outlookquery, inviteColleagues_Email.MainControl.chatColleaguesListControl != null ? inviteColleagues_Email.MainControl.chatColleaguesListControl.chatOutlookColleagueMasterList : null);
             if (Outlookcontacts !=null)
             {
                 return true;
@@ -97,11 +97,11 @@ namespace DorteVan.InviteColleagues
             try
             {
                 // Only acts while nothing has been loaded yet, so a later completion does not
-                // rebuild lists the user may already be ticking. Note that this path reads
-                // GoogleContatctTable, while the first load reads chatOutlookColleagueMasterList.
+                // rebuild lists the user may already be ticking. Like the first load, this path
+                // reads chatOutlookColleagueMasterList.
                 if (Outlookcontacts == null)
                 {
-                    Outlookcontacts = GetContacts(Outlookquery, inviteColleagues_Email.MainControl.chatColleaguesListControl.GoogleContatctTable);
+                    Outlookcontacts = GetContacts(Outlookquery, inviteColleagues_Email.MainControl.chatColleaguesListControl.chatOutlookColleagueMasterList);
                     if (Outlookcontacts != null)
                     {
                         // Table building and visibility changes are marshalled to the Dispatcher
@@ -807,6 +807,7 @@ namespace DorteVan.InviteColleagues
                 // "#error" marks a failed send in the same field that later holds the response.
                 lstrInviteUserJSON = "#error";
                 Helper.WriteToLogFile("CallInvitecollService Ex_" + ex.Message.ToString(), LoggingLevel.Info);
+                this.Dispatcher.BeginInvoke((Action)(() => UnBlockUI()));
             }
         }
 
@@ -893,7 +894,7 @@ namespace DorteVan.InviteColleagues
                 DataTable tempDataTable;
                 DataRow[] rows;
                 tempDataTable = ((DataTable)colleagueGoogleListView_All.DataContext);
-                rows = tempDataTable.Select();
+                rows = tempDataTable != null ? tempDataTable.Select() : new DataRow[0];
                 foreach (DataRow row in rows)
                 {
 
