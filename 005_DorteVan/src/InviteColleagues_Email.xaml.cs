@@ -305,6 +305,7 @@ namespace DorteVan
                 // itself failed.
                 lstrInviteUserJSON = "#error";
                 Helper.WriteToLogFile("CallInvitecollService Ex_" + ex.Message.ToString(), LoggingLevel.Error);
+                this.Dispatcher.BeginInvoke(new Action(UnBlockUI));
             }
         }
 
@@ -390,9 +391,9 @@ namespace DorteVan
 
             if (txtboxEmail.Foreground != Brushes.Red)
             {
-                if (txtboxEmail.Foreground == Brushes.Gray)
+                if (txtboxEmail.Foreground == Brushes.Gray || txtboxEmail.Text.Trim().Length == 0)
                 {
-                    // A row whose email is still the placeholder is treated as unused and passes,
+                    // A row whose email is still the placeholder or blank is treated as unused and passes,
                     // whatever its name box holds.
                     return true;
                 }
