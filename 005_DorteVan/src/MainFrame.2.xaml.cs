@@ -609,6 +609,8 @@ namespace DorteVan
             }
         }
 
+        private int displayChatScreenRetryDepth = 0;
+
         /// <summary>
         /// Opens or focuses the chat for a conversation. Conversations that are already in
         /// ChatManager.conversationList are reused as tabs, and new ones get a new ChatScreen.
@@ -736,12 +738,19 @@ namespace DorteVan
             {
                 Helper.WriteToLogFile("DisplayChatScreen Ex_::" + ex.Message, LoggingLevel.Level4);
                 // On error the conversation is removed from the repository list and the whole
-                // method is retried. If the error recurs on every attempt, this recursion does not
-                // stop.
-                if (conversation != null)
+                // method is retried once. A nested attempt that fails again is not retried.
+                if (conversation != null && displayChatScreenRetryDepth == 0)
                 {
                     ConversationRepository.conversationList.Remove(conversation);
-                    DisplayChatScreen(conversation);
+                    displayChatScreenRetryDepth++;
+                    try
+                    {
+                        DisplayChatScreen(conversation);
+                    }
+                    finally
+                    {
+                        displayChatScreenRetryDepth--;
+                    }
                 }
             }
             // If nothing new was created, the tab that is currently selected is returned instead.
