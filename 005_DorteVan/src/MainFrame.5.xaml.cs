@@ -329,9 +329,9 @@ namespace DorteVan
                     logFolderZipFile = strFileName;
                     string ZipFileName = System.IO.Path.GetFileName(logFolderZipFile);
                     string ZipFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\" + ZipFileName;
-                    // Copy does not overwrite, so a file of the same name already on the desktop
-                    // makes it throw before the message is shown.
-                    System.IO.File.Copy(logFolderZipFile, ZipFilePath);
+                    // Copy overwrites, so a file of the same name already on the desktop is
+                    // replaced before the message is shown.
+                    System.IO.File.Copy(logFolderZipFile, ZipFilePath, true);
 
                     string messageToShow = String.Format(Constants.STR_EMAILLOG_FAIL_MESSAGE, ZipFileName);
                     SeldaTra.ConnectorHelper.ShowMessage(messageToShow, resBundle.GetString("CommonResourceBundle", "str_dortevan"), "OK", "Error", this.mainApplicationWindowObject);
@@ -369,7 +369,7 @@ namespace DorteVan
                 // It is put back only when no exception occurs.
                 if (UC_FooterControl.preferenceWindow != null)
                 {
-                    UC_FooterControl.preferenceWindow.Topmost = false;
+                    UC_FooterControl.preferenceWindow.Dispatcher.Invoke((Action)(() => UC_FooterControl.preferenceWindow.Topmost = false));
                 }
                 if (!doSilently)
                 {
@@ -426,7 +426,7 @@ namespace DorteVan
                 }
                 if (UC_FooterControl.preferenceWindow != null)
                 {
-                    UC_FooterControl.preferenceWindow.Topmost = true;
+                    UC_FooterControl.preferenceWindow.Dispatcher.Invoke((Action)(() => UC_FooterControl.preferenceWindow.Topmost = true));
                 }
             }
             catch (Exception ex)
