@@ -92,10 +92,9 @@ namespace DorteVan
             errorInAttachingLogFile = 0;
             string logFileName = Path.GetFileName(emailLogFilePath);
             string desktopLogFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + logFileName;
-            // File.Copy does not overwrite here. If the desktop already holds a file of that name,
-            // it throws and the steps below, including the reset of
-            // createEmailwithLogsIsInProcess, do not run.
-            File.Copy(emailLogFilePath, desktopLogFilePath);
+            // File.Copy overwrites a desktop file of that name, so a repeated failure still
+            // reaches the steps below, including the reset of createEmailwithLogsIsInProcess.
+            File.Copy(emailLogFilePath, desktopLogFilePath, true);
             string failMessage = string.Format(Constants.STR_EMAILLOG_FAIL_MESSAGE, logFileName);
             ConnectorHelper.ShowMessage(failMessage, resBundle.GetString("CommonResourceBundle", "str_dortevan"), "OK", "Error", mainApplicationWindowObject, "", false, false);
             gridMessage.Visibility = Visibility.Collapsed;
