@@ -525,7 +525,7 @@ namespace DorteVan
             // by replacing that file name.
             Constants.STR_LAUNCH_APPLICATION_PATH = Constants.STR_LAUNCH_APPLICATION_PATH.Replace("DorteVan", "Launch Application");
             Constants.STR_IGNORE_ITEM_FILE = Constants.STR_LAUNCH_APPLICATION_PATH.Replace("Launch Application.exe", "ignorefilelist.txt");
-            Constants.STR_IGNORE_ITEM_FILE = Constants.STR_LAUNCH_APPLICATION_PATH.Replace("DorteVan.exe", "ignorefilelist.txt");
+            Constants.STR_IGNORE_ITEM_FILE = Constants.STR_IGNORE_ITEM_FILE.Replace("DorteVan.exe", "ignorefilelist.txt");
             Constants.STR_GETTING_STARTED_FILE_PATH = Constants.STR_LAUNCH_APPLICATION_PATH.Replace("Launch Application.exe", "Getting started with Sync.pdf");
             Constants.STR_MAINFOLDER_ICON_PATH = Constants.STR_LAUNCH_APPLICATION_PATH.Replace("Launch Application.exe", "MainFolder.ico");
             Constants.STR_APPLICATION_ICON_PATH = Assembly.GetExecutingAssembly().Location;
