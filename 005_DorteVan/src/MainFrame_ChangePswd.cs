@@ -22,8 +22,8 @@ namespace DorteVan
         #endregion
 
         /// <summary>
-        /// Any exception, including a response with no rows, is only logged, so the dialog gets no
-        /// update in that case.
+        /// Any exception, including a response with no rows, is logged and the dialog is shown a
+        /// generic error message.
         /// </summary>
         internal void ChangePassword(String strNewPassword, String currentPassword)
         {
@@ -61,6 +61,10 @@ namespace DorteVan
                             }
                         }
                     }
+                    if (strErrorMessage == string.Empty && strSuccessMessage == string.Empty)
+                    {
+                        strErrorMessage = "Unable to change password. Please try again.";
+                    }
                     // The dialog controls belong to the UI thread, so the update is queued on the
                     // main frame's dispatcher rather than applied here. An empty error message is
                     // taken as success.
@@ -70,6 +74,10 @@ namespace DorteVan
             catch (Exception ex)
             {
                 Helper.WriteToLogFileForLock("MainFrame_ChangePswd.cs ChangePassword= " + ex.Message, LoggingLevel.Exception);
+                if (mainFrame != null)
+                {
+                    mainFrame.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new MainFrame_ChangePswd.UpdaterDelegate(UpdateChangePasswordFlowUI), "Unable to change password. Please try again.", string.Empty);
+                }
             }
         }
         public delegate void UpdaterDelegate(String failMessage,string successMessage);
