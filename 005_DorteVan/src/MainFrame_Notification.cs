@@ -296,12 +296,12 @@ namespace DorteVan
             {
                 if (mainFrame != null)
                 {
-                    // foldername is the text after the last '/', so it is empty only when
-                    // currentSyncingFolder ends with '/' or is empty. The balloon is built only in
-                    // that case.
-                    int lastIndex = MainFrame.currentSyncingFolder.LastIndexOf('/');
-                    string foldername = MainFrame.currentSyncingFolder.Substring(lastIndex + 1);
-                    if (foldername == string.Empty)
+                    // foldername is the text after the last '/', ignoring trailing slashes, so it
+                    // is empty only when currentSyncingFolder is empty or only slashes. The balloon
+                    // is built only when it is not empty.
+                    int lastIndex = MainFrame.currentSyncingFolder.TrimEnd('/').LastIndexOf('/');
+                    string foldername = MainFrame.currentSyncingFolder.TrimEnd('/').Substring(lastIndex + 1);
+                    if (foldername != string.Empty)
                     {
                         this.mainFrame.SyncdispatcherTimer.Stop();
                         string message = string.Empty;
