@@ -152,15 +152,22 @@ namespace DorteVan
                                     }
                                 }
 
-                                SocketEngine.Send(syncMessage);
+                                try
+                                {
+                                    SocketEngine.Send(syncMessage);
+                                }
+                                catch (Exception ex)
+                                {
+                                    Helper.WriteToLogFile("FenroDorSocketConnected ex=Send" + ex.Message, LoggingLevel.Level_1, null, true);
+                                    break;
+                                }
 
                                 // Sends are spaced one second apart, so a queue of 10 messages
                                 // takes about 10 seconds to drain.
                                 Thread.Sleep(1000);
                             }
-                            // The flag is only cleared when the loop ends normally. If Send
-                            // throws, the thread dies with the flag still true, and later connect
-                            // events will not start a drain thread.
+                            // The flag is cleared when the loop ends. If Send throws, the loop
+                            // stops and later connect events can start a new drain thread.
                             mainFrame.SocketConnectedThreadRunning = false;
                         });
                         FenroDorSocketEventsThread.SetApartmentState(ApartmentState.STA);
@@ -307,8 +314,8 @@ namespace DorteVan
 
         /// <summary>
         /// Heartbeat to the local sync service. The timer is stopped while this runs and restarted
-        /// at the end, so ticks do not overlap. If an exception is thrown before the Start call,
-        /// the catch logs it and the timer stays stopped.
+        /// at the end, so ticks do not overlap. If an exception is thrown, the catch logs it and
+        /// the timer is still restarted.
         /// </summary>
         internal void mBroadcastTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -359,13 +366,18 @@ namespace DorteVan
 
                     #endregion
 
-                    MainFrame.mBroadcastTimer.Start();
-
                 }
             }
             catch (Exception ex)
             {
                 Helper.WriteToLogFileForLock("MainFrame_Push_Socket.cs mBroadcastTimer_Elapsed= " + ex.Message, LoggingLevel.Level_3);
+            }
+            finally
+            {
+                if (mainFrame != null)
+                {
+                    MainFrame.mBroadcastTimer.Start();
+                }
             }
         }
 
