@@ -758,11 +758,11 @@ namespace DorteVan
             {
                 if (IsSystemLoked == false)
                 {
-                    // Minutes is only the minutes component of the elapsed TimeSpan, not
-                    // TotalMinutes, so an input gap of 1 hour 2 minutes reads as 2 and counts as
-                    // recent. The switch back to online needs presence idle, no presence request
+                    // TotalMinutes covers the whole elapsed TimeSpan, so an input gap of 1 hour
+                    // 2 minutes reads as 62 and does not count as recent. The switch back to
+                    // online needs presence idle, no presence request
                     // in flight, and IsAlreadyUpdatedIdle set by the online timer.
-                    if ((DateTime.Now - lastInput.GetLastInputTime()).Minutes < IdleTimerRequestToBeSend && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_IDLE && !SeldaTra.Constants.InProcessPresence && MainWindow.IsAlreadyUpdatedIdle == true)
+                    if ((DateTime.Now - lastInput.GetLastInputTime()).TotalMinutes < IdleTimerRequestToBeSend && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_IDLE && !SeldaTra.Constants.InProcessPresence && MainWindow.IsAlreadyUpdatedIdle == true)
                     {
                         // This flag is raised before the request so another tick or a session
                         // switch does not send a second presence change while this one is in
