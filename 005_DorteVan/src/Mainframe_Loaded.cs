@@ -498,8 +498,8 @@ namespace DorteVan
                 Helper.createDefaultDownloadFolder();
                 isSelectSaveLocationEnable = DocUserConfig.document.isSelectSaveLocationEnable;
                 isshowCheckBoxInFileView = DocUserConfig.document.showCheckBoxInFileView;
-                sortOrder = DocUserConfig.document.sortType;
-                sortType = DocUserConfig.document.sortOrder;
+                sortOrder = DocUserConfig.document.sortOrder;
+                sortType = DocUserConfig.document.sortType;
                 // The search sort settings always reset to 1 and are not read from the config.
                 SearchsortType = 1;
                 SearchsortOrder = 1;
