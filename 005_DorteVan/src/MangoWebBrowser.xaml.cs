@@ -21,7 +21,7 @@ namespace DorteVan
             InitializeComponent();
             _isSuccess = false;
             // Shows placeholder content until the real page arrives; the cookie access below
-            // relies on a document already existing.
+            // is skipped while no document exists yet.
             MyWebBrowser.NavigateToString("<html><body><h1>Loading..</h1></body></html>");
             if (string.IsNullOrEmpty(url))
             {
@@ -37,7 +37,9 @@ namespace DorteVan
             // Appended with '&', so the URL is expected to already carry a query string.
             newUrl = newUrl + "&felix_session_id=" + sessionid;
             /* Logic to clear session cookies */
-            ((mshtml.IHTMLDocument2) MyWebBrowser.Document).cookie = null;
+            var initialDocument = MyWebBrowser.Document as mshtml.IHTMLDocument2;
+            if (initialDocument != null)
+                initialDocument.cookie = null;
             /* End */
             MyWebBrowser.Navigate(newUrl);
         }
