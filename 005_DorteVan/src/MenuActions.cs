@@ -488,7 +488,7 @@ namespace DorteVan
                                 // and 3 are joined with no space between them. For "a b 10:30 AM"
                                 // the result is "10:30AM".
                                 arrMessages = System.Text.RegularExpressions.Regex.Split(ucChatSend.txtchatSendTime.Text, " ");
-                                if (arrMessages.Length > 1)
+                                if (arrMessages.Length > 3)
                                 {
                                     // A message with no share text is copied from its rich text
                                     // box. A message with share text has its link markup turned
@@ -546,10 +546,11 @@ namespace DorteVan
                                 {
                                     flag = true;
                                     UC_ChatReceiveMessageControl ucChatReceive = listBoxitemCollection[i] as UC_ChatReceiveMessageControl;
-                                    // There is no token-count guard on the received side. A short
-                                    // time text throws, and the outer catch around the whole
-                                    // dispatched action does not see it.
+                                    // A short time text is padded to four tokens, so the missing
+                                    // time parts are copied as empty text.
                                     arrMessages = System.Text.RegularExpressions.Regex.Split(ucChatReceive.txtchatReceiveTime.Text, " ");
+                                    if (arrMessages.Length < 4)
+                                        Array.Resize(ref arrMessages, 4);
                                     if (ucChatReceive.txtchatReceiveShareMessage.Text == string.Empty)
                                     {
                                         strReceiveMessage = string.Format("{0} [{1}] : {2}", ucChatReceive.txtchatUseName.Text, (arrMessages[2] + arrMessages[3]), Helper.StringFromRichTextBox(ucChatReceive.txtReceiveBlock));
