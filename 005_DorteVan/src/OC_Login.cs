@@ -254,7 +254,7 @@ namespace DorteVan
             }
             catch (Exception ex)
             {
-                UnBlockUI();
+                this.Dispatcher.BeginInvoke(new Action(UnBlockUI));
                 SeldaTra.Helper.WriteToLogFile("OC_Login doLogin" + ex.Message, SeldaTra.LoggingLevel.Error, null, true);
             }
         }
@@ -671,8 +671,8 @@ namespace DorteVan
             
             try
             {
+                string currentURL = Constants.CURRENT_URL ?? string.Empty;
                 Constants.CURRENT_URL = purl;
-                string currentURL = Constants.CURRENT_URL;
                 currentURL = currentURL.Contains("https://") ? currentURL.Replace("https://", string.Empty) : currentURL;
 
                 string url = purl;
