@@ -38,6 +38,16 @@ namespace DorteVan
             this.oC_SignUp = oC_SignUp;
         }
 
+        private void ShowErrorOnUIThread()
+        {
+            oC_SignUp.oC_UC_Login.uC_LoginScreen.MainFrameControl.Dispatcher.Invoke(
+              new MainFrame.UpdateDelegate(delegate
+              {
+                  oC_SignUp.UnBlockUI();
+                  oC_SignUp.GenericErrorMessage();
+              }));
+        }
+
         /// <summary>
         /// The UI stays blocked until a response handler or an error path calls UnBlockUI.
         /// </summary>
@@ -117,7 +127,7 @@ namespace DorteVan
                     }
                     else
                     {
-                        oC_SignUp.GenericErrorMessage();
+                        ShowErrorOnUIThread();
                     }
                 }
             }
@@ -417,13 +427,14 @@ namespace DorteVan
                     }
                     else
                     {
-                        oC_SignUp.GenericErrorMessage();
+                        ShowErrorOnUIThread();
                     }
                 }
             }
             catch (Exception exp)
             {
                 Helper.WriteToLogFile("OC_Sub_SignUp_StartSignUp StartCreatingAccount" + exp.Message, LoggingLevel.Error);
+                ShowErrorOnUIThread();
             }
         }
 
