@@ -275,7 +275,7 @@ namespace DorteVan
                         }
                     }
                 }
-                while (!fit);
+                while (!fit && (start.Length > 0 || path.Length > 0));
 
                
                 if (!isDotted)
