@@ -20,7 +20,7 @@ namespace DorteVan
             // upgrade flow is never offered to them.
             this.btnUpgrade.Visibility = Visibility.Visible;
             this.btnDone.Visibility = Visibility.Collapsed;
-            if (MainFrameControl.CurrentSite.domain_plan.Contains("enterprise"))
+            if (MainFrameControl.CurrentSite != null && MainFrameControl.CurrentSite.domain_plan.Contains("enterprise"))
             {
                 this.btnUpgrade.Visibility = Visibility.Collapsed;
                 this.btnDone.Visibility = Visibility.Visible;
