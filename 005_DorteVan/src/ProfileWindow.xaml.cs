@@ -315,11 +315,13 @@ namespace DorteVan {
                   badgeTable.Columns.Add("local_image_url", typeof(string), "");
                 }
 
-                // The badge downloads run on a pool thread and write into the DataTable that the
-                // view is bound to, so the UI does not wait for them.
+                // The badge downloads run on a pool thread so the UI does not wait for them; each
+                // path is written into the bound DataTable on the UI thread.
                 System.Threading.Tasks.Task.Run(() => {
                   for (int i = 0; i < badgeTable.Rows.Count; i++) {
-                    badgeTable.Rows[i]["local_image_url"] = DownloadBadgeImageAndGetLocalPath(badgeTable.Rows[i]["image_url"].ToString());
+                    object localPath = DownloadBadgeImageAndGetLocalPath(badgeTable.Rows[i]["image_url"].ToString());
+                    int row = i;
+                    Dispatcher.BeginInvoke(new Action(() => { badgeTable.Rows[row]["local_image_url"] = localPath; }));
                   }
                 });
               }
@@ -1468,7 +1470,13 @@ namespace DorteVan {
           }));
         }
       }
-      catch (Exception) { }
+      catch (Exception ex) {
+        SeldaTra.Helper.WriteToLogFile("Profile Window - UploadFile Ex::" + ex.Message, LoggingLevel.Error);
+        this.Dispatcher.BeginInvoke(new Action(() => {
+          ProgressBarUpload.Visibility = Visibility.Collapsed;
+          SeldaTra.ConnectorHelper.ShowMessage("Unable to upload image. Please try again.", "FenroDor for Windows", "OK", "Error", this);
+        }));
+      }
     }
 
     #region Dispatcher Delegates
