@@ -327,9 +327,9 @@ namespace DorteVan
                         if(getresult.Tables["info"].Columns.Contains("type")) //chatpagefile
                             data.type = Convert.ToString(getresult.Tables["info"].Rows[1]["type"]);
 
-                        // With more than two property rows the creation date is read from row 3,
+                        // With more than three property rows the creation date is read from row 3,
                         // otherwise from row 0; a msgID column in info takes precedence in both.
-                        if (getresult.Tables["allProperties"].Rows.Count > 2)
+                        if (getresult.Tables["allProperties"].Rows.Count > 3)
                         {
                             data.msgID = Convert.ToString(getresult.Tables["info"].Columns.Contains("msgID") ? getresult.Tables["info"].Rows[0]["msgID"] : getresult.Tables["allProperties"].Rows[3]["creationdate"]); // True Oppfile
                         }
