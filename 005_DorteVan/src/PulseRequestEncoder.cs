@@ -84,7 +84,7 @@ namespace DorteVan
         public static string CreateFileClickedMessageRequest(MessageData message)
         {
             string retval = string.Empty;
-            retval = string.Format(@"<iq type=""set"" from=""{0}"" to=""{1}"" id=""""><system jid=""{2}"" userName=""{3}"" msgSubType=""COF"" persist=""true""/><desc>{4} has clicked to view the file ({5}).</desc></iq>", message.from, message.to, message.jid, Helper.SetSpecialCharactersFromString(message.userName), Helper.SetSpecialCharactersFromString(message.userName), message.attachmentName);
+            retval = string.Format(@"<iq type=""set"" from=""{0}"" to=""{1}"" id=""""><system jid=""{2}"" userName=""{3}"" msgSubType=""COF"" persist=""true""/><desc>{4} has clicked to view the file ({5}).</desc></iq>", message.from, message.to, message.jid, Helper.SetSpecialCharactersFromString(message.userName), Helper.SetSpecialCharactersFromString(message.userName), Helper.escapeSpecialXMLCharacter(message.attachmentName));
             return retval;
         }
 
