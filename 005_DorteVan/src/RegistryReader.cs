@@ -173,7 +173,7 @@ namespace DorteVan
                     // from 4.
                     return System.Text.Encoding.Unicode.GetString(lBuff, 0, lBuffSize - 2); // Remove nul)
                 case /*REG_EXPAND_SZ*/2:
-                    return Environment.ExpandEnvironmentVariables(System.Text.Encoding.Unicode.GetString(lBuff, 0, lBuffSize));
+                    return Environment.ExpandEnvironmentVariables(System.Text.Encoding.Unicode.GetString(lBuff, 0, lBuffSize - 2)); // Remove nul
                 case /*REG_MULTI_SZ*/7:
                     var lResult = new List<string>();
                     var lString = System.Text.Encoding.Unicode.GetString(lBuff, 0, lBuffSize);
