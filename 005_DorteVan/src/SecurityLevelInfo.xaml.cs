@@ -31,8 +31,8 @@ namespace DorteVan
                 // web broswer init
                 InitializeComponent();
                 MainFrameControl = mainFrame;
-                // A placeholder page is shown first, so the browser has a document before its
-                // cookie is cleared and the real page loads.
+                // A placeholder page is shown first; its cookie is cleared if the document already
+                // exists, and the real page loads.
                 MyWebBrowser1.NavigateToString("<html><body><h1>Loading..</h1></body></html>");
                 // The session id goes in the query string, so the page can identify the session
                 // without a cookie.
@@ -42,14 +42,15 @@ namespace DorteVan
                 if (!strURLToNavigate.StartsWith("https://") && !strURLToNavigate.StartsWith("http://"))
                     strURLToNavigate = "https://" + strURLToNavigate;
                 mshtml.IHTMLDocument2 doc2 = (mshtml.IHTMLDocument2)MyWebBrowser1.Document;
-                doc2.cookie = null;
+                if (doc2 != null)
+                    doc2.cookie = null;
                 MyWebBrowser1.Navigate(strURLToNavigate, null, null, "origin:dortevan");
                 SeldaTra.GoogleAnalyticsLogger.LogScreen(this.GetType().Name);
             }
             catch (Exception ex)
             {
-                // Any failure, including a null site or a missing document, is only logged; the
-                // window still opens and may be blank.
+                // Any failure, including a null site, is only logged; the window still opens and
+                // may be blank.
                 Helper.WriteToLogFile("SecurityLevelInfo SecurityLevelInfo.cs ex::" + ex.Message, LoggingLevel.EXCEPTION);
             }
         }
@@ -132,7 +133,7 @@ namespace DorteVan
         /// <param part="inp_param">e System.Windows.Navigation.NavigationEventArgs Constructor</param>
         private void MyWebBrowser_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
-            if (CheckValueForDomainPlanSuccess(e.Uri.AbsoluteUri.ToString()))
+            if (e.Uri != null && CheckValueForDomainPlanSuccess(e.Uri.AbsoluteUri.ToString()))
             {
                 this.Close();
             }
