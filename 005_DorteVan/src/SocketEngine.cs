@@ -289,7 +289,7 @@ namespace DorteVan
                     {
                         state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
                         // Dispatches as soon as any NUL appears; the whole builder is handed over
-                        // and cleared, so text after the last NUL is dropped by the splitter.
+                        // and cleared, and text after the last NUL is put back for the next read.
                         if (state.sb.Length > 1 && state.sb.ToString().Contains('\0'))
                         {
                             SocketRecieveEvent(state);
@@ -336,7 +336,7 @@ namespace DorteVan
                     Helper.WriteToLogFile("SocketRecieve - " + packet, LoggingLevel.ERROR, null, false);
                 }
                 // Example: "a\0b\0" splits into "a", "b", "" and the trailing empty piece is
-                // skipped; "a\0b" gives "a", "b" and "b" is lost.
+                // skipped; "a\0b" gives "a", "b" and "b" is kept in the builder for the next read.
                 string[] messagePackets = packet.Split('\0');
                 if (messagePackets.Length > 0)
                 {
@@ -354,6 +354,7 @@ namespace DorteVan
                     }
                     else
                     {
+                        state.sb.Append(messagePackets[messagePackets.Length - 1]);
                         for (int i = 0; i < messagePackets.Length - 1; i++)
                         {
                             string messagePacket = messagePackets[i];
