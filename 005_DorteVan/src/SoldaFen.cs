@@ -437,8 +437,8 @@ namespace DorteVan
                 }
                 if (RequestURL.EndsWith("/api/login.json"))
                 {
-                    // mobjConnector is dereferenced here without the null check used just above.
-                    Helper.WriteToLogFile("SoldaFen - Login---End--3---Exception ::" + mobjConnector.errorMessage);
+                    // Without a connector, the exception message is logged instead.
+                    Helper.WriteToLogFile("SoldaFen - Login---End--3---Exception ::" + (mobjConnector != null ? mobjConnector.errorMessage : objExcep.Message));
                 }
                 throw;
             }
@@ -503,7 +503,7 @@ namespace DorteVan
             System.IO.StreamWriter streamWriter = null;
             objRequest = (HttpWebRequest)HttpWebRequest.Create(RequestURL);
             objRequest.Method = pstrRequestMethod;
-            objRequest.ContentLength = pstrRequestText.Length;
+            objRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(pstrRequestText);
             HttpWebResponse objResponse = null;
             DateTime StartTime = new DateTime(), EndTime = new DateTime();
             objRequest.Proxy = Helper.CreateProxyFromSettings();
