@@ -754,9 +754,10 @@ using System.Net;
                     if (mstrRequestURL.Trim().Contains("coauthor_end"))
                     {
                         // For "coauthor_end" in offline mode, the queued request is replaced by a
-                        // fresh one built from the wrapper's current URLs and connector. The event
-                        // is then raised for that fresh request.
+                        // fresh one built from the wrapper's current URLs and connector, carrying
+                        // the queued request's data. The event is then raised for that fresh request.
                         request = new SoldaFen(mstrServerURL, mstrRequestURL, mobjConnector);
+                        request.requestData = message.requestData;
                         request.GetResponseQueue(request.requestData.strRequestMethod, request.requestData.strRequestText, request.requestData.strResponse, "application/x-www-form-urlencoded");
                     }
                 }
