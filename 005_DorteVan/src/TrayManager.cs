@@ -32,7 +32,7 @@ namespace DorteVan
                 var osInfo = Environment.OSVersion;
                 // Version 6.2 or later by this test picks the Win8 helper; anything else keeps the
                 // Win one.
-                if (osInfo.Version.Major >= 6 && osInfo.Version.Minor >= 2) //Windows 8, 8.1, and 10
+                if (osInfo.Version.Major > 6 || (osInfo.Version.Major == 6 && osInfo.Version.Minor >= 2)) //Windows 8, 8.1, and 10
                 {
                     psi.FileName = string.Format(TrayManagerExeForWin8Path, Helper.GetApplicationPath());
                 }
