@@ -424,10 +424,12 @@ namespace DorteVan
 
                         // The previous DataSet is cleared before the next request's result is
                         // parsed. If the first response was empty or whitespace,
-                        // onlineColleagueLstdataSet is still null here, this call throws, and the
-                        // outer catch shows the processing error.
-                        onlineColleagueLstdataSet.Clear();
-                        onlineColleagueLstdataSet.Dispose();
+                        // onlineColleagueLstdataSet is still null here and there is nothing to clear.
+                        if (onlineColleagueLstdataSet != null)
+                        {
+                            onlineColleagueLstdataSet.Clear();
+                            onlineColleagueLstdataSet.Dispose();
+                        }
                         onlineColleagueLstdataSet = null;
                         chatDataRow = null;
 
@@ -565,8 +567,11 @@ namespace DorteVan
 
                         }
 
-                        onlineColleagueLstdataSet.Clear();
-                        onlineColleagueLstdataSet.Dispose();
+                        if (onlineColleagueLstdataSet != null)
+                        {
+                            onlineColleagueLstdataSet.Clear();
+                            onlineColleagueLstdataSet.Dispose();
+                        }
                         onlineColleagueLstdataSet = null;
                         chatDataRow = null;
 
