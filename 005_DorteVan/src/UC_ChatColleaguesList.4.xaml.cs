@@ -365,7 +365,7 @@ namespace DorteVan
                                     // string. The status line then always has text.
                                     if (ColleaguesTable.Columns.Contains("custom_status"))
                                     {
-                                        if (ColleaguesTable.Rows[i]["custom_status"] != null && (string)ColleaguesTable.Rows[i]["custom_status"] != string.Empty)
+                                        if (ColleaguesTable.Rows[i]["custom_status"] != null && Convert.ToString(ColleaguesTable.Rows[i]["custom_status"]) != string.Empty)
                                         {
                                             ldrDataRow["customStatusText"] = Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(Convert.ToString(ColleaguesTable.Rows[i]["custom_status"])));
                                         }
