@@ -64,14 +64,14 @@ namespace DorteVan
                                 {
                                     break;
                                 }
-                                // A null URL throws on Substring below before the null check is
-                                // reached. The row is then only logged.
+                                // A null URL gives an empty file name below, so no download is
+                                // made for that row.
                                 chatWebURL = prefresh_previewURL_dataTable.Rows[rCnt].Field<string>("chatWebURL");
                                 string chatconversationtype = prefresh_previewURL_dataTable.Rows[rCnt].Field<string>("chatconversation_type");
                                 string chatColleagueID = prefresh_previewURL_dataTable.Rows[rCnt].Field<string>("chatColleagueID");
 
                                 ////added to avoid crassing of WPF (unable to save the file as it is used by another process)
-                                filepath = chatWebURL.Substring(chatWebURL.LastIndexOf("/") + 1);
+                                filepath = chatWebURL == null ? string.Empty : chatWebURL.Substring(chatWebURL.LastIndexOf("/") + 1);
 
                                 // The file name is the part after the last slash. A URL ending in
                                 // "/" gives an empty name, and no download is made.
@@ -666,10 +666,9 @@ namespace DorteVan
                             {
                                 if (peopleTable.Select("chatColleagueID='" + dataRow["chatColleagueID"].ToString() + "' and chatconversation_type='chat'").Length > 0)
                                 {
-                                    // The master row itself is removed from peopleTable, not the
-                                    // copy that was found. A row that belongs to another table
-                                    // makes Remove throw, and this is only logged.
-                                    peopleTable.Rows.Remove(dataRow);
+                                    // The copy found in peopleTable is removed, not the master
+                                    // row itself.
+                                    peopleTable.Rows.Remove(peopleTable.Select("chatColleagueID='" + dataRow["chatColleagueID"].ToString() + "' and chatconversation_type='chat'")[0]);
                                 }
                             }
                         }
@@ -688,7 +687,7 @@ namespace DorteVan
                         {
                             if (teamTable.Select("chatColleagueID='" + dataRow["chatColleagueID"].ToString() + "' and chatconversation_type='groupchat'").Length > 0)
                             {
-                                teamTable.Rows.Remove(dataRow);
+                                teamTable.Rows.Remove(teamTable.Select("chatColleagueID='" + dataRow["chatColleagueID"].ToString() + "' and chatconversation_type='groupchat'")[0]);
                             }
                         }
                     }
