@@ -363,6 +363,7 @@ namespace DorteVan
                         if (ldtDataTable.Columns.Contains("custom_status"))
                         {
                             if (ldtDataTable.Rows[lintCount]["custom_status"] != null &&
+                                ldtDataTable.Rows[lintCount]["custom_status"] != DBNull.Value &&
                                 (string)ldtDataTable.Rows[lintCount]["custom_status"] != string.Empty)
                             {
                                 ldrDataRow["customStatusText"] =
@@ -691,7 +692,10 @@ namespace DorteVan
                 // Copy gives a separate table, so the Clear and Dispose of ldsColleaguesList on
                 // the next fetch leave the mentions table intact. It is assigned before the
                 // fetched handler is called, so that handler sees the new users.
-                ColleaguesTableForMentions = ldsColleaguesList.Tables["users"].Copy();
+                if (ldsColleaguesList.Tables["users"] != null)
+                {
+                    ColleaguesTableForMentions = ldsColleaguesList.Tables["users"].Copy();
+                }
                 if (colleaguesListFetchedHandler != null)
                 {
                     colleaguesListFetchedHandler(this, "");
