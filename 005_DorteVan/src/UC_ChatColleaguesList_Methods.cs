@@ -134,7 +134,7 @@ namespace DorteVan
                             {
                                 // An empty custom status falls back to the presence text, so the
                                 // status line is never blank.
-                                if (chatColleagueDataTable.Rows[i]["custom_status"] != null && (String)chatColleagueDataTable.Rows[i]["custom_status"] != string.Empty)
+                                if (chatColleagueDataTable.Rows[i]["custom_status"] != null && chatColleagueDataTable.Rows[i]["custom_status"] != DBNull.Value && (String)chatColleagueDataTable.Rows[i]["custom_status"] != string.Empty)
                                 {
                                     ldrDataRow["customStatusText"] = SeldaTra.Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(Convert.ToString(chatColleagueDataTable.Rows[i]["custom_status"])));
                                 }
@@ -366,8 +366,8 @@ namespace DorteVan
                                             {
 
                                                 // The duplicate check matches on the ID and the type
-                                                // "groupchat".
-                                                var myRow = chatColleagueMasterList.Select("chatColleagueID='" + ldrDataRow["chatColleagueID"] + "' and chatconversation_type='groupchat'");
+                                                // of the new row.
+                                                var myRow = chatColleagueMasterList.Select("chatColleagueID='" + ldrDataRow["chatColleagueID"] + "' and chatconversation_type='" + ldrDataRow["chatconversation_type"] + "'");
                                                 if (myRow.Count() == 0)
                                                 {
                                                     chatColleagueMasterList.Rows.Add(ldrDataRow);
@@ -461,8 +461,8 @@ namespace DorteVan
                 }
             }
 
-            // The row update and refresh run on an STA background thread, in the same way as in
-            // createChatList.
+            // The refresh runs on an STA background thread, in the same way as in
+            // createChatList. Bound rows are changed on the UI thread.
             UpdateImageThumbnailThread = new Thread(new ThreadStart(() =>
             {
                 if (datarows != null)
@@ -483,9 +483,12 @@ namespace DorteVan
                         // Clearing has_default_photo and swapping the visibilities makes the grid
                         // show the real image instead of the initials placeholder.
                         ldrTempDataRow["has_default_photo"] = false;
-                        datarows[0]["has_default_photo"] = false;
-                        datarows[0]["gridProfileImageVisibility"] = "Visible";
-                        datarows[0]["gridProfilePlaceHolderVisibility"] = "Collapsed";
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            datarows[0]["has_default_photo"] = false;
+                            datarows[0]["gridProfileImageVisibility"] = "Visible";
+                            datarows[0]["gridProfilePlaceHolderVisibility"] = "Collapsed";
+                        }));
                         ldrTempDataRow["gridProfileImageVisibility"] = "Visible";
                         ldrTempDataRow["gridProfilePlaceHolderVisibility"] = "Collapsed";
                         try
