@@ -545,7 +545,7 @@ namespace DorteVan
             {
                 // "UJH" messages are only collapsed locally after a Yes answer. No delete call is
                 // made for them here.
-                if (Sentmessage.subType == "UJH")
+                if (Sentmessage != null && Sentmessage.subType == "UJH")
                 {
                     // More than one message marked for deletion switches the prompt to the plural
                     // wording.
@@ -985,7 +985,7 @@ namespace DorteVan
                     // whatever its tag, while any other message is hidden only when its ack type
                     // is "D" and the acknowledgement image tag reads "DONE". Either way the empty
                     // id is returned, so the caller gets no id for this row.
-                    if (ImgAcknowledgement.Tag != null && (Sentmessage.ack_type.ToUpper() == "D" && ImgAcknowledgement.Tag.ToString().ToUpper() == "DONE")||Sentmessage.subType== "UJH")
+                    if (Sentmessage != null && ((ImgAcknowledgement.Tag != null && (Sentmessage.ack_type != null && Sentmessage.ack_type.ToUpper() == "D" && ImgAcknowledgement.Tag.ToString().ToUpper() == "DONE"))||Sentmessage.subType== "UJH"))
                     {
                         this.Visibility = Visibility.Collapsed;
                         return sMsgId;
