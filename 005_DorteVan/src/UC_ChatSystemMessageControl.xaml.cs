@@ -54,7 +54,7 @@ namespace DorteVan
 					{
 						return true;
 					}
-					else if (this.chatScreenObj.MainFrameControl.CurrentSite.domain_setting_delete_chat.ToUpper() == "U")
+					else if (this.chatScreenObj.MainFrameControl.CurrentSite.domain_setting_delete_team.ToUpper() == "U")
 					{
 						if (this.chatScreenObj.MainFrameControl.CurrentSite.userType.ToUpper() == "S" || this.chatScreenObj.conversation.creator_id == this.chatScreenObj.MainFrameControl.CurrentSite.UserPrimaryID || message.from == this.chatScreenObj.MainFrameControl.CurrentSite.UserPrimaryID)
 						{
