@@ -78,9 +78,10 @@ namespace DorteVan
         {
             if (e.Key == Key.Return || e.Key == Key.Escape)
             {
-                // Return and Escape both set this flag, so closing the popup with either key skips
-                // saving; Set Status and clicking outside save.
-                escapeButtonPressed = true;
+                // Escape sets this flag, so closing the popup with it skips saving; Return,
+                // Set Status and clicking outside save.
+                if (e.Key == Key.Escape)
+                    escapeButtonPressed = true;
                 popup.IsOpen = false;
             }
         }
