@@ -164,12 +164,12 @@ namespace DorteVan
             {
                 CancelSyncSearch();
                 SetSyncMenuDetail();
-                // The summary is reloaded on a separate STA thread to keep the UI thread free.
-                // Anything in that path that touches controls must marshal through a Dispatcher.
+                // The summary path is removed on a separate STA thread to keep the UI thread free.
+                // The reload touches the shared activity table and the grid, so it runs on the UI thread.
                 ThreadStart syncsummaryRfrshThread = delegate
                 {
                     MainFrameControl.fileSyncControl.RemoveSyncSummryPath();
-                    RefreshSyncSummarywithFilter();
+                    this.Dispatcher.Invoke((System.Action)(() => RefreshSyncSummarywithFilter()));
                 };
                 Thread FileSummaryThread = new Thread(syncsummaryRfrshThread);
                 FileSummaryThread.SetApartmentState(ApartmentState.STA);
