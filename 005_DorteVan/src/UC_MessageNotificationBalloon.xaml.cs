@@ -470,7 +470,8 @@ namespace DorteVan
         private void Maingrid_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Requires currentlyViewMessageData, which ShowFeed sets; a click before any feed was
-            // shown throws.
+            // shown does nothing.
+            if (currentlyViewMessageData == null) return;
             DorteVan.Data.ConversationData cData = null;
 
             //Get Conversation For Current Colleague
