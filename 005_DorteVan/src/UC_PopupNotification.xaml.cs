@@ -336,9 +336,10 @@ namespace DorteVan
             SeldaTra.DocUserConfig.SaveUserDocumentConfig();
             MainFrameControl.mainApplicationWindowObject.mnuNotificationpopup.IsChecked = false;
             MainFrameControl.footerUserControl.mnuNotificationPopup.IsChecked = false;
-            TaskbarIcon taskIcon = TaskbarIcon.GetParentTaskbarIcon(this);
-            // GetParentTaskbarIcon is not null-checked here, unlike CloseTaskIcon.
-            taskIcon.CloseBalloon();
+            TaskbarIcon taskIcon = TaskbarIcon.GetParentTaskbarIcon(this) ?? taskbarIcon_local;
+            // Falls back to the local taskbar icon when there is no parent, as CloseTaskIcon does.
+            if (taskIcon != null)
+                taskIcon.CloseBalloon();
 
         }
 
@@ -400,8 +401,9 @@ namespace DorteVan
             if (isClosing)
                 return;
 
-            TaskbarIcon taskIcon = TaskbarIcon.GetParentTaskbarIcon(this);
-            taskIcon.ResetBalloonCloseTimer();
+            TaskbarIcon taskIcon = TaskbarIcon.GetParentTaskbarIcon(this) ?? taskbarIcon_local;
+            if (taskIcon != null)
+                taskIcon.ResetBalloonCloseTimer();
         }
 
         private void OnFadeOutCompleted(object sender, EventArgs e)
