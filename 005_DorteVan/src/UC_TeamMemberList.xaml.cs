@@ -43,7 +43,8 @@ namespace DorteVan
 
         ~UC_TeamMemberList()
         {
-            Dispose();
+            if (CheckAccess())
+                Dispose();
         }
 
         /// <summary>
