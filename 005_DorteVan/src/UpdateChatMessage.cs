@@ -151,9 +151,9 @@ namespace DorteVan
                                 }
                             }
                             
-                            // This is an exact string comparison, so it matches only when the
-                            // current user is the single ID added or removed.
-                            if (chatScreen.addedOrRemoveIDs != string.Empty && chatScreen.addedOrRemoveIDs == chatScreen.MainFrameControl.CurrentSite.UserPrimaryID)
+                            // The IDs are split into single entries, so this matches when the
+                            // current user is any one of the IDs added or removed.
+                            if (!string.IsNullOrEmpty(chatScreen.addedOrRemoveIDs) && Array.IndexOf(chatScreen.addedOrRemoveIDs.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries), chatScreen.MainFrameControl.CurrentSite.UserPrimaryID) >= 0)
                             {
                                 // The send box state serves as the membership flag. An add changes
                                 // the UI only if the user was not yet a member, and a removal only
