@@ -61,7 +61,7 @@ namespace DorteVan
                             MessageData msgdata = PulseMessageDecoder.DecodeIQJsonMessage(response, chatScreen.MainFrameControl, msgdataold, out errorinfo);
                             // Accompanying text goes out as a separate chat message built from the
                             // decoded upload result. It is sent only when text was entered.
-                            if (body != string.Empty)
+                            if (body != string.Empty && msgdata != null)
                             {
                                 msgdata.body = body;
                                 string messagepacket = PulseRequestEncoder.CreateMessageRequest(msgdata);
