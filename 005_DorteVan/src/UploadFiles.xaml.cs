@@ -157,7 +157,7 @@ namespace DorteVan
             try
             {
                 Helper.WriteToLogFile("Inside uploadfiles mobjTimerClose_Tick----", LoggingLevel.Trace, null, false);
-                mobjTimerClose.Stop();
+                ((DispatcherTimer)sender).Stop();
                 bool isnetworkavailable = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
                 if (!isnetworkavailable)
                 {
@@ -1058,7 +1058,7 @@ namespace DorteVan
                         {
                             // The server's error text is shown on the bar through the Dispatcher,
                             // because this runs on the worker thread.
-                            string error = ldstrreturn.Tables["UploadError"].Rows[0]["info"].ToString();
+                            string error = ldstrreturn.Tables["UploadError"] != null ? ldstrreturn.Tables["UploadError"].Rows[0]["info"].ToString() : lstrreturn;
                             MainFrameControl.Dispatcher.BeginInvoke((Action)(() =>
                             (singleuploadfilepanel.Children[fileordirq] as UC_FileuploadStatusbar).exc = error));
                             AddToDrafts(lstrFileid, lstrDocType);
@@ -1600,7 +1600,7 @@ namespace DorteVan
 
                     for (int i = 0; i < Uploadfileordirpaths.Count; i++)
                     {
-                        if (Uploadfileordirpaths[i].Uploadsrcfilepath.StartsWith(lstrprntPath))
+                        if (Uploadfileordirpaths[i].Uploadsrcfilepath.StartsWith(lstrprntPath + "\\"))
                         {
                             if (singleuploadfilepanel.Children.Count > i)
                             {
