@@ -2597,15 +2597,15 @@ namespace DorteVan.WPFWindow
         {            
             if (!Issharesuccesfull)
             {
-                // By C# precedence, the && chain binds before ||. So the prompt shows if there are
-                // attachments, or if the chat text and the poll text are both non-empty and not
-                // placeholders.
-                if (stkAttach.Children.Count > 0 || ChatTextBox.Text != "What are you working on? Use @ to mention colleagues." && ChatTextBox.Text != ""
+                // The prompt shows if there are attachments, or if either the chat text or the
+                // poll text is non-empty and not a placeholder.
+                if (stkAttach.Children.Count > 0 || (ChatTextBox.Text != "What are you working on? Use @ to mention colleagues." && ChatTextBox.Text != ""
                     && ChatTextBox.Text != "Write your update in team" && ChatTextBox.Text != ""
                    && ChatTextBox.Text != "Type your message here" && ChatTextBox.Text != ""
                     && ChatTextBox.Text != "What's your question?" && ChatTextBox.Text != ""
-                    && ChatTextBox.Text != "What would you like to find out?" && ChatTextBox.Text != ""
-                    && ChatCreatePollTextBox.Text != "What would you like to find out?" && ChatCreatePollTextBox.Text != "")
+                    && ChatTextBox.Text != "What would you like to find out?" && ChatTextBox.Text != "")
+                    || (ChatCreatePollTextBox.Text != "What would you like to find out?" && ChatCreatePollTextBox.Text != ""
+                    && ChatCreatePollTextBox.Text != "What are you working on? Use @ to mention colleagues."))
                 {
                     string msg = "Are you sure? Closing the 'Compose' window will erase any unshared text and attachments.";
                     ConnectorHelper.ShowMessage(msg, "Close Compose", "CloseCancel", "Exclamation", this, "", false, false);
