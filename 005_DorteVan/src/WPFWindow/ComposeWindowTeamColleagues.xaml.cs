@@ -2122,6 +2122,16 @@ namespace DorteVan.WPFWindow
 
         List<string> AttachIdlist = new List<string>();
         List<ShareFileControl> lstcontrol = new List<ShareFileControl>();
+        private CountdownEvent permissionResponsesPending;
+
+        private void SignalPermissionResponse()
+        {
+            CountdownEvent pending = permissionResponsesPending;
+            if (pending != null && !pending.IsSet)
+            {
+                pending.Signal();
+            }
+        }
         /// <summary>
         /// Runs on a worker thread; it reads the controls through Invoke, queries each file's
         /// permission, then removes folders and non-shareable items.
@@ -2161,16 +2171,19 @@ namespace DorteVan.WPFWindow
                     }
                 }));
 
+                permissionResponsesPending = new CountdownEvent(1);
                 foreach (string attachmentID in AttachIdlist)
                 {
                     if (attachmentID != string.Empty)
                     {
                         // Responses update lstcontrol and the link fields through Invoke; the
-                        // check below can run before a response arrives, since nothing here waits
-                        // for them.
+                        // check below waits until every response has been handled.
+                        permissionResponsesPending.AddCount();
                         GetPermissionList(attachmentID);
                     }
                 }
+                permissionResponsesPending.Signal();
+                permissionResponsesPending.Wait();
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
@@ -2249,12 +2262,14 @@ namespace DorteVan.WPFWindow
                             string error = MainFrameControl.getErrorMessageString(tempDataSet);
                             ConnectorHelper.ShowMessage(error, "FenroDor for Windows", "OK", "Error", MainFrameControl.mainApplicationWindowObject);
                         }), new object[] { });
+                        SignalPermissionResponse();
                         return;
                     }
                 }
             }
 
             GetNotPublicSharableList(lstrFilesJSON, thisRequest.requestData.strattachmentIDForPermission);
+            SignalPermissionResponse();
             thisRequest.nullifySoldaFenDataObject(thisRequest);
 
         }
@@ -2279,6 +2294,7 @@ namespace DorteVan.WPFWindow
 
             catch (Exception ex)
             {
+                SignalPermissionResponse();
                 Helper.WriteToLogFile("GetPermissionList Ex_" + ex.Message.ToString(), LoggingLevel.Error, null, true);
             }
         }
