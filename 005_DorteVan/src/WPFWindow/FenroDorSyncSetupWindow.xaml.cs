@@ -295,11 +295,11 @@ namespace DorteVan.WPFWindow
                     if (strResult.Equals("OK"))
                     {
                         String tempSyncFolderPath = dialog.SelectedPath;
-                        // The appended "\FenroDorSync\" suffix means this path always differs from
-                        // the chosen folder, so picking any folder clears the old sync data and
-                        // the database.
+                        // The old sync data and the database are cleared only when the resulting
+                        // sync folder path differs from the current one.
+                        String previousSyncFolderPath = Constants.FENRODORSYNCFOLDERPATH;
                         Constants.FENRODORSYNCFOLDERPATH = tempSyncFolderPath + "\\FenroDorSync\\";
-                        if (Constants.FENRODORSYNCFOLDERPATH != tempSyncFolderPath)
+                        if (Constants.FENRODORSYNCFOLDERPATH != previousSyncFolderPath)
                         {
 
                             Helper.FenroDorSyncData_Clear();
@@ -652,10 +652,10 @@ namespace DorteVan.WPFWindow
             {
                 strItemPath1 = dr1["path"].ToString().ToUpper();
 
-                // This is a case-insensitive substring test where the selected path must be
-                // shorter than the key. For example, key "/A/B" with selected "/A" counts as a
-                // parent being selected.
-                if (pstrKey.ToUpper().Contains(strItemPath1.ToUpper()) && strItemPath1.Length < pstrKey.Length)
+                // This is a case-insensitive prefix test on whole path segments where the selected
+                // path must be shorter than the key. For example, key "/A/B" with selected "/A"
+                // counts as a parent being selected.
+                if (pstrKey.ToUpper().StartsWith(strItemPath1.TrimEnd('/') + "/", StringComparison.Ordinal) && strItemPath1.Length < pstrKey.Length)
                 {   //Root Folder Selected
                     isRootFolderSelected = true;
                     break;
@@ -673,10 +673,10 @@ namespace DorteVan.WPFWindow
             {
                 strItemPath1 = dr1["path"].ToString().ToUpper();
 
-                // This is the mirror of the parent test: a longer selected path that contains the
-                // key. For example, key "/A" with selected "/A/B" counts as a child being
-                // selected.
-                if (strItemPath1.ToUpper().Contains(pstrKey.ToUpper()) && strItemPath1.Length > pstrKey.Length)
+                // This is the mirror of the parent test: a longer selected path that starts with
+                // the key as whole segments. For example, key "/A" with selected "/A/B" counts as
+                // a child being selected.
+                if (strItemPath1.StartsWith(pstrKey.ToUpper().TrimEnd('/') + "/", StringComparison.Ordinal) && strItemPath1.Length > pstrKey.Length)
                 {   //Child Folder Selected
                     isChildFolderSelected = true;
                     break;
@@ -910,6 +910,7 @@ namespace DorteVan.WPFWindow
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("StartUpdate1 ex=" + ex.Message, LoggingLevel.Error, null, true);
+                startupdateSuccess = false;
             }
             // This code runs on a worker thread, so every UI change below goes through the
             // window's dispatcher.
