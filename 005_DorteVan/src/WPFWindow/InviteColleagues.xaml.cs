@@ -796,6 +796,8 @@ namespace DorteVan.WPFWindow
                                     // every row of the full table. The counts are compared before
                                     // the full table grows. Otherwise paging brings the row in
                                     // later.
+                                    this.Dispatcher.Invoke(new MainFrame.UpdateDelegate(delegate ()
+                                    {
                                     if (Outlookcontacts.Rows.Count == ListboxDataTable.Rows.Count)
                                     {
                                         DataRow[] searchResults1 = ListboxDataTable.Select("chatPresenceType = '" + (int)ContactPresenceType.Other + "'");
@@ -806,6 +808,7 @@ namespace DorteVan.WPFWindow
                                         }
                                         ListboxDataTable.Rows.Add(Outlookcontacts_refresh.Rows[i].ItemArray);
                                     }
+                                    }));
 
                                     DataRow[] searchResults = Outlookcontacts.Select("chatPresenceType = '" + (int)ContactPresenceType.Other + "'");
                                     if (searchResults.Length == 0)
