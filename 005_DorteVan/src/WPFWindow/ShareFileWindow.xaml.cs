@@ -179,9 +179,10 @@ namespace DorteVan.WPFWindow
             {
                 if (MainFrameControl != null)
                 {
-                    lobjConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
-                    lobjConnector.ShareRoleResponseEvent += OnShareRoleResponse;
-                    lobjConnector.getShareRolenList(Isfolder);
+                    FenroDorJsonConnector lobjRoleConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
+                    lobjRoleConnector.ShareRoleResponseEvent += OnShareRoleResponse;
+                    lobjConnector = lobjRoleConnector;
+                    lobjRoleConnector.getShareRolenList(Isfolder);
                 }
             }
             catch (Exception ex)
@@ -311,19 +312,21 @@ namespace DorteVan.WPFWindow
             {
                 if (MainFrameControl != null)
                 {
-                    lobjConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
+                    FenroDorJsonConnector lobjPermissionConnector = new FenroDorJsonConnector(MainFrameControl.CurrentSite.URL);
 
                     // An empty relativePath selects the lookup by file id; otherwise the list is
                     // requested by path.
                     if(this.relativePath==string.Empty)
                     {
-                        lobjConnector.SharePermissionResponseEvent += OnSharePermissionResponse;
-                        lobjConnector.getSharePermissionList(attachmentID);
+                        lobjPermissionConnector.SharePermissionResponseEvent += OnSharePermissionResponse;
+                        lobjConnector = lobjPermissionConnector;
+                        lobjPermissionConnector.getSharePermissionList(attachmentID);
                     }
                     else
                     {
-                        lobjConnector.SharePermissionRelativePathResponseEvent += OnSharePermissionWithRelativePathResponse;
-                        lobjConnector.getSharePermissionListWithRelativePath(this.relativePath);
+                        lobjPermissionConnector.SharePermissionRelativePathResponseEvent += OnSharePermissionWithRelativePathResponse;
+                        lobjConnector = lobjPermissionConnector;
+                        lobjPermissionConnector.getSharePermissionListWithRelativePath(this.relativePath);
                     }
 
                 }
