@@ -109,6 +109,8 @@ namespace DorteVan
             string strURL = string.Empty;
             string strFolderURL = string.Empty;
             string strMessage = string.Empty;
+            try
+            {
             strURL = pobjSite.URL;
             strFolderURL = this.parentFolderID;
             FenroDorJsonConnector connectorClass = null;
@@ -128,18 +130,26 @@ namespace DorteVan
                     {
                         strMessage = strMessageText;
                     }
+                    else
+                    {
+                        strMessage = "Failed to create a new folder.";
+                    }
                 }
                 else
                 {
                     // Reached when the response has no "error" table; assumes a "folder" table
-                    // with at least one row, otherwise this throws on the worker thread and
-                    // UpdateUI never runs.
+                    // with at least one row, otherwise the exception is caught below and reported
+                    // as a failure.
                     this.newFolderID = dsResponse.Tables[ "folder" ].Rows[ 0 ][ "id" ].ToString( );
                 }
             }
+            }
+            catch ( Exception ex )
+            {
+                strMessage = "Failed to create a new folder. " + ex.Message;
+            }
             // strMessage stays empty on success, and that is what UpdateUI tests to tell success
-            // from failure. An error table whose first message is empty is therefore treated as
-            // success.
+            // from failure. An error table whose first message is empty gets a generic message.
             this.Dispatcher.BeginInvoke( System.Windows.Threading.DispatcherPriority.Normal, new DoWorkDelegate( UpdateUI ), strMessage, new object[] { strFolderURL, newFolderID } );
         }
 
