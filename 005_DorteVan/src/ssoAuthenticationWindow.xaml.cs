@@ -152,7 +152,7 @@ namespace DorteVan
             CookieCollection cookies = ExtractCookiesFromUrl(customSiteURL, cookieName);
             if (cookies == null)
             {
-                // With no WinINet cookie string, or none containing the cookie name, this
+                // With no WinINet cookie string, or none containing the cookie name or an access-error cookie, this
                 // navigation does not count and the wait goes on.
                 isSuccess = false;
             }
@@ -183,6 +183,10 @@ namespace DorteVan
                         // fields are "abc" and "xyz", and "xyz" becomes SESSION_ID.
                         strID = strID.Replace("%2C", ":");
                         string[] ary = strID.Split(':');
+                        if (ary.Length < 2)
+                        {
+                            continue;
+                        }
                         if (Constants.SESSION_ID != ary[1] || ary[1] == string.Empty)
                         {
                             // A new id is adopted only when it differs from the one saved in the
@@ -257,7 +261,7 @@ namespace DorteVan
             }
             else
             {
-                if (!cookieString.Contains(cookieName))
+                if (!cookieString.Contains(cookieName) && !cookieString.Contains("login_access_error"))
                 {
                     return null;
                 }
