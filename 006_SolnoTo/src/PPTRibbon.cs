@@ -2038,8 +2038,8 @@ namespace SolnoTo
                     param.InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
                 }
           
-                DocUserConfig.document.enableCoAuthoring = false;
                 bool blnOldValueofCoAuthoring = DocUserConfig.document.enableCoAuthoring;
+                DocUserConfig.document.enableCoAuthoring = false;
                 bool blnOldValueofAutoLock = DocUserConfig.document.autoLockOfficeDocument;
                 bool blnOldValueofFenroDorPlugin = DocUserConfig.document.isEnableOfficeplugin;
                 bool blnOldValueofOpenFenroDor = DocUserConfig.document.openFenroDorTab;
