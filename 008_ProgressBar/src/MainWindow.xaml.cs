@@ -323,16 +323,24 @@ namespace ProgressBar
                         {
                             if (e.Result.Length > 0)
                             {
-                                FileStream fileWrite = File.Open(filesToDownload[currentIndex].FileDownloadPath, FileMode.Create, FileAccess.ReadWrite);
-                                if (fileWrite != null)
+                                try
                                 {
-                                    fileWrite.Write(e.Result, 0, e.Result.Length);
-                                }
-                                fileWrite.Flush();
-                                fileWrite.Close();
-                                fileWrite.Dispose();
+                                    FileStream fileWrite = File.Open(filesToDownload[currentIndex].FileDownloadPath, FileMode.Create, FileAccess.ReadWrite);
+                                    if (fileWrite != null)
+                                    {
+                                        fileWrite.Write(e.Result, 0, e.Result.Length);
+                                    }
+                                    fileWrite.Flush();
+                                    fileWrite.Close();
+                                    fileWrite.Dispose();
 
-                                UpdateProgressImage(FilesListBox.Children[currentIndex] as Border);
+                                    UpdateProgressImage(FilesListBox.Children[currentIndex] as Border);
+                                }
+                                catch (Exception saveEx)
+                                {
+                                    MessageBox.Show(saveEx.Message, "ERROR - Progress MainWindow Error 2");
+                                    UpdateProgressImage(FilesListBox.Children[currentIndex] as Border, true);
+                                }
                             }
                         }
                         else
