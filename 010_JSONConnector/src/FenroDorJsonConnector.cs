@@ -240,7 +240,7 @@ namespace JSONConnector
         /// <param name="isRetry"></param>
         /// <returns>Response xml retrieved by server</returns>
         /// <remarks></remarks>
-        public string AuthenticateUsingCookie(string pstrRequestURL, string pstrCookie, bool isRetry = false)
+        public string AuthenticateUsingCookie(string pstrRequestURL, ref string pstrCookie, bool isRetry = false)
         {
             string strJSONInput;
             string strResponse = string.Empty;
@@ -898,7 +898,8 @@ namespace JSONConnector
                 SeldaTra.Constants.COOKIE = string.Empty;
                 SeldaTra.Constants.SESSION_ID = string.Empty;
 
-                // Returns without clearing isInReauthenticationProcess.
+                // Clears isInReauthenticationProcess before returning.
+                isInReauthenticationProcess = false;
                 return strCookies;
             }
             try
@@ -910,10 +911,12 @@ namespace JSONConnector
                     if (objAccountDocument != null)
                     {
                         // Accounts with a "GoogleAPI" key sign in again with the current cookie.
-                        // strCookies is not updated on that path, so it stays empty and the
-                        // new-cookie block below is skipped.
+                        // The renewed cookie comes back in strCookies, so the block below stores it.
                         if (objAccountDocument.pstrAuthenticationKey.Contains("GoogleAPI"))
-                            AuthenticateUsingCookie(objAccountDocument.pstrURL + "/api/login.json", SeldaTra.Constants.COOKIE, true);
+                        {
+                            strCookies = SeldaTra.Constants.COOKIE;
+                            AuthenticateUsingCookie(objAccountDocument.pstrURL + "/api/login.json", ref strCookies, true);
+                        }
                         else
                             Authenticate(objAccountDocument.pstrURL + "/api/login.json", objAccountDocument.pstrUserID, objAccountDocument.pstrPassword, out strCookies, false);
 
