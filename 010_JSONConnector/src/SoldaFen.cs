@@ -408,9 +408,8 @@ namespace JSONConnector
             lobjWebRequest = (HttpWebRequest)HttpWebRequest.Create(this.RequestURL);
 
             lobjWebRequest.Method = pstrRequestMethod;
-            // Length is the character count, which matches the bytes written only when the body is
-            // plain ASCII.
-            lobjWebRequest.ContentLength = pstrRequestText.Length;
+            // Length is the UTF-8 byte count, which matches the bytes the StreamWriter writes.
+            lobjWebRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
             HttpWebResponse lobjWebResponse;
             DateTime starttime = new DateTime(), endtime = new DateTime();
             lobjWebRequest.Proxy = Helper.CreateProxyFromSettings();
@@ -479,7 +478,7 @@ namespace JSONConnector
                             // The version is taken from the final URI after redirects, as the
                             // query piece "file_version_no=N"; "a=1&file_version_no=7" gives 7,
                             // and it stays -1 if missing.
-                            string[] lstrContainVersion = lobjWebResponse.ResponseUri.ToString().Trim().Split('&');
+                            string[] lstrContainVersion = lobjWebResponse.ResponseUri.ToString().Trim().Split('?', '&');
                             for (int i = 0; i < lstrContainVersion.Length; i++)
                             {
                                 if (lstrContainVersion[i].ToString().Contains("file_version_no="))
