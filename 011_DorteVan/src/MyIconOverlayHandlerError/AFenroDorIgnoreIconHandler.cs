@@ -27,7 +27,10 @@ namespace MyIconOverlayHandlerError
         /// </summary>
         ~AFenroDorIgnoreIconHandler()
         {
-            DatabaseManager.CloseSQLConnection();
+            lock (LOCK)
+            {
+                DatabaseManager.CloseSQLConnection();
+            }
         }
 
         protected override int GetPriority()
