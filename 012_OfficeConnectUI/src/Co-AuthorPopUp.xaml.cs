@@ -391,7 +391,16 @@ namespace OfficeConnectUI
                     new DownloadAndMergeDelegate(() =>
                     {
                         IsDownloadandMergeinProcess = true;
-                        OfficeDoc.DownloadAndMerge(true, false, this.Dispatcher);
+                        try
+                        {
+                            OfficeDoc.DownloadAndMerge(true, false, this.Dispatcher);
+                        }
+                        catch (Exception ex)
+                        {
+                            SeldaTra.Helper.WriteToLogFile("CoAuthorPopUp.cs -  txtMergeReview_MouseLeftButtonUp DownloadAndMerge =   EXCEPTION STACK : " + ex.Message, LoggingLevel.Error, null, true);
+                            IsDownloadandMergeinProcess = false;
+                            return;
+                        }
                         this.Dispatcher.BeginInvoke(new DownloadAndMergeDelegate(() =>
                         {
 
@@ -412,14 +421,18 @@ namespace OfficeConnectUI
                                     mobjOfficeApplication.InitializeRibbonTab("Review", true);
                                 }
 
-                                // Cleared only on the success path; if this block throws, the flag
-                                // stays set and the popup can no longer close itself.
+                                // Cleared here on success and again in finally, so the popup can
+                                // still close if this block throws.
                                 IsDownloadandMergeinProcess = false;
                                 CloseWindow();
                             }
                             catch (Exception ex)
                             {
                                 SeldaTra.Helper.WriteToLogFile("CoAuthorPopUp.cs -  txtMergeReview_MouseLeftButtonUp this.Dispatcher=   EXCEPTION STACK : " + ex.Message, LoggingLevel.Error, null, true);
+                            }
+                            finally
+                            {
+                                IsDownloadandMergeinProcess = false;
                             }
                         }), null);
                     }
