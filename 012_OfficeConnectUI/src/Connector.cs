@@ -710,6 +710,7 @@ namespace OfficeConnectUI
             catch (WebException ex)
             {
                 Helper.WriteToLogFile("Office Connector.cs -  DownloadFile()  " + ex.Message, SeldaTra.LoggingLevel.ERROR, null, true);
+                strRetValue = ex.Message;
 
                 if (mblnIsNetWorkConnected == true)
                 {
@@ -731,6 +732,7 @@ namespace OfficeConnectUI
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("Connector.cs -  DownloadFile()  " + ex.Message, SeldaTra.LoggingLevel.ERROR, null, true);
+                strRetValue = ex.Message;
             }
             finally
             {
@@ -846,6 +848,7 @@ namespace OfficeConnectUI
             }
             catch (WebException ex)
             {
+                strRetValue = ex.Message;
                 if (mblnIsNetWorkConnected)
                 {
                     string filename = pstrLocalPath.Substring(pstrLocalPath.LastIndexOf("\\") + 2);
@@ -866,6 +869,7 @@ namespace OfficeConnectUI
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("Connector.cs -  DownloadFile()  " + ex.Message, SeldaTra.LoggingLevel.ERROR, null, true);
+                strRetValue = ex.Message;
             }
             finally
             {
@@ -1612,7 +1616,7 @@ namespace OfficeConnectUI
                 strRequestURL = mstrServerURL + "/api/folders/" + pstrRelativeFolderPath + ".json";
             }
 
-            if (this.RepositoryLogin("repository.user@sample.example", "<REPOSITORY_PASSWORD>", pstrCookie, "1", false) == false)
+            if (this.RepositoryLogin(string.Empty, string.Empty, pstrCookie, "1", false) == false)
             {
                 return mdtFinalList;
             }
@@ -2231,7 +2235,7 @@ namespace OfficeConnectUI
                                         {
                                             // On refresh the back id is the trail entry just
                                             // before the current folder.
-                                            for (int intCount = 0; intCount < marrLastFolderID.Count; intCount++)
+                                            for (int intCount = 1; intCount < marrLastFolderID.Count; intCount++)
                                             {
                                                 if (marrLastFolderID[intCount].ToString().Trim() == mstrRelativeFolderPath)
                                                 {
@@ -2940,7 +2944,7 @@ namespace OfficeConnectUI
                 {
                     if (pblnIsRefresh == true)
                     {
-                        for (int intCount = 0; intCount < marrLastFolderID.Count; intCount++)
+                        for (int intCount = 1; intCount < marrLastFolderID.Count; intCount++)
                         {
                             if (marrLastFolderID[intCount].ToString().Trim() == mstrRelativeFolderPath)
                             {
