@@ -29,7 +29,17 @@ namespace OfficeConnectUI
             // while the request is in progress.
             DoWorkOneArgDelegate fetchInfo = new DoWorkOneArgDelegate(GetDocumentInfo);
 
-            fetchInfo.BeginInvoke("", null, null);
+            fetchInfo.BeginInvoke("", ar =>
+            {
+                try
+                {
+                    fetchInfo.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    this.Dispatcher.BeginInvoke(new Action(() => { MessageBox.Show(ex.Message); }));
+                }
+            }, null);
         }
         private delegate void DoWorkOneArgDelegate(string EmailIDs);
 
