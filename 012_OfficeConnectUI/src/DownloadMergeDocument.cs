@@ -141,6 +141,8 @@ namespace OfficeConnectUI
             }
             catch (Exception ex)
             {
+                if (IsPreview)
+                    lstrResponse_Preview = "Operation Cancelled";
                 Helper.WriteToLogFile("DownloadMergeDocument.cs -  lobjBackgroundWorker_ProgressChanged " + ex.Message + "::" + ex.StackTrace, LoggingLevel.Error);
             }
             
