@@ -20,8 +20,8 @@ namespace OfficeConnectUI
         {
             repositoryType = RepositoryType.OAUTH_GOOGLEDOCS;
             redirectURL = pstrGoogleDriveRedirectURL;
-            // The client secret is passed as the state value and is visible in the browser URL.
-            serverUrl = string.Format("https://accounts.google.com/o/oauth2/auth?client_id={0}&approval_prompt=force&state={1}&scope=https://www.googleapis.com/auth/drive&access_type=offline&response_type=code&redirect_uri={2}", pstrClientID, pstrClientSecretKey, pstrGoogleDriveRedirectURL);
+            // A random value is passed as the state value; the client secret stays out of the browser URL.
+            serverUrl = string.Format("https://accounts.google.com/o/oauth2/auth?client_id={0}&approval_prompt=force&state={1}&scope=https://www.googleapis.com/auth/drive&access_type=offline&response_type=code&redirect_uri={2}", pstrClientID, Guid.NewGuid().ToString("N"), pstrGoogleDriveRedirectURL);
             responseToken = string.Empty;
             accessToken = pstrClientID; //client ID acquired form www.code.google.com
             secretToken = pstrClientSecretKey; //client Secret key from www.code.google.com
@@ -38,14 +38,16 @@ namespace OfficeConnectUI
             Boolean retVal = false;
             string targetUrl = e.Url.ToString();
 
-            // Only matches a code that comes after another query value; everything after "&code="
-            // is taken, with nothing cut at a following '&'.
+            // Only matches a code that comes after another query value; the value after "&code="
+            // is taken up to a following '&'.
             if (targetUrl.Contains("&code="))
             {
                 int startIndex = targetUrl.IndexOf("&code=");
                 if (startIndex > -1)
                 {
                     code = targetUrl.Substring(startIndex + 6);
+                    if (code.Contains("&"))
+                        code = code.Substring(0, code.IndexOf("&"));
 
                     string responseOfEachCall = string.Empty;
                     bool isError = false;
