@@ -26,6 +26,8 @@ namespace Microsoft.Office.Interop.Excel
         public RecentFiles RecentFiles { get { return recentFiles; } }
         public bool DisplayAlerts { get; set; }
         public bool Visible { get; set; }
+        // This stand-in has no cell edit mode, so it can always take a call.
+        public bool Ready { get { return true; } }
 
         public void Quit()
         {

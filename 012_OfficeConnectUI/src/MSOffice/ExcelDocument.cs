@@ -113,6 +113,7 @@ namespace OfficeConnectUI.MSOffice
                 objcomparereview.MergeWorkbook(pobjFileToOpen);
                 objcomparereview.ExportAsFixedFormat(XlFixedFormatType.xlTypeXPS, pstrTempXPS, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                 objcomparereview.Close(Missing.Value, Missing.Value, Missing.Value);
+                objcomparereview = null;
                 // The incoming file is deleted once the preview has been exported, so the caller
                 // cannot use it again after this call.
                 File.Delete(pobjFileToOpen.ToString());
@@ -129,6 +130,22 @@ namespace OfficeConnectUI.MSOffice
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("ExcelDocument.cs -  Preview " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.ERROR, null, true);
+                try
+                {
+                    if (objcomparereview != null)
+                    {
+                        objcomparereview.Close(false, Missing.Value, Missing.Value);
+                    }
+                }
+                catch (Exception) { }
+                try
+                {
+                    if (objXlApp != null)
+                    {
+                        objXlApp.Quit();
+                    }
+                }
+                catch (Exception) { }
                 return false;
             }
             finally
@@ -424,14 +441,18 @@ namespace OfficeConnectUI.MSOffice
                     objXlApp.DisplayAlerts = true;
                     objXlApp.Quit();
                 }
+                if (!File.Exists(mobjProperties.LocalFileURL) && File.Exists(strTempFile))
+                {
+                    File.Copy(strTempFile, mobjProperties.LocalFileURL);
+                }
 
                 Helper.WriteToLogFile("Excel_Merge_Local" + ex.Message + "::" + ex.StackTrace, LoggingLevel.ERROR, null, true);
             }
             finally
             {
-                // The dated copy made by SaveLocalCopy is always removed, on success and on
-                // failure.
-                if (File.Exists(strTempFile))
+                // The dated copy made by SaveLocalCopy is removed once the local file is in
+                // place.
+                if (File.Exists(strTempFile) && File.Exists(mobjProperties.LocalFileURL))
                 {
                     File.Delete(strTempFile);
                 }
@@ -570,8 +591,8 @@ namespace OfficeConnectUI.MSOffice
             {
                 try
                 {
-                    // isBusy returns true while the workbook has unsaved changes or while COM
-                    // calls fail, and the loop waits until neither holds.
+                    // isBusy returns true while COM calls fail or while Excel cannot yet take a
+                    // save of the unsaved changes, and the loop waits until neither holds.
                     while (isBusy(mobjDocument))
                     {
                         System.Threading.Thread.Sleep(1000);
@@ -618,7 +639,7 @@ namespace OfficeConnectUI.MSOffice
                 if (oDoc.Saved)
                     return false;
 
-                return true;
+                return !oTmp.Ready;
             }
             catch
             {
