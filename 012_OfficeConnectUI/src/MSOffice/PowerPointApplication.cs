@@ -465,7 +465,7 @@ namespace OfficeConnectUI.MSOffice
                                     // The lock is released only when the checked-out user's id
                                     // equals the site's user id. This means a lock held by another
                                     // user is never released from here.
-                                    if (loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
+                                    if (loDocument.mobjProperties.CheckedOutUser != null && loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
                                     {
                                         loDocument.UnLockDocument(false);
                                     }
@@ -487,7 +487,7 @@ namespace OfficeConnectUI.MSOffice
                                             lobjDocument.mobjTimer.Abort();
                                         }
                                     }
-                                    if (loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
+                                    if (loDocument.mobjProperties.CheckedOutUser != null && loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
                                     {
                                         loDocument.UnLockDocument(false);
                                     }
@@ -651,7 +651,11 @@ namespace OfficeConnectUI.MSOffice
                     mobjBackgroundWorker = new BackgroundWorker();
                     mblnIsSaveClick = false;
                     CurrentDocument.mblnIsSaveingDocument = true;
-                    CurrentDocument.Save(lobjSaveAs.mstrFolderID, lobjSaveAs.mstrFileName, lobjSaveAs.mobjSite, ref mobjBackgroundWorker);
+                    bool blnResult = CurrentDocument.Save(lobjSaveAs.mstrFolderID, lobjSaveAs.mstrFileName, lobjSaveAs.mobjSite, ref mobjBackgroundWorker);
+                    if (blnResult == false)
+                    {
+                        pobjPresentation.Saved = MsoTriState.msoFalse;
+                    }
                 }
                 else
                 {
@@ -796,7 +800,7 @@ namespace OfficeConnectUI.MSOffice
                         }
                         if (this.loDocument.mobjProperties != null)
                         {
-                            if (this.loDocument.mobjProperties.CheckedOutUser.id.ToString() == this.loDocument.mobjProperties.objSite.ID)
+                            if (this.loDocument.mobjProperties.CheckedOutUser != null && this.loDocument.mobjProperties.CheckedOutUser.id.ToString() == this.loDocument.mobjProperties.objSite.ID)
                             {
                                 this.loDocument.UnLockDocument(false);
                             }
