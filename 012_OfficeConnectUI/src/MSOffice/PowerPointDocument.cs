@@ -96,8 +96,8 @@ namespace OfficeConnectUI.MSOffice
         #region "Document Actions"
         /// <summary>
         /// Writes two copies and uploads them. The dated copy is saved first and the server-named
-        /// copy last, so the open presentation ends up bound to the server path. Errors are only
-        /// logged, so this always returns true.
+        /// copy last, so the open presentation ends up bound to the server path. Errors are
+        /// logged and make this return false.
         /// </summary>
         public override bool Save(string pstrFolderID, string pstrFileName, SiteOffice pobjSite, ref BackgroundWorker pobjBackgroundWorker)
         {
@@ -156,6 +156,7 @@ namespace OfficeConnectUI.MSOffice
             catch (Exception e)
             {
                 Helper.WriteToLogFile("PowerPointDocument -  Save() - " + e.Message + "::" + e.StackTrace, LoggingLevel.ERROR, null, true);
+                return false;
             }
             finally
             {
@@ -352,12 +353,15 @@ namespace OfficeConnectUI.MSOffice
                 }
                 else
                 {
-                    return true;
+                    return false;
                 }
             }
-            catch
+            catch (System.Runtime.InteropServices.COMException e)
             {
-                return true;
+                // Office rejects calls while it is busy; any other error means the presentation is unavailable.
+                if (e.ErrorCode == unchecked((int)0x80010001) || e.ErrorCode == unchecked((int)0x8001010A))
+                    return true;
+                throw;
             }
         }
 
