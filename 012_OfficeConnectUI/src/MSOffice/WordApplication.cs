@@ -189,7 +189,7 @@ namespace OfficeConnectUI.MSOffice
                     {
                         // A workspace document with unsaved changes gets the add-in's own prompt
                         // in place of Word's.
-                        if (!mobjWordApplication.ActiveDocument.Saved)
+                        if (!pobjWordDocumnet.Saved)
                         {
                             OnCloseMessageWindow loOnwindow = new OnCloseMessageWindow();
                             bool loBLnCancel = false;
@@ -204,7 +204,9 @@ namespace OfficeConnectUI.MSOffice
                                 // The explicit Save is followed by a manual call to the
                                 // before-save handler, which runs the upload logic. The close is
                                 // cancelled so the document stays open while that happens.
-                                mobjWordApplication.ActiveDocument.Save();
+                                document.mblnIsSaveRibbonClicked = true;
+                                pobjWordDocumnet.Save();
+                                document.mblnIsSaveRibbonClicked = false;
                                 pblnCancel = true;
                                 isOpenDocAfterClosing = true;
                                 mobjWordApplicationObject_DocumentBeforeSave(pobjWordDocumnet, ref loBLSaveAsUI, ref loBLnCancel);
@@ -213,7 +215,7 @@ namespace OfficeConnectUI.MSOffice
                             {
                                 // "Don't save" marks the document saved, so Word closes it without
                                 // asking again.
-                                mobjWordApplication.ActiveDocument.Saved = true;
+                                pobjWordDocumnet.Saved = true;
                                 if (!Helper.mblnIsOverwriteLocalVersionRibbonClick)
                                 {
                                     if (DocUserConfig.document.enableCoAuthoring)
@@ -228,7 +230,7 @@ namespace OfficeConnectUI.MSOffice
                                 // dialog, counts as Cancel. The document is kept open and left
                                 // dirty.
                                 isOpenDocAfterClosing = true;
-                                mobjWordApplication.ActiveDocument.Saved = false;
+                                pobjWordDocumnet.Saved = false;
                                 pblnCancel = true; 
                             }
                         }
@@ -1177,14 +1179,15 @@ namespace OfficeConnectUI.MSOffice
                                 {
                                     if (mobjWordApplication != null)
                                     {
-                                        // Despite its name, loTrue holds false. It sets ReadOnly,
-                                        // AddToRecentFiles and Visible to false, the same
-                                        // positions as in Open.
+                                        // Despite its name, loTrue holds false. It sets ReadOnly
+                                        // and AddToRecentFiles to false, the same positions as in
+                                        // Open. Visible is set to true.
                                         object loMiss1 = System.Reflection.Missing.Value; object loTrue = false;
+                                        object loVisible = true;
                                         object lobjFile = file.LocalFileURL;
                                         Microsoft.Office.Interop.Word.Document loDoc = mobjWordApplication.Documents.Open(ref lobjFile, ref loMiss1, ref loTrue, ref loTrue,
                                                ref loMiss1, ref loMiss1, ref loMiss1, ref loMiss1, ref loMiss1,
-                                               ref loMiss1, ref loMiss1, ref loTrue, ref loMiss1, ref loMiss1,
+                                               ref loMiss1, ref loMiss1, ref loVisible, ref loMiss1, ref loMiss1,
                                                ref loMiss1, ref loMiss1);
                                             loDoc.Application.Activate();
                                         pobjWordDoc.Close();
@@ -1495,6 +1498,7 @@ namespace OfficeConnectUI.MSOffice
             finally
             {
                 mblnIsOpenCalled = false;
+                mblnIsServerDocument = false;
             }
                 Helper.WriteToLogFile("OfficeApplication.cs- Open() : calling ActivateNewDocument :: " + document.FullName, LoggingLevel.Info, null, false);
                 ActivateNewDocumentDelegate lobjObj = new ActivateNewDocumentDelegate(ActivateNewDocument);
