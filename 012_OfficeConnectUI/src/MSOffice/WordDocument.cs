@@ -575,6 +575,7 @@ namespace OfficeConnectUI.MSOffice
                     Helper.WriteToLogFile("WordDocument.cs- SendFileUploadRequest() - " + anyEx.Message + "::" + anyEx.StackTrace, LoggingLevel.Error, null, true);
                 }
             });
+            file_save_uploader.IsBackground = true;
             file_save_uploader.Start();
         }
 
