@@ -35,9 +35,8 @@ namespace OfficeConnectUI
                 if (datasize < 0) return null;
                 // Allocate stringbuilder large enough to hold the cookie
                 cookieData = new StringBuilder(datasize);
-                // The retry passes a null cookie name, so it reads every cookie for the address
-                // rather than only the one asked for.
-                if (!InternetGetCookieEx(url, null, cookieData, ref datasize, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) && datasize < 0) return null;
+                // The retry passes the same cookie name, so it reads only the cookie asked for.
+                if (!InternetGetCookieEx(url, cookieName, cookieData, ref datasize, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero)) return null;
             }
             return cookieData.ToString();
         }
