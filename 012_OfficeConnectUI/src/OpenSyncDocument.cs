@@ -237,6 +237,11 @@ namespace OfficeConnectUI
                                 catch (Exception ex)
                                 {
                                     Helper.WriteToLogFile("DownloadFile from SYNC Thread officeplugin" + ex.Message + "::" + ex.StackTrace);
+                                    currentDispatcher.Invoke(new UpdaterDelegate(delegate
+                                    {
+                                        mobjProgressBarWindow.IsCloseEnable = true;
+                                        mobjProgressBarWindow.Close();
+                                    }), null);
                                 }
                             });
                             td.SetApartmentState(ApartmentState.MTA);
