@@ -141,8 +141,11 @@ namespace OfficeConnectUI
         /// </summary>
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Unlike SaveAs, this does not check CurrentDocument for null first.
-            this.objOfficeApplication.CurrentDocument.SavePublishFileControl = null;
+            // As in SaveAs, this checks CurrentDocument for null first.
+            if (this.objOfficeApplication.CurrentDocument != null)
+            {
+                this.objOfficeApplication.CurrentDocument.SavePublishFileControl = null;
+            }
         }
 
         #endregion
