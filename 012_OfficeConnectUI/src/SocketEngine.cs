@@ -125,6 +125,7 @@ namespace OfficeConnectUI
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("ChatEngine.cs - Connect - " + ex.Message + " :: " + ex.StackTrace, LoggingLevel.Error);
+                inConnectingState = false;
             }
         }
 
@@ -339,6 +340,11 @@ namespace OfficeConnectUI
                         if (state.sb.Length > 1)
                         {
                             SocketRecieveEvent(state);
+                        }
+                        this.Disconnect();
+                        if (_socketDisConnectedEvent != null)
+                        {
+                            _socketDisConnectedEvent(null, new SocketNotificationEventArgs());
                         }
                     }
                 }
