@@ -102,7 +102,8 @@ namespace OfficeConnectUI
                 // ContentLength is the UTF-8 byte count, not the character count, because
                 // StreamWriter writes UTF-8 and non-ASCII text would otherwise cause a length
                 // mismatch.
-                lobjRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
+                if (pstrRequestMethod != GET_METHOD)
+                    lobjRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
                 lobjRequest.ContentType = "application/x-www-form-urlencoded";
                 if (headers != null)
                 {
@@ -185,7 +186,8 @@ namespace OfficeConnectUI
             lobjRequest = (HttpWebRequest)WebRequest.Create(RequestURL);
             lobjRequest.Method = pstrRequestMethod;
 			lobjRequest.Proxy = Helper.CreateProxyFromSettings();
-            lobjRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
+            if (pstrRequestMethod != GET_METHOD)
+                lobjRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
             lobjRequest.ContentType = pstrContentType;
 
             if (pstrCookie != string.Empty)
@@ -352,9 +354,9 @@ namespace OfficeConnectUI
 
             lobjRequest = (HttpWebRequest)WebRequest.Create(RequestURL);
             lobjRequest.Method = pstrRequestMethod;
-            // Unlike GetResponse, this uses the character count. That matches the UTF-8 byte count
-            // only for ASCII request text.
-            lobjRequest.ContentLength = pstrRequestText.Length;
+            // As in GetResponse, this is the UTF-8 byte count, set only when a body is sent.
+            if (pstrRequestMethod != GET_METHOD)
+                lobjRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
 			lobjRequest.Proxy = Helper.CreateProxyFromSettings();
             // Int32.MaxValue removes the practical limit, so large downloads do not time out while
             // waiting for headers.
