@@ -101,7 +101,7 @@ namespace OfficeConnectUI.UserControls
                                     UC_UserCommentTemplate objAddComments = null;
                                     for (int count = 0; count < mdtUsers.Rows.Count; count++)
                                     {
-                                        string strId = mdtCommentsDetails.Rows[count]["id"].ToString();
+                                        string strId = mdtCommentsDetails.Rows[count]["id"].ToString().ToUpper();
                                         string lstId = string.Empty;
                                         bool blnIsFound = false;
                                         for (int listCount = 0; listCount < lstUserComments.Items.Count; listCount++)
@@ -132,7 +132,7 @@ namespace OfficeConnectUI.UserControls
                                         bool blnIsFound = false;
                                         for (int strcount = 0; strcount < mdtCommentsDetails.Rows.Count; strcount++)
                                         {
-                                            string strId = mdtCommentsDetails.Rows[strcount]["id"].ToString();
+                                            string strId = mdtCommentsDetails.Rows[strcount]["id"].ToString().ToUpper();
                                             if (lstId == strId)
                                             {
                                                 listcounter += 1;
@@ -217,11 +217,12 @@ namespace OfficeConnectUI.UserControls
                     objAddComments = new UC_UserCommentTemplate();
                     strPath = mdtUsers.Rows[pintIndex]["photo"].ToString();
 
-                    if (strPath.Contains("?"))
+                    bool blnIsSiteHost = IsSiteHost(strPath);
+                    if (blnIsSiteHost && strPath.Contains("?"))
                     {
                         strPath = strPath + "&" + OfficeDoc.mobjProperties.objSite.Cookies;
                     }
-                    else
+                    else if (blnIsSiteHost)
                     {
                         strPath = strPath + "?" + OfficeDoc.mobjProperties.objSite.Cookies;
                     }
@@ -299,6 +300,15 @@ namespace OfficeConnectUI.UserControls
             }
             #endregion
 
+            private bool IsSiteHost(string pstrPath)
+            {
+                Uri uriPath, uriSite;
+                if (!Uri.TryCreate(pstrPath, UriKind.Absolute, out uriPath))
+                    return true;
+                return Uri.TryCreate(OfficeDoc.mobjProperties.objSite.URL.ToString(), UriKind.Absolute, out uriSite)
+                    && string.Equals(uriPath.Host, uriSite.Host, StringComparison.OrdinalIgnoreCase);
+            }
+
             #region ConvertToHyperlinkedText
             void ConvertToHyperlinkedText(string text, UC_UserCommentTemplate txtComments)
             {
@@ -361,11 +371,23 @@ namespace OfficeConnectUI.UserControls
                     {
                         FillCommentsDataDelegate objFillCommentsDataDelegate = new FillCommentsDataDelegate(FillCommentsData);
                         objFillCommentsDataDelegate.BeginInvoke(null, null);
+                        return;
                     }
                 }
-                catch
+                catch (Exception exc)
                 {
+                    Helper.WriteToLogFile("UC_Comments.cs -  PostCommentOnline " + exc.Message, LoggingLevel.Error);
                 }
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (txtUserComment.Text.Trim() == string.Empty)
+                    {
+                        txtUserComment.Background = Brushes.White;
+                        lblTypeCommentText.Visibility = System.Windows.Visibility.Hidden;
+                        txtUserComment.Text = lstComments.Replace("&#34;", "\"");
+                    }
+                    MessageBox.Show("The comment could not be posted. Please try again.");
+                }));
             }
 
             #endregion
