@@ -438,19 +438,9 @@ namespace OfficeConnectUI.UserControls
                 ldtstrt = System.DateTime.Now;
                 Helper.WriteToLogFile("Before rendering the image  : " + ldtstrt.ToString(), LoggingLevel.Debug);
 
-                // The session cookie string is added to the photo URL as a query parameter, using
-                // "&" when the URL already has a query. For example, "p.png?s=1" becomes
-                // "p.png?s=1&<cookies>".
-                if (lstrPhotoPath.Contains("?"))
-                {
-                    lstrPhotoPath = lstrPhotoPath + "&" + OfficeDoc.mobjProperties.objSite.Cookies;
-                }
-                else
-                {
-                    lstrPhotoPath = lstrPhotoPath + "?" + OfficeDoc.mobjProperties.objSite.Cookies;
-                }
-
-                lUserControlCoauthor.imageAuthor.Source = (System.Windows.Media.ImageSource)Helper.GetBitmapImage(lstrPhotoPath, UriKind.RelativeOrAbsolute);
+                // The photo is loaded through SetImage, which passes the session cookies with the
+                // request itself rather than in the photo URL.
+                SetImage(lstrPhotoPath, lUserControlCoauthor);
                 
                 if (ldtCoAuthor.Columns.Contains("user_profile_url"))
                 {
