@@ -571,6 +571,8 @@ namespace OfficeConnectUI.UserControls
         {
             Thread thread = new Thread(delegate()
             {
+                try
+                {
                 Connector objConnector = new Connector(site.URL.Trim());
                 string result = objConnector.GetSupportedRepositoryList(site.Cookies, site.URL.Trim());
                 if (!string.IsNullOrEmpty(result))
@@ -644,6 +646,11 @@ namespace OfficeConnectUI.UserControls
                             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, action);
                         }
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    Helper.WriteToLogFile("UC_OpenFile.cs -  UpdateRepositoryInfo " + ex.Message, LoggingLevel.Critical, null, true);
                 }
             });
 
