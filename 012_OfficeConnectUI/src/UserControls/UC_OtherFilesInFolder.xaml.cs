@@ -41,6 +41,8 @@ namespace OfficeConnectUI.UserControls
         {
             double ldblFileSize = 0;
             DateTime UTC;
+            lstrResponse = "Error in downloading file!";
+            lobjProperties = null;
             mobjConnector = new Connector(OfficeDocumentFild.mobjProperties.objSite.URL);
             ldtsFileDetails = mobjConnector.GetFileDetails(mstrFileID, pstrCookies);
             if (null != ldtsFileDetails && null != ldtsFileDetails.Tables["File"] &&
@@ -205,6 +207,11 @@ namespace OfficeConnectUI.UserControls
 
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Helper.WriteToLogFile("UC_OtherFilesInFolder.cs -  GetFileDetails " + e.Error.Message);
+                lstrResponse = "Error in downloading file!";
+            }
             SetFileDetails();
         }
 
