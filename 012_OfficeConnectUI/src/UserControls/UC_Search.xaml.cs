@@ -155,16 +155,15 @@ namespace OfficeConnectUI.UserControls
                             if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("parentUrl"))
                             {
                                 // When row 0 is the "FolderUp" entry, it is skipped and the
-                                // parentUrl of row 1 is used. Otherwise row 1 is still read, so a
-                                // single-row table with no FolderUp row throws
-                                // IndexOutOfRangeException, which ends in the empty catch.
+                                // parentUrl of row 1 is used. Otherwise row 1 is read, or row 0
+                                // when the table holds a single row.
                                 if (dt.Rows[0]["Type"] as string == "FolderUp")
                                 {
                                     if (dt.Rows.Count > 1 && dt.Columns.Contains("parentUrl"))
                                         strParentUrl = dt.Rows[1]["parentUrl"] as string;
                                 }
                                 else
-                                    strParentUrl = dt.Rows[1]["parentUrl"] as string;
+                                    strParentUrl = dt.Rows[dt.Rows.Count > 1 ? 1 : 0]["parentUrl"] as string;
                             }
                         }
 
@@ -264,8 +263,8 @@ namespace OfficeConnectUI.UserControls
                             }
                             mobjUCSaveAs.grid_Breadcrumb.Visibility = Visibility.Collapsed;
                             // In addition, the row that holds the breadcrumb is collapsed by
-                            // forcing both height limits to 0. Closing the search does not restore
-                            // these heights.
+                            // forcing both height limits to 0. HideSearchMode restores the
+                            // maximum height.
                             mobjUCSaveAs.R_Breadcrumb.MaxHeight = 0;
                             mobjUCSaveAs.R_Breadcrumb.MinHeight = 0;
                             mblnIsSearch = true;
@@ -476,6 +475,7 @@ namespace OfficeConnectUI.UserControls
                     mobjUCSaveAs.lstMangoSiteDocLib.lstFenroDorSiteDocLib.Focus();
                     mobjUCSaveAs.btnSave.IsEnabled = true;
                     mobjUCSaveAs.grid_Breadcrumb.Visibility = Visibility.Visible;
+                    mobjUCSaveAs.R_Breadcrumb.MaxHeight = double.PositiveInfinity;
 
                     if (mdtFileList.TableName.Trim().ToUpper() == "FOLDERS")
                     {
@@ -497,6 +497,7 @@ namespace OfficeConnectUI.UserControls
                     mobjUCSavePublish.lstMangoSiteDocLib.lstFenroDorSiteDocLib.Focus();
                     mobjUCSavePublish.btnSave.IsEnabled = true;
                     mobjUCSavePublish.grid_Breadcrumb.Visibility = Visibility.Visible;
+                    mobjUCSavePublish.R_Breadcrumb.MaxHeight = double.PositiveInfinity;
 
                     if (mdtFileList.TableName.Trim().ToUpper() == "FOLDERS")
                     {
