@@ -269,7 +269,7 @@ namespace OfficeConnectUI.UserControls
                     }
                     else
                     {
-                        mdtFenroDorDocLib = mobjOpenFileHelper.GetListViewData(
+                        System.Data.DataTable dtNewDocLib = mobjOpenFileHelper.GetListViewData(
                                                         string.Empty,
                                                         string.Empty,
                                                         mobjSite.GetRepositoryID(mobjUCOpenFile.currentRepository),
@@ -279,7 +279,7 @@ namespace OfficeConnectUI.UserControls
 
                         if (mobjUCOpenFile != null)
                         {
-                            if (!mobjUCOpenFile.ValidateDocList(mdtFenroDorDocLib))
+                            if (!mobjUCOpenFile.ValidateDocList(dtNewDocLib))
                             {
                                 // Returns early when the list is rejected. The finally block still
                                 // resets the column widths and the cursor, but the list keeps its
@@ -287,6 +287,8 @@ namespace OfficeConnectUI.UserControls
                                 return;
                             }
                         }
+
+                        mdtFenroDorDocLib = dtNewDocLib;
 
                         if (mgvlastColumnSorted == null)
                         {
@@ -490,6 +492,8 @@ namespace OfficeConnectUI.UserControls
                     lstFenroDorSiteDocLib.DataContext = GetSortedList("Type", dtSort, mSortDescAbbrev);
                 }
                 #endregion
+
+                mdtFenroDorDocLib = lstFenroDorSiteDocLib.DataContext as DataTable;
 
                 lstFenroDorSiteDocLib.UnselectAll();
 
