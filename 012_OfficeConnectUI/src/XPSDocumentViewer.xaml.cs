@@ -222,12 +222,20 @@ namespace  OfficeConnectUI
                 // delegate are not caught by this try.
                 this.Dispatcher.BeginInvoke(new XPSDocumentViewer.DownloadAndMergeDelegate(delegate()
                 {
-                    OfficeDocument.DownloadAndMerge(true,false,this.Dispatcher);
-                    this.Cursor = System.Windows.Input.Cursors.Arrow;
-                    // The review timer starts only after the merge call returns, and the window
-                    // closes last.
-                    OfficeDocument.StartMergeReviewTimerJob();
-                    this.Close();
+                    try
+                    {
+                        OfficeDocument.DownloadAndMerge(true,false,this.Dispatcher);
+                        this.Cursor = System.Windows.Input.Cursors.Arrow;
+                        // The review timer starts only after the merge call returns, and the window
+                        // closes last.
+                        OfficeDocument.StartMergeReviewTimerJob();
+                        this.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Cursor = System.Windows.Input.Cursors.Arrow;
+                        Helper.WriteToLogFile("XPSDocumentViewer -  btnMerge_Click " + ex.Message);
+                    }
                 }));
             }
             catch (Exception ex)
