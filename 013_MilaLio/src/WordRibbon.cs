@@ -1308,6 +1308,10 @@ namespace MilaLio
                 else
                     pobjOfficeDocument.DocumentUpdates(pblnUpdatesAvailable, lstrErrorTitle);
             }
+            else
+            {
+                SeldaTra.ConnectorHelper.ShowMessage(lstrErrorMsg, lstrErrorTitle, "OK", "Error", null, "", false, false);
+            }
         }
 
         public void btnDiscardDocument_Click(Office.IRibbonControl control)
@@ -2312,9 +2316,9 @@ namespace MilaLio
                     SeldaTra.DocUserConfig lobjDocConfigSettings = new SeldaTra.DocUserConfig();
                     lobjDocConfigSettings.InitializeDocUserConfig(SeldaTra.Helper.GetDocumentPublishingConfigFile());
                 }
-                SeldaTra.DocUserConfig.document.enableCoAuthoring = false;
                 //Settings should be saved in configuration file and should be read when document is initiated...	
                 bool lblnoldCoAuthor = SeldaTra.DocUserConfig.document.enableCoAuthoring;
+                SeldaTra.DocUserConfig.document.enableCoAuthoring = false;
                 bool lblnoldAutoLock = SeldaTra.DocUserConfig.document.autoLockOfficeDocument;
                 bool lblnoldEnableOfficePlugin = SeldaTra.DocUserConfig.document.isEnableOfficeplugin;
                 bool lbolOldopenFenroDortabOnOpen = SeldaTra.DocUserConfig.document.openFenroDorTab;
