@@ -73,6 +73,7 @@ namespace SeldaTra
         {
             try
             {
+                mstrResult = string.Empty;
                 MessageWindow lobjMessageWindow = new MessageWindow();
                 lobjMessageWindow.ShowInTaskbar = false;
                 if (pobjParentWindow != null)
