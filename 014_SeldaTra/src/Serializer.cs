@@ -126,6 +126,7 @@ namespace SeldaTra
         public bool SaveSitesConfig(SitesConfig poSitesConfig, string pstrSitesConfigFileName)
         {
             StreamWriter xmlTextWriter = null;
+            bool isEncrypted = false;
             try
             {
                 Helper.WriteToLogFileForLock("Waiting For Lock to Acquire SaveSitesConfig LOCK", LoggingLevel.ImportantMessages);
@@ -136,26 +137,32 @@ namespace SeldaTra
                             Helper.WriteToLogFileForLock("Lock SaveSitesConfig LOCK", LoggingLevel.ImportantMessages);
                             // The config is encrypted in place so the serializer writes the
                             // protected values; it is decrypted again after writing so the caller
-                            // keeps plain values. If serialization throws, Decrypt is skipped and
-                            // the caller's object stays in its encrypted form.
+                            // keeps plain values. If serialization throws, the catch decrypts the
+                            // caller's object before reporting failure.
                             poSitesConfig.Encrypt();
+                            isEncrypted = true;
                             XmlSerializer xmlSerializer = new XmlSerializer(typeof(SitesConfig));
                             XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
                             xmlTextWriter = new StreamWriter(new FileStream(pstrSitesConfigFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read));
                             xmlSerializer.Serialize(xmlTextWriter, poSitesConfig, ns);
                             poSitesConfig.Decrypt();
+                            isEncrypted = false;
                     }
                     catch (Exception ex)
                     {
                         Helper.WriteToLogFile("SaveSitesConfig ex=Lock" + ex.Message, LoggingLevel.Errors, null, true);
+                        if (isEncrypted)
+                        {
+                            poSitesConfig.Decrypt();
+                        }
+                        return false;
                     }
                     finally
                     {
                         Helper.WriteToLogFileForLock("Released Lock SaveSitesConfig LOCK", LoggingLevel.ImportantMessages);
                     }
                 }
-                // Reached even when the inner catch has logged a failure, so a failed write inside
-                // the lock still reports true.
+                // Reached only when the write inside the lock succeeded.
                 return true;
             }
             catch
