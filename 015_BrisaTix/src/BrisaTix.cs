@@ -61,7 +61,17 @@ namespace BrisaTix
                 }
                 Site currentSite = this.uploadWindow.CurrentSite;
                 DoWorkOneArgDelegate DoWorkOneArgDelegate = createFolder;
-                IAsyncResult call = DoWorkOneArgDelegate.BeginInvoke(txtFolderName.Text.Trim(), currentSite, null, null);
+                IAsyncResult call = DoWorkOneArgDelegate.BeginInvoke(txtFolderName.Text.Trim(), currentSite, ar =>
+                {
+                    try
+                    {
+                        DoWorkOneArgDelegate.EndInvoke(ar);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new DoWorkDelegate(UpdateUI), ex.Message, string.Empty);
+                    }
+                }, null);
             }
         }
 
@@ -165,6 +175,7 @@ public class BackgroundFolderFetchTask
             this.backgroundQueue = new Queue<UpdateList>();
             this.backroundWorker = new BackgroundWorker();
             this.backroundWorker.DoWork += new DoWorkEventHandler(backroundWorker_DoWork);
+            this.backroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backroundWorker_RunWorkerCompleted);
             this.backroundWorker.RunWorkerAsync();
         }
 
@@ -210,6 +221,17 @@ public class BackgroundFolderFetchTask
             if (!this.backroundWorker.IsBusy)
             {
                 this.backroundWorker.RunWorkerAsync();
+            }
+        }
+
+        private void backroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            lock (this)
+            {
+                if (this.backgroundQueue.Count > 0 && !this.backroundWorker.IsBusy)
+                {
+                    this.backroundWorker.RunWorkerAsync();
+                }
             }
         }
 
