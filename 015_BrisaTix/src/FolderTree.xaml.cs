@@ -226,6 +226,8 @@ namespace BrisaTix
                     if (!string.IsNullOrEmpty(result) && result.ToUpper() != "ERROR")
                     {
 
+                      try
+                      {
                           ldsListData = new DataSet();
                         // The JSON is wrapped under a "root" element, which gives the DataSet one
                         // document element to read.
@@ -234,6 +236,15 @@ namespace BrisaTix
                         ldsListData.ReadXml(JSONConnector.FenroDorJsonConnector.GetXmlString(newXml));
                         
                         this.CreateTree(ldsListData);
+                      }
+                      catch (Exception ex)
+                      {
+                          Helper.WriteToLogFile("SendRequest ==" + ex.Message, LoggingLevel.Error, null, true);
+                          string parseErrorMessage = "We were unable to reach the server or it did not properly respond.\n\n Kindly verify the following and try again:\n1. Your Domain URL is correct (e.g. https://demo.yourdomain.example) \n2. You are connected to the Internet \n3. The proxy settings are configured correctly in Preferences (if you use a proxy to connect to the Internet) \n4. Server may be temporarily down. Please re-try in a few minutes.";
+                          ConnectorHelper.ShowMessage(parseErrorMessage, "FenroDor for Windows",
+                              "OK", "Error", this, "");
+                          this.Close();
+                      }
                        
 
 
