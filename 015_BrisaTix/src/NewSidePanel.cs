@@ -362,7 +362,7 @@ namespace BrisaTix
                                 DateTime lonTimeStamp = FromReverseTimestamp(tokens[tokens.Length - 1]);
                                 TimeSpan ltsTimeDiff = DateTime.Now - lonTimeStamp;
 
-                                if (ltsTimeDiff.Days <= 0)
+                                if (ltsTimeDiff.Days > 0)
                                 {
                                     JSONConnector.FenroDorJsonConnector lobjMangoJson = new JSONConnector.FenroDorJsonConnector(parentClass.CurrentSite.URL);
                                     lstrFolderJSON = lobjMangoJson.GetList(pstrRelativeFolderPath, pstrCookie, pstrFileType, pstrSiteName, pblnIsRefresh, pstrOffset, intSortType, intSortOrder);
@@ -480,18 +480,18 @@ namespace BrisaTix
                                 DateTime lonTimeStamp = FromReverseTimestamp(tokens[tokens.Length - 1]);
                                 TimeSpan ltsTimeDiff = DateTime.Now - lonTimeStamp;
 
-                                if (ltsTimeDiff.Days <= 0)
+                                if (ltsTimeDiff.Days > 0)
                                 {
                                     JSONConnector.FenroDorJsonConnector lobjMangoJson = new JSONConnector.FenroDorJsonConnector(parentClass.CurrentSite.URL);
-                                    lstrFolderJSON = lobjMangoJson.GetList(pstrRelativeFolderPath, pstrCookie, pstrFileType, pstrSiteName, pblnIsRefresh, pstrOffset, intSortType, intSortOrder);
-                                    response = lstrFolderJSON;
+                                    lstrFilesJSON = lobjMangoJson.GetList(pstrRelativeFolderPath, pstrCookie, pstrFileType, pstrSiteName, pblnIsRefresh, pstrOffset, intSortType, intSortOrder);
+                                    response = lstrFilesJSON;
                                     if (!lFilefolderDictionary.ContainsKey(pstrRelativeFolderPath + "#" + pstrOffset + "#" + intSortType + "#" + intSortOrder))
                                     {
-                                        lFilefolderDictionary.Add(pstrRelativeFolderPath + "#" + pstrOffset + "#" + intSortType + "#" + intSortOrder, lstrFolderJSON + "#" + DateTime.Now);
+                                        lFilefolderDictionary.Add(pstrRelativeFolderPath + "#" + pstrOffset + "#" + intSortType + "#" + intSortOrder, lstrFilesJSON + "#" + DateTime.Now);
                                     }
                                     else
                                     {
-                                        lFilefolderDictionary[pstrRelativeFolderPath + "#" + pstrOffset + "#" + intSortType + "#" + intSortOrder] = lstrFolderJSON + "#" + DateTime.Now;
+                                        lFilefolderDictionary[pstrRelativeFolderPath + "#" + pstrOffset + "#" + intSortType + "#" + intSortOrder] = lstrFilesJSON + "#" + DateTime.Now;
                                     }
                                     NewSidePanel.savemSiteDictionary();
                                     blnFromCache = false;
@@ -581,7 +581,7 @@ namespace BrisaTix
                             lstrFolderJSON = string.Empty;
                             for (int cnt = 0; cnt < lstrStoreJSON.Length - 1; cnt++)
                             {
-                                lstrFolderJSON += lstrStoreJSON[cnt];
+                                lstrFolderJSON += (cnt > 0 ? "#" : "") + lstrStoreJSON[cnt];
                             }
                         }
                     }
@@ -594,14 +594,13 @@ namespace BrisaTix
                         lstrFilesJSON = string.Empty;
                         for (int cnt = 0; cnt < lstrStoreJSON.Length - 1; cnt++)
                         {
-                            lstrFilesJSON += lstrStoreJSON[cnt];
+                            lstrFilesJSON += (cnt > 0 ? "#" : "") + lstrStoreJSON[cnt];
                         }
                     }
                 }
 
-                // Splitting a cached value on '#' and joining the pieces drops every '#', so a
-                // cached "&#39;" comes back as "&39;"; this puts the '#' back for that one
-                // reference. Freshly fetched JSON gets the same replacement.
+                // Turns any "&39;" into the "&#39;" reference. Cached and freshly fetched JSON
+                // get the same replacement.
                 lstrFolderJSON = lstrFolderJSON.Replace("&39;", "&#39;");
                 lstrFilesJSON = lstrFilesJSON.Replace("&39;", "&#39;");
                 mdtFinalList = GetFinalList(lstrFolderJSON, lstrFilesJSON, pstrFileType, false, pblnIsRefresh);
