@@ -89,8 +89,9 @@ namespace BrisaTix
             if (this.isOutGoingMailItem)
             {
                 // Static and keyed by subject, so two outgoing messages with the same subject
-                // share one entry and the later folder ID wins. A null subject throws here.
-                OutlookUploadAttachmentWindow.lstSentMailToUpload[mailItem.Subject] = selectedFolderID;
+                // share one entry and the later folder ID wins. A missing subject uses the
+                // "Untitled - Message" key, as in AddmsgUpload.
+                OutlookUploadAttachmentWindow.lstSentMailToUpload[string.IsNullOrEmpty(mailItem.Subject) ? "Untitled - Message" : mailItem.Subject] = selectedFolderID;
             }
 
             // The ">"-separated display path becomes a "/"-separated location name for the upload
@@ -145,12 +146,12 @@ namespace BrisaTix
                         string filename = uploadAttachmentControl.txtfileName.Text;
                         if (mailItem.Attachments.Count != 0)
                         {
-                            // Attachments are matched by file name, case-insensitively, so two
-                            // attachments with the same name both match the first one's checkbox;
-                            // the duplicate handling below saves the second as "name(Index).ext".
+                            // Attachments are matched by file name, case-insensitively, and by the
+                            // row's position, which follows attachment order, so each row matches
+                            // its own attachment.
                             foreach (Microsoft.Office.Interop.Outlook.Attachment attach in mailItem.Attachments)
                             {
-                                if (filename.ToUpper().Equals(attach.FileName.ToUpper()))
+                                if (filename.ToUpper().Equals(attach.FileName.ToUpper()) && attach.Index == this.uploadfilePanel.Children.OfType<UC_UploadOutlookAttachmenControl>().ToList().IndexOf(uploadAttachmentControl) + 1)
                                 {
                                     string folderPath = string.Empty;
                                     // If a file of this name is already in the temp folder, the
@@ -440,12 +441,11 @@ namespace BrisaTix
             }
 
             //Setting Uploadpath
-            if (uploadDefaultPath != "Select location to upload:")
+            if (uploadDefaultPath != null && uploadDefaultPath != "Select location to upload:" && Regex.Split(uploadDefaultPath, "‡!").Length >= 3)
             {
                 // The stored location is "path‡!folderName‡!folderID", written in btnUpload_Click;
-                // a value with fewer than two separators throws IndexOutOfRange here. A null
-                // configuration document leaves uploadDefaultPath null, so this branch is taken
-                // and Regex.Split throws on null input.
+                // a missing value or one with fewer than two separators shows the location
+                // prompt instead.
                 string[] arrUploadPath = Regex.Split(uploadDefaultPath, "‡!");
                 selectedPath = arrUploadPath[0];
                 selectedFolderName = arrUploadPath[1];
