@@ -215,6 +215,10 @@ namespace BrisaTix
                             }
                         }
                         returnval = true;
+                        if (trimmed.Length == 0 && txt.Length == 0)
+                        {
+                            break;
+                        }
                         // Characters are removed alternately: first from the start of the right
                         // half, then from the end of the left half, and so on.
                         if (fl)
