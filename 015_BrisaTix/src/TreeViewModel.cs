@@ -86,8 +86,9 @@ namespace BrisaTix
             _isChecked = value;
             // Only a definite value is pushed down. An indeterminate state leaves children as they
             // are.
-            if (updateChildren && _isChecked.HasValue)
-                this.Children.ForEach(c => c.SetIsChecked(_isChecked, true, false));
+            bool? pushedValue = _isChecked;
+            if (updateChildren && pushedValue.HasValue)
+                this.Children.ForEach(c => c.SetIsChecked(pushedValue, true, false));
             if (updateParent && _parent != null)
                 _parent.VerifyCheckedState();
             NotifyPropertyChanged("IsChecked");
