@@ -824,8 +824,9 @@ namespace BrisaTix
             {
                 ProcessNextUploadFile();
             }
-            // Clears the done state so the button reads "Hide" again while the new files upload.
+            // Clears the done state so the button reads "Stop Upload" again while the new files upload.
             Setuploadstatusbutton(false);
+            Hideordone.Content = "Stop Upload";
 
         }
 
@@ -861,7 +862,7 @@ namespace BrisaTix
             // completion the close proceeds.
             if (IsUploadDone == false)
             {
-                Hideordone.Content = "Done";
+                Hideordone.Content = "Stop Upload";
                 e.Cancel = true;
                 this.Hide();
             }
