@@ -226,6 +226,8 @@ namespace DrareTo.ViewModel
             {
                 _signupController = signupController;
                 _signUpResponse = responseObject;
+                ModifyNewDomainCommand = new RelayCommand<string>(ExecuteModifyNewDomainCommand, CanExecuteModifyNewDomainCommand);
+                ShowLoginCommand = new RelayCommand<string>(ExecuteShowLoginCommand, CanExecuteShowLoginCommand);
                 // Copies the controller's current state at construction; later controller changes
                 // are not reflected here.
                 DomainUrl = _signupController.SignupDomainUrl;
@@ -236,20 +238,17 @@ namespace DrareTo.ViewModel
                 {
                     DomainAvailabilityResponse = responseObject as FenroDorCommons.Model.SignUp.DomainAvailability.RootObject;
                     // Throws when the response has no ms_response; the catch logs it, leaving the
-                    // commands and title unset.
+                    // title unset.
                     DomainName = DomainAvailabilityResponse.ms_response.domain_name;
                     ShowDomainOptions(DomainAvailabilityResponse);
                 }
 
-                ModifyNewDomainCommand = new RelayCommand<string>(ExecuteModifyNewDomainCommand, CanExecuteModifyNewDomainCommand);
-                ShowLoginCommand = new RelayCommand<string>(ExecuteShowLoginCommand, CanExecuteShowLoginCommand);
                 WindowTitle = string.Format(SignupController.SignUpWindowTitle, "FenroDor for Windows");
                 GoogleAnalyticsLogger.LogScreen(GetType().Name);
             }
             catch (Exception ex)
             {
-                // Failures are only logged, so the window still opens, possibly without working
-                // buttons.
+                // Failures are only logged, so the window still opens.
                 Helper.WriteToLogFile(ex.Message);
             }
         }
