@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using NorroVo;
+using NorroVo.Engine;
 using SeldaTra;
 using Xunit;
 
@@ -86,6 +87,10 @@ namespace FenroDor.Tests.Service
                         upstream.Send("<message from=\"7\">push</message>\0");
                         Assert.Equal("<message from=\"7\">push</message>", a.NextStartingWith("<message"));
                         Assert.Equal("<message from=\"7\">push</message>", b.NextStartingWith("<message"));
+                        // A character split over two 1024-byte reads arrives whole.
+                        string accented = "<message from=\"7\">" + new string('x', 1005) + "é</message>";
+                        upstream.Send(accented + "\0");
+                        Assert.Equal(accented, a.NextStartingWith("<message"));
 
                         // A client's stanza goes upstream; plain text goes to the other clients only.
                         b.Send("<presence from=\"42\"/>\0");
@@ -103,6 +108,29 @@ namespace FenroDor.Tests.Service
             finally
             {
                 service.Stop();
+                upstreamListener.Stop();
+            }
+        }
+
+        [Fact]
+        public void ConnectWithoutAnAddressConnectsToTheStoredOne()
+        {
+            var upstreamListener = new TcpListener(IPAddress.Loopback, 0);
+            upstreamListener.Start();
+            SocketEngine engine = BerkleySocketEngine.GetInstance();
+            engine.BaseService = new Service1();
+            try
+            {
+                engine.Connect("127.0.0.1:" + ((IPEndPoint)upstreamListener.LocalEndpoint).Port);
+                using (FrameSocket.Accept(upstreamListener))
+                {
+                    engine.Connect();
+                    FrameSocket.Accept(upstreamListener).Dispose();
+                }
+            }
+            finally
+            {
+                engine.DisConnect();
                 upstreamListener.Stop();
             }
         }
