@@ -123,5 +123,22 @@ namespace FenroDor.Tests.DorteVanChat
             string more;
             Assert.False(answered.TryTake(out more, TimeSpan.FromMilliseconds(500)));
         }
+
+        [Fact]
+        public void A_relogin_given_up_after_three_tries_is_not_left_running()
+        {
+            int oldCounter = FenroDorJsonConnector.loginRequestRetryCounter;
+            FenroDorJsonConnector.loginRequestRetryCounter = 3;
+            try
+            {
+                Assert.Equal(string.Empty, connector.ReAuthenticate());
+                Assert.False(Constants.isInReauthenticationProcess);
+            }
+            finally
+            {
+                FenroDorJsonConnector.loginRequestRetryCounter = oldCounter;
+                Constants.isInReauthenticationProcess = false;
+            }
+        }
     }
 }
