@@ -90,7 +90,7 @@ namespace DorteVan
                 }
                 else
                 {
-                    oC_SignUp.GenericErrorMessage();
+                    ShowErrorOnUIThread();
                 }
             }
         }
@@ -133,7 +133,7 @@ namespace DorteVan
             }
             catch (Exception exp)
             {
-                oC_SignUp.UnBlockUI();
+                ShowErrorOnUIThread();
                 Helper.WriteToLogFile("OC_Sub_SignUp_StartSignUp StartAvailabilityCheck" + exp.Message, LoggingLevel.Error);
             }
         }
