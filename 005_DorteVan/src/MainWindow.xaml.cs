@@ -862,12 +862,11 @@ namespace DorteVan
         {
             try
             {
-                // Minutes is the minutes component rather than TotalMinutes, so with
-                // IdleTimerRequestToBeSend at 6 a gap of 6 to 59 minutes qualifies but 1 hour 3
-                // minutes reads as 3 and does not. The check runs only every
+                // TotalMinutes covers the whole gap, so with IdleTimerRequestToBeSend at 6 any gap
+                // of 6 minutes or more qualifies. The check runs only every
                 // OnlinetimerIntervalmin (2) minutes, so idle is reported up to 2 minutes after
                 // the threshold.
-                if ((DateTime.Now - lastInput.GetLastInputTime()).Minutes >= IdleTimerRequestToBeSend && SeldaTra.Constants.loggedInState == 1 && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_ONLINE && MainWindow.IsAlreadyUpdatedIdle == false)
+                if ((DateTime.Now - lastInput.GetLastInputTime()).TotalMinutes >= IdleTimerRequestToBeSend && SeldaTra.Constants.loggedInState == 1 && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_ONLINE && MainWindow.IsAlreadyUpdatedIdle == false)
                 {
                     SeldaTra.Helper.WriteToLogFile("calling SetPresenceStatus IDLE TimerTick----:: ", SeldaTra.LoggingLevel.LockData, null, false);
                     // The current presence is stored before the idle request goes out so that a
