@@ -259,9 +259,10 @@ namespace DorteVan
         {
             try
             {
-                // A fresh StateObject per connection; the same object is reused across every read
-                // on that connection.
+                // A fresh StateObject and decoder per connection; the same ones are reused across
+                // every read on that connection.
                 StateObject state = new StateObject();
+                receiveDecoder = Encoding.UTF8.GetDecoder();
                 client.BeginReceive(state.buffer, 0, BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
             }
             catch (System.Exception ex)
@@ -270,6 +271,7 @@ namespace DorteVan
             }
         }
         static readonly object RECIEVELOCK = new object();
+        static Decoder receiveDecoder;
         private static void ReceiveCallback(IAsyncResult ar)
         {
 
@@ -287,7 +289,9 @@ namespace DorteVan
                         bytesRead = client.EndReceive(ar);
                     if (bytesRead > 0)
                     {
-                        state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+                        char[] chars = new char[receiveDecoder.GetCharCount(state.buffer, 0, bytesRead)];
+                        receiveDecoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                        state.sb.Append(chars);
                         // Dispatches as soon as any NUL appears; the whole builder is handed over
                         // and cleared, and text after the last NUL is put back for the next read.
                         if (state.sb.Length > 1 && state.sb.ToString().Contains('\0'))
