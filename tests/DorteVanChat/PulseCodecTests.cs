@@ -147,6 +147,18 @@ namespace FenroDor.Tests.DorteVanChat
         }
 
         [Fact]
+        public void A_file_click_notice_carries_a_file_name_with_an_ampersand()
+        {
+            MessageData sent = ChatMessage();
+            sent.attachmentName = "Q&A.docx";
+
+            MessageData received = PulseMessageDecoder.DecodeIQMessage(PulseRequestEncoder.CreateFileClickedMessageRequest(sent));
+
+            Assert.Equal("COF", received.subType);
+            Assert.Equal("Ann Lee has clicked to view the file (Q&A.docx).", received.body);
+        }
+
+        [Fact]
         public void Live_text_changesets_rebuild_the_typed_text()
         {
             // The changesets HyperRealTime sends while "Hello world" is typed, edited and cut.
