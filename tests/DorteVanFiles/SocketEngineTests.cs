@@ -104,6 +104,24 @@ namespace FenroDor.Tests.DorteVanFiles
         }
 
         [Fact]
+        public void APacketSplitAcrossTwoReadsArrivesWhole()
+        {
+            using (TcpClient serviceSide = ConnectToService())
+            {
+                NetworkStream stream = serviceSide.GetStream();
+                byte[] packet = Encoding.UTF8.GetBytes("CONNECTED\0Caf\u00e9.txt\0");
+                // The first read ends inside the two bytes of the e-acute.
+                stream.Write(packet, 0, 14);
+                string first, second;
+                Assert.True(received.TryTake(out first, 5000));
+                stream.Write(packet, 14, packet.Length - 14);
+                Assert.True(received.TryTake(out second, 5000));
+                Assert.Equal("CONNECTED\0", first);
+                Assert.Equal("Caf\u00e9.txt\0", second);
+            }
+        }
+
+        [Fact]
         public void SyncCommandsWaitInTheQueueWhileTheSyncSideIsDown_OtherPacketsStillGo()
         {
             using (TcpClient serviceSide = ConnectToService())
