@@ -767,7 +767,7 @@ namespace DorteVan.WPFWindow
             bool isChildFolderSelected = false;
             foreach (String strFolderPath in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
-                if (strFolderPath.ToUpper().Contains(pstrKey.ToUpper()) && strFolderPath.Length > pstrKey.Length)
+                if (strFolderPath.ToUpper().StartsWith(pstrKey.ToUpper().TrimEnd('/') + "/", StringComparison.Ordinal) && strFolderPath.Length > pstrKey.Length)
                 {
                     isChildFolderSelected = true;
                     break;
@@ -1133,7 +1133,7 @@ namespace DorteVan.WPFWindow
             bool isRootFolderSelected = false;
             foreach (String strFolderPath in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
-                if (pstrKey.ToUpper().Contains(strFolderPath.ToUpper()) && strFolderPath.Length < pstrKey.Length)
+                if (pstrKey.ToUpper().StartsWith(strFolderPath.ToUpper().TrimEnd('/') + "/", StringComparison.Ordinal) && strFolderPath.Length < pstrKey.Length)
                 {   //Root Folder Selected
                     isRootFolderSelected = true;                    
                     break;
