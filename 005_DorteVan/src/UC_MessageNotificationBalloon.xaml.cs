@@ -100,12 +100,11 @@ namespace DorteVan
             // Once CloseTaskIcon has set isClosing, hovering must not revive a balloon that is
             // already fading out.
             if (isClosing) return;
-            // Has no null check, so this assumes the control is hosted as a balloon of a
-            // TaskbarIcon.
             var taskbarIcon = TaskbarIcon.GetParentTaskbarIcon(this);
 
             // the call to this method cancels the close timer
-            taskbarIcon.ResetBalloonCloseTimer();
+            if (taskbarIcon != null)
+                taskbarIcon.ResetBalloonCloseTimer();
         }
 
         /// <summary>
