@@ -1410,6 +1410,7 @@ namespace OfficeConnectUI.MSOffice
                 // This is cleared only after Open returns, so the PresentationOpen handler sees
                 // true and skips its own recent-list and sync detection for this file.
                 mblnIsOpenCalled = false;
+                mblnIsServerDocument = false;
                 bool lblnIsOnlineDocument;
                 if (pobjProperties.repositoryID == RepositoryType.FenroDor)
                 {
