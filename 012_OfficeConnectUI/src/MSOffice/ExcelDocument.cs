@@ -615,6 +615,7 @@ namespace OfficeConnectUI.MSOffice
                     Helper.WriteToLogFile("ExcelDocument.cs- SendFileUploadRequest() - " + ex.Message + "::" + ex.StackTrace, LoggingLevel.ERROR, null, true);
                 }
             });
+            uploadThread.IsBackground = true;
             uploadThread.Start();
         }
 
