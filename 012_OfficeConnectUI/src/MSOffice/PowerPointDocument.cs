@@ -334,6 +334,7 @@ namespace OfficeConnectUI.MSOffice
                }
            }
                 );
+            getFilesThread.IsBackground = true;
             getFilesThread.Start();
         }
 
