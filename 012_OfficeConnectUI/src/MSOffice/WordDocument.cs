@@ -237,6 +237,7 @@ namespace OfficeConnectUI.MSOffice
             object readOnly = true;
             object confirmConversion = false;
             object pobjFileToOpen1 = mobjProperties.LocalFileURL;
+            Microsoft.Office.Interop.Word.Application newApplication = null;
             try
             {
                 // This flag is set around the Save call and cleared in finally; the save-event
@@ -244,7 +245,7 @@ namespace OfficeConnectUI.MSOffice
                 mblnIsSaveRibbonClicked = true;
                 mobjDocument.Save();
                 mblnIsSaveRibbonClicked = true;
-                Microsoft.Office.Interop.Word.Application newApplication = new Microsoft.Office.Interop.Word.Application();
+                newApplication = new Microsoft.Office.Interop.Word.Application();
                 int periodPos = mobjProperties.LocalFileURL.LastIndexOf('.');
                 // The insert goes one character before the period, so "C:\d\Report.docx" becomes
                 // "C:\d\Repor_OnlyPreviewFilet.docx"; a path without a period gives -2 and throws.
@@ -281,7 +282,7 @@ namespace OfficeConnectUI.MSOffice
                 ((Microsoft.Office.Interop.Word._Document)firstDocument).Close(ref lobjMissing, ref lobjMissing, ref lobjMissing);
                 ((Microsoft.Office.Interop.Word._Document)resultDocument).Close(ref confirmConversion, ref lobjMissing, ref lobjMissing);
                 // On success this deletes the caller's file pobjFileToOpen as well as the copy; on
-                // an exception neither file is deleted and the hidden Word instance is not quit.
+                // an exception neither file is deleted and the hidden Word instance is quit.
                 File.Delete(pobjFileToOpen.ToString());
                 File.Delete(pstrfilepath.ToString());
                 ((Microsoft.Office.Interop.Word._Application)newApplication).Quit(ref lobjMissing, ref lobjMissing, ref lobjMissing);
@@ -290,6 +291,15 @@ namespace OfficeConnectUI.MSOffice
             catch (Exception anyEx)
             {
                 Helper.WriteToLogFile("XPSDocumentViewer.cs -  Window_Loaded " + anyEx.Message + ": :" + anyEx.StackTrace, LoggingLevel.Error, null, true);
+                try
+                {
+                    if (newApplication != null)
+                    {
+                        object lobjDoNotSave = Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges;
+                        ((Microsoft.Office.Interop.Word._Application)newApplication).Quit(ref lobjDoNotSave, ref lobjMissing, ref lobjMissing);
+                    }
+                }
+                catch (Exception) { }
                 return false;
             }
             finally
