@@ -78,6 +78,19 @@ namespace FenroDor.Tests.Office
         }
 
         [Fact]
+        public void DownloadFile_ReportsAnErrorWhenTheFileCannotBeWritten()
+        {
+            using (LoopbackHttpServer server = new LoopbackHttpServer((request, response) => LoopbackHttpServer.Write(response, "deck bytes")))
+            {
+                string localPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "deck.pptx");
+                int version;
+                string result = new Connector(server.Url).DownloadFile(server.Url + "/s/AbC", localPath, "_felix_session_id=s1", out version);
+
+                Assert.NotEqual(string.Empty, result);
+            }
+        }
+
+        [Fact]
         public void GetDataSetFromJSON_ReadsAnUploadConflict()
         {
             DataSet result = new Connector("http://127.0.0.1").GetDataSetFromJSON("{\"status\":\"409\",\"info\":\"A newer version of this file exists.\"}", "UploadError");
