@@ -102,5 +102,27 @@ namespace FenroDor.Tests.Office
             Assert.Equal("Reports", DesktopClientMessage.FormatFolderPath(" Reports "));
             Assert.Null(DesktopClientMessage.FormatFolderPath(null));
         }
+
+        [Fact]
+        public void PushSocketClosedByTheServer_IsReportedAsADisconnect()
+        {
+            TcpListener service = new TcpListener(IPAddress.Loopback, 0);
+            service.Start();
+            try
+            {
+                ManualResetEventSlim disconnected = new ManualResetEventSlim();
+                SocketEngine engine = new SocketEngine();
+                engine.socketDisConnectedEvent += (sender, e) => disconnected.Set();
+                engine.Connect("127.0.0.1:" + ((IPEndPoint)service.LocalEndpoint).Port);
+                service.AcceptTcpClient().Close();
+
+                Assert.True(disconnected.Wait(5000));
+                Assert.False(engine.ConnectionState());
+            }
+            finally
+            {
+                service.Stop();
+            }
+        }
     }
 }
