@@ -1255,6 +1255,7 @@ namespace OfficeConnectUI.MSOffice
                 {
                     InitializeRibbonTab("FenroDor", true);
                 }
+                mblnIsServerDocument = false;
                 if (CurrentRibbon != null)
                 {
                     this.CurrentRibbon.Invalidate();
