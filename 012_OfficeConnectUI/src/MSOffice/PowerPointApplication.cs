@@ -254,6 +254,7 @@ namespace OfficeConnectUI.MSOffice
                             UpdaterDelegate lobjUpdaterDelegate = (UpdaterDelegate)delegate ()
                             {
                                 AddDocument(pobjPPTDoc, mblnIsServerDocument, false, pobjPPTDoc.Path, lobjProperties);
+                                mblnIsServerDocument = false;
                                 // This indexer lookup relies on AddDocument having just added the
                                 // key. AddDocument skips keys that are already present, so an
                                 // existing entry is reused.
