@@ -1226,6 +1226,7 @@ namespace OfficeConnectUI.MSOffice
                             pobjCurrentDispatcher.BeginInvoke(new UpdaterDelegate(() =>
                             {
                                 AddDocument(pobjWordDoc, mblnIsServerDocument, false, pobjWordDoc.Path, lobjProperties);
+                                mblnIsServerDocument = false;
                                 mobjDocuments[pobjWordDoc].StartCoAuthorSession(false);
                                 try
                                 {
