@@ -1079,6 +1079,10 @@ namespace SolnoTo
                     pobjOfficeDocument.DocumentUpdates(pblnUpdatesAvailable, lstrErrorResposeNo);
                 }
             }
+            else
+            {
+                ConnectorHelper.ShowMessage(errormessage, lstrErrorResposeNo, "OK", "Error");
+            }
         }
         public void btnDiscardDocument_Click(IRibbonControl control)
         {
