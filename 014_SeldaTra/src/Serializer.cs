@@ -246,20 +246,27 @@ namespace SeldaTra
         public bool SaveLookUpDictConfig(LookUpDictConfig pobjLookUpDictConfig, string pstrLookUpDictConfigFileName)
         {
             StreamWriter xmlTextWriter = null;
+            bool isEncrypted = false;
             try
             {
-                // Same encrypt, write, decrypt order as the sites save; a failed write leaves the
-                // object encrypted.
+                // Same encrypt, write, decrypt order as the sites save; a failed write decrypts the
+                // object again.
                 pobjLookUpDictConfig.Encrypt();
+                isEncrypted = true;
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(LookUpDictConfig));
                 XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
                 xmlTextWriter = new StreamWriter(new FileStream(pstrLookUpDictConfigFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read));
                 xmlSerializer.Serialize(xmlTextWriter, pobjLookUpDictConfig, ns);
+                isEncrypted = false;
                 pobjLookUpDictConfig.Decrypt();
                 return true;
             }
             catch
             {
+                if (isEncrypted)
+                {
+                    pobjLookUpDictConfig.Decrypt();
+                }
                 return false;
             }
             finally
