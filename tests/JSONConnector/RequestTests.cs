@@ -97,5 +97,47 @@ namespace FenroDor.Tests.JSONConnector
                 listener.Stop();
             }
         }
+
+        /// <summary>
+        /// A download reads the file's version from the final address, here its first query
+        /// piece.
+        /// </summary>
+        [Fact]
+        public void ADownloadReadsTheVersionFromTheFirstQueryPiece()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string server = "http://127.0.0.1:" + port;
+            var listener = new HttpListener();
+            listener.Prefixes.Add(server + "/");
+            listener.Start();
+            try
+            {
+                Task serve = Task.Run(() =>
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    byte[] body = Encoding.UTF8.GetBytes("content");
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                });
+
+                int status, version;
+                long length;
+                string response = string.Empty;
+                var download = new SoldaFen(server, server + "/api/files/5/download?file_version_no=7", null).GetResponseStream("GET", string.Empty, string.Empty, out status, out version, ref response, out length);
+
+                Assert.NotNull(download);
+                Assert.Equal(7, version);
+                download.Close();
+                Assert.True(serve.Wait(30000));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }
