@@ -1028,15 +1028,15 @@ namespace DorteVan.HelperClasses
         }
 
         /// <summary>
-        /// The match is a case-insensitive substring match. Any longer synced key that contains
-        /// this key counts as a child.
+        /// The match is a case-insensitive prefix match on whole path segments. Any longer synced
+        /// key that starts with this key counts as a child.
         /// </summary>
         private bool checkChildFolderSelected(string pstrKey)
         {
             bool isChild = false;
             foreach (string Key in FileUtilities.FenrodorSyncedFolderList.Keys)
             {
-                if (Key.ToUpper().Contains(pstrKey.ToUpper()) && Key.Length > pstrKey.Length)
+                if (Key.ToUpper().StartsWith(pstrKey.ToUpper().TrimEnd('/') + "/", StringComparison.Ordinal) && Key.Length > pstrKey.Length)
                 {
                     isChild = true;
                     break;
