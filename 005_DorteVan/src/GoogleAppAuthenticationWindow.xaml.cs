@@ -200,10 +200,13 @@ namespace DorteVan
                             string SID = cookie.Value;
                             // The value is split on a URL-encoded comma or a colon and the second
                             // part is taken as the session id; "abc%2Cxyz" becomes ["abc", "xyz"]
-                            // and gives "xyz". A value with no separator throws
-                            // IndexOutOfRangeException, which nothing here catches.
+                            // and gives "xyz". A value with no separator is skipped.
                             SID = SID.Replace("%2C", ":");
                             string[] SID_arr = SID.Split(':');
+                            if (SID_arr.Length < 2)
+                            {
+                                continue;
+                            }
                             if (Constants.SESSION_ID != SID_arr[1] || SID_arr[1] == string.Empty)
                             {
                                 // The new id is stored only when no saved account exists, the
