@@ -12,5 +12,7 @@ namespace FenroDor.Engine
         public byte[] Buffer = new byte[BufferSize];
         // Received data string.
         public StringBuilder Sb = new StringBuilder();
+        // Keeps a UTF-8 character split across two reads whole.
+        public Decoder Decoder = Encoding.UTF8.GetDecoder();
     }
 }
