@@ -59,9 +59,7 @@ namespace FenroDor.Engine
         #region ISocketEngine Implementation
 
         /// <summary>
-        /// An empty pushUrl reuses the stored PushUrl, but a socket is only created when pushUrl is
-        /// non-empty, so calling Connect() with no argument throws nothing yet starts no connection
-        /// and leaves the state at Connecting.
+        /// An empty pushUrl reuses the stored PushUrl.
         /// </summary>
         public override void Connect(string pushUrl = "")
         {
@@ -106,24 +104,24 @@ namespace FenroDor.Engine
                                 if (!String.IsNullOrEmpty(pushUrl))
                                 {
                                     PushUrl = pushUrl;
+                                }
 
-                                    _socketClient = new Socket(AddressFamily.InterNetwork,
-                                        SocketType.Stream,
-                                        ProtocolType.Tcp)
-                                        {
-                                            Blocking = false
-                                        };
+                                _socketClient = new Socket(AddressFamily.InterNetwork,
+                                    SocketType.Stream,
+                                    ProtocolType.Tcp)
+                                    {
+                                        Blocking = false
+                                    };
 
-                                    // PushUrl must be "host:port"; a value without a colon throws
-                                    // IndexOutOfRangeException and a non-numeric port throws
-                                    // FormatException, both only logged by the catch below.
-                                    // Example: "push.example:8080" connects to host
-                                    // "push.example", port 8080.
-                                    _socketClient.BeginConnect(PushUrl.Split(':')[0],
-                                        Convert.ToInt32(PushUrl.Split(':')[1]),
-                                        ConnectCallback,
-                                        _socketClient);
-                                }                                
+                                // PushUrl must be "host:port"; a value without a colon throws
+                                // IndexOutOfRangeException and a non-numeric port throws
+                                // FormatException, both only logged by the catch below.
+                                // Example: "push.example:8080" connects to host
+                                // "push.example", port 8080.
+                                _socketClient.BeginConnect(PushUrl.Split(':')[0],
+                                    Convert.ToInt32(PushUrl.Split(':')[1]),
+                                    ConnectCallback,
+                                    _socketClient);
                             }
                         }
                     }
@@ -332,7 +330,9 @@ namespace FenroDor.Engine
                 // any leftover text is delivered without starting another read.
                 if (bytesRead > 0)
                 {
-                    state.Sb.Append(Encoding.UTF8.GetString(state.Buffer, 0, bytesRead));
+                    var chars = new char[state.Decoder.GetCharCount(state.Buffer, 0, bytesRead)];
+                    state.Decoder.GetChars(state.Buffer, 0, bytesRead, chars, 0);
+                    state.Sb.Append(chars);
 
                     // Parsing waits until a delimiter has arrived, so a message split across
                     // several 1024-byte reads is only raised once it is complete.
