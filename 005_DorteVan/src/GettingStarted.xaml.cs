@@ -518,8 +518,8 @@ namespace DorteVan
                 });
                 string result = connection.changePassword(currentPassword, newPassword);
                 // An "error" table shows its first row's message and re-enables the window. A
-                // "success" table moves on to SetName. If the result is null or has neither table,
-                // nothing is shown and the window stays disabled.
+                // "success" table moves on to SetName. If the result has neither table, a generic
+                // error is shown and the window is re-enabled.
                 DataSet dsCheckInResponse = connection.GetDataSetFromJSON(result);
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -541,6 +541,11 @@ namespace DorteVan
                             UnlockUI();
                             MODE = WindowsMode.SetName;
                             ChangeWindow();
+                        }
+                        else
+                        {
+                            ConnectorHelper.ShowMessage("Unable to change password. Please try again.", "FenroDor for Windows", "OK", "Error", this);
+                            UnlockUI();
                         }
                     }
                 }));
