@@ -568,7 +568,7 @@ namespace DorteVan
                             // The version is read from the final response URI query. For example,
                             // "...?id=5&file_version_no=12" gives 12. A non-numeric value throws
                             // and falls into the generic catch, which returns null with status -1.
-                            string[] lstrResponseParams = objResponse.ResponseUri.ToString().Trim().Split('&');
+                            string[] lstrResponseParams = objResponse.ResponseUri.ToString().Trim().Split('?', '&');
                             for (int intIndex = 0; intIndex < lstrResponseParams.Length; intIndex++)
                             {
                                 if (lstrResponseParams[intIndex].ToString().Contains("file_version_no="))
