@@ -57,8 +57,8 @@ namespace DorteVan
             try
             {
                 // Guards against starting a second connect while one is pending; the flag is
-                // cleared only in ConnectCallback, so a connect that never calls back blocks later
-                // attempts.
+                // cleared in ConnectCallback or when starting the connect throws, so a connect
+                // that never calls back blocks later attempts.
                 if (!inConnectingState)
                 {
                     inConnectingState = true;
@@ -71,7 +71,7 @@ namespace DorteVan
                         client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         client.Blocking = false;
                         // The URL must be "host:port"; without a colon or with a non-numeric port
-                        // this throws, the error is only logged and inConnectingState stays true.
+                        // this throws, the error is logged and inConnectingState is cleared.
                         client.BeginConnect(pushURL.Split(':')[0], Convert.ToInt32(pushURL.Split(':')[1]), new AsyncCallback(ConnectCallback), client);
                     }
                 }
@@ -79,6 +79,7 @@ namespace DorteVan
             catch (System.Exception ex)
             {
                 Helper.WriteToLogFile("ChatEngine.cs - Connect - " + ex.Message + " :: " + ex.StackTrace, LoggingLevel.ERROR, null, false);
+                inConnectingState = false;
             }
         }
 
