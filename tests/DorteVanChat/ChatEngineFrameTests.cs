@@ -120,6 +120,23 @@ namespace FenroDor.Tests.DorteVanChat
         }
 
         [Fact]
+        public void A_character_split_over_two_reads_arrives_whole()
+        {
+            Connect();
+            byte[] frames = Encoding.UTF8.GetBytes("<presence from=\"u-2\"><mstag userName=\"Bo\"/><show>Online</show><status>Online</status></presence>\0<message to=\"conv-7\" from=\"u-2\" type=\"chat\" id=\"conv-7\"><mstag userName=\"Bo\" msgID=\"4\" jid=\"s\" platform=\"13\"/><body>caf\u00e9</body></message>\0");
+            // The first read ends inside the two bytes of the e-acute.
+            int split = Array.IndexOf(frames, (byte)0xC3) + 1;
+            client.Send(frames, 0, split, SocketFlags.None);
+            PresenceNotificationEventArgs presence;
+            Assert.True(presences.TryTake(out presence, Wait));
+            client.Send(frames, split, frames.Length - split, SocketFlags.None);
+
+            MessageNotificationEventArgs message;
+            Assert.True(messages.TryTake(out message, Wait));
+            Assert.Equal("caf\u00e9", message.message.body);
+        }
+
+        [Fact]
         public void A_sent_chat_message_reaches_the_push_server_framed_and_is_reported_sent()
         {
             BlockingCollection<MessageNotificationEventArgs> sent = new BlockingCollection<MessageNotificationEventArgs>();
