@@ -322,7 +322,9 @@ namespace OfficeConnectUI
 
                     if (bytesRead > 0)
                     {
-                        state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+                        char[] chars = new char[state.decoder.GetCharCount(state.buffer, 0, bytesRead)];
+                        state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                        state.sb.Append(chars);
                         // Raises messages only when a terminator has arrived. Text with no
                         // terminator yet waits for the next chunk.
                         if (state.sb.Length > 1 && state.sb.ToString().Contains('\0'))

@@ -12,5 +12,6 @@ namespace OfficeConnectUI
         public byte[] buffer = new byte[BufferSize];
         // Received data string.  
         public StringBuilder sb = new StringBuilder();
+        public Decoder decoder = Encoding.UTF8.GetDecoder();
     }
 }
