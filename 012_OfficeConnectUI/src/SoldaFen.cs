@@ -435,9 +435,9 @@ namespace OfficeConnectUI
                             else
                             {
                                 // When the header is absent, the version is looked for among the
-                                // '&'-separated parts of the final (post-redirect) response URI.
+                                // '?'- and '&'-separated parts of the final (post-redirect) response URI.
                                 // For example "...&file_version_no=7&x=1" gives 7.
-                                string[] strArr = lobjResponse.ResponseUri.ToString().Trim().Split('&');
+                                string[] strArr = lobjResponse.ResponseUri.ToString().Trim().Split('?', '&');
                                 for (int i = 0; i < strArr.Length; i++)
                                 {
                                     if (strArr[i].ToString().Contains("file_version_no="))
