@@ -112,6 +112,10 @@ namespace BrisaTix
                     {
                         pstrErrorMesage = errorMessage;
                     }
+                    else
+                    {
+                        pstrErrorMesage = "Failed to create a new folder.";
+                    }
 
                 }
             }
