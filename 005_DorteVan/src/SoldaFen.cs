@@ -503,7 +503,8 @@ namespace DorteVan
             System.IO.StreamWriter streamWriter = null;
             objRequest = (HttpWebRequest)HttpWebRequest.Create(RequestURL);
             objRequest.Method = pstrRequestMethod;
-            objRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(pstrRequestText);
+            if (pstrRequestMethod != GET_METHOD)
+                objRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(pstrRequestText);
             HttpWebResponse objResponse = null;
             DateTime StartTime = new DateTime(), EndTime = new DateTime();
             objRequest.Proxy = Helper.CreateProxyFromSettings();
