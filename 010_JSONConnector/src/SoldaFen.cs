@@ -167,7 +167,8 @@ namespace JSONConnector
             lobjWebRequest.Proxy = Helper.CreateProxyFromSettings();
             // Length is the UTF-8 byte count, not the character count, because StreamWriter writes
             // UTF-8; "é" is one character but two bytes.
-            lobjWebRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
+            if (pstrRequestMethod != GET_METHOD)
+                lobjWebRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
             //To support file uploads
             if (pstrContentType != string.Empty && this.RequestURL.Contains("/api/") && !this.RequestURL.Contains(".xml"))
             {
@@ -409,7 +410,8 @@ namespace JSONConnector
 
             lobjWebRequest.Method = pstrRequestMethod;
             // Length is the UTF-8 byte count, which matches the bytes the StreamWriter writes.
-            lobjWebRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
+            if (pstrRequestMethod != GET_METHOD)
+                lobjWebRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
             HttpWebResponse lobjWebResponse;
             DateTime starttime = new DateTime(), endtime = new DateTime();
             lobjWebRequest.Proxy = Helper.CreateProxyFromSettings();
