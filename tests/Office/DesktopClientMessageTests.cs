@@ -124,5 +124,35 @@ namespace FenroDor.Tests.Office
                 service.Stop();
             }
         }
+
+        [Fact]
+        public void PushMessageSplitInsideACharacter_ArrivesWhole()
+        {
+            TcpListener service = new TcpListener(IPAddress.Loopback, 0);
+            service.Start();
+            try
+            {
+                System.Collections.Concurrent.BlockingCollection<string> received = new System.Collections.Concurrent.BlockingCollection<string>();
+                SocketEngine engine = new SocketEngine();
+                engine.socketRecieveEvent += (sender, e) => received.Add(e.notificationMessage);
+                engine.Connect("127.0.0.1:" + ((IPEndPoint)service.LocalEndpoint).Port);
+                using (TcpClient client = service.AcceptTcpClient())
+                {
+                    byte[] packet = Encoding.UTF8.GetBytes("A\0Caf\u00e9.txt\0");
+                    // The first read ends inside the two bytes of the e-acute.
+                    client.GetStream().Write(packet, 0, 6);
+                    string first, second;
+                    Assert.True(received.TryTake(out first, 5000));
+                    client.GetStream().Write(packet, 6, packet.Length - 6);
+                    Assert.True(received.TryTake(out second, 5000));
+                    Assert.Equal("Caf\u00e9.txt\0", second);
+                    engine.Disconnect();
+                }
+            }
+            finally
+            {
+                service.Stop();
+            }
+        }
     }
 }
