@@ -329,9 +329,9 @@ namespace DorteVan
                     logFolderZipFile = strFileName;
                     string ZipFileName = System.IO.Path.GetFileName(logFolderZipFile);
                     string ZipFilePath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\" + ZipFileName;
-                    // Copy does not overwrite, so a file of the same name already on the desktop
-                    // makes it throw before the message is shown.
-                    System.IO.File.Copy(logFolderZipFile, ZipFilePath);
+                    // Copy overwrites, so a file of the same name already on the desktop is
+                    // replaced before the message is shown.
+                    System.IO.File.Copy(logFolderZipFile, ZipFilePath, true);
 
                     string messageToShow = String.Format(Constants.STR_EMAILLOG_FAIL_MESSAGE, ZipFileName);
                     SeldaTra.ConnectorHelper.ShowMessage(messageToShow, resBundle.GetString("CommonResourceBundle", "str_dortevan"), "OK", "Error", this.mainApplicationWindowObject);
@@ -369,7 +369,7 @@ namespace DorteVan
                 // It is put back only when no exception occurs.
                 if (UC_FooterControl.preferenceWindow != null)
                 {
-                    UC_FooterControl.preferenceWindow.Topmost = false;
+                    UC_FooterControl.preferenceWindow.Dispatcher.Invoke((Action)(() => UC_FooterControl.preferenceWindow.Topmost = false));
                 }
                 if (!doSilently)
                 {
@@ -426,7 +426,7 @@ namespace DorteVan
                 }
                 if (UC_FooterControl.preferenceWindow != null)
                 {
-                    UC_FooterControl.preferenceWindow.Topmost = true;
+                    UC_FooterControl.preferenceWindow.Dispatcher.Invoke((Action)(() => UC_FooterControl.preferenceWindow.Topmost = true));
                 }
             }
             catch (Exception ex)
@@ -857,7 +857,7 @@ namespace DorteVan
                 SeldaTra.AccountConfiguration objAccountConfiguration = new AccountConfiguration(isTemp: false);
                 AccountDocument objAccountDocument = objAccountConfiguration.GetDocumentDetails();
 
-                objAccountConfiguration.Add("FenroDor", objAccountDocument.pstrURL, objAccountDocument.pstrUserID, objAccountDocument.pstrPassword, string.Empty, string.Empty, 0, true, shouldBeAbleToLoginViaSSO, ISDisable_EmailAddress_InGCAPP, isCustomHelpInstalled, isPremiumAccount, objAccountDocument.pstrCookies, true, objAccountDocument.puserPhoto, objAccountDocument.pUserName, objAccountDocument.pUserPrimaryID, objAccountDocument.pSessionID, objAccountDocument.ppushURL, objAccountDocument.EmailID,objAccountDocument.userType,objAccountDocument.domain_email_name,domainPlanType,loginSuccessAfterFailureMessage, objAccountDocument.has_default_photo, objAccountDocument.userenable_sync, objAccountDocument.psecondaryPushUrl, objAccountDocument.lastSuccessPushURL, objAccountDocument.ISPremiumAccount, objAccountDocument.pstrUsersDomainURLS, objAccountDocument.domain_setting_delete_chat, objAccountDocument.domain_setting_delete_team, domain_enable_message, domain_enable_poll, domain_enable_question, enable_status_update, profile_label_singular, profile_label_plural, objAccountDocument.msg_settings, organizationHasGIFsEnabled, ResourceCenter_Enabled, ResourceCenter_URL);
+                objAccountConfiguration.Add("FenroDor", objAccountDocument.pstrURL, objAccountDocument.pstrUserID, objAccountDocument.pstrPassword, objAccountDocument.pstrDomain, objAccountDocument.pstrAuthenticationKey, 0, true, shouldBeAbleToLoginViaSSO, ISDisable_EmailAddress_InGCAPP, isCustomHelpInstalled, isPremiumAccount, objAccountDocument.pstrCookies, true, objAccountDocument.puserPhoto, objAccountDocument.pUserName, objAccountDocument.pUserPrimaryID, objAccountDocument.pSessionID, objAccountDocument.ppushURL, objAccountDocument.EmailID,objAccountDocument.userType,objAccountDocument.domain_email_name,domainPlanType,loginSuccessAfterFailureMessage, objAccountDocument.has_default_photo, objAccountDocument.userenable_sync, objAccountDocument.psecondaryPushUrl, objAccountDocument.lastSuccessPushURL, objAccountDocument.ISPremiumAccount, objAccountDocument.pstrUsersDomainURLS, objAccountDocument.domain_setting_delete_chat, objAccountDocument.domain_setting_delete_team, domain_enable_message, domain_enable_poll, domain_enable_question, enable_status_update, profile_label_singular, profile_label_plural, objAccountDocument.msg_settings, organizationHasGIFsEnabled, ResourceCenter_Enabled, ResourceCenter_URL);
                 // Read again so CurrentSite is built from what was just saved.
                 objAccountDocument = objAccountConfiguration.GetDocumentDetails();
 

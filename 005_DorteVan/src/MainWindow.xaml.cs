@@ -758,11 +758,11 @@ namespace DorteVan
             {
                 if (IsSystemLoked == false)
                 {
-                    // Minutes is only the minutes component of the elapsed TimeSpan, not
-                    // TotalMinutes, so an input gap of 1 hour 2 minutes reads as 2 and counts as
-                    // recent. The switch back to online needs presence idle, no presence request
+                    // TotalMinutes covers the whole elapsed TimeSpan, so an input gap of 1 hour
+                    // 2 minutes reads as 62 and does not count as recent. The switch back to
+                    // online needs presence idle, no presence request
                     // in flight, and IsAlreadyUpdatedIdle set by the online timer.
-                    if ((DateTime.Now - lastInput.GetLastInputTime()).Minutes < IdleTimerRequestToBeSend && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_IDLE && !SeldaTra.Constants.InProcessPresence && MainWindow.IsAlreadyUpdatedIdle == true)
+                    if ((DateTime.Now - lastInput.GetLastInputTime()).TotalMinutes < IdleTimerRequestToBeSend && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_IDLE && !SeldaTra.Constants.InProcessPresence && MainWindow.IsAlreadyUpdatedIdle == true)
                     {
                         // This flag is raised before the request so another tick or a session
                         // switch does not send a second presence change while this one is in
@@ -862,12 +862,11 @@ namespace DorteVan
         {
             try
             {
-                // Minutes is the minutes component rather than TotalMinutes, so with
-                // IdleTimerRequestToBeSend at 6 a gap of 6 to 59 minutes qualifies but 1 hour 3
-                // minutes reads as 3 and does not. The check runs only every
+                // TotalMinutes covers the whole gap, so with IdleTimerRequestToBeSend at 6 any gap
+                // of 6 minutes or more qualifies. The check runs only every
                 // OnlinetimerIntervalmin (2) minutes, so idle is reported up to 2 minutes after
                 // the threshold.
-                if ((DateTime.Now - lastInput.GetLastInputTime()).Minutes >= IdleTimerRequestToBeSend && SeldaTra.Constants.loggedInState == 1 && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_ONLINE && MainWindow.IsAlreadyUpdatedIdle == false)
+                if ((DateTime.Now - lastInput.GetLastInputTime()).TotalMinutes >= IdleTimerRequestToBeSend && SeldaTra.Constants.loggedInState == 1 && SeldaTra.Constants.AppPresence == SeldaTra.Constants.PRESENCE_ONLINE && MainWindow.IsAlreadyUpdatedIdle == false)
                 {
                     SeldaTra.Helper.WriteToLogFile("calling SetPresenceStatus IDLE TimerTick----:: ", SeldaTra.LoggingLevel.LockData, null, false);
                     // The current presence is stored before the idle request goes out so that a

@@ -57,8 +57,8 @@ namespace DorteVan
             try
             {
                 // Guards against starting a second connect while one is pending; the flag is
-                // cleared only in ConnectCallback, so a connect that never calls back blocks later
-                // attempts.
+                // cleared in ConnectCallback or when starting the connect throws, so a connect
+                // that never calls back blocks later attempts.
                 if (!inConnectingState)
                 {
                     inConnectingState = true;
@@ -71,7 +71,7 @@ namespace DorteVan
                         client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         client.Blocking = false;
                         // The URL must be "host:port"; without a colon or with a non-numeric port
-                        // this throws, the error is only logged and inConnectingState stays true.
+                        // this throws, the error is logged and inConnectingState is cleared.
                         client.BeginConnect(pushURL.Split(':')[0], Convert.ToInt32(pushURL.Split(':')[1]), new AsyncCallback(ConnectCallback), client);
                     }
                 }
@@ -79,6 +79,7 @@ namespace DorteVan
             catch (System.Exception ex)
             {
                 Helper.WriteToLogFile("ChatEngine.cs - Connect - " + ex.Message + " :: " + ex.StackTrace, LoggingLevel.ERROR, null, false);
+                inConnectingState = false;
             }
         }
 
@@ -259,9 +260,10 @@ namespace DorteVan
         {
             try
             {
-                // A fresh StateObject per connection; the same object is reused across every read
-                // on that connection.
+                // A fresh StateObject and decoder per connection; the same ones are reused across
+                // every read on that connection.
                 StateObject state = new StateObject();
+                receiveDecoder = Encoding.UTF8.GetDecoder();
                 client.BeginReceive(state.buffer, 0, BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
             }
             catch (System.Exception ex)
@@ -270,6 +272,7 @@ namespace DorteVan
             }
         }
         static readonly object RECIEVELOCK = new object();
+        static Decoder receiveDecoder;
         private static void ReceiveCallback(IAsyncResult ar)
         {
 
@@ -287,9 +290,11 @@ namespace DorteVan
                         bytesRead = client.EndReceive(ar);
                     if (bytesRead > 0)
                     {
-                        state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+                        char[] chars = new char[receiveDecoder.GetCharCount(state.buffer, 0, bytesRead)];
+                        receiveDecoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                        state.sb.Append(chars);
                         // Dispatches as soon as any NUL appears; the whole builder is handed over
-                        // and cleared, so text after the last NUL is dropped by the splitter.
+                        // and cleared, and text after the last NUL is put back for the next read.
                         if (state.sb.Length > 1 && state.sb.ToString().Contains('\0'))
                         {
                             SocketRecieveEvent(state);
@@ -336,7 +341,7 @@ namespace DorteVan
                     Helper.WriteToLogFile("SocketRecieve - " + packet, LoggingLevel.ERROR, null, false);
                 }
                 // Example: "a\0b\0" splits into "a", "b", "" and the trailing empty piece is
-                // skipped; "a\0b" gives "a", "b" and "b" is lost.
+                // skipped; "a\0b" gives "a", "b" and "b" is kept in the builder for the next read.
                 string[] messagePackets = packet.Split('\0');
                 if (messagePackets.Length > 0)
                 {
@@ -354,6 +359,7 @@ namespace DorteVan
                     }
                     else
                     {
+                        state.sb.Append(messagePackets[messagePackets.Length - 1]);
                         for (int i = 0; i < messagePackets.Length - 1; i++)
                         {
                             string messagePacket = messagePackets[i];

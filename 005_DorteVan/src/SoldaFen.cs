@@ -437,8 +437,8 @@ namespace DorteVan
                 }
                 if (RequestURL.EndsWith("/api/login.json"))
                 {
-                    // mobjConnector is dereferenced here without the null check used just above.
-                    Helper.WriteToLogFile("SoldaFen - Login---End--3---Exception ::" + mobjConnector.errorMessage);
+                    // Without a connector, the exception message is logged instead.
+                    Helper.WriteToLogFile("SoldaFen - Login---End--3---Exception ::" + (mobjConnector != null ? mobjConnector.errorMessage : objExcep.Message));
                 }
                 throw;
             }
@@ -503,7 +503,8 @@ namespace DorteVan
             System.IO.StreamWriter streamWriter = null;
             objRequest = (HttpWebRequest)HttpWebRequest.Create(RequestURL);
             objRequest.Method = pstrRequestMethod;
-            objRequest.ContentLength = pstrRequestText.Length;
+            if (pstrRequestMethod != GET_METHOD)
+                objRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(pstrRequestText);
             HttpWebResponse objResponse = null;
             DateTime StartTime = new DateTime(), EndTime = new DateTime();
             objRequest.Proxy = Helper.CreateProxyFromSettings();
@@ -568,7 +569,7 @@ namespace DorteVan
                             // The version is read from the final response URI query. For example,
                             // "...?id=5&file_version_no=12" gives 12. A non-numeric value throws
                             // and falls into the generic catch, which returns null with status -1.
-                            string[] lstrResponseParams = objResponse.ResponseUri.ToString().Trim().Split('&');
+                            string[] lstrResponseParams = objResponse.ResponseUri.ToString().Trim().Split('?', '&');
                             for (int intIndex = 0; intIndex < lstrResponseParams.Length; intIndex++)
                             {
                                 if (lstrResponseParams[intIndex].ToString().Contains("file_version_no="))

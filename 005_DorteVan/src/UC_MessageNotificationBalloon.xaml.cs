@@ -100,12 +100,11 @@ namespace DorteVan
             // Once CloseTaskIcon has set isClosing, hovering must not revive a balloon that is
             // already fading out.
             if (isClosing) return;
-            // Has no null check, so this assumes the control is hosted as a balloon of a
-            // TaskbarIcon.
             var taskbarIcon = TaskbarIcon.GetParentTaskbarIcon(this);
 
             // the call to this method cancels the close timer
-            taskbarIcon.ResetBalloonCloseTimer();
+            if (taskbarIcon != null)
+                taskbarIcon.ResetBalloonCloseTimer();
         }
 
         /// <summary>
@@ -470,7 +469,8 @@ namespace DorteVan
         private void Maingrid_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Requires currentlyViewMessageData, which ShowFeed sets; a click before any feed was
-            // shown throws.
+            // shown does nothing.
+            if (currentlyViewMessageData == null) return;
             DorteVan.Data.ConversationData cData = null;
 
             //Get Conversation For Current Colleague

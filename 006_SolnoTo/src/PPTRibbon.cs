@@ -1079,6 +1079,10 @@ namespace SolnoTo
                     pobjOfficeDocument.DocumentUpdates(pblnUpdatesAvailable, lstrErrorResposeNo);
                 }
             }
+            else
+            {
+                ConnectorHelper.ShowMessage(errormessage, lstrErrorResposeNo, "OK", "Error");
+            }
         }
         public void btnDiscardDocument_Click(IRibbonControl control)
         {
@@ -2038,8 +2042,8 @@ namespace SolnoTo
                     param.InitializeDocUserConfig(Helper.GetDocumentPublishingConfigFile());
                 }
           
-                DocUserConfig.document.enableCoAuthoring = false;
                 bool blnOldValueofCoAuthoring = DocUserConfig.document.enableCoAuthoring;
+                DocUserConfig.document.enableCoAuthoring = false;
                 bool blnOldValueofAutoLock = DocUserConfig.document.autoLockOfficeDocument;
                 bool blnOldValueofFenroDorPlugin = DocUserConfig.document.isEnableOfficeplugin;
                 bool blnOldValueofOpenFenroDor = DocUserConfig.document.openFenroDorTab;

@@ -125,6 +125,7 @@ namespace OfficeConnectUI
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("ChatEngine.cs - Connect - " + ex.Message + " :: " + ex.StackTrace, LoggingLevel.Error);
+                inConnectingState = false;
             }
         }
 
@@ -321,7 +322,9 @@ namespace OfficeConnectUI
 
                     if (bytesRead > 0)
                     {
-                        state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+                        char[] chars = new char[state.decoder.GetCharCount(state.buffer, 0, bytesRead)];
+                        state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                        state.sb.Append(chars);
                         // Raises messages only when a terminator has arrived. Text with no
                         // terminator yet waits for the next chunk.
                         if (state.sb.Length > 1 && state.sb.ToString().Contains('\0'))
@@ -339,6 +342,11 @@ namespace OfficeConnectUI
                         if (state.sb.Length > 1)
                         {
                             SocketRecieveEvent(state);
+                        }
+                        this.Disconnect();
+                        if (_socketDisConnectedEvent != null)
+                        {
+                            _socketDisConnectedEvent(null, new SocketNotificationEventArgs());
                         }
                     }
                 }

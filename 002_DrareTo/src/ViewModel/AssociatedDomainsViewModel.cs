@@ -226,6 +226,8 @@ namespace DrareTo.ViewModel
             {
                 _signupController = signupController;
                 _signUpResponse = responseObject;
+                ModifyNewDomainCommand = new RelayCommand<string>(ExecuteModifyNewDomainCommand, CanExecuteModifyNewDomainCommand);
+                ShowLoginCommand = new RelayCommand<string>(ExecuteShowLoginCommand, CanExecuteShowLoginCommand);
                 // Copies the controller's current state at construction; later controller changes
                 // are not reflected here.
                 DomainUrl = _signupController.SignupDomainUrl;
@@ -236,20 +238,17 @@ namespace DrareTo.ViewModel
                 {
                     DomainAvailabilityResponse = responseObject as FenroDorCommons.Model.SignUp.DomainAvailability.RootObject;
                     // Throws when the response has no ms_response; the catch logs it, leaving the
-                    // commands and title unset.
+                    // title unset.
                     DomainName = DomainAvailabilityResponse.ms_response.domain_name;
                     ShowDomainOptions(DomainAvailabilityResponse);
                 }
 
-                ModifyNewDomainCommand = new RelayCommand<string>(ExecuteModifyNewDomainCommand, CanExecuteModifyNewDomainCommand);
-                ShowLoginCommand = new RelayCommand<string>(ExecuteShowLoginCommand, CanExecuteShowLoginCommand);
                 WindowTitle = string.Format(SignupController.SignUpWindowTitle, "FenroDor for Windows");
                 GoogleAnalyticsLogger.LogScreen(GetType().Name);
             }
             catch (Exception ex)
             {
-                // Failures are only logged, so the window still opens, possibly without working
-                // buttons.
+                // Failures are only logged, so the window still opens.
                 Helper.WriteToLogFile(ex.Message);
             }
         }
@@ -270,8 +269,7 @@ namespace DrareTo.ViewModel
                         ErrorText = "Email-id is not valid";
                         return;
                     }
-                    // An empty list leaves DomainsAlreadyAssociated null, which Cleanup then
-                    // dereferences.
+                    // An empty list leaves DomainsAlreadyAssociated null.
                     if (response.domain_urls != null && response.domain_urls.Count>0)
                     {
                         DomainsAlreadyAssociated = response.domain_urls;
@@ -409,9 +407,9 @@ namespace DrareTo.ViewModel
             DomainName = "";
             MainDomain = "";
             ErrorText = "";
-            // Throws when the list is null or fixed-size, so Cleanup must only run after a
-            // non-empty domain list was set.
-            DomainsAlreadyAssociated.Clear();
+            // Throws when the list is fixed-size; a null list is skipped.
+            if (DomainsAlreadyAssociated != null)
+                DomainsAlreadyAssociated.Clear();
             DomainsAlreadyAssociated = null;
             base.Cleanup();
         }

@@ -254,6 +254,7 @@ namespace OfficeConnectUI.MSOffice
                             UpdaterDelegate lobjUpdaterDelegate = (UpdaterDelegate)delegate ()
                             {
                                 AddDocument(pobjPPTDoc, mblnIsServerDocument, false, pobjPPTDoc.Path, lobjProperties);
+                                mblnIsServerDocument = false;
                                 // This indexer lookup relies on AddDocument having just added the
                                 // key. AddDocument skips keys that are already present, so an
                                 // existing entry is reused.
@@ -465,7 +466,7 @@ namespace OfficeConnectUI.MSOffice
                                     // The lock is released only when the checked-out user's id
                                     // equals the site's user id. This means a lock held by another
                                     // user is never released from here.
-                                    if (loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
+                                    if (loDocument.mobjProperties.CheckedOutUser != null && loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
                                     {
                                         loDocument.UnLockDocument(false);
                                     }
@@ -487,7 +488,7 @@ namespace OfficeConnectUI.MSOffice
                                             lobjDocument.mobjTimer.Abort();
                                         }
                                     }
-                                    if (loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
+                                    if (loDocument.mobjProperties.CheckedOutUser != null && loDocument.mobjProperties.CheckedOutUser.id.ToString() == loDocument.mobjProperties.objSite.ID)
                                     {
                                         loDocument.UnLockDocument(false);
                                     }
@@ -651,7 +652,11 @@ namespace OfficeConnectUI.MSOffice
                     mobjBackgroundWorker = new BackgroundWorker();
                     mblnIsSaveClick = false;
                     CurrentDocument.mblnIsSaveingDocument = true;
-                    CurrentDocument.Save(lobjSaveAs.mstrFolderID, lobjSaveAs.mstrFileName, lobjSaveAs.mobjSite, ref mobjBackgroundWorker);
+                    bool blnResult = CurrentDocument.Save(lobjSaveAs.mstrFolderID, lobjSaveAs.mstrFileName, lobjSaveAs.mobjSite, ref mobjBackgroundWorker);
+                    if (blnResult == false)
+                    {
+                        pobjPresentation.Saved = MsoTriState.msoFalse;
+                    }
                 }
                 else
                 {
@@ -796,7 +801,7 @@ namespace OfficeConnectUI.MSOffice
                         }
                         if (this.loDocument.mobjProperties != null)
                         {
-                            if (this.loDocument.mobjProperties.CheckedOutUser.id.ToString() == this.loDocument.mobjProperties.objSite.ID)
+                            if (this.loDocument.mobjProperties.CheckedOutUser != null && this.loDocument.mobjProperties.CheckedOutUser.id.ToString() == this.loDocument.mobjProperties.objSite.ID)
                             {
                                 this.loDocument.UnLockDocument(false);
                             }
@@ -1251,6 +1256,7 @@ namespace OfficeConnectUI.MSOffice
                 {
                     InitializeRibbonTab("FenroDor", true);
                 }
+                mblnIsServerDocument = false;
                 if (CurrentRibbon != null)
                 {
                     this.CurrentRibbon.Invalidate();
@@ -1406,6 +1412,7 @@ namespace OfficeConnectUI.MSOffice
                 // This is cleared only after Open returns, so the PresentationOpen handler sees
                 // true and skips its own recent-list and sync detection for this file.
                 mblnIsOpenCalled = false;
+                mblnIsServerDocument = false;
                 bool lblnIsOnlineDocument;
                 if (pobjProperties.repositoryID == RepositoryType.FenroDor)
                 {
