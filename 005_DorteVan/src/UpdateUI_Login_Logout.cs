@@ -1121,10 +1121,10 @@ namespace DorteVan
             if (string.IsNullOrEmpty(Constants.CURRENT_DOMAIN_PLAN) || !DocUserConfig.document.IsDocumentModuleEnabled.HasValue)
             {
 
-                bool IsDocModuleEnabled = false;
+                bool isAdDomain = false;
                 string domain_email_id = string.Empty;
-                bool enterpriseAccountType = false;
-                bool ISPremiumAccount = false;
+                bool isInviteSetting = false;
+                bool employeeInvitationFlag = false;
                 string usersDomainURLS = string.Empty;
                 string domain_plan = string.Empty;
 
@@ -1149,7 +1149,7 @@ namespace DorteVan
                 // The values declared above are defaults that are overwritten by the out
                 // parameters. The URL falls back from the site URL to Constants.CURRENT_URL only
                 // when no site is loaded.
-                mainFrame.getDomainInformation(url, out IsDocModuleEnabled, out enterpriseAccountType, out ISPremiumAccount, 
+                mainFrame.getDomainInformation(url, out isAdDomain, out isInviteSetting, out employeeInvitationFlag, 
                     out employeeModeratorFlag, out usersDomainURLS, out domain_email_id, out domain_plan, 
                     out domainenable_sync, out domain_email_name, out userType, out has_default_photo, 
                     out domain_enable_messages, out domain_enable_poll,
@@ -1162,7 +1162,7 @@ namespace DorteVan
                 // while the user, session and push fields are kept from the stored document. The
                 // account document is then reread so that CurrentSite reflects what was actually
                 // saved.
-                objAccConfig.Add("FenroDor", accdoc.pstrURL, accdoc.pstrUserID, accdoc.pstrPassword, accdoc.pstrDomain, accdoc.pstrAuthenticationKey, 0, true, IsDocModuleEnabled, enterpriseAccountType, ISPremiumAccount, employeeModeratorFlag, accdoc.pstrCookies, true, accdoc.puserPhoto, accdoc.pUserName, accdoc.pUserPrimaryID, accdoc.pSessionID, accdoc.ppushURL, accdoc.EmailID, accdoc.userType, accdoc.domain_email_name, domain_plan, domainenable_sync, accdoc.has_default_photo, accdoc.userenable_sync, accdoc.psecondaryPushUrl, accdoc.lastSuccessPushURL, accdoc.ISPremiumAccount, accdoc.pstrUsersDomainURLS, accdoc.domain_setting_delete_chat, accdoc.domain_setting_delete_team, domain_enable_messages, domain_enable_poll, domain_enable_question, enable_status_update, profile_label_singular, profile_label_plural, accdoc.msg_settings, huddle_enabled, storage_location, box_config);
+                objAccConfig.Add("FenroDor", accdoc.pstrURL, accdoc.pstrUserID, accdoc.pstrPassword, accdoc.pstrDomain, accdoc.pstrAuthenticationKey, 0, true, isAdDomain, isInviteSetting, employeeInvitationFlag, employeeModeratorFlag, accdoc.pstrCookies, true, accdoc.puserPhoto, accdoc.pUserName, accdoc.pUserPrimaryID, accdoc.pSessionID, accdoc.ppushURL, accdoc.EmailID, accdoc.userType, accdoc.domain_email_name, domain_plan, domainenable_sync, accdoc.has_default_photo, accdoc.userenable_sync, accdoc.psecondaryPushUrl, accdoc.lastSuccessPushURL, accdoc.ISPremiumAccount, accdoc.pstrUsersDomainURLS, accdoc.domain_setting_delete_chat, accdoc.domain_setting_delete_team, domain_enable_messages, domain_enable_poll, domain_enable_question, enable_status_update, profile_label_singular, profile_label_plural, accdoc.msg_settings, huddle_enabled, storage_location, box_config);
                 accdoc = objAccConfig.GetDocumentDetails();
                 mainFrame.CurrentSite = mainFrame.GetSite(accdoc);
                 // The logged-in user ID is taken from the rebuilt site, so the profile placeholder
