@@ -860,7 +860,7 @@ namespace DorteVan
                         // Closing the add member gid if that is already open.
                         addColleaguecloseGrid_MouseLeftButtonDown(null, null);
 
-                        // TD #44648: Updating the members list only if the conversation is not muted,
+                        // Updating the members list only if the conversation is not muted,
                         //  otherwise the user can show members window that will allow user to see the latest members list.
                         if (!conversation.mute)
                         {

@@ -826,7 +826,7 @@ namespace DorteVan
                         {
                             try
                             {
-                                //Bug 957754 : Calling recover application so that all the requested updates are notified.
+                                //Calling recover application so that all the requested updates are notified.
                                 //Even though the requested data might not be notified due to offline. on connectivity those
                                 //requests wont be initiated, resulting in not getting any notifications.
                                 Hyperlink_Click(null, null);

@@ -42,7 +42,7 @@ namespace DorteVan
         /// Runs when the collapse animation ends: the people list is hidden and the arrows show the
         /// team list as open.
         /// </summary>
-        private void myStoryboard_Completed(object sender, EventArgs e)//added to show team list expanded for request#279994
+        private void myStoryboard_Completed(object sender, EventArgs e)//added to show team list expanded
         {
             try
             {

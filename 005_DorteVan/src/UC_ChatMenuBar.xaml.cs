@@ -97,7 +97,7 @@ namespace DorteVan
         /// <summary>
         /// The sort type saved here is the current one (chatSortType), so the next start keeps it.
         /// </summary>
-        private void mnuOffline_Click(object sender, RoutedEventArgs e)//for request 287346
+        private void mnuOffline_Click(object sender, RoutedEventArgs e)
         {
             /* Get current value of the option  0-Name,2-Level,1-Presence */
             int SortType = MainFrameControl.chatSortType;
@@ -112,7 +112,7 @@ namespace DorteVan
         /// <summary>
         /// Sort by Name
         /// </summary>
-        private void mnuName_Click(object sender, RoutedEventArgs e)//for request 287346
+        private void mnuName_Click(object sender, RoutedEventArgs e)
         {
             /* Get current value of the option  0-Name,2-Level,1-Presence */
             int SortType = 0;
@@ -139,7 +139,7 @@ namespace DorteVan
         /// <summary>
         /// Sort by online tab
         /// </summary>
-        private void mnuOnlinePresence_Click(object sender, RoutedEventArgs e)//for request 287346
+        private void mnuOnlinePresence_Click(object sender, RoutedEventArgs e)
         {
             /* Get current value of the option  0-Name,2-Level,1-Presence */
             int SortType = 1;
@@ -165,7 +165,7 @@ namespace DorteVan
         /// <summary>
         /// Sort order will change asc/desc
         /// </summary>
-        private void TextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)//for request 287346
+        private void TextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace DorteVan
         /// <summary>
         /// Same radio-style handling as the Name item, for level. The SortType saved here is 2.
         /// </summary>
-        private void mnuLevelBadge_Click(object sender, RoutedEventArgs e)//added for request #236455
+        private void mnuLevelBadge_Click(object sender, RoutedEventArgs e)
         {
             /* Get current value of the option  0-Name,2-Level,1-Presence */
             int SortType = 2;
