@@ -77,7 +77,7 @@ namespace DorteVan
             string testKeypath = string.Empty;
 
 
-            if (RegistryReader.RegOpenKeyEx(RegistryReader.HKEY_LOCAL_MACHINE, @"Software\Classes\Outlook.Application\CLSID", (int)0, KEY_READ | KEY_WOW64_64KEY, out hktestKey) != 0) return string.Empty;
+            if (RegistryReader.RegOpenKeyEx(RegistryReader.HKEY_LOCAL_MACHINE, @"Software\Classes\Outlook.Application\CLSID", 0, KEY_READ | KEY_WOW64_64KEY, out hktestKey) != 0) return string.Empty;
 
 
             try
@@ -90,7 +90,7 @@ namespace DorteVan
 
                 string registryPath = @"Software\Classes\CLSID\" + workingKeyPath + @"\LocalServer32";
 
-                if (RegistryReader.RegOpenKeyEx(RegistryReader.HKEY_LOCAL_MACHINE, registryPath, (int)0, KEY_READ | KEY_WOW64_64KEY, out hktestKey) != 0) return string.Empty;
+                if (RegistryReader.RegOpenKeyEx(RegistryReader.HKEY_LOCAL_MACHINE, registryPath, 0, KEY_READ | KEY_WOW64_64KEY, out hktestKey) != 0) return string.Empty;
 
                 testKeypath = RegistryReader.RegQueryValue(hktestKey, @"").ToString();
                 RegistryReader.RegCloseKey(hktestKey);

@@ -549,11 +549,11 @@ namespace DorteVan
                                                                     {
                                                                         try
                                                                         {
-                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(Convert.ToString(oGoogleEmailTable.Rows[j]["title_text"].ToString())));
+                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(oGoogleEmailTable.Rows[j]["title_text"].ToString()));
                                                                         }
                                                                         catch (Exception)
                                                                         {
-                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(Convert.ToString(oGoogleEmailTable.Rows[j]["title_text"].ToString()));
+                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(oGoogleEmailTable.Rows[j]["title_text"].ToString());
                                                                         }
                                                                     }
                                                                     else
@@ -576,11 +576,11 @@ namespace DorteVan
                                                                     {
                                                                         try
                                                                         {
-                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(Convert.ToString(oGoogleEmailTable.Rows[j]["title_text"].ToString())));
+                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(Uri.UnescapeDataString(oGoogleEmailTable.Rows[j]["title_text"].ToString()));
                                                                         }
                                                                         catch (Exception)
                                                                         {
-                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(Convert.ToString(oGoogleEmailTable.Rows[j]["title_text"].ToString()));
+                                                                            loDataRow["chatScreenname"] = Helper.GetSpecialCharactersFromString(oGoogleEmailTable.Rows[j]["title_text"].ToString());
                                                                         }
                                                                     }
                                                                     else

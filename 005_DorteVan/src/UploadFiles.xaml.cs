@@ -139,7 +139,7 @@ namespace DorteVan
             {
                 mobjTimerClose = new DispatcherTimer();
                 mobjTimerClose.Tick += new EventHandler(mobjTimerClose_Tick);
-                mobjTimerClose.Interval = TimeSpan.FromSeconds(Convert.ToDouble(60));
+                mobjTimerClose.Interval = TimeSpan.FromSeconds(60);
                 mobjTimerClose.Start();
             }
             catch (Exception exc)
