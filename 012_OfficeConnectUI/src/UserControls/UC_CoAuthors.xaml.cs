@@ -47,7 +47,7 @@ namespace OfficeConnectUI.UserControls
         }
         private void UserControl_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            //* Issue 1294, if user is not owner of the document and he cannot remove the co-author then he will not see 'x' sign that allows to remove user
+            // If user is not owner of the document and he cannot remove the co-author then he will not see 'x' sign that allows to remove user
             if (Convert.ToString(lblCanRemove.Content).ToLower() == "true" &&
                 UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.UserName != Convert.ToString(lblName.ToolTip))
             {
@@ -101,7 +101,7 @@ namespace OfficeConnectUI.UserControls
             string strResult = string.Empty;
             try
             {
-                // Issue# 1294, this 'currently editing...' will not appear on owner's comp. of the document because 
+                // This 'currently editing...' will not appear on owner's comp. of the document because 
                 // when doc is opened by owner, His id do not participate in getcoauthor call. , Owner's id is not in any of the element of getcoauthors's XML  
                 if (lblStatus.Visibility != Visibility.Visible) 
                 {

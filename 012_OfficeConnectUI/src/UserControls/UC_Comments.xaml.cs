@@ -465,7 +465,7 @@ namespace OfficeConnectUI.UserControls
                 try
                 {
                     int count = 0;
-                    //issue # 1291, validation will be done only when 
+                    //validation will be done only when 
                     //txtusercomment has some value
                     if (txtUserComment.Text != String.Empty)
                     {

@@ -180,7 +180,7 @@ namespace OfficeConnectUI.UserControls
                             if (OfficeDoc.mblnIsServerDocument == true)
                             {
                                 lstrFileName = txtFileName.Text.Trim();
-                                #region Fixed - Bug#34764 - Office App (Mac): Save the File into sub folder , is not functional
+                                #region Fixed - Office App (Mac): Save the File into sub folder , is not functional
                                 if (lstrFileName.Contains("'"))
                                 {
                                     // The doubled quotes are only for the Select filter; the name
@@ -259,7 +259,7 @@ namespace OfficeConnectUI.UserControls
                             else
                             {
                                 lstrFileName = txtFileName.Text.Trim();
-                                #region Fixed - Bug#34764 - Office App (Mac): Save the File into sub folder , is not functional
+                                #region Fixed - Office App (Mac): Save the File into sub folder , is not functional
                                 if (lstrFileName.Contains("'"))
                                 {
                                     lstrFileName = lstrFileName.Replace("'", "''");
@@ -279,7 +279,7 @@ namespace OfficeConnectUI.UserControls
                                     }
                                 }
                                 lstrFileName = txtFileName.Text.Trim();
-                                #region Fixed - Bug#34764 - Office App (Mac): Save the File into sub folder , is not functional
+                                #region Fixed - Office App (Mac): Save the File into sub folder , is not functional
                                 if (lstrFileName.Contains("'"))
                                 {
                                     lstrFileName = lstrFileName.Replace("'", "''");
