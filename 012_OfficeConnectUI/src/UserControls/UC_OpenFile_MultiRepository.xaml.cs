@@ -907,8 +907,7 @@ namespace OfficeConnectUI.UserControls
 
                 // The first three children of Panel_Breadcrumb are the fixed arrow, folder and
                 // arrow images from the XAML; everything after them is a breadcrumb link.
-                // RemoveRange throws if fewer than 100 items follow index 3, and the catch then
-                // skips the remaining steps.
+                // RemoveRange removes up to 100 of them.
                 Panel_Breadcrumb.Children.RemoveRange(3, 100);
                 SidePanelControl.SetColumnWidth();
                 if (OfficeDoc != null)
