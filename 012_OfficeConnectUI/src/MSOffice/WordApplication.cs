@@ -1179,16 +1179,15 @@ namespace OfficeConnectUI.MSOffice
                                 {
                                     if (mobjWordApplication != null)
                                     {
-                                        // Despite its name, loTrue holds false. It sets ReadOnly
-                                        // and AddToRecentFiles to false, the same positions as in
-                                        // Open. Visible is set to true.
-                                        object loMiss1 = System.Reflection.Missing.Value; object loTrue = false;
+                                        // loFalse sets ReadOnly and AddToRecentFiles to false, the
+                                        // same positions as in Open. Visible is set to true.
+                                        object loMissing = System.Reflection.Missing.Value; object loFalse = false;
                                         object loVisible = true;
                                         object lobjFile = file.LocalFileURL;
-                                        Microsoft.Office.Interop.Word.Document loDoc = mobjWordApplication.Documents.Open(ref lobjFile, ref loMiss1, ref loTrue, ref loTrue,
-                                               ref loMiss1, ref loMiss1, ref loMiss1, ref loMiss1, ref loMiss1,
-                                               ref loMiss1, ref loMiss1, ref loVisible, ref loMiss1, ref loMiss1,
-                                               ref loMiss1, ref loMiss1);
+                                        Microsoft.Office.Interop.Word.Document loDoc = mobjWordApplication.Documents.Open(ref lobjFile, ref loMissing, ref loFalse, ref loFalse,
+                                               ref loMissing, ref loMissing, ref loMissing, ref loMissing, ref loMissing,
+                                               ref loMissing, ref loMissing, ref loVisible, ref loMissing, ref loMissing,
+                                               ref loMissing, ref loMissing);
                                             loDoc.Application.Activate();
                                         pobjWordDoc.Close();
 
