@@ -84,12 +84,11 @@ namespace OfficeConnectUI
                         imgdoc.Source = Helper.GetBitmapImage(dtfile.Rows[iLoop]["preview_url"].ToString(), UriKind.RelativeOrAbsolute); 
 
                         lblsize.Content = FileSizeToWords(Convert.ToInt64(dtfile.Rows[iLoop]["size"]));
-                        // Despite the names, objUDT holds created_at and objCDT holds updated_at;
-                        // both lines show uploader_name.
-                        DateTime objUDT = GetDateTime(Convert.ToInt64(dtfile.Rows[iLoop]["created_at"].ToString()));
-                        DateTime objCDT = GetDateTime(Convert.ToInt64(dtfile.Rows[iLoop]["updated_at"].ToString()));
-                        lblcreated.Content = "Created: " + objUDT.ToString("dd MMM yyyy") + ", " + dtfile.Rows[iLoop]["uploader_name"].ToString();
-                        lblmodified.Content = "Modified: " + objCDT.ToString("dd MMM yyyy") + ", " + dtfile.Rows[iLoop]["uploader_name"].ToString();
+                        // Both lines show uploader_name.
+                        DateTime objCreatedDT = GetDateTime(Convert.ToInt64(dtfile.Rows[iLoop]["created_at"].ToString()));
+                        DateTime objUpdatedDT = GetDateTime(Convert.ToInt64(dtfile.Rows[iLoop]["updated_at"].ToString()));
+                        lblcreated.Content = "Created: " + objCreatedDT.ToString("dd MMM yyyy") + ", " + dtfile.Rows[iLoop]["uploader_name"].ToString();
+                        lblmodified.Content = "Modified: " + objUpdatedDT.ToString("dd MMM yyyy") + ", " + dtfile.Rows[iLoop]["uploader_name"].ToString();
 
                         if (dscntrl.Tables["versions"] != null)
                         {

@@ -593,16 +593,15 @@ namespace OfficeConnectUI
 
                 int intBytesRead = 0;
 
-                // Despite its name, this is the read buffer. Its length comes from the upload
-                // packet size constant.
-                byte[] bufferSize = new byte[Constants.UPLOAD_PACKET_SIZE];
+                // The read buffer's length comes from the upload packet size constant.
+                byte[] buffer = new byte[Constants.UPLOAD_PACKET_SIZE];
 
                 // Progress is measured against the whole body length, including boundaries, not
                 // just the file. For this reason it can never reach 100% from file bytes alone.
                 lngTotalFileSize = lobjRequest.ContentLength;
                 larrRecord[0] = lngTotalFileSize;
 
-                while ((intBytesRead = lobjFileStream.Read(bufferSize, 0, bufferSize.Length)) != 0)
+                while ((intBytesRead = lobjFileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
                     if (pobjBackgroundWorker.CancellationPending == false)
                     {
@@ -613,7 +612,7 @@ namespace OfficeConnectUI
                         if (blnConnected == false)
                             break;
                         lngTempProgressBytes += intBytesRead;
-                        lobjStream.Write(bufferSize, 0, intBytesRead);
+                        lobjStream.Write(buffer, 0, intBytesRead);
 
                         lobjStream.Flush();
 
