@@ -157,7 +157,7 @@ namespace OfficeConnectUI.UserControls
             SiteOffice lobjSites = new SiteOffice();
             DateTime ldtstrt = new DateTime();
             DateTime ldtstop = new DateTime();
-            DataSet lArdsct = null;
+            DataSet ldsCoAuthors = null;
             FenroDorSites lobjFenroDorites = new FenroDorSites();
             try
             {
@@ -168,14 +168,14 @@ namespace OfficeConnectUI.UserControls
                     Helper.WriteToLogFile("Start Coauthor List  : " + ldtstrt.ToString(), LoggingLevel.Debug);
                     // This runs on a thread-pool thread started by BeginInvoke on the delegate. It
                     // makes the network call and must not touch controls.
-                    lArdsct = lobjConnector.CoAuthorList(OfficeDoc.mobjProperties.objSite.URL, OfficeDoc.mobjProperties.ID, OfficeDoc.mobjProperties.objSite.Cookies);	// set the coauthor list
+                    ldsCoAuthors = lobjConnector.CoAuthorList(OfficeDoc.mobjProperties.objSite.URL, OfficeDoc.mobjProperties.ID, OfficeDoc.mobjProperties.objSite.Cookies);	// set the coauthor list
                     ldtstop = System.DateTime.Now;
                     Helper.WriteToLogFile("After CoauthorList response Difference : " + (ldtstop - ldtstrt).ToString(), LoggingLevel.Debug);
                     Helper.WriteToLogFile("=========== After response CoAuthorList ==========", LoggingLevel.Debug);
                     // Both tables are taken from the response by name. If either table is absent
                     // it is null, and AddCoauthorInListView then does nothing.
-                    ldtms_response = lArdsct.Tables["ms_response"];
-                    ldtCoAuthor = lArdsct.Tables["users"];
+                    ldtms_response = ldsCoAuthors.Tables["ms_response"];
+                    ldtCoAuthor = ldsCoAuthors.Tables["users"];
                     DataView objView;
                     if (ldtCoAuthor != null)
                     {
@@ -720,11 +720,11 @@ namespace OfficeConnectUI.UserControls
             {
                 UC_CoAuthors lUserControlCoauthor = null;
                 if (ldtCoAuthor == null) { return; }
-                for (int intLoada = 0; intLoada < pdtCoauthorData.Rows.Count; intLoada++)
+                for (int intRow = 0; intRow < pdtCoauthorData.Rows.Count; intRow++)
                 {
-                    string lstrUserID = ldtCoAuthor.Rows[intLoada]["id"].ToString().ToUpper();
-                    string lstrUserType = ldtCoAuthor.Rows[intLoada]["role"].ToString().ToUpper();
-                    string lstrphotoPath = ldtCoAuthor.Rows[intLoada]["photo"].ToString().ToUpper();
+                    string lstrUserID = ldtCoAuthor.Rows[intRow]["id"].ToString().ToUpper();
+                    string lstrUserType = ldtCoAuthor.Rows[intRow]["role"].ToString().ToUpper();
+                    string lstrphotoPath = ldtCoAuthor.Rows[intRow]["photo"].ToString().ToUpper();
                     string lstrLVUserID = string.Empty;
                     string lstrLVUserType = string.Empty;
                     string lstrUrl = string.Empty;
@@ -739,11 +739,11 @@ namespace OfficeConnectUI.UserControls
                         {
                             if (lstrUserType != lstrLVUserType)
                             {
-                                lUserControlCoauthor.lblType.Content = ldtCoAuthor.Rows[intLoada]["role"].ToString();
+                                lUserControlCoauthor.lblType.Content = ldtCoAuthor.Rows[intRow]["role"].ToString();
                             }
                             if (lstrphotoPath != lstrOldPhotoPath)
                             {
-                                SetImage(ldtCoAuthor.Rows[intLoada]["photo"].ToString(), lUserControlCoauthor);
+                                SetImage(ldtCoAuthor.Rows[intRow]["photo"].ToString(), lUserControlCoauthor);
                             }
                             break;
                         }
