@@ -792,8 +792,8 @@ namespace BrisaTix
         {
             System.Windows.Forms.OpenFileDialog Openfiledialog = new System.Windows.Forms.OpenFileDialog();
             Openfiledialog.Multiselect = true;
-            string aa = Openfiledialog.ShowDialog().ToString();
-            if (aa.Equals("OK"))
+            string dialogResult = Openfiledialog.ShowDialog().ToString();
+            if (dialogResult.Equals("OK"))
             {
                 LastUploadCount = Uploadfileordirpaths.Count;
                 // New files go to the destination of the last queued entry, so the queue must not
@@ -810,11 +810,11 @@ namespace BrisaTix
             txtStatus.ToolTip = txtStatus.Text;
             foreach (string item in filenames)
             {
-                UploadFilesorFolderList Abc = new UploadFilesorFolderList();
-                Abc.Uploadsrcfilepath = item;
-                Abc.DestiFoldername = Destifoldername;
-                Abc.DestifolderId = destifolderID;
-                Uploadfileordirpaths.Add(Abc);
+                UploadFilesorFolderList uploadEntry = new UploadFilesorFolderList();
+                uploadEntry.Uploadsrcfilepath = item;
+                uploadEntry.DestiFoldername = Destifoldername;
+                uploadEntry.DestifolderId = destifolderID;
+                Uploadfileordirpaths.Add(uploadEntry);
             }
 
             AddorResetStatusBar(LastUploadCount);
