@@ -690,7 +690,7 @@ namespace OfficeConnectUI.MSOffice
                                                                                         if( lobjApplication.WordApplicationObject.ActiveDocument.Path == string.Empty)
                                                                                         { 
                                                                                         loDialog = lobjApplication.WordApplicationObject.Dialogs[Office_App_Word.WdWordDialog.wdDialogFileSaveAs];
-                                                                                        object loObj = (object)System.Reflection.Missing.Value;
+                                                                                        object loObj = System.Reflection.Missing.Value;
                                                                                         loDialog.Show(ref loObj);
                                                                                     }
                                                                                         else
