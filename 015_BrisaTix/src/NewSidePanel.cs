@@ -327,7 +327,7 @@ namespace BrisaTix
             // entry, nothing is fetched, both JSON strings stay empty and null is returned.
             if (!NewSidePanel.mSiteDictionary.ContainsKey("FenroDor"))
             {
-                NewSidePanel.mSiteDictionary.Add(Convert.ToString("FenroDor"), new Dictionary<string, string>());
+                NewSidePanel.mSiteDictionary.Add("FenroDor", new Dictionary<string, string>());
             }
 
             // An empty path is the root. Its listing is carried in lstrFolderJSON and parsed as

@@ -131,8 +131,8 @@ namespace BrisaTix
 
                 // The path is split at its middle, so the ellipsis lands there. For a length of 7,
                 // the left half gets 3 characters and the right half gets 4.
-                var split1 = txt.Substring(0, Convert.ToInt32(txt.Length / 2));
-                txt = txt.Substring(Convert.ToInt32((txt.Length / 2)), txt.Length - Convert.ToInt32((txt.Length / 2)));
+                var split1 = txt.Substring(0, txt.Length / 2);
+                txt = txt.Substring(txt.Length / 2, txt.Length - txt.Length / 2);
                 trimmed = split1;
                 do
                 {
