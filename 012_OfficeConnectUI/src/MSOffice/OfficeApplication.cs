@@ -162,70 +162,70 @@ namespace OfficeConnectUI.MSOffice
 		/// </summary>
 		public static void SetProgressBarStatus(string pstrUploadOrDownload, ProgressBarWindow pobjProgressBarWindow, int pintProgressPercentage, long[] plngarrProgressdata)
 		{
-			double num2 = 0.0;
-			string text = string.Empty;
-			pobjProgressBarWindow.ProgressBar.Value = (double)pintProgressPercentage;
-			string str;
-			double num3;
+			double totalRemainder = 0.0;
+			string totalFraction = string.Empty;
+			pobjProgressBarWindow.ProgressBar.Value = pintProgressPercentage;
+			string doneUnit;
+			double doneSize;
 			// The array must hold at least two items. Integer division truncates, so 2,047 bytes
 			// shows as 1 KB.
 			if (plngarrProgressdata[1] < 1024L)
 			{
-				str = " Bytes of ";
-				num3 = (double)plngarrProgressdata[1];
+				doneUnit = " Bytes of ";
+				doneSize = plngarrProgressdata[1];
 			}
 			else if (plngarrProgressdata[1] >= 1024L && plngarrProgressdata[1] < 1048576L)
 			{
-				str = " KB of ";
-				num3 = (double)(plngarrProgressdata[1] / 1024L);
+				doneUnit = " KB of ";
+				doneSize = plngarrProgressdata[1] / 1024L;
 			}
 			else if (plngarrProgressdata[1] >= 1048576L && plngarrProgressdata[1] < 1073741824L)
 			{
-				str = " MB of ";
-				num3 = (double)(plngarrProgressdata[1] / 1048576L);
+				doneUnit = " MB of ";
+				doneSize = plngarrProgressdata[1] / 1048576L;
 			}
 			else
 			{
-				str = " GB of ";
-				num3 = (double)(plngarrProgressdata[1] / 1073741824L);
+				doneUnit = " GB of ";
+				doneSize = plngarrProgressdata[1] / 1073741824L;
 			}
-			string str2;
-			double num4;
+			string totalUnit;
+			double totalSize;
 			if (plngarrProgressdata[0] < 1024L)
 			{
-				str2 = " Bytes";
-				num4 = (double)plngarrProgressdata[0];
+				totalUnit = " Bytes";
+				totalSize = plngarrProgressdata[0];
 			}
 			else if (plngarrProgressdata[0] >= 1024L && plngarrProgressdata[0] < 1048576L)
 			{
-				str2 = " KB";
-				num4 = (double)(plngarrProgressdata[0] / 1024L);
-				num2 = (double)(plngarrProgressdata[0] % 1024L);
+				totalUnit = " KB";
+				totalSize = plngarrProgressdata[0] / 1024L;
+				totalRemainder = plngarrProgressdata[0] % 1024L;
 			}
 			else if (plngarrProgressdata[0] >= 1048576L && plngarrProgressdata[0] < 1073741824L)
 			{
-				str2 = " MB";
-				num4 = (double)(plngarrProgressdata[0] / 1048576L);
-				num2 = (double)(plngarrProgressdata[0] % 1048576L);
+				totalUnit = " MB";
+				totalSize = plngarrProgressdata[0] / 1048576L;
+				totalRemainder = plngarrProgressdata[0] % 1048576L;
 			}
 			else
 			{
-				str2 = " GB";
-				num4 = (double)(plngarrProgressdata[0] / 1073741824L);
-				num2 = (double)(plngarrProgressdata[0] % 1073741824L);
+				totalUnit = " GB";
+				totalSize = plngarrProgressdata[0] / 1073741824L;
+				totalRemainder = plngarrProgressdata[0] % 1073741824L;
 			}
 			// The fraction is the first two digits of the leftover byte count, not a true decimal.
 			// For 1,572,864 bytes that gives 1 MB with a remainder of 524,288, so it shows "1.52
 			// MB" rather than "1.50 MB".
-			if (num2.ToString().Length >= 2)
+			if (totalRemainder.ToString().Length >= 2)
 			{
-				text = num2.ToString().Substring(0, 2);
+				totalFraction = totalRemainder.ToString().Substring(0, 2);
 			}
 			else
 			{
-				text = num2.ToString();
+				totalFraction = totalRemainder.ToString();
 			}
-			if (num4 > 0.0)
+			if (totalSize > 0.0)
 			{
 				if (pobjProgressBarWindow.prgBarStatus1.Visibility == Visibility.Visible)
 				{
@@ -241,12 +241,12 @@ namespace OfficeConnectUI.MSOffice
 				pobjProgressBarWindow.ProgressStatus.Text = string.Format("{0} {1}.{2} {3}{4}.{5}{6}", new object[]
 				{
 					pstrUploadOrDownload,
-					num3,
+					doneSize,
 					0,
-					str,
-					num4,
-					text,
-					str2
+					doneUnit,
+					totalSize,
+					totalFraction,
+					totalUnit
 				});
 				return;
 			}
@@ -263,9 +263,9 @@ namespace OfficeConnectUI.MSOffice
 			pobjProgressBarWindow.ProgressStatus.Text = string.Format("{0} {1}.{2} {3}", new object[]
 			{
 				pstrUploadOrDownload,
-				num3,
+				doneSize,
 				0,
-				str.Substring(0, str.Length - 3)
+				doneUnit.Substring(0, doneUnit.Length - 3)
 			});
 		}
 		public static bool GetRibbonState(string pstrRibbonName)
@@ -471,41 +471,40 @@ namespace OfficeConnectUI.MSOffice
 		}
 		public bool GetRepositoryDetails(SiteOffice site, string fullPath, out string pathUrl, out string fileName, out string repositoyryID)
 		{
-			string text = string.Empty;
+			string response = string.Empty;
 			pathUrl = string.Empty;
 			fileName = string.Empty;
 			repositoyryID = string.Empty;
-			string text2 = string.Empty;
-			string text3 = string.Empty;
+			string sessionCookie = string.Empty;
+			string attachmentRefID = string.Empty;
 			// Both parameters must be present, or the method returns false without a request.
 			if (fullPath.Contains("_felix_session_id=") && fullPath.Contains("attachmentRefId="))
 			{
-				string text4 = fullPath;
 				// 16 is the length of "attachmentRefId=". Each value is cut at the next '&'.
-				int startIndex = text4.IndexOf("attachmentRefId=") + 16;
-				text3 = text4.Substring(startIndex, text4.Length - startIndex);
-				if (text3.Contains("&"))
+				int startIndex = fullPath.IndexOf("attachmentRefId=") + 16;
+				attachmentRefID = fullPath.Substring(startIndex, fullPath.Length - startIndex);
+				if (attachmentRefID.Contains("&"))
 				{
-					text3 = text3.Substring(0, text3.IndexOf('&'));
+					attachmentRefID = attachmentRefID.Substring(0, attachmentRefID.IndexOf('&'));
 				}
 				// 18 is the length of "_felix_session_id=".
-				startIndex = text4.IndexOf("_felix_session_id=") + 18;
-				text2 = text4.Substring(startIndex, text4.Length - startIndex);
-				if (text2.Contains("&"))
+				startIndex = fullPath.IndexOf("_felix_session_id=") + 18;
+				sessionCookie = fullPath.Substring(startIndex, fullPath.Length - startIndex);
+				if (sessionCookie.Contains("&"))
 				{
-					text2 = text2.Substring(0, text2.IndexOf('&'));
+					sessionCookie = sessionCookie.Substring(0, sessionCookie.IndexOf('&'));
 				}
 			}
 			else
 			{
 				return false;
 			}
-			text2 = "_felix_session_id=" + text2;
-			SoldaFenWrapper soldaFenWrapper = new SoldaFenWrapper(false, site.URL, site.URL + "/api/files/references/" + text3 + ".json?" + text2);
-			text = soldaFenWrapper.GetResponse("GET", string.Empty, ref text2, false);
-			if (text != string.Empty)
+			sessionCookie = "_felix_session_id=" + sessionCookie;
+			SoldaFenWrapper soldaFenWrapper = new SoldaFenWrapper(false, site.URL, site.URL + "/api/files/references/" + attachmentRefID + ".json?" + sessionCookie);
+			response = soldaFenWrapper.GetResponse("GET", string.Empty, ref sessionCookie, false);
+			if (response != string.Empty)
 			{
-				DataTable dataTable = Connector.GetDataFromJSON(text, "ms_response");
+				DataTable dataTable = Connector.GetDataFromJSON(response, "ms_response");
 				// All three columns and at least one row are needed. Otherwise every out value
 				// stays empty and the method returns false.
 				if (dataTable != null && dataTable.Columns.Contains("filename") && dataTable.Columns.Contains("parent_url") && dataTable.Columns.Contains("repository_id") && dataTable.Rows.Count > 0)
