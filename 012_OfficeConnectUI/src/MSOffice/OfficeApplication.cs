@@ -274,27 +274,24 @@ namespace OfficeConnectUI.MSOffice
 			IAccessible accessibleObjectFromHandle = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle(Process.GetCurrentProcess().MainWindowHandle);
 			IAccessible accessibleObjectByNameAndRole = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectFromHandle, new Regex("Ribbon"), "property page", false);
 			IAccessible[] accessibleChildren = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectByNameAndRole, new Regex("Ribbon Tabs"), "page tab list", true));
-			IAccessible[] array = accessibleChildren;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < accessibleChildren.Length; i++)
 			{
-				IAccessible accessible = array[i];
+				IAccessible accessible = accessibleChildren[i];
 				if (accessible.accChildCount > 0)
 				{
 					IAccessible[] accessibleChildren2 = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(accessible);
-					IAccessible[] array2 = accessibleChildren2;
-					for (int j = 0; j < array2.Length; j++)
+					for (int j = 0; j < accessibleChildren2.Length; j++)
 					{
-						IAccessible accessible2 = array2[j];
+						IAccessible accessible2 = accessibleChildren2[j];
 						// Each tab group is searched until its first element with this name. The
 						// result is true if any child of such an element lacks the "invisible"
 						// state. It is never reset to false once set.
 						if (accessible2[0] == pstrRibbonName)
 						{
 							IAccessible[] accessibleChildren3 = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(accessible2);
-							IAccessible[] array3 = accessibleChildren3;
-							for (int k = 0; k < array3.Length; k++)
+							for (int k = 0; k < accessibleChildren3.Length; k++)
 							{
-								IAccessible accessible3 = array3[k];
+								IAccessible accessible3 = accessibleChildren3[k];
 								string stateText = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)accessible3.get_accState(0));
 								if (!stateText.Contains("invisible"))
 								{
@@ -317,17 +314,15 @@ namespace OfficeConnectUI.MSOffice
 				IAccessible accessibleObjectFromHandle = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle(Process.GetCurrentProcess().MainWindowHandle);
 				IAccessible accessibleObjectByNameAndRole = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectFromHandle, new Regex("Ribbon"), "property page", false);
 				IAccessible[] accessibleChildren = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectByNameAndRole, new Regex("Ribbon Tabs"), "page tab list", true));
-				IAccessible[] array = accessibleChildren;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < accessibleChildren.Length; i++)
 				{
-					IAccessible accessible = array[i];
+					IAccessible accessible = accessibleChildren[i];
 					if (accessible.accChildCount > 0)
 					{
 						IAccessible[] accessibleChildren2 = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(accessible);
-						IAccessible[] array2 = accessibleChildren2;
-						for (int j = 0; j < array2.Length; j++)
+						for (int j = 0; j < accessibleChildren2.Length; j++)
 						{
-							IAccessible accessible2 = array2[j];
+							IAccessible accessible2 = accessibleChildren2[j];
 							// Every visible tab whose name matches gets its default action, which
 							// selects it. mobjDocumentTab keeps the last match.
 							string stateText = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)accessible2.get_accState(0));
@@ -403,20 +398,20 @@ namespace OfficeConnectUI.MSOffice
 		{
 			DraftsList draftsList = new DraftsList();
 			RecentFile recentFile = new RecentFile();
-			int num = -1;
+			int draftIndex = -1;
 			if (draftsList != null)
 			{
-				draftsList.IsIDExists(fileID, ref num);
-				if (num > -1)
+				draftsList.IsIDExists(fileID, ref draftIndex);
+				if (draftIndex > -1)
 				{
-					recentFile = draftsList.DraftsFiles[num];
+					recentFile = draftsList.DraftsFiles[draftIndex];
 				}
 			}
 			return recentFile;
 		}
 		public void AddToRecentList(string fileType, string url, string siteName, string localFilePath, string fileID, string fileName, bool Isonlinemode, string FileDestiPath, bool isNewVersionAvailable, bool isSaveToDrafts)
 		{
-			bool flag = false;
+			bool isListed = false;
 			RecentFileList recentFileList = new RecentFileList(fileType);
 			RecentFile recentFile = new RecentFile();
 			recentFile = recentFileList.GetRecentFile(localFilePath);
@@ -424,9 +419,9 @@ namespace OfficeConnectUI.MSOffice
 			// compared trimmed and case-insensitively.
 			if (recentFile != null && url.Trim().ToUpper() == recentFile.SiteURL.Trim().ToUpper())
 			{
-				flag = true;
+				isListed = true;
 			}
-			if (!flag)
+			if (!isListed)
 			{
 				recentFileList.AddRecentFiles(fileID, fileName, localFilePath, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, siteName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, url, Isonlinemode, FileDestiPath, isNewVersionAvailable, isSaveToDrafts);
 			}
@@ -440,24 +435,23 @@ namespace OfficeConnectUI.MSOffice
 			// If there is no '?', IndexOf returns -1, the start becomes 0 and the whole string is
 			// parsed as the query.
 			filePath = filePath.Substring(filePath.IndexOf('?') + 1, filePath.Length - (filePath.IndexOf('?') + 1));
-			string[] array = filePath.Split(new char[]
+			string[] parts = filePath.Split(new char[]
 			{
 				'&'
 			});
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < parts.Length; i++)
 			{
-				string text = array2[i];
+				string part = parts[i];
 				// This uses Contains rather than a prefix test, so any part holding "fileID="
 				// matches and loses its first seven characters. A later matching part replaces an
 				// earlier one.
-				if (text.Contains("fileID="))
+				if (part.Contains("fileID="))
 				{
-					fileID = text.Substring("fileID=".Length, text.Length - "fileID=".Length);
+					fileID = part.Substring("fileID=".Length, part.Length - "fileID=".Length);
 				}
-				else if (text.Contains("folderID=") && text != "folderID=")
+				else if (part.Contains("folderID=") && part != "folderID=")
 				{
-					folderID = text.Substring("folderID=".Length, text.Length - "folderID=".Length);
+					folderID = part.Substring("folderID=".Length, part.Length - "folderID=".Length);
 				}
 			}
 			// The name runs from "fileName=" to the end of the string. Because unescaping happened
