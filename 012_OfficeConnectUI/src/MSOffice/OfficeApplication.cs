@@ -162,70 +162,70 @@ namespace OfficeConnectUI.MSOffice
 		/// </summary>
 		public static void SetProgressBarStatus(string pstrUploadOrDownload, ProgressBarWindow pobjProgressBarWindow, int pintProgressPercentage, long[] plngarrProgressdata)
 		{
-			double num2 = 0.0;
-			string text = string.Empty;
-			pobjProgressBarWindow.ProgressBar.Value = (double)pintProgressPercentage;
-			string str;
-			double num3;
+			double totalRemainder = 0.0;
+			string totalFraction = string.Empty;
+			pobjProgressBarWindow.ProgressBar.Value = pintProgressPercentage;
+			string doneUnit;
+			double doneSize;
 			// The array must hold at least two items. Integer division truncates, so 2,047 bytes
 			// shows as 1 KB.
 			if (plngarrProgressdata[1] < 1024L)
 			{
-				str = " Bytes of ";
-				num3 = (double)plngarrProgressdata[1];
+				doneUnit = " Bytes of ";
+				doneSize = plngarrProgressdata[1];
 			}
 			else if (plngarrProgressdata[1] >= 1024L && plngarrProgressdata[1] < 1048576L)
 			{
-				str = " KB of ";
-				num3 = (double)(plngarrProgressdata[1] / 1024L);
+				doneUnit = " KB of ";
+				doneSize = plngarrProgressdata[1] / 1024L;
 			}
 			else if (plngarrProgressdata[1] >= 1048576L && plngarrProgressdata[1] < 1073741824L)
 			{
-				str = " MB of ";
-				num3 = (double)(plngarrProgressdata[1] / 1048576L);
+				doneUnit = " MB of ";
+				doneSize = plngarrProgressdata[1] / 1048576L;
 			}
 			else
 			{
-				str = " GB of ";
-				num3 = (double)(plngarrProgressdata[1] / 1073741824L);
+				doneUnit = " GB of ";
+				doneSize = plngarrProgressdata[1] / 1073741824L;
 			}
-			string str2;
-			double num4;
+			string totalUnit;
+			double totalSize;
 			if (plngarrProgressdata[0] < 1024L)
 			{
-				str2 = " Bytes";
-				num4 = (double)plngarrProgressdata[0];
+				totalUnit = " Bytes";
+				totalSize = plngarrProgressdata[0];
 			}
 			else if (plngarrProgressdata[0] >= 1024L && plngarrProgressdata[0] < 1048576L)
 			{
-				str2 = " KB";
-				num4 = (double)(plngarrProgressdata[0] / 1024L);
-				num2 = (double)(plngarrProgressdata[0] % 1024L);
+				totalUnit = " KB";
+				totalSize = plngarrProgressdata[0] / 1024L;
+				totalRemainder = plngarrProgressdata[0] % 1024L;
 			}
 			else if (plngarrProgressdata[0] >= 1048576L && plngarrProgressdata[0] < 1073741824L)
 			{
-				str2 = " MB";
-				num4 = (double)(plngarrProgressdata[0] / 1048576L);
-				num2 = (double)(plngarrProgressdata[0] % 1048576L);
+				totalUnit = " MB";
+				totalSize = plngarrProgressdata[0] / 1048576L;
+				totalRemainder = plngarrProgressdata[0] % 1048576L;
 			}
 			else
 			{
-				str2 = " GB";
-				num4 = (double)(plngarrProgressdata[0] / 1073741824L);
-				num2 = (double)(plngarrProgressdata[0] % 1073741824L);
+				totalUnit = " GB";
+				totalSize = plngarrProgressdata[0] / 1073741824L;
+				totalRemainder = plngarrProgressdata[0] % 1073741824L;
 			}
 			// The fraction is the first two digits of the leftover byte count, not a true decimal.
 			// For 1,572,864 bytes that gives 1 MB with a remainder of 524,288, so it shows "1.52
 			// MB" rather than "1.50 MB".
-			if (num2.ToString().Length >= 2)
+			if (totalRemainder.ToString().Length >= 2)
 			{
-				text = num2.ToString().Substring(0, 2);
+				totalFraction = totalRemainder.ToString().Substring(0, 2);
 			}
 			else
 			{
-				text = num2.ToString();
+				totalFraction = totalRemainder.ToString();
 			}
-			if (num4 > 0.0)
+			if (totalSize > 0.0)
 			{
 				if (pobjProgressBarWindow.prgBarStatus1.Visibility == Visibility.Visible)
 				{
@@ -241,12 +241,12 @@ namespace OfficeConnectUI.MSOffice
 				pobjProgressBarWindow.ProgressStatus.Text = string.Format("{0} {1}.{2} {3}{4}.{5}{6}", new object[]
 				{
 					pstrUploadOrDownload,
-					num3,
+					doneSize,
 					0,
-					str,
-					num4,
-					text,
-					str2
+					doneUnit,
+					totalSize,
+					totalFraction,
+					totalUnit
 				});
 				return;
 			}
@@ -263,9 +263,9 @@ namespace OfficeConnectUI.MSOffice
 			pobjProgressBarWindow.ProgressStatus.Text = string.Format("{0} {1}.{2} {3}", new object[]
 			{
 				pstrUploadOrDownload,
-				num3,
+				doneSize,
 				0,
-				str.Substring(0, str.Length - 3)
+				doneUnit.Substring(0, doneUnit.Length - 3)
 			});
 		}
 		public static bool GetRibbonState(string pstrRibbonName)
@@ -274,27 +274,24 @@ namespace OfficeConnectUI.MSOffice
 			IAccessible accessibleObjectFromHandle = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle(Process.GetCurrentProcess().MainWindowHandle);
 			IAccessible accessibleObjectByNameAndRole = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectFromHandle, new Regex("Ribbon"), "property page", false);
 			IAccessible[] accessibleChildren = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectByNameAndRole, new Regex("Ribbon Tabs"), "page tab list", true));
-			IAccessible[] array = accessibleChildren;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < accessibleChildren.Length; i++)
 			{
-				IAccessible accessible = array[i];
+				IAccessible accessible = accessibleChildren[i];
 				if (accessible.accChildCount > 0)
 				{
 					IAccessible[] accessibleChildren2 = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(accessible);
-					IAccessible[] array2 = accessibleChildren2;
-					for (int j = 0; j < array2.Length; j++)
+					for (int j = 0; j < accessibleChildren2.Length; j++)
 					{
-						IAccessible accessible2 = array2[j];
+						IAccessible accessible2 = accessibleChildren2[j];
 						// Each tab group is searched until its first element with this name. The
 						// result is true if any child of such an element lacks the "invisible"
 						// state. It is never reset to false once set.
 						if (accessible2[0] == pstrRibbonName)
 						{
 							IAccessible[] accessibleChildren3 = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(accessible2);
-							IAccessible[] array3 = accessibleChildren3;
-							for (int k = 0; k < array3.Length; k++)
+							for (int k = 0; k < accessibleChildren3.Length; k++)
 							{
-								IAccessible accessible3 = array3[k];
+								IAccessible accessible3 = accessibleChildren3[k];
 								string stateText = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)accessible3.get_accState(0));
 								if (!stateText.Contains("invisible"))
 								{
@@ -317,17 +314,15 @@ namespace OfficeConnectUI.MSOffice
 				IAccessible accessibleObjectFromHandle = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle(Process.GetCurrentProcess().MainWindowHandle);
 				IAccessible accessibleObjectByNameAndRole = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectFromHandle, new Regex("Ribbon"), "property page", false);
 				IAccessible[] accessibleChildren = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(accessibleObjectByNameAndRole, new Regex("Ribbon Tabs"), "page tab list", true));
-				IAccessible[] array = accessibleChildren;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < accessibleChildren.Length; i++)
 				{
-					IAccessible accessible = array[i];
+					IAccessible accessible = accessibleChildren[i];
 					if (accessible.accChildCount > 0)
 					{
 						IAccessible[] accessibleChildren2 = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(accessible);
-						IAccessible[] array2 = accessibleChildren2;
-						for (int j = 0; j < array2.Length; j++)
+						for (int j = 0; j < accessibleChildren2.Length; j++)
 						{
-							IAccessible accessible2 = array2[j];
+							IAccessible accessible2 = accessibleChildren2[j];
 							// Every visible tab whose name matches gets its default action, which
 							// selects it. mobjDocumentTab keeps the last match.
 							string stateText = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)accessible2.get_accState(0));
@@ -403,20 +398,20 @@ namespace OfficeConnectUI.MSOffice
 		{
 			DraftsList draftsList = new DraftsList();
 			RecentFile recentFile = new RecentFile();
-			int num = -1;
+			int draftIndex = -1;
 			if (draftsList != null)
 			{
-				draftsList.IsIDExists(fileID, ref num);
-				if (num > -1)
+				draftsList.IsIDExists(fileID, ref draftIndex);
+				if (draftIndex > -1)
 				{
-					recentFile = draftsList.DraftsFiles[num];
+					recentFile = draftsList.DraftsFiles[draftIndex];
 				}
 			}
 			return recentFile;
 		}
 		public void AddToRecentList(string fileType, string url, string siteName, string localFilePath, string fileID, string fileName, bool Isonlinemode, string FileDestiPath, bool isNewVersionAvailable, bool isSaveToDrafts)
 		{
-			bool flag = false;
+			bool isListed = false;
 			RecentFileList recentFileList = new RecentFileList(fileType);
 			RecentFile recentFile = new RecentFile();
 			recentFile = recentFileList.GetRecentFile(localFilePath);
@@ -424,9 +419,9 @@ namespace OfficeConnectUI.MSOffice
 			// compared trimmed and case-insensitively.
 			if (recentFile != null && url.Trim().ToUpper() == recentFile.SiteURL.Trim().ToUpper())
 			{
-				flag = true;
+				isListed = true;
 			}
-			if (!flag)
+			if (!isListed)
 			{
 				recentFileList.AddRecentFiles(fileID, fileName, localFilePath, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, siteName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, url, Isonlinemode, FileDestiPath, isNewVersionAvailable, isSaveToDrafts);
 			}
@@ -440,24 +435,23 @@ namespace OfficeConnectUI.MSOffice
 			// If there is no '?', IndexOf returns -1, the start becomes 0 and the whole string is
 			// parsed as the query.
 			filePath = filePath.Substring(filePath.IndexOf('?') + 1, filePath.Length - (filePath.IndexOf('?') + 1));
-			string[] array = filePath.Split(new char[]
+			string[] parts = filePath.Split(new char[]
 			{
 				'&'
 			});
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < parts.Length; i++)
 			{
-				string text = array2[i];
+				string part = parts[i];
 				// This uses Contains rather than a prefix test, so any part holding "fileID="
 				// matches and loses its first seven characters. A later matching part replaces an
 				// earlier one.
-				if (text.Contains("fileID="))
+				if (part.Contains("fileID="))
 				{
-					fileID = text.Substring("fileID=".Length, text.Length - "fileID=".Length);
+					fileID = part.Substring("fileID=".Length, part.Length - "fileID=".Length);
 				}
-				else if (text.Contains("folderID=") && text != "folderID=")
+				else if (part.Contains("folderID=") && part != "folderID=")
 				{
-					folderID = text.Substring("folderID=".Length, text.Length - "folderID=".Length);
+					folderID = part.Substring("folderID=".Length, part.Length - "folderID=".Length);
 				}
 			}
 			// The name runs from "fileName=" to the end of the string. Because unescaping happened
@@ -471,41 +465,40 @@ namespace OfficeConnectUI.MSOffice
 		}
 		public bool GetRepositoryDetails(SiteOffice site, string fullPath, out string pathUrl, out string fileName, out string repositoyryID)
 		{
-			string text = string.Empty;
+			string response = string.Empty;
 			pathUrl = string.Empty;
 			fileName = string.Empty;
 			repositoyryID = string.Empty;
-			string text2 = string.Empty;
-			string text3 = string.Empty;
+			string sessionCookie = string.Empty;
+			string attachmentRefID = string.Empty;
 			// Both parameters must be present, or the method returns false without a request.
 			if (fullPath.Contains("_felix_session_id=") && fullPath.Contains("attachmentRefId="))
 			{
-				string text4 = fullPath;
 				// 16 is the length of "attachmentRefId=". Each value is cut at the next '&'.
-				int startIndex = text4.IndexOf("attachmentRefId=") + 16;
-				text3 = text4.Substring(startIndex, text4.Length - startIndex);
-				if (text3.Contains("&"))
+				int startIndex = fullPath.IndexOf("attachmentRefId=") + 16;
+				attachmentRefID = fullPath.Substring(startIndex, fullPath.Length - startIndex);
+				if (attachmentRefID.Contains("&"))
 				{
-					text3 = text3.Substring(0, text3.IndexOf('&'));
+					attachmentRefID = attachmentRefID.Substring(0, attachmentRefID.IndexOf('&'));
 				}
 				// 18 is the length of "_felix_session_id=".
-				startIndex = text4.IndexOf("_felix_session_id=") + 18;
-				text2 = text4.Substring(startIndex, text4.Length - startIndex);
-				if (text2.Contains("&"))
+				startIndex = fullPath.IndexOf("_felix_session_id=") + 18;
+				sessionCookie = fullPath.Substring(startIndex, fullPath.Length - startIndex);
+				if (sessionCookie.Contains("&"))
 				{
-					text2 = text2.Substring(0, text2.IndexOf('&'));
+					sessionCookie = sessionCookie.Substring(0, sessionCookie.IndexOf('&'));
 				}
 			}
 			else
 			{
 				return false;
 			}
-			text2 = "_felix_session_id=" + text2;
-			SoldaFenWrapper soldaFenWrapper = new SoldaFenWrapper(false, site.URL, site.URL + "/api/files/references/" + text3 + ".json?" + text2);
-			text = soldaFenWrapper.GetResponse("GET", string.Empty, ref text2, false);
-			if (text != string.Empty)
+			sessionCookie = "_felix_session_id=" + sessionCookie;
+			SoldaFenWrapper soldaFenWrapper = new SoldaFenWrapper(false, site.URL, site.URL + "/api/files/references/" + attachmentRefID + ".json?" + sessionCookie);
+			response = soldaFenWrapper.GetResponse("GET", string.Empty, ref sessionCookie, false);
+			if (response != string.Empty)
 			{
-				DataTable dataTable = Connector.GetDataFromJSON(text, "ms_response");
+				DataTable dataTable = Connector.GetDataFromJSON(response, "ms_response");
 				// All three columns and at least one row are needed. Otherwise every out value
 				// stays empty and the method returns false.
 				if (dataTable != null && dataTable.Columns.Contains("filename") && dataTable.Columns.Contains("parent_url") && dataTable.Columns.Contains("repository_id") && dataTable.Rows.Count > 0)
