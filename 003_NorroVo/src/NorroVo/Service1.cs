@@ -209,7 +209,7 @@ namespace NorroVo
 
         public void CallOnStart()
         {
-            this.socketServer = new TCPSocketServer((int)Constants.ServicePort, 5000);
+            this.socketServer = new TCPSocketServer(Constants.ServicePort, 5000);
             this.socketServer.ClientConnected += new TCPSocketServer.SocketConnectedHandler(server_ClientConnected);
             this.socketServer.ClientDisconnected += new TCPSocketServer.SocketClosedHandler(server_ClientDisconnected);
             this.socketServer.MessageReceived += new TCPSocketServer.SocketMessageReceivedHandler(server_MessageReceived);
@@ -218,7 +218,7 @@ namespace NorroVo
         {
             try
             {
-                this.socketServer = new TCPSocketServer((int)Constants.ServicePort, 5000);
+                this.socketServer = new TCPSocketServer(Constants.ServicePort, 5000);
 
                 this.socketServer.ClientConnected -= new TCPSocketServer.SocketConnectedHandler(server_ClientConnected);
                 this.socketServer.ClientDisconnected -= new TCPSocketServer.SocketClosedHandler(server_ClientDisconnected);
