@@ -94,7 +94,7 @@ namespace DorteVan
         /// A failed or closed connection only triggers a reconnect; that call still answers false,
         /// so the path is checked again on the next request.
         /// </summary>
-        public static bool Ispresent_ErrorSyncTable(string path)
+        public static bool IsPresentInSyncIgnoreTable(string path)
         {
             try
             {

@@ -46,7 +46,7 @@ namespace MyIconOverlayHandlerError
                 {
                     // Only exact path matches get the overlay, so the stored path form must match
                     // what Explorer passes.
-                    return DatabaseManager.Ispresent_ErrorSyncTable(path);
+                    return DatabaseManager.IsPresentInSyncIgnoreTable(path);
                 }
             }
             catch (Exception exception)
