@@ -49,9 +49,8 @@ namespace MyIconOverlayHandlerError
                     return DatabaseManager.IsPresentInSyncIgnoreTable(path);
                 }
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                string err = exception.Message;
             }
             return false;
         }
