@@ -25,11 +25,11 @@ namespace Launch_Application
             }
             // Arguments are joined one per line, so the flag checks below match them as substrings
             // anywhere, including inside the executable path in the first argument.
-            string str1 = stringBuilder.ToString();
+            string joinedArgs = stringBuilder.ToString();
             // With an upgrade flag, the launcher never kills processes or clears sync settings; if
             // the client is not running it exits doing nothing.
-            if (str1 != string.Empty && 
-                (str1.Contains("UPGRADEMFW") || str1.Contains("UPGRADEOFFICECHAT")))
+            if (joinedArgs != string.Empty && 
+                (joinedArgs.Contains("UPGRADEMFW") || joinedArgs.Contains("UPGRADEOFFICECHAT")))
             {
                 bool isDorteVanInstance = false;
                 // A failure while listing processes is swallowed and treated as "client not
