@@ -97,12 +97,10 @@ namespace FenroDor
                 //LoadBehavior=2 is to Disable 
                 //LoadBehavior=3 is to Enable  
 
-                string registryPath = path;
-
                 // Each key is written only if it already exists, so a missing add-in key is
                 // skipped without error. Opening a LocalMachine key with full control needs
                 // administrator rights; otherwise this throws and the caller shows errorMessage.
-                RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(registryPath, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
+                RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
                 if (registryKey != null)
                 {
                     // With DWord, SetValue converts the string, so "2" is stored as the number 2,
@@ -129,7 +127,7 @@ namespace FenroDor
 
 
                 // The same setting is repeated under CurrentUser for add-ins registered per user.
-                RegistryKey registryKeyCU = Registry.CurrentUser.OpenSubKey(registryPath, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
+                RegistryKey registryKeyCU = Registry.CurrentUser.OpenSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
                 if (registryKeyCU != null)
                 {
                     registryKeyCU.SetValue("LoadBehavior", value, RegistryValueKind.DWord); //32-bit
