@@ -241,16 +241,16 @@ namespace ProgressBar
                 {
                     this.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        int pPerntg = e.ProgressPercentage;
+                        int progressPercentage = e.ProgressPercentage;
                         long totalFileSize = e.TotalBytesToReceive;
                         long totalBytesReceived = e.BytesReceived;
 
                         if ((FilesListBox.Children[currentIndex] as Border) is Border)
                         {
-                            Border tempBordat = (FilesListBox.Children[currentIndex] as Border);
-                            if ((tempBordat.Child) is Grid)
+                            Border tempBorder = (FilesListBox.Children[currentIndex] as Border);
+                            if ((tempBorder.Child) is Grid)
                             {
-                                Grid tempGrid = (tempBordat.Child as Grid);
+                                Grid tempGrid = (tempBorder.Child as Grid);
                                 if (tempGrid.Children[0] is System.Windows.Controls.ProgressBar)
                                 {
                                     System.Windows.Controls.ProgressBar ppBar = (tempGrid.Children[0] as System.Windows.Controls.ProgressBar);
@@ -269,7 +269,7 @@ namespace ProgressBar
                                                 }
                                             }
                                         }
-                                        ppBar.Value = pPerntg;
+                                        ppBar.Value = progressPercentage;
                                         if (totalBytesReceived > prevBytesRecieved)
                                         {
                                             totalFilesProgressBar.Value = totalFilesProgressBar.Value + (totalBytesReceived - prevBytesRecieved);
