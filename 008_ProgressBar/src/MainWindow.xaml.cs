@@ -435,9 +435,7 @@ namespace ProgressBar
 
         private System.Windows.Media.Imaging.BitmapImage SetFolderorFilesImage(string fileName)
         {
-            System.Windows.Media.Imaging.BitmapImage objBitmapImage = SeldaTra.Helper.GetBitmapImage("/" + Helper.GetFileIconFromExtension_Downloadfiles(System.IO.Path.GetExtension(fileName).TrimStart(new char[] { '.' }), false), UriKind.RelativeOrAbsolute);
-
-            return objBitmapImage;
+            return SeldaTra.Helper.GetBitmapImage("/" + Helper.GetFileIconFromExtension_Downloadfiles(System.IO.Path.GetExtension(fileName).TrimStart(new char[] { '.' }), false), UriKind.RelativeOrAbsolute);
         }
     }
 }
