@@ -437,12 +437,12 @@ namespace DrareTo
             // user closed it.
             if (viewModel is LoginViewModel)
             {
-                var func = viewModel as LoginViewModel;
-                func.IsViewBusy = false;
+                var loginViewModel = viewModel as LoginViewModel;
+                loginViewModel.IsViewBusy = false;
                 Messenger.Default.Send(new LoginDataModel()
                 {
                     LoginEmailId = SignupEmailId,
-                    Password = func.Password,
+                    Password = loginViewModel.Password,
                     DomainUrl = SignupDomainUrl
                 });
             }
