@@ -636,9 +636,7 @@ namespace SeldaTra
                         stringBytes = new byte[arraySize];
                         for (int i = 0; i < arraySize; i++)
                         {
-                            byte b = pAsciiArray[i];
-
-                            stringBytes[i] = (byte)b;
+                            stringBytes[i] = pAsciiArray[i];
                         }
                     }
                     entropy = stringBytes;
