@@ -109,8 +109,7 @@ namespace SeldaTra
             try
             {
                 Serializer Serializer = new Serializer();
-                DocumentsConfig dconf = Serializer.ReadDocumentsConfig(Helper.GetDocumentPublishingConfigFile());
-                return dconf;
+                return Serializer.ReadDocumentsConfig(Helper.GetDocumentPublishingConfigFile());
             }
             catch (Exception ex)
             {
@@ -152,8 +151,7 @@ namespace SeldaTra
         {
             try
             {
-                bool ret = SaveDocConfig(Helper.GetDocumentPublishingConfigFile());
-                return ret;
+                return SaveDocConfig(Helper.GetDocumentPublishingConfigFile());
             }
             catch (Exception ex)
             {
