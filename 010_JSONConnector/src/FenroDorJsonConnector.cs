@@ -873,8 +873,7 @@ namespace JSONConnector
             System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(stringWriter);
             xmlTextWriter.Formatting = System.Xml.Formatting.Indented;
             xmlDoc.WriteTo(xmlTextWriter);
-            StringReader srXml = new StringReader(stringWriter.ToString());
-            return srXml;
+            return new StringReader(stringWriter.ToString());
         }
         /// <summary>
         /// Signs in again with the stored account details
