@@ -630,7 +630,7 @@ namespace JSONConnector
                 lobjRequestStream.Write(boundarybytesstart, 0, boundarybytesstart.Length);
                 lobjRequestStream.Write(headerBytes, 0, headerBytes.Length);
 
-                int lblnBytes = 0;
+                int lintBytesRead = 0;
                 byte[] buffer = new byte[Constants.UPLOAD_PACKET_SIZE];
 
                 // Progress is measured against the whole request length, file plus multipart
@@ -638,10 +638,10 @@ namespace JSONConnector
                 llngFileSize = lobjRequest.ContentLength;
                 arLongSize[0] = llngFileSize;
 
-                while ((lblnBytes = objFileStream.Read(buffer, 0, buffer.Length)) != 0)
+                while ((lintBytesRead = objFileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
-                    llngTotalBytes += lblnBytes;
-                    lobjRequestStream.Write(buffer, 0, lblnBytes);
+                    llngTotalBytes += lintBytesRead;
+                    lobjRequestStream.Write(buffer, 0, lintBytesRead);
 
                     // This cap keeps the percentage at 100 or below.
                     if (llngTotalBytes > llngFileSize)
