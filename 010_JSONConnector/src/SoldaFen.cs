@@ -481,11 +481,11 @@ namespace JSONConnector
                             string[] lstrContainVersion = lobjWebResponse.ResponseUri.ToString().Trim().Split('?', '&');
                             for (int i = 0; i < lstrContainVersion.Length; i++)
                             {
-                                if (lstrContainVersion[i].ToString().Contains("file_version_no="))
+                                if (lstrContainVersion[i].Contains("file_version_no="))
                                 {
                                     // A value that is not a number makes Convert.ToInt32 throw;
                                     // the general catch below then returns null with status -1.
-                                    pintCurrentVersion = Convert.ToInt32(lstrContainVersion[i].ToString().Replace("file_version_no=", ""));
+                                    pintCurrentVersion = Convert.ToInt32(lstrContainVersion[i].Replace("file_version_no=", ""));
                                     break;
                                 }
                             }
