@@ -241,16 +241,16 @@ namespace ProgressBar
                 {
                     this.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        int pPerntg = e.ProgressPercentage;
+                        int progressPercentage = e.ProgressPercentage;
                         long totalFileSize = e.TotalBytesToReceive;
                         long totalBytesReceived = e.BytesReceived;
 
                         if ((FilesListBox.Children[currentIndex] as Border) is Border)
                         {
-                            Border tempBordat = (FilesListBox.Children[currentIndex] as Border);
-                            if ((tempBordat.Child) is Grid)
+                            Border tempBorder = (FilesListBox.Children[currentIndex] as Border);
+                            if ((tempBorder.Child) is Grid)
                             {
-                                Grid tempGrid = (tempBordat.Child as Grid);
+                                Grid tempGrid = (tempBorder.Child as Grid);
                                 if (tempGrid.Children[0] is System.Windows.Controls.ProgressBar)
                                 {
                                     System.Windows.Controls.ProgressBar ppBar = (tempGrid.Children[0] as System.Windows.Controls.ProgressBar);
@@ -269,7 +269,7 @@ namespace ProgressBar
                                                 }
                                             }
                                         }
-                                        ppBar.Value = pPerntg;
+                                        ppBar.Value = progressPercentage;
                                         if (totalBytesReceived > prevBytesRecieved)
                                         {
                                             totalFilesProgressBar.Value = totalFilesProgressBar.Value + (totalBytesReceived - prevBytesRecieved);
@@ -435,9 +435,7 @@ namespace ProgressBar
 
         private System.Windows.Media.Imaging.BitmapImage SetFolderorFilesImage(string fileName)
         {
-            System.Windows.Media.Imaging.BitmapImage objBitmapImage = SeldaTra.Helper.GetBitmapImage("/" + Helper.GetFileIconFromExtension_Downloadfiles(System.IO.Path.GetExtension(fileName).TrimStart(new char[] { '.' }), false), UriKind.RelativeOrAbsolute);
-
-            return objBitmapImage;
+            return SeldaTra.Helper.GetBitmapImage("/" + Helper.GetFileIconFromExtension_Downloadfiles(System.IO.Path.GetExtension(fileName).TrimStart(new char[] { '.' }), false), UriKind.RelativeOrAbsolute);
         }
     }
 }

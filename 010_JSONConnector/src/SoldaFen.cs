@@ -483,11 +483,11 @@ namespace JSONConnector
                             string[] lstrContainVersion = lobjWebResponse.ResponseUri.ToString().Trim().Split('?', '&');
                             for (int i = 0; i < lstrContainVersion.Length; i++)
                             {
-                                if (lstrContainVersion[i].ToString().Contains("file_version_no="))
+                                if (lstrContainVersion[i].Contains("file_version_no="))
                                 {
                                     // A value that is not a number makes Convert.ToInt32 throw;
                                     // the general catch below then returns null with status -1.
-                                    pintCurrentVersion = Convert.ToInt32(lstrContainVersion[i].ToString().Replace("file_version_no=", ""));
+                                    pintCurrentVersion = Convert.ToInt32(lstrContainVersion[i].Replace("file_version_no=", ""));
                                     break;
                                 }
                             }
@@ -632,7 +632,7 @@ namespace JSONConnector
                 lobjRequestStream.Write(boundarybytesstart, 0, boundarybytesstart.Length);
                 lobjRequestStream.Write(headerBytes, 0, headerBytes.Length);
 
-                int lblnBytes = 0;
+                int lintBytesRead = 0;
                 byte[] buffer = new byte[Constants.UPLOAD_PACKET_SIZE];
 
                 // Progress is measured against the whole request length, file plus multipart
@@ -640,10 +640,10 @@ namespace JSONConnector
                 llngFileSize = lobjRequest.ContentLength;
                 arLongSize[0] = llngFileSize;
 
-                while ((lblnBytes = objFileStream.Read(buffer, 0, buffer.Length)) != 0)
+                while ((lintBytesRead = objFileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
-                    llngTotalBytes += lblnBytes;
-                    lobjRequestStream.Write(buffer, 0, lblnBytes);
+                    llngTotalBytes += lintBytesRead;
+                    lobjRequestStream.Write(buffer, 0, lintBytesRead);
 
                     // This cap keeps the percentage at 100 or below.
                     if (llngTotalBytes > llngFileSize)

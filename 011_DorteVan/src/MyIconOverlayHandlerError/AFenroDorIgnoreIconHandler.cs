@@ -46,12 +46,11 @@ namespace MyIconOverlayHandlerError
                 {
                     // Only exact path matches get the overlay, so the stored path form must match
                     // what Explorer passes.
-                    return DatabaseManager.Ispresent_ErrorSyncTable(path);
+                    return DatabaseManager.IsPresentInSyncIgnoreTable(path);
                 }
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                string err = exception.Message;
             }
             return false;
         }
