@@ -109,8 +109,8 @@ namespace NorroVo.Engine
         }
 
         /// <summary>
-        /// Detaches the handlers so the client raises nothing further into this engine, then clears
-        /// the singleton so the next GetInstance builds a new engine.
+        /// Detaches the handlers, closes the web socket, then clears the singleton so the next
+        /// GetInstance builds a new engine.
         /// </summary>
         public override void DisposeSocketEngine()
         {
@@ -120,6 +120,8 @@ namespace NorroVo.Engine
                 {
                     this._connectionStatus = SocketConnectionState.DisConnected;
                     UnSubscribeWebSocketClientEvents();
+                    if (WebSocketClient != null)
+                        WebSocketClient.CloseAsync();
                     _webSocketEngine = null;
                 }
             }
