@@ -678,7 +678,7 @@ namespace OfficeConnectUI
                                     longArray[1] = intDownLoadedfileSize;   
 									// Percent is 100 * downloaded / totalBytes; 50 of 200 bytes
 									// gives 25. Integer division truncates the result.
-									lobjBackgroundWorker.ReportProgress(Convert.ToInt32((100 * (intDownLoadedfileSize) / (totalBytes))), longArray);
+									lobjBackgroundWorker.ReportProgress(Convert.ToInt32((100L * (intDownLoadedfileSize) / (totalBytes))), longArray);
                                 }
 
                             }
