@@ -52,14 +52,8 @@ namespace FenroDor.Tests.JSONConnector
         [Fact]
         public void LoginSendsTheMachineCookieAndKeepsTheSessionCookie()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string server = "http://127.0.0.1:" + port;
-            var listener = new HttpListener();
-            listener.Prefixes.Add(server + "/");
-            listener.Start();
+            string server;
+            HttpListener listener = StartLoopbackListener(out server);
             try
             {
                 Constants.SYNC_COMPUTER_UNIQUE_ID = "MACHINE-7";
@@ -98,6 +92,19 @@ namespace FenroDor.Tests.JSONConnector
             }
         }
 
+        private static HttpListener StartLoopbackListener(out string server)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server = "http://127.0.0.1:" + port;
+            var listener = new HttpListener();
+            listener.Prefixes.Add(server + "/");
+            listener.Start();
+            return listener;
+        }
+
         /// <summary>
         /// A download reads the file's version from the final address, here its first query
         /// piece.
@@ -105,14 +112,8 @@ namespace FenroDor.Tests.JSONConnector
         [Fact]
         public void ADownloadReadsTheVersionFromTheFirstQueryPiece()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string server = "http://127.0.0.1:" + port;
-            var listener = new HttpListener();
-            listener.Prefixes.Add(server + "/");
-            listener.Start();
+            string server;
+            HttpListener listener = StartLoopbackListener(out server);
             try
             {
                 Task serve = Task.Run(() =>
