@@ -297,11 +297,7 @@ namespace DrareTo
             {
                 _currentWindow = new Login
                 {
-                    DataContext = new LoginDataModel()
-                    {
-                        LoginEmailId = SignupEmailId,
-                        DomainUrl = SignupDomainUrl
-                    }
+                    DataContext = new LoginViewModel(this, null)
                 };
                 ShowWindowAsDialog();
             }));
