@@ -130,8 +130,12 @@ namespace OfficeConnectUI.UserControls
                     string strPath = colorDef.DataContext as string;
                     if (!string.IsNullOrEmpty(strPath))
                     {
-                        //to include cookies in photopath to give authorization access
-                        if (OfficeDoc != null && OfficeDoc.mobjProperties != null)
+                        //to include cookies in photopath to give authorization access, only when it is on the document's site
+                        Uri uriPath, uriSite;
+                        if (OfficeDoc != null && OfficeDoc.mobjProperties != null
+                            && Uri.TryCreate(strPath, UriKind.Absolute, out uriPath)
+                            && Uri.TryCreate(OfficeDoc.mobjProperties.objSite.URL, UriKind.Absolute, out uriSite)
+                            && Uri.Compare(uriPath, uriSite, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             if (!strPath.Contains("?"))
                                 strPath = strPath + "?" + OfficeDoc.mobjProperties.objSite.Cookies;
