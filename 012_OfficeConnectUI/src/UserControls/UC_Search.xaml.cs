@@ -523,11 +523,11 @@ namespace OfficeConnectUI.UserControls
                 // the prompt again.
                 txtSearch.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
 
-                // The document timer is restarted only if it exists and is not running. This
-                // balances the Abort done when the search started.
+                // The document timer is restarted on a fresh thread only if it exists and is not
+                // running. This balances the Abort done when the search started.
                 if (mobjOfficeApplication.CurrentDocument != null &&
                     mobjOfficeApplication.CurrentDocument.mobjTimer != null && !mobjOfficeApplication.CurrentDocument.mobjTimer.IsAlive)
-                    mobjOfficeApplication.CurrentDocument.mobjTimer.Start();
+                    mobjOfficeApplication.CurrentDocument.StartTimerJob();
             }
             catch (Exception)
             {
