@@ -594,7 +594,7 @@ namespace OfficeConnectUI.UserControls
                     lobjColumn = SidePanelControl.gvcName.DisplayMemberBinding as Binding;
                     ldtDataTable = SidePanelControl.GetSortedList(lobjColumn.Path.Path, pdtListViewItem, SidePanelControl.mSortDescAbbrev);
                 }
-                else if (SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED"))
+                else if (SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED") && !SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED BY"))
                 {
                     ldtDataTable = SidePanelControl.GetSortedList("updated_at", pdtListViewItem, SidePanelControl.mSortDescAbbrev);
                 }
