@@ -490,6 +490,7 @@ namespace OfficeConnectUI.UserControls
             catch (System.Exception Ex)
             {
                 Helper.WriteToLogFile("UC_SaveAs.cs -  FetchSaveAsDialougeData " + Ex.Message, LoggingLevel.Error, null, true);
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new SaveAsDialogUIDelegate(SaveAsDialogUI));
             }
 
         }
