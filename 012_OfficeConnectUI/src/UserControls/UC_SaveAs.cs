@@ -983,8 +983,8 @@ namespace OfficeConnectUI.UserControls
         public bool ValidateString(string pstrStringValue)
         {
             string lstrStringValue = pstrStringValue;
-            // These characters are rejected only in the part before the first dot. Example: in
-            // "a.b#c" only "a" is checked, so the name passes.
+            // These characters are rejected anywhere in the name; the reserved device names are
+            // checked against the part before the first dot.
             Regex regexItem = new Regex("[\\/:*?<>|#\"{}%~]");
             if (pstrStringValue.Trim() != string.Empty)
             {
@@ -992,7 +992,7 @@ namespace OfficeConnectUI.UserControls
                 {
                     lstrStringValue = pstrStringValue.Trim().Split('.')[0];
                 }
-                if (regexItem.IsMatch(lstrStringValue.Trim()))
+                if (regexItem.IsMatch(pstrStringValue.Trim()))
                 {
                     ConnectorHelper.ShowMessage("The file name is invalid or empty. A file name cannot contain any of the following characters: \\ / : * ? < > | # \" { } % ~ ", "Save As",
                      "OK", "Exclamation", GetParentWindow(), "", false, false);
