@@ -985,7 +985,7 @@ namespace OfficeConnectUI.UserControls
             string lstrStringValue = pstrStringValue;
             // These characters are rejected anywhere in the name; the reserved device names are
             // checked against the part before the first dot.
-            Regex regexItem = new Regex("[\\/:*?<>|#\"{}%~]");
+            Regex regexItem = new Regex("[\\\\/:*?<>|#\"{}%~]");
             if (pstrStringValue.Trim() != string.Empty)
             {
                 if (pstrStringValue.Trim().Contains("."))
