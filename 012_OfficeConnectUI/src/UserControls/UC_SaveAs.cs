@@ -490,6 +490,7 @@ namespace OfficeConnectUI.UserControls
             catch (System.Exception Ex)
             {
                 Helper.WriteToLogFile("UC_SaveAs.cs -  FetchSaveAsDialougeData " + Ex.Message, LoggingLevel.Error, null, true);
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new SaveAsDialogUIDelegate(SaveAsDialogUI));
             }
 
         }
@@ -594,7 +595,7 @@ namespace OfficeConnectUI.UserControls
                     lobjColumn = SidePanelControl.gvcName.DisplayMemberBinding as Binding;
                     ldtDataTable = SidePanelControl.GetSortedList(lobjColumn.Path.Path, pdtListViewItem, SidePanelControl.mSortDescAbbrev);
                 }
-                else if (SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED"))
+                else if (SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED") && !SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED BY"))
                 {
                     ldtDataTable = SidePanelControl.GetSortedList("updated_at", pdtListViewItem, SidePanelControl.mSortDescAbbrev);
                 }
@@ -982,16 +983,16 @@ namespace OfficeConnectUI.UserControls
         public bool ValidateString(string pstrStringValue)
         {
             string lstrStringValue = pstrStringValue;
-            // These characters are rejected only in the part before the first dot. Example: in
-            // "a.b#c" only "a" is checked, so the name passes.
-            Regex regexItem = new Regex("[\\/:*?<>|#\"{}%~]");
+            // These characters are rejected anywhere in the name; the reserved device names are
+            // checked against the part before the first dot.
+            Regex regexItem = new Regex("[\\\\/:*?<>|#\"{}%~]");
             if (pstrStringValue.Trim() != string.Empty)
             {
                 if (pstrStringValue.Trim().Contains("."))
                 {
                     lstrStringValue = pstrStringValue.Trim().Split('.')[0];
                 }
-                if (regexItem.IsMatch(lstrStringValue.Trim()))
+                if (regexItem.IsMatch(pstrStringValue.Trim()))
                 {
                     ConnectorHelper.ShowMessage("The file name is invalid or empty. A file name cannot contain any of the following characters: \\ / : * ? < > | # \" { } % ~ ", "Save As",
                      "OK", "Exclamation", GetParentWindow(), "", false, false);
