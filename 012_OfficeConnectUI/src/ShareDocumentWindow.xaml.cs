@@ -69,8 +69,9 @@ namespace  OfficeConnectUI
                     && this.mOfficeApplication.CurrentDocument.mobjProperties != null
                     && this.mOfficeApplication.CurrentDocument.mobjProperties.MLink != string.Empty)
                 {
-                    // Cookies is appended after "?" with its first character dropped, e.g. ";a=1"
-                    // becomes "a=1". An empty Cookies string throws and is logged.
+                    // Cookies is appended after "?" with its first character dropped:
+                    // "_felix_session_id=x" becomes "felix_session_id=x", the name the site's pages
+                    // take. An empty Cookies string throws and is logged.
                     Helper.StartProcess(this.mOfficeApplication.CurrentDocument.mobjProperties.MLink + "?" +
                         this.mOfficeApplication.CurrentDocument.mobjProperties.objSite.Cookies.Substring(1, this.mOfficeApplication.CurrentDocument.mobjProperties.objSite.Cookies.Length - 1)
                         , string.Empty);
