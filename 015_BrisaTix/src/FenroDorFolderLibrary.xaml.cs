@@ -67,6 +67,11 @@ namespace BrisaTix
         public Dictionary<string, string> mstrOutlookFolderTreeDictionary = new Dictionary<string, string>();
 
         /// <summary>
+        /// Guards mstrOutlookFolderTreeDictionary, which loads on pool threads and the UI both use
+        /// </summary>
+        private readonly object mobjFolderTreeDictionaryLock = new object();
+
+        /// <summary>
         /// The string currentFolderID
         /// </summary>
         private string currentFolderID = string.Empty;
@@ -147,9 +152,12 @@ namespace BrisaTix
                 Thread.Sleep(4000);
                 // The cached listing for the parent is dropped so GetFolders asks the server again
                 // and the new folder shows up.
-                if (mstrOutlookFolderTreeDictionary.ContainsKey(mti.folderID))
+                lock (this.mobjFolderTreeDictionaryLock)
                 {
-                    mstrOutlookFolderTreeDictionary.Remove(mti.folderID);
+                    if (mstrOutlookFolderTreeDictionary.ContainsKey(mti.folderID))
+                    {
+                        mstrOutlookFolderTreeDictionary.Remove(mti.folderID);
+                    }
                 }
 
                 StartItemLoading(selectedFolderTVI, this.GetFolders, this.AddFolderItem);
@@ -564,9 +572,12 @@ namespace BrisaTix
                             }));
                 // When the fetch fails, its cache entry is removed so a bad or partly added
                 // response is not served again next time.
-                if (mstrOutlookFolderTreeDictionary.ContainsKey(this.currentFolderID))
+                lock (this.mobjFolderTreeDictionaryLock)
                 {
-                    mstrOutlookFolderTreeDictionary.Remove(this.currentFolderID);
+                    if (mstrOutlookFolderTreeDictionary.ContainsKey(this.currentFolderID))
+                    {
+                        mstrOutlookFolderTreeDictionary.Remove(this.currentFolderID);
+                    }
                 }
 
                 this.currentFolderID = string.Empty;
@@ -592,7 +603,10 @@ namespace BrisaTix
                 obj = new SharpSerializer(true);
                 var sPath = SeldaTra.Helper.GetOutlookTreeViewCacheFile();
 
-                obj.Serialize(this.mstrOutlookFolderTreeDictionary, sPath);
+                lock (this.mobjFolderTreeDictionaryLock)
+                {
+                    obj.Serialize(this.mstrOutlookFolderTreeDictionary, sPath);
+                }
             }
             catch (Exception ex)
             {
@@ -628,8 +642,15 @@ namespace BrisaTix
                     TagValues[4]);
             // Kept so LoadSubItems can drop the cache entry for this folder if the fetch fails.
             currentFolderID = selectedItems.folderID;
-            // The dictionary is read and written from background threads without a lock.
-            if (!mstrOutlookFolderTreeDictionary.Keys.Contains(selectedItems.folderID))
+            // The lock is held only around the dictionary, never across the server call; a load
+            // that misses the same key as another one overwrites its entry instead of throwing.
+            bool blnCached;
+            lock (this.mobjFolderTreeDictionaryLock)
+            {
+                blnCached = mstrOutlookFolderTreeDictionary.TryGetValue(selectedItems.folderID, out strOUtPut);
+            }
+
+            if (!blnCached)
             {
                 if (string.IsNullOrEmpty(selectedItems.folderID))
                 {
@@ -644,11 +665,13 @@ namespace BrisaTix
 
                 // The response is cached even when it is "ERROR" or empty. The failure path only
                 // removes it when an exception is thrown.
-                mstrOutlookFolderTreeDictionary.Add(selectedItems.folderID, strOUtPut);
+                lock (this.mobjFolderTreeDictionaryLock)
+                {
+                    mstrOutlookFolderTreeDictionary[selectedItems.folderID] = strOUtPut;
+                }
             }
             else
             {
-                strOUtPut = mstrOutlookFolderTreeDictionary[selectedItems.folderID];
                 // A cache hit returns the stored JSON at once and asks the background manager to
                 // fetch again. selectedBackGroundTreeViewItem is the item that was last started,
                 // which need not be the one this call is for.
@@ -766,7 +789,10 @@ namespace BrisaTix
             string currentJSONResponse;
             UpdaterDelegate d = null;
             // The indexer throws if the folder ID was removed after the request was queued.
-            currentJSONResponse = mstrOutlookFolderTreeDictionary[pstrFolderID];
+            lock (this.mobjFolderTreeDictionaryLock)
+            {
+                currentJSONResponse = mstrOutlookFolderTreeDictionary[pstrFolderID];
+            }
             // Only a listing that really changed reloads the item, and the cached entry is removed
             // first so GetFolders fetches it again rather than returning stale JSON.
             if (currentJSONResponse != pstrJSONResponse)
@@ -774,7 +800,10 @@ namespace BrisaTix
                 this.Dispatcher.BeginInvoke(d = () =>
                 {
                     System.Windows.Controls.TreeViewItem selectedFolderTVI = (System.Windows.Controls.TreeViewItem)ptreeviewItem;
-                    mstrOutlookFolderTreeDictionary.Remove(pstrFolderID);
+                    lock (this.mobjFolderTreeDictionaryLock)
+                    {
+                        mstrOutlookFolderTreeDictionary.Remove(pstrFolderID);
+                    }
                     StartItemLoading(selectedFolderTVI, this.GetFolders, this.AddFolderItem);
                 });
             }
