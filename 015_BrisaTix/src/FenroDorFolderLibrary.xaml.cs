@@ -663,11 +663,14 @@ namespace BrisaTix
 
                 }
 
-                // The response is cached even when it is "ERROR" or empty. The failure path only
-                // removes it when an exception is thrown.
-                lock (this.mobjFolderTreeDictionaryLock)
+                // An empty or "ERROR" reply is a failure (see below) and is not cached, so the
+                // next expansion asks the server again.
+                if (!string.IsNullOrEmpty(strOUtPut) && strOUtPut.ToUpper() != "ERROR")
                 {
-                    mstrOutlookFolderTreeDictionary[selectedItems.folderID] = strOUtPut;
+                    lock (this.mobjFolderTreeDictionaryLock)
+                    {
+                        mstrOutlookFolderTreeDictionary[selectedItems.folderID] = strOUtPut;
+                    }
                 }
             }
             else
