@@ -41,6 +41,8 @@ namespace DorteVan.HelperClasses
 
                         if (soldaFenObj.requestData.versionFound)
                         {
+                            // The CRC the server gives for this build; the downloaded setup must match it.
+                            SeldaTra.Constants.CRC = soldaFenObj.requestData.crc;
                             DownloadSetup(soldaFenObj.requestData.strVersionURL, soldaFenObj.requestData.strVersionNumber, soldaFenObj.requestData.forceUpdate, "fenrodor_for_windows.exe", false);
                         }
                         else
@@ -196,7 +198,8 @@ namespace DorteVan.HelperClasses
                             
                         }
 
-                        if (args.Error != null)
+                        // A setup that does not match the server's CRC is dropped like a failed download.
+                        if (args.Error != null || !Helper.CheckCRC(lstrFullDestinationFilePath, SeldaTra.Constants.CRC))
                         {
                             try
                             {
@@ -296,7 +299,7 @@ namespace DorteVan.HelperClasses
                 }
                 else
                 {
-                    if (File.Exists(lstrFullDestinationFilePath))
+                    if (Helper.CheckCRC(lstrFullDestinationFilePath, SeldaTra.Constants.CRC))
                     {
                         //Show message to the user;
                         
