@@ -3,6 +3,7 @@ using SeldaTra;
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace DorteVan.HelperClasses
 {
@@ -89,6 +90,16 @@ namespace DorteVan.HelperClasses
                 // A path shorter than the root makes Substring throw, which also returns false.
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Replaces oldPath only as a whole path: a separator, a character that no name holds (the
+        /// end of an XML value or of a config line) or the end of the text must follow it, so "A"
+        /// leaves a sibling "AB" or a file "A.txt" alone. lead, when given, must match just before it.
+        /// </summary>
+        private static string ReplaceWholePath(string text, string oldPath, string newPath, string lead = "")
+        {
+            return Regex.Replace(text, lead + Regex.Escape(oldPath) + @"(?=[\\/<>:""|?*\r\n]|$)", m => newPath);
         }
 
         public void ResetSpiltPath(String resetPath)
@@ -235,7 +246,7 @@ namespace DorteVan.HelperClasses
                                         if (SpiltOldFolderPath != SpiltNewFolderPath)
                                         {
                                             string text = File.ReadAllText(lsyncConfigPath);
-                                            text = text.Replace(SpiltOldFolderPath, SpiltNewFolderPath);
+                                            text = ReplaceWholePath(text, SpiltOldFolderPath, SpiltNewFolderPath);
                                             File.WriteAllText(lsyncConfigPath, text);
                                         }
                                     }
@@ -309,7 +320,7 @@ namespace DorteVan.HelperClasses
                                 ResetSpiltPath(string.Empty);
                                 // Keys are relative forward-slash paths with a leading slash
                                 // ("/A/B"). Element 1 is rewritten with backslash relative paths
-                                // ("\A\B").
+                                // ("\A\B") just after the sync root.
                                 for (var i = 0; i < newFolderArray.Length; i++)
                                 {
                                     SpiltNewFolderPath = SpiltNewFolderPath + "/" + newFolderArray[i];
@@ -327,9 +338,9 @@ namespace DorteVan.HelperClasses
                                         {
                                             System.Collections.ArrayList subFileObjPath1 = FileUtilities.FenrodorSyncedFolderList[items];
                                             FileUtilities.FenrodorSyncedFolderList.Remove(items);
-                                            String modifiedKey = items.Replace(SpiltOldFolderPath, SpiltNewFolderPath);
+                                            String modifiedKey = ReplaceWholePath(items, SpiltOldFolderPath, SpiltNewFolderPath, "^");
                                             String modifiedFilePath = subFileObjPath1[1].ToString();
-                                            modifiedFilePath = modifiedFilePath.Replace(strFenroDorSyncFolderDictionaryOldPath, strFenroDorSyncFolderDictionaryNewPath);
+                                            modifiedFilePath = ReplaceWholePath(modifiedFilePath, strFenroDorSyncFolderDictionaryOldPath, strFenroDorSyncFolderDictionaryNewPath, "(?<=^(?i:" + Regex.Escape(Constants.FENRODORSYNCFOLDERPATH.TrimEnd(System.IO.Path.DirectorySeparatorChar)) + "))");
                                             subFileObjPath1[1] = modifiedFilePath;
                                             FileUtilities.FenrodorSyncedFolderList.Add(modifiedKey, subFileObjPath1);
                                         }
