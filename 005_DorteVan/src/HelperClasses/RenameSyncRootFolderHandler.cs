@@ -264,13 +264,14 @@ namespace DorteVan.HelperClasses
                                         {
                                             // First pass: full backslash paths that include the
                                             // sync root.
-                                            File.WriteAllText(Helper.GetMangoSyncSummaryPath(false), File.ReadAllText(Helper.GetMangoSyncSummaryPath(false)).Replace(SpiltOldFolderPath, SpiltNewFolderPath));
+                                            File.WriteAllText(Helper.GetMangoSyncSummaryPath(false), ReplaceWholePath(File.ReadAllText(Helper.GetMangoSyncSummaryPath(false)), SpiltOldFolderPath, SpiltNewFolderPath));
                                         }
                                     }
 
                                     ResetSpiltPath(string.Empty);
                                     // Second pass: the same prefixes as relative forward-slash
-                                    // paths with no leading slash, e.g. "A/B" to "X/Y".
+                                    // paths with no leading slash, e.g. "A/B" to "X/Y", where they
+                                    // start an XML value.
                                     for (var i = 0; i < newFolderArray.Length; i++)
                                     {
 
@@ -287,7 +288,7 @@ namespace DorteVan.HelperClasses
 
                                         if (SpiltOldFolderPath != SpiltNewFolderPath)
                                         {
-                                            File.WriteAllText(Helper.GetMangoSyncSummaryPath(false), File.ReadAllText(Helper.GetMangoSyncSummaryPath(false)).Replace(SpiltOldFolderPath, SpiltNewFolderPath));
+                                            File.WriteAllText(Helper.GetMangoSyncSummaryPath(false), ReplaceWholePath(File.ReadAllText(Helper.GetMangoSyncSummaryPath(false)), SpiltOldFolderPath, SpiltNewFolderPath, "(?<=>)"));
 
                                         }
                                     }
