@@ -1012,14 +1012,15 @@ namespace DorteVan.HelperClasses
                         deleting = false;
                         Helper.WriteToLogFile("FenroDorSyncHandler. DeleteLocalFolder():- " + ex.Message.ToString(), LoggingLevel.Exception);
                     }
-                deleting = false;
                 // Entries that are still blocked are retried every 5 seconds until the list is
-                // empty. Each retry is a nested call.
+                // empty. Each retry is a nested call, and the deleting flag stays set until the
+                // list is empty, so no second pass starts meanwhile.
                 if (deleteDatabasePath.Count > 0)
                 {
                     System.Threading.Thread.Sleep(5000);
                     DeleteLocalFolder();
                 }
+                deleting = false;
             }
             catch (Exception ex)
             {
