@@ -252,10 +252,10 @@ namespace DorteVan
                 if (chatScreen != null)
                 {
 
-                    // Contains is a substring test on the raw id list. The gridSendBox.IsEnabled
-                    // check means this block runs at most once, because it disables that box
-                    // itself.
-                    if (addedOrRemoveIDs != string.Empty && addedOrRemoveIDs.Contains(chatScreen.MainFrameControl.CurrentSite.UserPrimaryID) && chatScreen.gridSendBox.IsEnabled)
+                    // The IDs are split into single entries, so only the user's own id matches.
+                    // The gridSendBox.IsEnabled check means this block runs at most once, because
+                    // it disables that box itself.
+                    if (addedOrRemoveIDs != string.Empty && Array.IndexOf(addedOrRemoveIDs.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries), chatScreen.MainFrameControl.CurrentSite.UserPrimaryID) >= 0 && chatScreen.gridSendBox.IsEnabled)
                     {
 
                         chatScreen.mnuLeaveChat.Visibility = Visibility.Collapsed;
