@@ -46,6 +46,7 @@ namespace DorteVan
             }
             this.chatAddMenuBar.lblColleagues.Text = String.Format("{0} & Teams", strProfile);
             this.headertabUserControl.gridnviteColleagues.ToolTip =  String.Format("Invite {0}", strProfile);
+            this.chatAddMenuBar.mnuInviteColleagues.Header = String.Format("Invite {0}", strProfile);
             this.chatAddMenuBar.mnuInviteColleagues.ToolTip = String.Format("Invite {0}", strProfile);
             this.headertabUserControl.imgTabChat.ToolTip = string.Format("{0} & Teams", strProfile);
 

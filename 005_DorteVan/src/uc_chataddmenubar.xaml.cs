@@ -32,9 +32,10 @@ namespace DorteVan
         }
         private void InitStrings()
         {
-         
-            lblColleagues.Text = "{0} & Teams";
-            mnuInviteColleagues.Header = "Invite {0}";
+            // The default profile label is shown until MainFrame.setProfileLableAsPerDomainSettings
+            // puts in the site's own.
+            lblColleagues.Text = string.Format("{0} & Teams", "Colleagues");
+            mnuInviteColleagues.Header = string.Format("Invite {0}", "Colleagues");
         }
 
         public void imgCancelColleagueView_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
