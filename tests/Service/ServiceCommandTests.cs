@@ -134,5 +134,35 @@ namespace FenroDor.Tests.Service
                 upstreamListener.Stop();
             }
         }
+
+        [Fact]
+        public void AnUpstreamCloseDropsTheLinkAndTellsTheSubscribers()
+        {
+            var upstreamListener = new TcpListener(IPAddress.Loopback, 0);
+            upstreamListener.Start();
+            var engine = (BerkleySocketEngine)BerkleySocketEngine.GetInstance();
+            engine.BaseService = new Service1();
+            var connected = new ManualResetEventSlim();
+            var disconnected = new ManualResetEventSlim();
+            engine.SocketConnectedEvent += (sender, e) => connected.Set();
+            engine.SocketDisConnectedEvent += (sender, e) => disconnected.Set();
+            try
+            {
+                engine.Connect("127.0.0.1:" + ((IPEndPoint)upstreamListener.LocalEndpoint).Port);
+                FrameSocket.Accept(upstreamListener).Dispose();
+                Assert.True(connected.Wait(5000));
+
+                Assert.True(disconnected.Wait(5000), "no disconnect event after the upstream closed");
+                Assert.Equal("DisConnected", engine.ConnectionStatus.ToString());
+                Assert.Null(engine.SocketClient);
+            }
+            finally
+            {
+                // A new engine for the next test, without these handlers.
+                engine.DisConnect();
+                engine.Dispose();
+                upstreamListener.Stop();
+            }
+        }
     }
 }

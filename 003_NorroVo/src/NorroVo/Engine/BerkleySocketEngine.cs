@@ -6,13 +6,15 @@ using FenroDor.Engine;
 namespace NorroVo.Engine
 {
     /// <summary>
-    /// Per-connection receive state, passed as the async state of each read. It holds the buffer
-    /// each read fills and the text gathered until a '\0' terminator arrives. The same instance is
-    /// reused for the whole read loop, so partial messages carry over between reads.
+    /// Per-connection receive state, passed as the async state of each read. It holds the socket
+    /// read from, the buffer each read fills and the text gathered until a '\0' terminator arrives.
+    /// The same instance is reused for the whole read loop, so partial messages carry over between
+    /// reads.
     /// </summary>
     public class StateObject
     {
         public const int BufferSize = 1024;
+        public Socket WorkSocket;
         public byte[] Buffer = new byte[BufferSize];
         public StringBuilder Sb = new StringBuilder();
         public Decoder Decoder = Encoding.UTF8.GetDecoder();
@@ -371,6 +373,7 @@ namespace NorroVo.Engine
             try
             {
                 var state = new StateObject();
+                state.WorkSocket = SocketClient;
                 SocketClient.BeginReceive(state.Buffer, 0, BufferSize, SocketFlags.None, ReceiveCallback, state);
             }
             catch (Exception exception)
@@ -387,8 +390,9 @@ namespace NorroVo.Engine
                 int bytesRead = 0;
                 if (SocketClient != null)
                     bytesRead = SocketClient.EndReceive(ar);
-                // A read of zero bytes means the peer closed the stream. The loop stops here, and
-                // any text still buffered is delivered once.
+                // A read of zero bytes means the peer closed the stream. The loop stops here, any
+                // text still buffered is delivered once, and the socket is dropped and subscribers
+                // told, unless this socket was already dropped or replaced by a newer one.
                 if (bytesRead > 0)
                 {
                     var chars = new char[state.Decoder.GetCharCount(state.Buffer, 0, bytesRead)];
@@ -411,7 +415,11 @@ namespace NorroVo.Engine
                     {
                         SocketRecieveEvent(state);
                     }
-
+                    if (state.WorkSocket == SocketClient)
+                    {
+                        DisConnect();
+                        RaiseSocketDisConnectedEvent();
+                    }
                 }
             }
             catch (Exception exception)
