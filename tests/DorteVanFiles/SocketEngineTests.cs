@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using DorteVan;
 using SeldaTra;
 using Xunit;
+using PushEngine = FenroDor.Engine.BerkleySocketEngine;
 
 namespace FenroDor.Tests.DorteVanFiles
 {
@@ -152,6 +153,44 @@ namespace FenroDor.Tests.DorteVanFiles
             Assert.True(connected.TryTake(out state, 5000), "the failed send did not reconnect");
             // Lets the connect callback finish before the next test replaces the engine's socket.
             Thread.Sleep(500);
+        }
+    }
+
+    /// <summary>
+    /// The client's own push link, FenroDor.Engine.BerkleySocketEngine, against a listener on this
+    /// machine standing for the push server.
+    /// </summary>
+    public class BerkleySocketEngineTests
+    {
+        [Fact]
+        public void APushServerCloseDisconnectsTheEngineAndTellsTheSubscribers()
+        {
+            TcpListener pushServer = new TcpListener(IPAddress.Loopback, 0);
+            pushServer.Start();
+            PushEngine engine = (PushEngine)PushEngine.GetInstance();
+            ManualResetEventSlim connected = new ManualResetEventSlim();
+            ManualResetEventSlim disconnected = new ManualResetEventSlim();
+            engine.SocketConnectedEvent += (sender, e) => connected.Set();
+            engine.SocketDisConnectedEvent += (sender, e) => disconnected.Set();
+            try
+            {
+                engine.Connect("127.0.0.1:" + ((IPEndPoint)pushServer.LocalEndpoint).Port);
+                Task<TcpClient> accept = pushServer.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(5000), "the engine did not connect to the push server");
+                Assert.True(connected.Wait(5000));
+
+                accept.Result.Close();
+                Assert.True(disconnected.Wait(5000), "no disconnect event after the push server closed");
+                Assert.Equal("DisConnected", engine.ConnectionStatus.ToString());
+                Assert.Null(engine.SocketClient);
+            }
+            finally
+            {
+                // A new engine for the next test, without these handlers.
+                engine.DisConnect();
+                engine.Dispose();
+                pushServer.Stop();
+            }
         }
     }
 }

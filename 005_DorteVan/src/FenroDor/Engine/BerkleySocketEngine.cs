@@ -300,6 +300,7 @@ namespace FenroDor.Engine
                 // Each receive chain owns one StateObject, whose string builder carries an
                 // unfinished message from one read to the next.
                 var state = new StateObject();
+                state.WorkSocket = SocketClient;
 
                 SocketClient.BeginReceive(state.Buffer, 0, BufferSize, SocketFlags.None, ReceiveCallback, state);
             }
@@ -326,8 +327,9 @@ namespace FenroDor.Engine
                     bytesRead = SocketClient.EndReceive(ar);
                 }
 
-                // A read of zero bytes means the peer closed the connection; the loop stops and
-                // any leftover text is delivered without starting another read.
+                // A read of zero bytes means the peer closed the connection; the loop stops, any
+                // leftover text is delivered without starting another read, and the socket is
+                // disconnected, unless it was already dropped or replaced by a newer one.
                 if (bytesRead > 0)
                 {
                     var chars = new char[state.Decoder.GetCharCount(state.Buffer, 0, bytesRead)];
@@ -353,6 +355,10 @@ namespace FenroDor.Engine
                     if (state.Sb.Length > 1)
                     {
                         SocketRecieveEvent(state);
+                    }
+                    if (state.WorkSocket == SocketClient)
+                    {
+                        DisConnect();
                     }
                 }
             }

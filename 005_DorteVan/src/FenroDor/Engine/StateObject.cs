@@ -8,6 +8,8 @@ namespace FenroDor.Engine
     {
         // Size of receive buffer.
         public const int BufferSize = 1024;
+        // The socket the reads come from.
+        public Socket WorkSocket;
         // Receive buffer.
         public byte[] Buffer = new byte[BufferSize];
         // Received data string.
