@@ -63,6 +63,9 @@ namespace DorteVan
                 {
                     inConnectingState = true;
                     Helper.WriteToLogFile("Connect() with Service Port : " + pushURL, LoggingLevel.RELEASE, null, false);
+                    // Under the send lock, which a closed socket's receive callback also takes, so
+                    // that callback cannot drop the socket made here.
+                    lock (SENDLOCK)
                     {
                         // Any previous socket is dropped before the new one replaces the shared
                         // client field.
@@ -101,6 +104,7 @@ namespace DorteVan
                     }
                     Helper.WriteToLogFile("Local Socket Disconnect() : ", LoggingLevel.RELEASE, null, false);
                     client = null;
+                    receiveState = null;
                 }
             }
             catch (System.Exception ex)
@@ -263,6 +267,7 @@ namespace DorteVan
                 // A fresh StateObject and decoder per connection; the same ones are reused across
                 // every read on that connection.
                 StateObject state = new StateObject();
+                receiveState = state;
                 receiveDecoder = Encoding.UTF8.GetDecoder();
                 client.BeginReceive(state.buffer, 0, BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
             }
@@ -273,6 +278,9 @@ namespace DorteVan
         }
         static readonly object RECIEVELOCK = new object();
         static Decoder receiveDecoder;
+        // The state of the current connection's reads; a callback holding another state belongs to
+        // a socket already dropped.
+        static StateObject receiveState;
         private static void ReceiveCallback(IAsyncResult ar)
         {
 
@@ -307,10 +315,18 @@ namespace DorteVan
                     else
                     {
                         // On close, leftover text of more than one character is dispatched even
-                        // without a terminating NUL.
+                        // without a terminating NUL, and the socket is dropped, so the next Send
+                        // reconnects.
                         if (state.sb.Length > 1)
                         {
                             SocketRecieveEvent(state);
+                        }
+                        lock (SENDLOCK)
+                        {
+                            if (state == receiveState)
+                            {
+                                Disconnect();
+                            }
                         }
                     }
                 }

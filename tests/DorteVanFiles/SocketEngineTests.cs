@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -149,6 +150,27 @@ namespace FenroDor.Tests.DorteVanFiles
             Assert.Equal(1, SocketEngine.connectCountToService);
 
             // The reconnect goes to Constants.PUSH_NOTIFICATION_URL and reports its outcome.
+            string state;
+            Assert.True(connected.TryTake(out state, 5000), "the failed send did not reconnect");
+            // Lets the connect callback finish before the next test replaces the engine's socket.
+            Thread.Sleep(500);
+        }
+
+        [Fact]
+        public void WhenTheServiceClosesTheLinkTheEngineDropsItAndTheNextSendReconnects()
+        {
+            TcpClient serviceSide = ConnectToService();
+            serviceSide.Close();
+
+            Stopwatch wait = Stopwatch.StartNew();
+            while (SocketEngine.client != null && wait.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(20);
+            }
+            Assert.Null(SocketEngine.client);
+            Assert.False(SocketEngine.Send("MFW is Alive"));
+            Assert.Equal(1, SocketEngine.connectCountToService);
+
             string state;
             Assert.True(connected.TryTake(out state, 5000), "the failed send did not reconnect");
             // Lets the connect callback finish before the next test replaces the engine's socket.
