@@ -415,10 +415,15 @@ namespace NorroVo.Engine
                     {
                         SocketRecieveEvent(state);
                     }
-                    if (state.WorkSocket == SocketClient)
+                    // Under the lock that Connect makes a new socket under, so that socket is
+                    // never the one dropped here.
+                    lock (_sendlock)
                     {
-                        DisConnect();
-                        RaiseSocketDisConnectedEvent();
+                        if (state.WorkSocket == SocketClient)
+                        {
+                            DisConnect();
+                            RaiseSocketDisConnectedEvent();
+                        }
                     }
                 }
             }
