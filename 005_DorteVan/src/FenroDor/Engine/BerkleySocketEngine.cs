@@ -356,9 +356,14 @@ namespace FenroDor.Engine
                     {
                         SocketRecieveEvent(state);
                     }
-                    if (state.WorkSocket == SocketClient)
+                    // Under the lock that Connect makes a new socket under, so that socket is
+                    // never the one dropped here.
+                    lock (_sendlock)
                     {
-                        DisConnect();
+                        if (state.WorkSocket == SocketClient)
+                        {
+                            DisConnect();
+                        }
                     }
                 }
             }
