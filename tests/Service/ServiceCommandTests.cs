@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using NorroVo;
 using NorroVo.Engine;
@@ -109,6 +111,61 @@ namespace FenroDor.Tests.Service
             {
                 service.Stop();
                 upstreamListener.Stop();
+            }
+        }
+
+        /// <summary>Reads one HTTP request head, up to its blank line.</summary>
+        private static string ReadRequestHead(NetworkStream stream)
+        {
+            var head = new StringBuilder();
+            stream.ReadTimeout = 10000;
+            while (!head.ToString().EndsWith("\r\n\r\n"))
+            {
+                int b = stream.ReadByte();
+                if (b < 0)
+                    break;
+                head.Append((char)b);
+            }
+            return head.ToString();
+        }
+
+        [Fact]
+        public void TheWebSocketAuthenticatesAtTheProxyWithThePasswordAsTyped()
+        {
+            var proxyListener = new TcpListener(IPAddress.Loopback, 0);
+            proxyListener.Start();
+            int proxyPort = ((IPEndPoint)proxyListener.LocalEndpoint).Port;
+            var service = new HostedService();
+            service.Start();
+            try
+            {
+                using (var a = FrameSocket.Connect((int)Constants.ServicePort))
+                {
+                    Assert.NotNull(a.NextStartingWith("CONNECTED"));
+                    // Last success on the secondary address: the web socket is tried first.
+                    string[] fields = { "127.0.0.1:" + FrameSocket.FreePort(), "session-1", "42", "Ann Lee", "", "127.0.0.1:5443",
+                                        "ManualProxy", proxyPort.ToString(), "127.0.0.1", "ann", "p&ss<1>", "2" };
+                    a.Send("RETRYLOGIN&" + string.Join("&", Array.ConvertAll(fields, Uri.EscapeDataString)) + "\0");
+
+                    using (TcpClient proxied = proxyListener.AcceptTcpClient())
+                    {
+                        NetworkStream stream = proxied.GetStream();
+                        Assert.StartsWith("CONNECT 127.0.0.1:5443 ", ReadRequestHead(stream));
+                        byte[] challenge = Encoding.ASCII.GetBytes("HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nContent-Length: 0\r\n\r\n");
+                        stream.Write(challenge, 0, challenge.Length);
+
+                        string credentials = ReadRequestHead(stream).Split(new[] { "\r\n" }, StringSplitOptions.None)
+                            .Single(line => line.StartsWith("Proxy-Authorization: Basic ")).Substring("Proxy-Authorization: Basic ".Length);
+                        Assert.Equal("ann:p&ss<1>", Encoding.UTF8.GetString(Convert.FromBase64String(credentials)));
+                    }
+                    // Both attempts are over before the service stops.
+                    Assert.NotNull(a.NextStartingWith("Connection failed"));
+                }
+            }
+            finally
+            {
+                service.Stop();
+                proxyListener.Stop();
             }
         }
 

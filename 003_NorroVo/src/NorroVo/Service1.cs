@@ -120,17 +120,19 @@ namespace NorroVo
                 string[] tempArray = loginMessage.Split('&');
                 if (tempArray.Count() == 12)
                 {
-                    this.pushURL = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[0]));
+                    // Only the values that go into the XML stanzas (subscribe, heartbeat) are
+                    // escaped; the push addresses and proxy settings are used as sent.
+                    this.pushURL = Uri.UnescapeDataString(tempArray[0]);
                     this.sessionID = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[1]));
                     this.userID = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[2]));
                     this.userName = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[3]));
                     this.userPhoto = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[4]));
-                    this.secondaryPushURL = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[5]));
-                    this.isNoProxySelected = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[6]));
-                    this.proxyServerPort = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[7]));
-                    this.proxyServerURL = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[8]));
-                    this.proxyUserName = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[9]));
-                    this.proxyUserPassword = SecurityElement.Escape(Uri.UnescapeDataString(tempArray[10]));
+                    this.secondaryPushURL = Uri.UnescapeDataString(tempArray[5]);
+                    this.isNoProxySelected = Uri.UnescapeDataString(tempArray[6]);
+                    this.proxyServerPort = Uri.UnescapeDataString(tempArray[7]);
+                    this.proxyServerURL = Uri.UnescapeDataString(tempArray[8]);
+                    this.proxyUserName = Uri.UnescapeDataString(tempArray[9]);
+                    this.proxyUserPassword = Uri.UnescapeDataString(tempArray[10]);
                     this.lastSuccessfullPort = Convert.ToInt32(tempArray[11]);
                 }
                 ProxyPreferences.IsNoProxySelected = this.isNoProxySelected;
