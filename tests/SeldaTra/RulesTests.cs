@@ -67,7 +67,10 @@ namespace FenroDor.Tests.SeldaTraTests
             Assert.NotEqual(aes1, aes2);
             Assert.Equal("secret", AESCrypto.Decrypt(aes1, key));
             byte[] otherKey = SHA256.Create().ComputeHash(new byte[] { 4, 5, 6 });
-            Assert.ThrowsAny<CryptographicException>(() => AESCrypto.Decrypt(aes1, otherKey));
+            // No MAC: the wrong key fails on padding, or (about 1 in 256) yields other bytes.
+            string wrong = null;
+            try { wrong = AESCrypto.Decrypt(aes1, otherKey); } catch (CryptographicException) { }
+            Assert.NotEqual("secret", wrong);
         }
 
         [Fact]
