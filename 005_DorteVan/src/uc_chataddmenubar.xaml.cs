@@ -34,8 +34,8 @@ namespace DorteVan
         {
             // The default profile label is shown until MainFrame.setProfileLableAsPerDomainSettings
             // puts in the site's own.
-            lblColleagues.Text = string.Format("{0} & Teams", "Colleagues");
-            mnuInviteColleagues.Header = string.Format("Invite {0}", "Colleagues");
+            lblColleagues.Text = "Colleagues & Teams";
+            mnuInviteColleagues.Header = "Invite Colleagues";
         }
 
         public void imgCancelColleagueView_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
